@@ -1,0 +1,53 @@
+namespace DCON_Utility_PC
+{
+  partial class frmBMP
+  {
+    private System.ComponentModel.IContainer components = null;
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && (components != null))
+      {
+        components.Dispose();
+      }
+      base.Dispose(disposing);
+    }
+
+    #region Windows Form Designer generated code
+
+    private void InitializeComponent()
+    {
+      System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(frmBMP));
+      this.pBox = new System.Windows.Forms.PictureBox();
+      this.SuspendLayout();
+      // 
+      // pBox
+      // 
+      this.pBox.Dock = System.Windows.Forms.DockStyle.Fill;
+      this.pBox.Image = ((System.Drawing.Image)(resources.GetObject("pBox.Image")));
+      this.pBox.Location = new System.Drawing.Point(0, 0);
+      this.pBox.Name = "pBox";
+      this.pBox.Size = new System.Drawing.Size(632, 451);
+      this.pBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
+      // 
+      // frmBMP
+      // 
+      this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+      this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+      this.AutoScroll = true;
+      this.ClientSize = new System.Drawing.Size(632, 451);
+      this.ControlBox = false;
+      this.Controls.Add(this.pBox);
+      this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+      this.MaximizeBox = false;
+      this.MinimizeBox = false;
+      this.Name = "frmBMP";
+      this.Text = "Form2";
+      this.Deactivate += new System.EventHandler(this.Startup_Deactivate);
+      this.Load += new System.EventHandler(this.frmBMP_Load);
+      this.ResumeLayout(false);
+    }
+
+    #endregion
+  }
+}

@@ -1,0 +1,13 @@
+namespace LANNOTRA
+{
+    using System.Collections.Generic;
+
+    public partial class ModTable
+    {
+        private static List<ushort> ModbusRefAddr = new List<ushort>();
+
+        public ModTable()
+        {
+        }
+    }
+}

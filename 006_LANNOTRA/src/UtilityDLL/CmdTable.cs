@@ -1,0 +1,6 @@
+namespace UtilityDLL
+{
+    class CmdTable
+    {
+    }
+}
