@@ -54,6 +54,7 @@ namespace LANNOTRA
         public static readonly short CMDNOTSUPPORT = 4;
         /// <summary> Checksum error </summary>
         public static readonly short CMDCHECKSUMERROR = 5;
+        public static readonly short CMDDIDNOTRUN = 6;
     }
     
 }

@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Win32;
-using CommuIO;
 using System.Collections.Generic;
-using Protocol;
 
 namespace LANNOTRA
 {
@@ -1031,7 +1029,7 @@ namespace LANNOTRA
                                     io.usePort = portnum;
                                     Platform.ChangeToSlot((byte)i);
                                     ret = Protocol.GetModuleName(i, ref io);
-                                    if (ret == IOAPI.SUCCESS)  //if module type is supported,need read configuration
+                                    if (ret == (short)ErrorCode.NoError)  //if module type is supported,need read configuration
                                     {
                                         moduleID = io.module.ID;
                                         configStruct.ScanedID = io.module.ID;
@@ -1058,7 +1056,7 @@ namespace LANNOTRA
                                                         if (debugFlag == false)
                                                         {
                                                             Platform.ChangeToSlot((byte)i);
-                                                            ret = IOAPI.doSendCmd(io, cmd0, ref valueReceive, configStruct.DebugCmd[k], ref strReceive, ref T);
+                                                            ret = IOAPI.doDCONCmd(io, cmd0, ref valueReceive, configStruct.DebugCmd[k], ref strReceive, ref T);
                                                         }
                                                         
                                                     }
@@ -1071,7 +1069,7 @@ namespace LANNOTRA
                                                         configStruct.DebugRec[k] = strReceive;
                                                         switch (ret)
                                                         {
-                                                            case IOAPI.SUCCESS:
+                                                            case (short)ErrorCode.NoError:
                                                                 {
                                                                     if (strReceive.Substring(0, 1) == "?")
                                                                     {
@@ -1087,25 +1085,25 @@ namespace LANNOTRA
                                                                         configStruct.CmdExecuteStatus[k] = AutoConfig.CMDOK;
                                                                     }
                                                                 } break;
-                                                            case IOAPI.ERROR_TIMEOUT: //Did not response
+                                                            case (short)ErrorCode.TimeOut: //Did not response
                                                                 {
                                                                     configStruct.CmdExecuteStatus[k] = AutoConfig.CMDFAILED; 
                                                                     configStruct.SlotStatus = AutoConfig.SLOTCMDFAIL;
                                                                 }
                                                                 break;
-                                                            case IOAPI.ERROR_NO_RESPONSE:
+                                                            case (short)ErrorCode.NoResponse:
                                                                 {
                                                                        configStruct.CmdExecuteStatus[k] = AutoConfig.CMDNORESPONSE; 
                                                                     configStruct.SlotStatus = AutoConfig.SLOTCMDFAIL;
                                                                 }
                                                                 break;
-                                                            case IOAPI.ERROR_CHECKSUM_ERROR:
+                                                            case (short)ErrorCode.ModuleIdError:
                                                                 { 
                                                                      configStruct.CmdExecuteStatus[k] = AutoConfig.CMDCHECKSUMERROR; 
                                                                     configStruct.SlotStatus = AutoConfig.SLOTCMDFAIL;
                                                                 }
                                                                 break;
-                                                            case IOAPI.ERROR_COMM_PORT: //COM PORT Occupied by others
+                                                            case (short)ErrorCode.ComPortNotOpen: //COM PORT Occupied by others
                                                                 break;                                                            
                                                         }
                                                     }
@@ -1125,7 +1123,7 @@ namespace LANNOTRA
                                                         }
                                                         else if (configStruct.CmdType[k] == "P" && !debugFlag)
                                                         {
-                                                            if (ret == IOAPI.SUCCESS)
+                                                            if (ret == (short)ErrorCode.NoError)
                                                             {
                                                                 k = k + 2;
                                                             }

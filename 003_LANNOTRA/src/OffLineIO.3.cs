@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DAQ.Commu;
 
 namespace LANNOTRA
 {

@@ -1,7 +1,4 @@
 using System;
-using DAQ;
-using Protocol;
-using DAQControl;
 
 namespace LANNOTRA
 {
@@ -588,7 +585,7 @@ namespace LANNOTRA
                 case "MODULE_FREQMODE":
                     string[] FREQUENCY_MODE = { "Normal", "High Speed" };
                     UInt16 freqMode = Convert.ToUInt16(cmd.Substring(4, 2), 16);
-                    Protocol.toBinary((UInt32)freqMode, (Int16)8, bts);
+                    Utility.toBinary((UInt32)freqMode, (Int16)8, bts);
                     comments += "\tFrequency Mode ";
                     for (int i = 0; i < 8; i++)
                     {
@@ -601,7 +598,7 @@ namespace LANNOTRA
                     break;
                 case "MODULE_STOPONOVERFLOW":
                     ushort data2 = Convert.ToUInt16(cmd.Substring(4, 2), 16);
-                    Protocol.toBinary((UInt32)data2, (Int16)8, bts);
+                    Utility.toBinary((UInt32)data2, (Int16)8, bts);
                     comments += "\tCounting Stop When Overflow ";
                     for (int i = 0; i < 8; i++)
                     {
@@ -612,7 +609,7 @@ namespace LANNOTRA
                     UInt16 data3 = Convert.ToUInt16(cmd.Substring(4, 2), 16);
                     if (io.module.cfCh > 0)
                     {
-                        Protocol.toBinary((UInt32)data3, (Int16)8, bts);
+                        Utility.toBinary((UInt32)data3, (Int16)8, bts);
                         comments += "\tDI Alarm Status ";
                         for (int i = 0; i < io.module.cfCh; i++)
                         {
@@ -621,7 +618,7 @@ namespace LANNOTRA
                     }
                     else if (io.module.aoCh > 0)
                     {
-                        Protocol.toBinary((UInt32)data3, (Int16)8, bts);
+                        Utility.toBinary((UInt32)data3, (Int16)8, bts);
                         comments += "\tDI Alarm Status ";
                         for (int i = 0; i < io.module.aoCh; i++)
                         {
@@ -730,7 +727,7 @@ namespace LANNOTRA
                     break;
                 case "DI_CHALARM":
                     UInt16 sData1 = Convert.ToUInt16(cmd.Substring(4, 2), 16);
-                    Protocol.toBinary((UInt32)sData1, (Int16)8, bts);
+                    Utility.toBinary((UInt32)sData1, (Int16)8, bts);
                     comments += "\tDI Alarm Status ";
                     for (int i = 0; i < 3; i++)
                     {
@@ -739,7 +736,7 @@ namespace LANNOTRA
                     break;
                 case "DI_CHSHORTALARM":
                     sData1 = Convert.ToUInt16(cmd.Substring(4, 2), 16);
-                    Protocol.toBinary((UInt32)sData1, (Int16)8, bts);
+                    Utility.toBinary((UInt32)sData1, (Int16)8, bts);
                     comments += "\tDI Short Alarm ";
                     for (int i = 0; i < 3; i++)
                     {

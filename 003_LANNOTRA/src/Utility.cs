@@ -296,7 +296,7 @@ namespace LANNOTRA
                 if (modName != String.Empty)
                 {
                     io.module.ID = modName.ToString();
-                    io.module.moduleType = (short)Var.ModuleType.REMOTE_IO_8K;
+                    io.module.moduleType = (short)ModuleType.slotIO;
                     io.slotLocate = slot;
                     Document.LoadModuleINI(io.module.ID, ref io);
                     AddIOToSearchPort(io);
@@ -307,7 +307,7 @@ namespace LANNOTRA
                     if (ret == 0)
                     {
                         string modID = io.module.ID;
-                        io.module.moduleType = (short)Var.ModuleType.UNKNOWN;
+                        io.module.moduleType = (short)ModuleType.normalIO;
                         if ((modID != String.Empty) && (modID.Length >= 4))
                         {
                             io.isRemote = false;
@@ -354,7 +354,7 @@ namespace LANNOTRA
             if (ret == 0)
             {
                 string modID = io.module.ID;
-                io.module.moduleType = (short)Var.ModuleType.UNKNOWN;
+                io.module.moduleType = (short)ModuleType.normalIO;
                 if ((modID != String.Empty) && (modID.Length >= 4))
                 {
                     Document.LoadModuleINI(modID, ref io);
@@ -384,7 +384,7 @@ namespace LANNOTRA
 
                         if (ret > 0)
                         {
-                            string recvStr = Protocol.AscArr2Str(recvBuf);
+                            string recvStr = IOAPI.AscArr2Str(recvBuf);
                             CIO searchUDPIO = new CIO();
                             if (Debug) searchUDPIO.ifDebug = (short)Var.Enabled.ENABLED; else searchUDPIO.ifDebug = (short)Var.Enabled.DISABLED;
                             searchUDPIO.useInterface = 1;
@@ -405,7 +405,7 @@ namespace LANNOTRA
                                                 {
                                                     searchUDPIO.netAddress = 1;
                                                     searchUDPIO.tcpPort = 502;
-                                                    searchUDPIO.useProtocol = (short)Var.Protocol.ModbusTCP;
+                                                    searchUDPIO.useProtocol = (short)Protocol.ModbusTCP;
                                                     searchUDPIO.module.ID = item[1];
                                                     gotIt = true;
                                                 }
@@ -433,7 +433,7 @@ namespace LANNOTRA
                                                 break;
                                             case "MPORT":
                                                 searchUDPIO.tcpPort = Convert.ToInt16(item[1]);
-                                                searchUDPIO.useProtocol = (short)Var.Protocol.ModbusTCP;
+                                                searchUDPIO.useProtocol = (short)Protocol.ModbusTCP;
                                                 break;
                                             case "MBID":
                                                 searchUDPIO.netAddress = Convert.ToInt16(item[1]);
@@ -514,7 +514,7 @@ namespace LANNOTRA
         {
             short bkPort = tempIO.usePort;
             short ret = 0;
-            errCode = (short)Var.ErrorCode.COLLECT_DATA_SUCCESS;
+            errCode = (short)ErrorCode.NoError;
             short address = tempIO.netAddress;
             try
             {
@@ -525,7 +525,7 @@ namespace LANNOTRA
             }
             catch (Exception e)
             {
-                errCode = (short)Var.ErrorCode.OPEN_COMPORT_FAILED;
+                errCode = (short)ErrorCode.PortError;
                 tempIO.netAddress = address;
                 EventCenter.Raise(e.Message, "Open Comport " + tempIO.usePort.ToString() + " failed");
                 return false;
@@ -547,7 +547,7 @@ namespace LANNOTRA
                 cmdDebug = new CmdDebug("GetModuleProtocol");
                 Protocol.GetModuleProtocol(tempIO, ref cmdDebug, ref usedAddrCnt, ref totalAddrCnt);
                 tempIO.supportedProtocol = totalAddrCnt;
-                tempIO.useProtocol = (short)Var.Protocol.DCON;
+                tempIO.useProtocol = (short)Protocol.DCON;
                 //
                 Int16 errorCode = 0, len = 0;
                 string response = string.Empty;
@@ -557,7 +557,7 @@ namespace LANNOTRA
                 Addr = 0; baudrate = 0; checksum = 0; dataFormat = 0;
                 setBaudrate = 0;
                 ret = IOAPI.doDCONCmd(tempIO, cmdDebug, ref errorCode, "$002", ref response, ref len);
-                if (ret == (short)Var.SUCCESS)
+                if (ret == (short)ErrorCode.NoError)
                 {
                     dataFormat = Convert.ToByte(response.Substring(1, 2), 16);
                     Addr = Convert.ToByte(response.Substring(3, 2), 16);
@@ -569,12 +569,12 @@ namespace LANNOTRA
                     cmdDebug = new CmdDebug("SetModuleConfig");
                     string dcmd = String.Format("%00{0:X2}{1:X2}{2:X2}{3:X2}", dataFormat, Addr, setBaudrate, checksum);
                     ret = IOAPI.doDCONCmd(tempIO, cmdDebug, ref errorCode, dcmd, ref response, ref len);
-                    if (ret == (short)Var.SUCCESS)
+                    if (ret == (short)ErrorCode.NoError)
                     {
                         dcmd = String.Format("%00{0:X2}{1:X2}{2:X2}{3:X2}", dataFormat, Addr, baudrate, checksum);
                         IOAPI.doDCONCmd(tempIO, cmdDebug, ref errorCode, dcmd, ref response, ref len);
                         result = true;
-                        errCode = (short)Var.ErrorCode.COLLECT_DATA_SUCCESS;
+                        errCode = (short)ErrorCode.NoError;
                         //
                         tempIO.isOffline = true;
                         IOAPI.uart_Close(tempIO.usePort);
@@ -584,7 +584,7 @@ namespace LANNOTRA
                     else
                     {
                         result = false;
-                        errCode = (short)Var.ErrorCode.MODIFY_CONFIGURATION_FAILED;
+                        errCode = (short)ErrorCode.SendCmdError;
                         //
                         tempIO.isOffline = true;
                         IOAPI.uart_Close(tempIO.usePort);
@@ -595,7 +595,7 @@ namespace LANNOTRA
                 else
                 {
                     
-                    errCode = (short)Var.ErrorCode.GET_MODULE_CONFIG_FAILED;
+                    errCode = (short)ErrorCode.ResultStrCheckError;
                     tempIO.netAddress = address;
                     tempIO.isOffline = true;
                     //
@@ -605,7 +605,7 @@ namespace LANNOTRA
             }
             else
             {
-                errCode = (short)Var.ErrorCode.GET_MODULE_NAME_FAILED;
+                errCode = (short)ErrorCode.ModuleIdError;
                 result = false;
                 //
                 tempIO.netAddress = address;
@@ -662,7 +662,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -679,7 +679,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -696,7 +696,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -713,7 +713,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -733,7 +733,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_NONE;
@@ -750,7 +750,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_NONE;
@@ -767,7 +767,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_EVEN;
@@ -784,7 +784,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_ODD;
@@ -805,7 +805,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.LANNOTRA;
+                                tempIO.useProtocol = (short)Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.PARITY_NONE;
@@ -813,7 +813,7 @@ namespace LANNOTRA
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -827,7 +827,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.LANNOTRA;
+                                tempIO.useProtocol = (short)Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.PARITY_NONE;
@@ -835,7 +835,7 @@ namespace LANNOTRA
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length > 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length > 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -850,7 +850,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.LANNOTRA;
+                                tempIO.useProtocol = (short)Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -858,7 +858,7 @@ namespace LANNOTRA
                                 tempIO.useStopBit = 1;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length > 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length > 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -872,7 +872,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.LANNOTRA;
+                                tempIO.useProtocol = (short)Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -880,7 +880,7 @@ namespace LANNOTRA
                                 tempIO.useStopBit = 1;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length > 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length > 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -897,7 +897,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.ASCII;
+                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.NONE_PARITY;
@@ -905,7 +905,7 @@ namespace LANNOTRA
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length > 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length > 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -919,7 +919,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.ASCII;
+                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.NONE_PARITY;
@@ -927,7 +927,7 @@ namespace LANNOTRA
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length > 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length > 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -941,7 +941,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.ASCII;
+                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.EVEN_PARITY;
@@ -949,7 +949,7 @@ namespace LANNOTRA
                                 tempIO.useStopBit = 1;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length > 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length > 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -963,7 +963,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.ASCII;
+                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.ODD_PARITY;
@@ -971,7 +971,7 @@ namespace LANNOTRA
                                 tempIO.useStopBit = 1;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length > 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length > 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -1034,7 +1034,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                        tempIO.useProtocol = (short)Protocol.DCON;
                                         tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
@@ -1071,7 +1071,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                        tempIO.useProtocol = (short)Protocol.DCON;
                                         tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
@@ -1098,7 +1098,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                        tempIO.useProtocol = (short)Protocol.DCON;
                                         tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
@@ -1128,7 +1128,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                        tempIO.useProtocol = (short)Protocol.DCON;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
                                         tempIO.useParity = (short)Var.PARITY_NONE;
@@ -1164,7 +1164,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                        tempIO.useProtocol = (short)Protocol.DCON;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
                                         tempIO.useParity = (short)Var.PARITY_EVEN;
@@ -1191,7 +1191,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                        tempIO.useProtocol = (short)Protocol.DCON;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
                                         tempIO.useParity = (short)Var.PARITY_ODD;
@@ -1222,7 +1222,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.LANNOTRA;
+                                    tempIO.useProtocol = (short)Protocol.Modbus;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_NONE;
@@ -1241,7 +1241,7 @@ namespace LANNOTRA
                                     tempIO.isOffline = false;
                                     IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                     ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                    if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                    if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                     {
                                         if ((tempIO.useParity == (short)Var.PARITY_NONE) && (tempIO.useStopBit == 2))
                                         {
@@ -1250,7 +1250,7 @@ namespace LANNOTRA
                                             tempIO.useStopBit = 1;
                                             IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                             ret2 = Protocol.GetModuleName(tempIO, ref resultName2);
-                                            if ((ret2 == (short)Var.SUCCESS) && (resultName2.Length >= 3))
+                                            if ((ret2 == (short)ErrorCode.NoError) && (resultName2.Length >= 3))
                                             {
                                                 tempIO.useParity = (short)Var.PARITY_NONE;
                                                 tempIO.useStopBit = 1;
@@ -1279,7 +1279,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.LANNOTRA;
+                                    tempIO.useProtocol = (short)Protocol.Modbus;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -1290,7 +1290,7 @@ namespace LANNOTRA
                                     tempIO.isOffline = false;
                                     IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                     ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                    if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                    if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                     {
                                         tempIO.module.ID = resultName;
                                         AddIOToSearchPort(tempIO);
@@ -1307,7 +1307,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.LANNOTRA;
+                                    tempIO.useProtocol = (short)Protocol.Modbus;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -1318,7 +1318,7 @@ namespace LANNOTRA
                                     tempIO.isOffline = false;
                                     IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                     ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                    if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                    if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                     {
                                         tempIO.module.ID = resultName;
                                         AddIOToSearchPort(tempIO);
@@ -1338,7 +1338,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.ASCII;
+                                    tempIO.useProtocol = (short)Protocol.ModbusASCII;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.Parity.NONE_PARITY;
@@ -1357,7 +1357,7 @@ namespace LANNOTRA
                                     tempIO.isOffline = false;
                                     IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                     ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                    if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                    if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                     {
                                         if ((tempIO.useParity == (short)Var.PARITY_NONE) && (tempIO.useStopBit == 2))
                                         {
@@ -1366,7 +1366,7 @@ namespace LANNOTRA
                                             tempIO.parityIndex = (short)PairStr.N81Index;
                                             IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                             ret2 = Protocol.GetModuleName(tempIO, ref resultName2);
-                                            if ((ret2 == (short)Var.SUCCESS) && (resultName2.Length >= 3))
+                                            if ((ret2 == (short)ErrorCode.NoError) && (resultName2.Length >= 3))
                                             {
                                                 tempIO.useParity = (short)Var.PARITY_NONE;
                                                 tempIO.useStopBit = 1;
@@ -1395,7 +1395,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.ASCII;
+                                    tempIO.useProtocol = (short)Protocol.ModbusASCII;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.Parity.EVEN_PARITY;
@@ -1406,7 +1406,7 @@ namespace LANNOTRA
                                     tempIO.isOffline = false;
                                     IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                     ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                    if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                    if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                     {
                                         tempIO.module.ID = resultName;
                                         AddIOToSearchPort(tempIO);
@@ -1423,7 +1423,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.ASCII;
+                                    tempIO.useProtocol = (short)Protocol.ModbusASCII;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.Parity.ODD_PARITY;
@@ -1434,7 +1434,7 @@ namespace LANNOTRA
                                     tempIO.isOffline = false;
                                     IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                     ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                    if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                    if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                     {
                                         tempIO.module.ID = resultName;
                                         AddIOToSearchPort(tempIO);
@@ -1562,7 +1562,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -1607,7 +1607,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -1643,7 +1643,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -1682,7 +1682,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_NONE;
@@ -1727,7 +1727,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_EVEN;
@@ -1763,7 +1763,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Var.Protocol.DCON;
+                                    tempIO.useProtocol = (short)Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_ODD;
@@ -1803,7 +1803,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.LANNOTRA;
+                                tempIO.useProtocol = (short)Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.PARITY_NONE;
@@ -1822,7 +1822,7 @@ namespace LANNOTRA
                                 tempIO.isOffline = false;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                 {
                                     if ((tempIO.useParity == (short)Var.PARITY_NONE) && (tempIO.useStopBit == 2))
                                     {
@@ -1835,7 +1835,7 @@ namespace LANNOTRA
                                         tempIO.useStopBit = 1;
                                         IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                         ret2 = Protocol.GetModuleName(tempIO, ref resultName2);
-                                        if ((ret2 == (short)Var.SUCCESS) && (resultName2.Length >= 3))
+                                        if ((ret2 == (short)ErrorCode.NoError) && (resultName2.Length >= 3))
                                         {
                                             tempIO.useParity = (short)Var.PARITY_NONE;
                                             tempIO.useStopBit = 1;
@@ -1873,7 +1873,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.LANNOTRA;
+                                tempIO.useProtocol = (short)Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -1884,7 +1884,7 @@ namespace LANNOTRA
                                 tempIO.isOffline = false;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -1910,7 +1910,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.LANNOTRA;
+                                tempIO.useProtocol = (short)Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -1921,7 +1921,7 @@ namespace LANNOTRA
                                 tempIO.isOffline = false;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -1950,7 +1950,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.ASCII;
+                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.NONE_PARITY;
@@ -1969,7 +1969,7 @@ namespace LANNOTRA
                                 tempIO.isOffline = false;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                 {
                                     if ((tempIO.useParity == (short)Var.PARITY_NONE) && (tempIO.useStopBit == 2))
                                     {
@@ -1987,7 +1987,7 @@ namespace LANNOTRA
                                             Document.TLog("StopSearch", "00008");
                                             return;
                                         }
-                                        if ((ret2 == (short)Var.SUCCESS) && (resultName2.Length >= 3))
+                                        if ((ret2 == (short)ErrorCode.NoError) && (resultName2.Length >= 3))
                                         {
                                             tempIO.useParity = (short)Var.PARITY_NONE;
                                             tempIO.useStopBit = 1;
@@ -2025,7 +2025,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.ASCII;
+                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.EVEN_PARITY;
@@ -2036,7 +2036,7 @@ namespace LANNOTRA
                                 tempIO.isOffline = false;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -2062,7 +2062,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Var.Protocol.ASCII;
+                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.ODD_PARITY;
@@ -2073,7 +2073,7 @@ namespace LANNOTRA
                                 tempIO.isOffline = false;
                                 IOAPI.uart_ChangeFormat(port, (byte)tempIO.useDataBit, (byte)tempIO.useParity, (byte)tempIO.useStopBit);
                                 ret = Protocol.GetModuleName(tempIO, ref resultName);
-                                if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+                                if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
                                 {
                                     tempIO.module.ID = resultName;
                                     AddIOToSearchPort(tempIO);
@@ -2334,7 +2334,7 @@ namespace LANNOTRA
             byte[] bitMaskRU87P8 = new byte[8];
             IOAPI.uart_ChangeFormat(io.usePort, (byte)io.useDataBit, (byte)io.useParity, (byte)io.useStopBit);
             ret = Protocol.GetModuleName(io, ref resultName);
-            if ((ret == (short)Var.SUCCESS) && (resultName.Length >= 3))
+            if ((ret == (short)ErrorCode.NoError) && (resultName.Length >= 3))
             {
                 if ((io.useParity == (short)Var.PARITY_NONE) && (io.useStopBit == 2))
                 {
@@ -2342,7 +2342,7 @@ namespace LANNOTRA
                     io.parityIndex = (short)PairStr.N81Index;
                     IOAPI.uart_ChangeFormat(io.usePort, (byte)io.useDataBit, (byte)io.useParity, (byte)io.useStopBit);
                     ret2 = Protocol.GetModuleName(io, ref resultName2);
-                    if ((ret2 == (short)Var.SUCCESS) && (resultName2.Length >= 3))
+                    if ((ret2 == (short)ErrorCode.NoError) && (resultName2.Length >= 3))
                     {
                         io.useParity = (short)Var.PARITY_NONE;
                         io.useStopBit = 1;
@@ -2365,7 +2365,7 @@ namespace LANNOTRA
                     if ((resultName == "RU-87P1") || (resultName == "RU-87P2") || (resultName == "RU-87P4") || (resultName == "RU-87P8") || (resultName == "ET-87P4") || (resultName == "ET-87P8")
                         || (resultName == "USB-87P1") || (resultName == "USB-87P2") || (resultName == "USB-87P4") || (resultName == "USB-87P8"))
                     {
-                        io.module.moduleType = (short)Var.ModuleType.UNKNOWN;
+                        io.module.moduleType = (short)ModuleType.normalIO;
                         Protocol.GetFirmware(io, ref Firmware);
                         io.module.Firmware = Firmware;
                         firmVal = (ushort)ToFirmware(io.module.Firmware);
@@ -2378,7 +2378,7 @@ namespace LANNOTRA
                         {
                             cmdDebug = new CmdDebug("GetRUDipSwitch");
                             ret = RU87Protocol.GetRUDipSwitch(io, ref cmdDebug, ref bitMask8K, bitMaskRU87P8);
-                            if (ret == (short)Var.SUCCESS)
+                            if (ret == (short)ErrorCode.NoError)
                             {
                                 if (bitMaskRU87P8[7] == 1)
                                     io.module.autoConfig = true;
@@ -2396,10 +2396,10 @@ namespace LANNOTRA
                             //
                             cmdDebug = new CmdDebug("GetHotSwapSlotStatus_" + i.ToString());
                             //
-                            cmdDebug.cmdType = (short)eRU87Cmd.GetHotSwapStatus;
+                            cmdDebug.cmdType = (short)CmdType.GET_QUIET;
                             //
                             ret = RU87Protocol.GetHotSwapSlotStatus(io, ref cmdDebug, i, ref val);
-                            if (ret == (short)Var.SUCCESS)
+                            if (ret == (short)ErrorCode.NoError)
                             {
                                 io.module.slotStatus[i] = val;//status
                             }
@@ -2444,11 +2444,11 @@ namespace LANNOTRA
                                 {
                                     cmdDebug = new CmdDebug("GetHotSwapSlotID_" + i.ToString());
                                     ret = RU87Protocol.GetHotSwapSlotID(io, ref cmdDebug, i, ref slotID);
-                                    if (ret == (short)Var.SUCCESS)
+                                    if (ret == (short)ErrorCode.NoError)
                                     {
                                         cmdDebug = new CmdDebug("Get Module Name" + i.ToString());
                                         ret = Protocol.GetModuleName(io87, ref name);
-                                        if ((ret == (short)Var.SUCCESS) && (name.Length > 3))
+                                        if ((ret == (short)ErrorCode.NoError) && (name.Length > 3))
                                         {
                                             if (name == slotID)
                                             {
@@ -2471,7 +2471,7 @@ namespace LANNOTRA
                                 {  
                                     cmdDebug = new CmdDebug("Get Module Name" + i.ToString());
                                    ret = Protocol.GetModuleName(io87, ref name);
-                                   if ((ret == (short)Var.SUCCESS) && (name.Length > 3))
+                                   if ((ret == (short)ErrorCode.NoError) && (name.Length > 3))
                                    {
                                        io87.slotLocate = -1;
                                        io87.module.ru87K = false;
@@ -2495,7 +2495,7 @@ namespace LANNOTRA
                     {
                         string subR = string.Empty;
                         short ver = 0;
-                        io.module.moduleType = (short)Var.ModuleType.UNKNOWN;
+                        io.module.moduleType = (short)ModuleType.normalIO;
                         #region get firmware
                         Document.TLog("", "Before GetFirmware");
                         Protocol.GetFirmware(io, ref Firmware);
@@ -2542,7 +2542,7 @@ namespace LANNOTRA
                         cmdDebug = new CmdDebug("GetSlotIO_0");
                         ret = i8KProtocol.GetSlotIO(io, ref cmdDebug, si, 0);
                         // 8 slot
-                        if (ret == (short)Var.SUCCESS)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             if (io.module.slotCount > 4)
                             {
@@ -2573,7 +2573,7 @@ namespace LANNOTRA
                                 io8k.useParity = io.useParity;
                                 io8k.parityIndex = io.parityIndex;
                                 io8k.useStopBit = io.useStopBit;
-                                io8k.module.moduleType = (short)Var.ModuleType.REMOTE_IO_8K;
+                                io8k.module.moduleType = (short)ModuleType.slotIO;
                                 io8k.useBaudrate = io.useBaudrate;
                                 io8k.slotLocate = n;
                                 io8k.module.remote8K = true;
@@ -2670,7 +2670,7 @@ namespace LANNOTRA
                                         {
                                             io8k.module.ID = "80" + si.id[n].ToString("X2");
                                         }
-                                        io8k.module.moduleType = (short)Var.ModuleType.REMOTE_DI_8K;
+                                        io8k.module.moduleType = (short)ModuleType.i8K;
                                         AddIOToSearchPort(io8k);
                                     }
                                     else
@@ -2701,7 +2701,7 @@ namespace LANNOTRA
                                         {
                                             if (si.id[n] >= 256)
                                             {
-                                                io8k.module.moduleType = (short)Var.ModuleType.REMOTE_IO_8K;
+                                                io8k.module.moduleType = (short)ModuleType.slotIO;
                                                 io8k.module.ID = "8" + ((short)si.id[n]).ToString("X3");
                                             }
                                             else
@@ -2723,7 +2723,7 @@ namespace LANNOTRA
                     }
                     else
                     {
-                        io.module.moduleType = (short)Var.ModuleType.UNKNOWN;
+                        io.module.moduleType = (short)ModuleType.normalIO;
                         Protocol.GetFirmware(io, ref Firmware);
                         io.module.Firmware = Firmware;
                         io.slotLocate = -1;
@@ -2793,33 +2793,33 @@ namespace LANNOTRA
                 else
                     io.ifDebug = (short)Var.Enabled.DISABLED;
                 ret = Protocol.GetFirmware(io, ref Firmware);
-                if ((ret == (short)Var.SUCCESS) && (Firmware.Length > 2))
+                if ((ret == (short)ErrorCode.NoError) && (Firmware.Length > 2))
                     io.module.Firmware = Firmware;
                 loaded = Document.LoadModuleINI(io.module.Aliases, ref io);
                 if ((io.module.ID.Substring(0, 2) == "80") || (io.module.ID.Substring(0, 2) == "81") || (io.module.ID.Substring(0, 2) == "90") || (io.module.ID.Substring(0, 2) == "91"))
                 {
-                    io.module.moduleType = (short)Var.ModuleType.REMOTE_IO_8K;
+                    io.module.moduleType = (short)ModuleType.slotIO;
                 }
                 else
                 {
-                    io.module.moduleType = (short)Var.ModuleType.UNKNOWN;
+                    io.module.moduleType = (short)ModuleType.normalIO;
                 }
             }
             #region protocol handle
             if ((io.module.ID.IndexOf("ZT") >= 0) || (io.module.ID.Substring(0, 2) == "20")
                 || (io.module.ID.IndexOf("LC") >= 0) || (io.module.ID.IndexOf("SC") >= 0))
-                io.supportedProtocol = (byte)Var.Protocol.ModbusRTU;
+                io.supportedProtocol = (byte)Protocol.Modbus;
             else
             {
-                if (io.useProtocol == (short)Var.Protocol.DCON)
+                if (io.useProtocol == (short)Protocol.DCON)
                 {
                     CmdDebug cmdDebug;
                     cmdDebug = new CmdDebug("GetModuleProtocol");
                     ret = Protocol.GetModuleProtocol(io, ref cmdDebug, ref protocolUsed, ref protocolNumber);
-                    if (ret != (short)Var.SUCCESS)
+                    if (ret != (short)ErrorCode.NoError)
                     {
-                        io.supportedProtocol = (byte)Var.Protocol.DCON;
-                        io.eepSet_Protocol = (byte)Var.Protocol.DCON;
+                        io.supportedProtocol = (byte)Protocol.DCON;
+                        io.eepSet_Protocol = (byte)Protocol.DCON;
                     }
                     else
                     {
@@ -2833,9 +2833,9 @@ namespace LANNOTRA
                     CmdDebug cmdDebug;
                     cmdDebug = new CmdDebug("GetCommunicationPara");
                     ret = Protocol.GetCommunicationPara(io, ref cmdDebug, ref db, ref npe, ref protocolUsed, ref protocolNumber);
-                    if (ret != (short)Var.SUCCESS)
+                    if (ret != (short)ErrorCode.NoError)
                     {
-                        io.supportedProtocol = (byte)Var.PROTOCOL_DCON;
+                        io.supportedProtocol = (byte)Protocol.DCON;
                     }
                     else
                     {

@@ -757,6 +757,7 @@ namespace LANNOTRA
     {
         i8K = 1,
         normalIO = -1,
+        slotIO = 0,     // 8K slot module: no communication parameters of its own
     }
 
     public enum UseDataType
@@ -834,6 +835,7 @@ namespace LANNOTRA
         InvalidateCounterValue = 22,
         InvalidateGateMode = 23,
         InvalidateChannelNo = 24,
+        NoResponse = -1,            // the port went away during a read
     }
 
     /// <summary>

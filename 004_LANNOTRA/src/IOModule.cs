@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DotNetUtility;
-using FormConfig;
 using System.Reflection;
 using System.Collections;
 using System.IO.Ports;
@@ -320,13 +318,13 @@ namespace LANNOTRA
                 switch (p.cmdType)
                 {
                     case 0: break;
-                    case (short)commandType.THISIS_READ: p.logName = "READ_" + p.cmdName; break;
-                    case (short)commandType.THISIS_SET: p.logName = "SET_" + p.cmdName; break;
-                    case (short)commandType.THISIS_OUTPUT: p.logName = "OUTPUT_" + p.cmdName; break;
-                    case (short)commandType.THISIS_CLEAR: p.logName = "CLEAR_" + p.cmdName; break;
-                    case (short)commandType.THISIS_PWMCALC: p.logName = "SET_" + p.cmdName; break;
-                    case (short)commandType.THISIS_GET:
-                    case (short)commandType.THISIS_RESET: p.logName = "GET_" + p.cmdName; break;
+                    case (short)CmdType.READ: p.logName = "READ_" + p.cmdName; break;
+                    case (short)CmdType.SET: p.logName = "SET_" + p.cmdName; break;
+                    case (short)CmdType.OUTPUT: p.logName = "OUTPUT_" + p.cmdName; break;
+                    case (short)CmdType.CLEAR: p.logName = "CLEAR_" + p.cmdName; break;
+                    case (short)CmdType.SET_INIT: p.logName = "SET_" + p.cmdName; break;
+                    case (short)CmdType.GET:
+                    case (short)CmdType.GET_QUIET: p.logName = "GET_" + p.cmdName; break;
                     default: break;
                 }
 
@@ -371,6 +369,10 @@ namespace LANNOTRA
 
     public static class IOModule
     {
+        // DIO command names: their text is the offline table key and the log name.
+        public enum DIO_Const { DI_SHORT_CIRCUIT, DI_ALARM_LATCH, SET_ALARM_STATUS, DI_ALARM_ENABLE_STATUS, DI_ALARM_MODE,
+                                DO_PWM_MODE, DOPWM_MODE, FILTER_WIDTH, SET_FILTER_WIDTH }
+
         public static string GetVersion()
         {
             Assembly assem = Assembly.GetExecutingAssembly();

@@ -55,6 +55,35 @@ namespace LANNOTRA
         public static double maxLooptime = 1000.0;
         public static short activateCnt = 0;
         public static System.Globalization.NumberFormatInfo provider = new System.Globalization.NumberFormatInfo();
+        public static bool quitSearch = false;  // set by Stop Search: the search loops end
+        public static bool usingRU = false;     // while set, the poll timer leaves the plug-ins alone
+
+        public const short Zero = 0;
+        public const short MinusOne = -1;
+        public const short PARITY_NONE = 0;     // cast to System.IO.Ports.Parity
+        public const short PARITY_ODD = 1;
+        public const short PARITY_EVEN = 2;
+        public const short STOP_BIT_1 = 1;
+        public const short USE_CHECKSUM_DISABLED = 0;
+        public const short USE_CHECKSUM_ENABLED = 1;
+        public const short USE_BAUDRATE_115200 = 10;    // index into BaudRateSelection
+        public const short NOT_TRY = 0;
+        public const short TRYED = 1;
+        public const short ASCENDING_RUSLOT_INITIAL_NUMBER = 1;
+        public const short tDOUBLE = 2;         // decimal places of a range
+        public const short tTRIPLE = 3;
+        public const short tQUARTET = 4;
+        public const short COM_GET_SCAN_LINE_STATUS_PURGE_CHAR_TIMEOUT = -4;
+
+        public enum Slot : short { PROTOCOL_SLOT = -1 }     // not in a slot
+        public enum enAlarm { LOW = 0 }
+        public enum Platform { PC = 0, INPAC = 1, DcomCE = 2, DcomWin32 = 3, BASE_87Kx = 4, hinet_8KES = 5 }   // Utility.OSPlatform
+        public enum Parity { NONE_PARITY = 0, ODD_PARITY = 1, EVEN_PARITY = 2 }
+        public enum Enabled { DISABLED = 0, ENABLED = 1 }
+        public enum Baudrate { BAUDRATE_9600 = 6, BAUDRATE_115200 = 10 }
+        public enum Interface { COM_INTERFACE = 0, LOCAL_BACKPLANE = 0 }
+        public enum Port { INTERNEL_COMPORT = 1, BUILT_IN_COM1 = 1 }
+        public enum I8KType { DI = 1 }          // slot type digit of the "$AAT2" reply
 
         public static byte GetBaudIndex(int baudrate)
         {

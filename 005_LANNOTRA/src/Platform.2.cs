@@ -1,6 +1,7 @@
 /*
- * Wraps Win32 timing calls. HiPerfTimer measures intervals with the performance counter, and
- * winPlatform exposes the tick count and window display call. OSType lists the values GetPlatForm
+ * Timing calls. HiPerfTimer measures intervals with the Stopwatch counter (the Win32 performance
+ * counter calls it once made do not exist under Mono), and winPlatform exposes the tick count and
+ * window display call. OSType lists the values GetPlatForm
  * stores in OSID, and SYSTEMTIME follows the field order GetLocalTime fills.
  */
 using System;
@@ -32,12 +33,7 @@ namespace LANNOTRA
 
 			try
 			{
-				// If the query fails, freq stays 0, and GetTicks and Duration then divide by zero,
-				// giving infinity or NaN rather than throwing.
-				if (QueryPerformanceFrequency(out freq) == false)
-				{
-					// high-performance counter not supported
-				}
+				freq = System.Diagnostics.Stopwatch.Frequency;
 			}
 			catch (System.Exception)
 			{
@@ -49,13 +45,12 @@ namespace LANNOTRA
 			// lets do the waiting threads there work
 			System.Threading.Thread.Sleep(0);
 
-			QueryPerformanceCounter(out startTime);
+			startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 		}
 
 		public double GetTicks()
 		{
-			long currentTicks = 0;
-			QueryPerformanceCounter(out currentTicks);
+			long currentTicks = System.Diagnostics.Stopwatch.GetTimestamp();
 
 			// Raw counter converted to milliseconds, not time elapsed since Start.
 			return (double)(currentTicks * 1000) / freq;
@@ -64,7 +59,7 @@ namespace LANNOTRA
 
 		public void Stop()
 		{
-			QueryPerformanceCounter(out stopTime);
+			stopTime = System.Diagnostics.Stopwatch.GetTimestamp();
 		}
 
 		public double Duration
@@ -79,19 +74,20 @@ namespace LANNOTRA
 
 		public string TimeStamp()
 		{
-			SYSTEMTIME sysTime = new SYSTEMTIME();
-			GetLocalTime(ref sysTime);
+			DateTime now = DateTime.Now;
 			// Fields are not zero-padded, so 09:05:03.007 prints as 9:5:3:7.
 			return String.Format("{0}:{1}:{2}:{3}",
-		sysTime.wHour, sysTime.wMinute,
-		sysTime.wSecond, sysTime.wMilliseconds);
+		now.Hour, now.Minute,
+		now.Second, now.Millisecond);
 		}
 	}
 
 	public static class winPlatform
 	{
-		[DllImport("Kernel32.dll")]
-		public static extern UInt32 GetTickCount();
+		public static UInt32 GetTickCount()
+		{
+			return (UInt32)Environment.TickCount;
+		}
 
 		[DllImport("user32.dll")]
 		public extern static int ShowWindow(int hwnd, int nCmdShow);

@@ -79,7 +79,7 @@ namespace LANNOTRA
 
 			path = Assembly.GetExecutingAssembly().GetName().CodeBase;
 			if (path.Substring(0, 8) == "file:///")
-				path = Assembly.GetExecutingAssembly().GetName().CodeBase.Substring(8);
+				path = Assembly.GetExecutingAssembly().GetName().CodeBase.Substring(Path.DirectorySeparatorChar == '/' ? 7 : 8);
 			else
 				path = Assembly.GetExecutingAssembly().GetName().CodeBase.Substring(0);
 			appPath = Path.GetDirectoryName(path);

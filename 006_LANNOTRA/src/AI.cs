@@ -1,7 +1,5 @@
 using System;
 
-using IOModule;
-using CommuIO;
 
 
 namespace LANNOTRA

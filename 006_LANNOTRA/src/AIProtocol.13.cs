@@ -29,8 +29,8 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (Int16)Var.DevType.Unknown:
-                case (Int16)Var.DevType.Modbus_ASCII:
+                case (Int16)Protocol.Invalid:
+                case (Int16)Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -52,9 +52,9 @@ namespace LANNOTRA
                                 , offLineID, offLineCmd);
 
                             if (offLineIdx < 0)
-                                err = (Int16)Var.AINonOffLine;
+                                err = (Int16)ErrorCode.TimeOut;
                             else
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
@@ -62,25 +62,25 @@ namespace LANNOTRA
 
                         err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref recTmp, ref responseTime);
                         }
-                        if (err == (Int16)Var.NoErr)//沒錯誤就return   
+                        if (err == (Int16)ErrorCode.NoError)//沒錯誤就return   
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
                             if (recTmp[0] != '!')
                             {
-                                err = (Int16)Var.AIRecErr; //等於寫入資料和回傳值不同
+                                err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
                             else
                             {
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                             }
                         }
                     }
                     #endregion
                     break;
-                case (Int16)Var.DevType.Modbus_RTU:
-                case (Int16)Var.DevType.Modbus_RTU_M02:
-                case (Int16)Var.DevType.Modbus_RTU_14:
+                case (Int16)Protocol.Modbus:
+                case (Int16)Protocol.ModbusTCP:
+                case (Int16)Protocol.ModbusASCII:
                     {
                         ushort address = 0x376; ushort noPointers = 16;
                         ushort[] values = new ushort[6];
@@ -93,14 +93,14 @@ namespace LANNOTRA
                         values[4] = (ushort)minute;
                         values[5] = (ushort)second;
                         err = ModFun.modWriteRegisters(io, ref p, address, 6, values);
-                        if (err == (Int16)Var.NoErr)
+                        if (err == (Int16)ErrorCode.NoError)
                         {
-                            err = (Int16)Var.NoErr;
+                            err = (Int16)ErrorCode.NoError;
                         }
                         break;
                     }
                 default:
-                    err = (Int16)Var.DevProErr;//沒這種通訊模式
+                    err = (Int16)ErrorCode.CmdError;//沒這種通訊模式
                     break;
 
             }
@@ -129,8 +129,8 @@ namespace LANNOTRA
             p.cmdName = "LOG_RTC";
             switch (io.useProtocol)
             {
-                case (Int16)Var.DevType.Unknown:
-                case (Int16)Var.DevType.Modbus_ASCII:
+                case (Int16)Protocol.Invalid:
+                case (Int16)Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -147,7 +147,7 @@ namespace LANNOTRA
                             string offLineCmd = OffLineIO.GetCmd(io.slotLocate, offLineID, ref offLineIdx);
 
                             if (offLineCmd == string.Empty || offLineIdx < 0)
-                                err = (Int16)Var.AINonOffLine;
+                                err = (Int16)ErrorCode.TimeOut;
                             else
                             {
                                 string address = Convert.ToChar(Convert.ToByte(offLineCmd.Substring(offLineCmd.Length - 3, 2), 16)).ToString();
@@ -161,7 +161,7 @@ namespace LANNOTRA
                                     sn = offLineCmd.Substring(4, 14);
                                 }
                                 recTmp = string.Format("{0}{1:X2}{2}", address, io.netAddress, sn);
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                             }
 
                         }
@@ -170,7 +170,7 @@ namespace LANNOTRA
                         {
                             err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref recTmp, ref responseTime);
                         }
-                        if (err == (Int16)Var.NoErr)//沒錯誤就return   
+                        if (err == (Int16)ErrorCode.NoError)//沒錯誤就return   
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
@@ -178,11 +178,11 @@ namespace LANNOTRA
                             {
                                 if (io.module.ID.IndexOf("DL3") >= Var.Zero && recTmp.Length != 15)  //5 byte header and 10 byte RTC data
                                 {
-                                    err = (Int16)Var.AIRecErr; //等於寫入資料和回傳值不同
+                                    err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                                 }
                                 else if (recTmp.Length != 17)  //5 byte header and 12 byte RTC data
                                 {
-                                    err = (Int16)Var.AIRecErr; //等於寫入資料和回傳值不同
+                                    err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                                 }
 
                             }
@@ -221,15 +221,15 @@ namespace LANNOTRA
                                     offLineCmd = "40RT" + sn + "21F";
                                     string udateOffLineCmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLineIdx, offLineID, offLineCmd);
                                 }
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                             }
                         }
                     }
                     #endregion
                     break;
-                case (Int16)Var.DevType.Modbus_RTU:
-                case (Int16)Var.DevType.Modbus_RTU_M02:
-                case (Int16)Var.DevType.Modbus_RTU_14:
+                case (Int16)Protocol.Modbus:
+                case (Int16)Protocol.ModbusTCP:
+                case (Int16)Protocol.ModbusASCII:
                     {
                         ushort address = 0x360; ushort noPointers = 3;
                         ushort[] values = new ushort[6];
@@ -237,7 +237,7 @@ namespace LANNOTRA
 
                         address = 0x360;
                         err = ModFun.modReadRegisters(io, ref p, noPointers, address, 6, values);
-                        if (err == (Int16)Var.NoErr)
+                        if (err == (Int16)ErrorCode.NoError)
                         {
                             year = (Int16)values[0];
                             month = (Int16)values[1];
@@ -245,12 +245,12 @@ namespace LANNOTRA
                             hour = (Int16)values[3];
                             minute = (Int16)values[4];
                             second = (Int16)values[5];
-                            err = (Int16)Var.NoErr;
+                            err = (Int16)ErrorCode.NoError;
                         }
                         break;
                     }
                 default:
-                    err = (Int16)Var.DevProErr;//沒這種通訊模式
+                    err = (Int16)ErrorCode.CmdError;//沒這種通訊模式
                     break;
             }
             return err;
@@ -277,8 +277,8 @@ namespace LANNOTRA
             p.cmdName = "LOG_RTC";
             switch (io.useProtocol)
             {
-                case (Int16)Var.DevType.Unknown:
-                case (Int16)Var.DevType.Modbus_ASCII:
+                case (Int16)Protocol.Invalid:
+                case (Int16)Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -303,34 +303,34 @@ namespace LANNOTRA
                                 , offLineID, offLineCmd);
 
                             if (offLineIdx < 0)
-                                err = (Int16)Var.AINonOffLine;
+                                err = (Int16)ErrorCode.TimeOut;
                             else
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
                         {
                             err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref recTmp, ref responseTime);
                         }
-                        if (err == (Int16)Var.NoErr)//沒錯誤就return   
+                        if (err == (Int16)ErrorCode.NoError)//沒錯誤就return   
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
                             if (recTmp[0] != '!')
                             {
-                                err = (Int16)Var.AIRecErr; //等於寫入資料和回傳值不同
+                                err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
                             else
                             {
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                             }
                         }
                     }
                     #endregion
                     break;
-                case (Int16)Var.DevType.Modbus_RTU:
-                case (Int16)Var.DevType.Modbus_RTU_M02:
-                case (Int16)Var.DevType.Modbus_RTU_14:
+                case (Int16)Protocol.Modbus:
+                case (Int16)Protocol.ModbusTCP:
+                case (Int16)Protocol.ModbusASCII:
                     {
                         ushort address = 0x360; ushort noPointers = 16;
                         ushort[] values = new ushort[6];
@@ -343,14 +343,14 @@ namespace LANNOTRA
                         values[4] = (ushort)minute;
                         values[5] = (ushort)second;
                         err = ModFun.modWriteRegisters(io, ref p, address, 6, values);
-                        if (err == (Int16)Var.NoErr)
+                        if (err == (Int16)ErrorCode.NoError)
                         {
-                            err = (Int16)Var.NoErr;
+                            err = (Int16)ErrorCode.NoError;
                         }
                         break;
                     }
                 default:
-                    err = (Int16)Var.DevProErr;//沒這種通訊模式
+                    err = (Int16)ErrorCode.CmdError;//沒這種通訊模式
                     break;
 
             }
@@ -375,8 +375,8 @@ namespace LANNOTRA
             p.cmdName = "LEAKAGE_INDEX";
             switch (io.useProtocol)
             {
-                case (Int16)Var.DevType.Unknown:
-                case (Int16)Var.DevType.Modbus_ASCII:
+                case (Int16)Protocol.Invalid:
+                case (Int16)Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -403,7 +403,7 @@ namespace LANNOTRA
                             offLineCmd = OffLineIO.GetCmd(io.slotLocate, offLineID, ref offLineIdx);
 
                             if (offLineCmd == string.Empty || offLineIdx < 0)
-                                err = (Int16)Var.AINonOffLine;
+                                err = (Int16)ErrorCode.TimeOut;
                             else
                             {
                                 string address = Convert.ToChar(Convert.ToByte(offLineCmd.Substring(offLineCmd.Length - 3, 2), 16)).ToString();
@@ -412,7 +412,7 @@ namespace LANNOTRA
                                 sn = offLineCmd.Substring(5, 6);
 
                                 recTmp = string.Format("{0}{1:X2}{2}", address, io.netAddress, sn);
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                             }
 
                         }
@@ -421,13 +421,13 @@ namespace LANNOTRA
                         {
                             err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref recTmp, ref responseTime);
                         }
-                        if (err == (Int16)Var.NoErr)//沒錯誤就return   
+                        if (err == (Int16)ErrorCode.NoError)//沒錯誤就return   
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
                             if (recTmp[0] != '!')
                             {
-                                err = (Int16)Var.AIRecErr; //等於寫入資料和回傳值不同
+                                err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
                             else
                             {
@@ -446,16 +446,16 @@ namespace LANNOTRA
                                     offLineCmd = "40LT" + sn + "21F";
                                     string udateOffLineCmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLineIdx, offLineID, offLineCmd);
                                 }
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                             }
                         }
                     }
                     #endregion
 
                     break;
-                case (Int16)Var.DevType.Modbus_RTU:
-                case (Int16)Var.DevType.Modbus_RTU_M02:
-                case (Int16)Var.DevType.Modbus_RTU_14:
+                case (Int16)Protocol.Modbus:
+                case (Int16)Protocol.ModbusTCP:
+                case (Int16)Protocol.ModbusASCII:
                     {
                         ushort address = 0x1F0; ushort noPointers = 3;
                         ushort[] values = new ushort[6];
@@ -472,15 +472,15 @@ namespace LANNOTRA
                             address = 0x1;
                         }
                         err = ModFun.modReadRegisters(io, ref p, noPointers, address, 1, values);
-                        if (err == (Int16)Var.NoErr)
+                        if (err == (Int16)ErrorCode.NoError)
                         {
                             lIndex = (Int16)values[0];
-                            err = (Int16)Var.NoErr;
+                            err = (Int16)ErrorCode.NoError;
                         }
                         break;
                     }
                 default:
-                    err = (Int16)Var.DevProErr;//沒這種通訊模式
+                    err = (Int16)ErrorCode.CmdError;//沒這種通訊模式
                     break;
             }
             return err;
@@ -501,8 +501,8 @@ namespace LANNOTRA
             p.cmdName = "LEAKAGE_INDEX";
             switch (io.useProtocol)
             {
-                case (Int16)Var.DevType.Unknown:
-                case (Int16)Var.DevType.Modbus_ASCII:
+                case (Int16)Protocol.Invalid:
+                case (Int16)Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -524,35 +524,35 @@ namespace LANNOTRA
                                 , offLineID, offLineCmd);
 
                             if (offLineIdx < 0)
-                                err = (Int16)Var.AINonOffLine;
+                                err = (Int16)ErrorCode.TimeOut;
                             else
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
                         {
                             err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref recTmp, ref responseTime);
                         }
-                        if (err == (Int16)Var.NoErr)//沒錯誤就return   
+                        if (err == (Int16)ErrorCode.NoError)//沒錯誤就return   
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
                             if (recTmp[0] != '!')
                             {
-                                err = (Int16)Var.AIRecErr; //等於寫入資料和回傳值不同
+                                err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
                             else
                             {
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                             }
                         }
                     }
                     #endregion
 
                     break;
-                case (Int16)Var.DevType.Modbus_RTU:
-                case (Int16)Var.DevType.Modbus_RTU_M02:
-                case (Int16)Var.DevType.Modbus_RTU_14:
+                case (Int16)Protocol.Modbus:
+                case (Int16)Protocol.ModbusTCP:
+                case (Int16)Protocol.ModbusASCII:
                     {
                         ushort address = 0x1EF; ushort noPointers = 16;
                         ushort[] values = new ushort[6];
@@ -560,14 +560,14 @@ namespace LANNOTRA
 
                         values[0] = (ushort)lIndex;
                         err = ModFun.modWriteRegisters(io, ref p, address, 1, values);
-                        if (err == (Int16)Var.NoErr)
+                        if (err == (Int16)ErrorCode.NoError)
                         {
-                            err = (Int16)Var.NoErr;
+                            err = (Int16)ErrorCode.NoError;
                         }
                         break;
                     }
                 default:
-                    err = (Int16)Var.DevProErr;//沒這種通訊模式
+                    err = (Int16)ErrorCode.CmdError;//沒這種通訊模式
                     break;
 
             }
@@ -591,8 +591,8 @@ namespace LANNOTRA
             p.cmdName = "BEEP_CONFIG";
             switch (io.useProtocol)
             {
-                case (Int16)Var.DevType.Unknown:
-                case (Int16)Var.DevType.Modbus_ASCII:
+                case (Int16)Protocol.Invalid:
+                case (Int16)Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -610,7 +610,7 @@ namespace LANNOTRA
                             offLineCmd = OffLineIO.GetCmd(io.slotLocate, offLineID, ref offLineIdx);
 
                             if (offLineCmd == string.Empty || offLineIdx < 0)
-                                err = (Int16)Var.AINonOffLine;
+                                err = (Int16)ErrorCode.TimeOut;
                             else
                             {
                                 string address = Convert.ToChar(Convert.ToByte(offLineCmd.Substring(offLineCmd.Length - 3, 2), 16)).ToString();
@@ -619,7 +619,7 @@ namespace LANNOTRA
                                 sn = offLineCmd.Substring(5, 6);
 
                                 recTmp = string.Format("{0}{1:X2}{2}", address, io.netAddress, sn);
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                             }
 
                         }
@@ -628,13 +628,13 @@ namespace LANNOTRA
                         {
                             err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref recTmp, ref responseTime);
                         }
-                        if (err == (Int16)Var.NoErr)//沒錯誤就return   
+                        if (err == (Int16)ErrorCode.NoError)//沒錯誤就return   
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
                             if (recTmp[0] != '!')
                             {
-                                err = (Int16)Var.AIRecErr; //等於寫入資料和回傳值不同
+                                err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
                             else
                             {
@@ -653,15 +653,15 @@ namespace LANNOTRA
                                     offLineCmd = "40BA" + sn + "21F";
                                     string udateOffLineCmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLineIdx, offLineID, offLineCmd);
                                 }
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                             }
                         }
                     }
                     #endregion
                     break;
-                case (Int16)Var.DevType.Modbus_RTU:
-                case (Int16)Var.DevType.Modbus_RTU_M02:
-                case (Int16)Var.DevType.Modbus_RTU_14:
+                case (Int16)Protocol.Modbus:
+                case (Int16)Protocol.ModbusTCP:
+                case (Int16)Protocol.ModbusASCII:
                     {
                         ushort address = 0x1F0; ushort noPointers = 3;
                         ushort[] values = new ushort[6];
@@ -669,15 +669,15 @@ namespace LANNOTRA
 
                         address = 0x1F0;
                         err = ModFun.modReadRegisters(io, ref p, noPointers, address, 1, values);
-                        if (err == (Int16)Var.NoErr)
+                        if (err == (Int16)ErrorCode.NoError)
                         {
                             time = (ushort)values[0];
-                            err = (Int16)Var.NoErr;
+                            err = (Int16)ErrorCode.NoError;
                         }
                         break;
                     }
                 default:
-                    err = (Int16)Var.DevProErr;//沒這種通訊模式
+                    err = (Int16)ErrorCode.CmdError;//沒這種通訊模式
                     break;
             }
             return err;
@@ -698,8 +698,8 @@ namespace LANNOTRA
             p.cmdName = "BEEP_CONFIG";
             switch (io.useProtocol)
             {
-                case (Int16)Var.DevType.Unknown:
-                case (Int16)Var.DevType.Modbus_ASCII:
+                case (Int16)Protocol.Invalid:
+                case (Int16)Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -721,34 +721,34 @@ namespace LANNOTRA
                                 , offLineID, offLineCmd);
 
                             if (offLineIdx < 0)
-                                err = (Int16)Var.AINonOffLine;
+                                err = (Int16)ErrorCode.TimeOut;
                             else
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
                         {
                             err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref recTmp, ref responseTime);
                         }
-                        if (err == (Int16)Var.NoErr)//沒錯誤就return   
+                        if (err == (Int16)ErrorCode.NoError)//沒錯誤就return   
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
                             if (recTmp[0] != '!')
                             {
-                                err = (Int16)Var.AIRecErr; //等於寫入資料和回傳值不同
+                                err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
                             else
                             {
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                             }
                         }
                     }
                     #endregion
                     break;
-                case (Int16)Var.DevType.Modbus_RTU:
-                case (Int16)Var.DevType.Modbus_RTU_M02:
-                case (Int16)Var.DevType.Modbus_RTU_14:
+                case (Int16)Protocol.Modbus:
+                case (Int16)Protocol.ModbusTCP:
+                case (Int16)Protocol.ModbusASCII:
                     {
                         ushort address = 0x1F0; ushort noPointers = 16;
                         ushort[] values = new ushort[6];
@@ -756,14 +756,14 @@ namespace LANNOTRA
 
                         values[0] = time;
                         err = ModFun.modWriteRegisters(io, ref p, address, 1, values);
-                        if (err == (Int16)Var.NoErr)
+                        if (err == (Int16)ErrorCode.NoError)
                         {
-                            err = (Int16)Var.NoErr;
+                            err = (Int16)ErrorCode.NoError;
                         }
                         break;
                     }
                 default:
-                    err = (Int16)Var.DevProErr;//沒這種通訊模式
+                    err = (Int16)ErrorCode.CmdError;//沒這種通訊模式
                     break;
 
             }
@@ -790,8 +790,8 @@ namespace LANNOTRA
             p.cmdName = "DL30X_AI_" + Var.HiLoStr[HiLo] + "ALARM_LIMIT";
             switch (io.useProtocol)
             {
-                case (Int16)Var.DevType.Unknown:
-                case (Int16)Var.DevType.Modbus_ASCII:
+                case (Int16)Protocol.Invalid:
+                case (Int16)Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -899,30 +899,30 @@ namespace LANNOTRA
                                 , offLineID, offLineCmd);
 
                             if (offLineIdx < 0)
-                                err = (Int16)Var.AINonOffLine;
+                                err = (Int16)ErrorCode.TimeOut;
                             else
-                                err = (Int16)Var.NoErr;
+                                err = (Int16)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
                         {
                             err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref recTmp2, ref responseTime);
                         }
-                        if (err == (Int16)Var.NoErr)//沒錯誤就return   
+                        if (err == (Int16)ErrorCode.NoError)//沒錯誤就return   
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp2;
                             if (recTmp2[0] != '!')
                             {
-                                err = (Int16)Var.AIRecErr; //等於寫入資料和回傳值不同
+                                err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
                         }
                     }
                     #endregion
                     break;
-                case (Int16)Var.DevType.Modbus_RTU:
-                case (Int16)Var.DevType.Modbus_RTU_M02:
-                case (Int16)Var.DevType.Modbus_RTU_14:
+                case (Int16)Protocol.Modbus:
+                case (Int16)Protocol.ModbusTCP:
+                case (Int16)Protocol.ModbusASCII:
                     {
                         ushort address = 0; ushort noPointers = 0;
 
@@ -945,7 +945,7 @@ namespace LANNOTRA
                         break;
                     }
                 default:
-                    err = (Int16)Var.DevProErr;//沒這種通訊模式
+                    err = (Int16)ErrorCode.CmdError;//沒這種通訊模式
                     break;
 
             }

@@ -5,7 +5,7 @@ namespace LANNOTRA
     /// <summary>
     /// AI/AO模块[Protocol模块]
     /// </summary>
-    public static class AIProtocol
+    public static partial class AIProtocol
     {
         /// <summary>
         /// 转换冷端温度补偿:
@@ -19,19 +19,19 @@ namespace LANNOTRA
         public static short GetCJCOffset(CIO io, ref CmdDebug p, short chIndex,
             ref float CJCOffset)
         {
-            short dlen = 0, dTime = 0, ret = UScript.ERROR_Success;
+            short dlen = 0, dTime = 0, ret = (short)ErrorCode.NoError;
             p = new CmdDebug("");
-            p.cmdType = (int)CmdDebug.En_CmdType.getValue;
+            p.cmdType = (int)CmdType.GET;
             if (chIndex == -1)
                 p.cmdName = "MODULE_CJC_OFFSET";
             else
                 p.cmdName = Var.CHStr((int)chIndex) + "CJC_OFFSET";
             switch (io.useProtocol)
             {
-                case (int)CIOCommon.IOProtocol.Unknown:
-                case (int)CIOCommon.IOProtocol.DCON:
+                case (int)Protocol.Invalid:
+                case (int)Protocol.DCON:
                     string cmd = string.Empty, reStr = string.Empty;
-                    if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {//非底座
                         if (chIndex == -1)
                         {
@@ -67,7 +67,7 @@ namespace LANNOTRA
                             xml = string.Format("CH{0}_CJC_OFFSET", chIndex);
                         string RpCmd = OffLineIO.GetCmd(io.slotLocate, xml, ref index);
                         if (RpCmd == string.Empty || index < 0)
-                            ret = UScript.ERROR_OffLine_FileLost;
+                            ret = (short)ErrorCode.TimeOut;
                         else
                         {
                             string addr = Convert.ToChar(
@@ -75,7 +75,7 @@ namespace LANNOTRA
                             string data =
                                 RpCmd.Substring(3, 5);
                             reStr = string.Format("{0}{1:X2}{2}", addr, io.netAddress, data);
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                     }
                     #endregion
@@ -85,7 +85,7 @@ namespace LANNOTRA
                         ret = IOAPI.doDCONCmd(io, p, ref dlen, p.cmd, ref reStr, ref dTime);
                     }
 
-                    if (ret == UScript.ERROR_Success)
+                    if (ret == (short)ErrorCode.NoError)
                     {
                         p.responseTime = dTime;
                         p.rec = reStr;
@@ -141,10 +141,10 @@ namespace LANNOTRA
                                     io.netAddress, io.slotLocate, ref index, xml, RpCmd);
                             }
                             #endregion
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                         else
-                            ret = UScript.ERROR_IOChecksum;
+                            ret = (short)ErrorCode.ResultStrCheckError;
                     }
                     #endregion
                     break;
@@ -160,7 +160,7 @@ namespace LANNOTRA
                     byte[] sCmd = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rBuf = new byte[1024];
                     ret = IOAPI.doModbusCmd(io, p, (short)sCmd.Length, sCmd, ref dlen, rBuf, ref dTime);
-                    if (ret == UScript.ERROR_Success)
+                    if (ret == (short)ErrorCode.NoError)
                     {
                         short val = 0;
                         if (chIndex == -1)
@@ -183,7 +183,7 @@ namespace LANNOTRA
                         }
                         p.responseTime = dTime;
                         p.rec = Protocol.ModbusByteToStr(rBuf, dlen);
-                        ret = UScript.ERROR_Success;
+                        ret = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -204,15 +204,15 @@ namespace LANNOTRA
         /// <returns>返回码:0成功</returns>
         public static short GetCJCTemp(CIO io, ref CmdDebug p, ref float CJCTemp)
         {
-            short dlen = 0, dTime = 0, ret = UScript.ERROR_Success;
+            short dlen = 0, dTime = 0, ret = (short)ErrorCode.NoError;
             p.cmdType = -1;
             p.cmdName = "CJC_TEMPERATURE";
             switch (io.useProtocol)
             {
-                case (int)CIOCommon.IOProtocol.Unknown:
-                case (int)CIOCommon.IOProtocol.DCON:
+                case (int)Protocol.Invalid:
+                case (int)Protocol.DCON:
                     string cmd = string.Empty, reStr = string.Empty;
-                    if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         cmd = string.Format("${0:X2}3", io.netAddress);
                     }
@@ -225,12 +225,12 @@ namespace LANNOTRA
                     if (io.isOffline)
                     {
                         CJCTemp = 0;
-                        ret = UScript.ERROR_Success;
+                        ret = (short)ErrorCode.NoError;
                     }
                     else
                     {
                         ret = IOAPI.doDCONCmd(io, p, ref dlen, cmd, ref reStr, ref dTime);
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             p.responseTime = dTime;
                             p.rec = reStr;
@@ -238,10 +238,10 @@ namespace LANNOTRA
                             {
                                 CJCTemp = Convert.ToSingle(reStr.Substring(1, 7),
                                     Var.provider);
-                                ret = UScript.ERROR_Success;
+                                ret = (short)ErrorCode.NoError;
                             }
                             else
-                                ret = UScript.ERROR_IOChecksum;
+                                ret = (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                     break;
@@ -256,7 +256,7 @@ namespace LANNOTRA
                     }
                     ushort regV = 0;
                     ret = ModFun.modReadInt(io, ref p, addr, fc, ref regV);
-                    if (ret == UScript.ERROR_Success)
+                    if (ret == (short)ErrorCode.NoError)
                     {
                         CJCTemp = ((short)regV) / 100f;
                     }
@@ -276,15 +276,15 @@ namespace LANNOTRA
         public static short SetTemperatureOffset(CIO io, ref CmdDebug p,
             short chIndex, short Offset)
         {
-            short dlen = 0, dTime = 0, ret = UScript.ERROR_Success;
-            p.cmdType = (int)CmdDebug.En_CmdType.setValue;
+            short dlen = 0, dTime = 0, ret = (short)ErrorCode.NoError;
+            p.cmdType = (int)CmdType.SET;
             p.cmdName = Var.CHStr((int)chIndex) + "TEMPERATURE_OFFSET";
             switch (io.useProtocol)
             {
-                case (int)CIOCommon.IOProtocol.DCON:
-                case (int)CIOCommon.IOProtocol.Unknown:
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
                     string cmd = string.Empty, reStr = string.Empty;
-                    if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {//非底座
                         cmd = string.Format("@{0:X2}A2C{1:X1}T{2:X2}", io.netAddress,
                             chIndex, (Offset & 0xFF));
@@ -305,9 +305,9 @@ namespace LANNOTRA
                         reStr = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate,
                             ref index, string.Format("{0:X2}", Convert.ToByte(cmd[0])), cdxml, cdStr);
                         if (index < 0)
-                            ret = UScript.ERROR_OffLine_FileLost;
+                            ret = (short)ErrorCode.TimeOut;
                         else
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                     }
                     #endregion
                     #region Online IO
@@ -315,7 +315,7 @@ namespace LANNOTRA
                     {
                         ret = IOAPI.doDCONCmd(io, p, ref dlen, p.cmd, ref reStr, ref dTime);
                     }
-                    if (ret == UScript.ERROR_Success)
+                    if (ret == (short)ErrorCode.NoError)
                     {
                         p.responseTime = dTime;
                         p.rec = reStr;
@@ -323,13 +323,13 @@ namespace LANNOTRA
                         {
                         }
                         else
-                            ret = UScript.ERROR_IOChecksum;
+                            ret = (short)ErrorCode.ResultStrCheckError;
                     }
                     #endregion
                     break;
-                case (int)CIOCommon.IOProtocol.ModBus_RTU:
-                case (int)CIOCommon.IOProtocol.ModBus_TCP:
-                case (int)CIOCommon.IOProtocol.ModBus_TCP_COM1:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
                     ushort modLoc;
                     ushort modReg; string TagName = string.Empty;
                     modLoc = 6; modReg = 0;
@@ -350,11 +350,11 @@ namespace LANNOTRA
                         byte[] sCmd = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rBuf = new byte[1024];
                         ret = IOAPI.doModbusCmd(io, p, (short)sCmd.Length, sCmd, ref dlen, rBuf, ref dTime);
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             p.responseTime = dTime;
                             p.rec = Protocol.ModbusByteToStr(rBuf, dlen);
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -372,7 +372,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    ret = UScript.ERROR_IONotSupport;
+                    ret = (short)ErrorCode.CmdError;
                     break;
             }
             return ret;
@@ -388,15 +388,15 @@ namespace LANNOTRA
         /// <returns>返回码:0成功</returns>
         public static short GetTemperatureOffset(CIO io, ref CmdDebug p, short chIndex, ref float Offset)
         {
-            short dlen = 0, dTime = 0, ret = UScript.ERROR_Success;
-            p.cmdType = (int)CmdDebug.En_CmdType.getValue;
+            short dlen = 0, dTime = 0, ret = (short)ErrorCode.NoError;
+            p.cmdType = (int)CmdType.GET;
             p.cmdName = Var.CHStr((int)chIndex) + "TEMPERATURE_OFFSET";
             switch (io.useProtocol)
             {
-                case (int)CIOCommon.IOProtocol.Unknown:
-                case (int)CIOCommon.IOProtocol.DCON:
+                case (int)Protocol.Invalid:
+                case (int)Protocol.DCON:
                     string cmd = string.Empty, reStr = string.Empty;
-                    if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {//非底座
                         cmd = string.Format("@{0:X2}A3C{1:X1}", io.netAddress, chIndex);
                     }
@@ -413,7 +413,7 @@ namespace LANNOTRA
                         int index = -1; string xml = string.Format("CH{0}_TEMPERATURE_OFFSET", chIndex);
                         string RpCmd = OffLineIO.GetCmd(io.slotLocate, xml, ref index);
                         if (RpCmd == string.Empty || index < 0)
-                            ret = UScript.ERROR_OffLine_FileLost;
+                            ret = (short)ErrorCode.TimeOut;
                         else
                         {
                             string addr = Convert.ToChar(
@@ -421,7 +421,7 @@ namespace LANNOTRA
                             string data =
                                 RpCmd.Substring(7, 2);
                             reStr = string.Format("{0}{1:X2}{2}", addr, io.netAddress, data);
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                     }
                     #endregion
@@ -431,7 +431,7 @@ namespace LANNOTRA
                         ret = IOAPI.doDCONCmd(io, p, ref dlen, p.cmd, ref reStr, ref dTime);
                     }
 
-                    if (ret == UScript.ERROR_Success)
+                    if (ret == (short)ErrorCode.NoError)
                     {
                         p.responseTime = dTime;
                         p.rec = reStr;
@@ -450,10 +450,10 @@ namespace LANNOTRA
                                     io.netAddress, io.slotLocate, ref index, xml, RpCmd);
                             }
                             #endregion
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                         else
-                            ret = UScript.ERROR_IOChecksum;
+                            ret = (short)ErrorCode.ResultStrCheckError;
                     }
                     #endregion
                     break;
@@ -476,12 +476,12 @@ namespace LANNOTRA
                         byte[] rBuf = new byte[1024];
                         ret = IOAPI.doModbusCmd(io, p, (short)sCmd.Length, sCmd, ref dlen, rBuf, ref dTime);
 
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             Offset = (sbyte)rBuf[4] / 10f;
                             p.responseTime = dTime;
                             p.rec = Protocol.ModbusByteToStr(rBuf, dlen);
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -493,10 +493,10 @@ namespace LANNOTRA
                     {
                         ushort regV = 0;
                         ret = ModFun.modReadInt(io, ref p, modLoc, modReg, ref regV);
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             Offset = (sbyte)(regV & 0xFF) / 10f;
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                     }
                     break;
@@ -516,17 +516,17 @@ namespace LANNOTRA
         /// <returns>返回码:0成功</returns>
         public static short SetAI_DOOutput(CIO io, ref CmdDebug p, short chIndex, short DOut)
         {
-            short dlen = 0, dTime = 0, ret = UScript.ERROR_Success;
+            short dlen = 0, dTime = 0, ret = (short)ErrorCode.NoError;
             p.cmdType = 2;
             p.cmdName = Var.CHStr((int)chIndex) + "MFDO";
             switch (io.useProtocol)
             {
-                case (int)CIOCommon.IOProtocol.DCON:
-                case (int)CIOCommon.IOProtocol.Unknown:
-                    if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {//非底座
                         string cmd = string.Empty, reStr = string.Empty;
-                        if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmd = string.Format("@{0:X2}DO{1:X2}", io.netAddress, DOut);
                         }
@@ -542,8 +542,8 @@ namespace LANNOTRA
                         {
                             ret = IOAPI.doDCONCmd(io, p, ref dlen, cmd, ref reStr, ref dTime);
                         }
-                        else { ret = UScript.ERROR_Success; reStr = "!01"; }
-                        if (ret == UScript.ERROR_Success)
+                        else { ret = (short)ErrorCode.NoError; reStr = "!01"; }
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             p.responseTime = dTime;
                             p.rec = reStr;
@@ -551,14 +551,14 @@ namespace LANNOTRA
                             {
                             }
                             else
-                                ret = UScript.ERROR_IOChecksum;
+                                ret = (short)ErrorCode.ResultStrCheckError;
                         }
                         else
                         {
                             if (reStr[0] == '?')
                             {
                                 if (io.wdtTimeout)
-                                    EventCenter.OnIOConfigEvent(io, (int)EventCenter.EventType.WDT,
+                                    EventCenter.OnIOConfigEvent(io, (int)ConfigGrade.normalConfigError,
                                         "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                             }
                             return ret;
@@ -567,9 +567,9 @@ namespace LANNOTRA
                         #endregion
                     }
                     break;
-                case (int)CIOCommon.IOProtocol.ModBus_RTU:
-                case (int)CIOCommon.IOProtocol.ModBus_TCP:
-                case (int)CIOCommon.IOProtocol.ModBus_TCP_COM1:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
                     ushort code;
                     ushort addr;
                     string TagName = string.Empty;
@@ -602,21 +602,21 @@ namespace LANNOTRA
                         byte[] rBuf = new byte[1024];
                         ret = IOAPI.doModbusCmd(io, p, (short)sCmd.Length, sCmd, ref dlen, rBuf, ref dTime);
 
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             p.responseTime = dTime;
                             p.rec = Protocol.ModbusByteToStr(rBuf, dlen);
                             if (io.wdtTimeout)
-                                EventCenter.OnIOConfigEvent(io, (int)EventCenter.EventType.WDT,
+                                EventCenter.OnIOConfigEvent(io, (int)ConfigGrade.normalConfigError,
                                     "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                         else
                         {
                             p.responseTime = dTime;
                             p.rec = Protocol.ModbusByteToStr(rBuf, dlen);
                             if (io.wdtTimeout)
-                                EventCenter.OnIOConfigEvent(io, (int)EventCenter.EventType.WDT,
+                                EventCenter.OnIOConfigEvent(io, (int)ConfigGrade.normalConfigError,
                                     "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
                     }
@@ -626,14 +626,14 @@ namespace LANNOTRA
                             ret = ModFun.modWriteSingleCoil(io, ref p, addr, true);
                         else
                             ret = ModFun.modWriteSingleCoil(io, ref p, addr, false);
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                     }
                     break;
                 default:
-                    ret = UScript.ERROR_IONotSupport;
+                    ret = (short)ErrorCode.CmdError;
                     break;
             }
             return ret;
@@ -647,17 +647,17 @@ namespace LANNOTRA
         /// <returns>返回码:0成功</returns>
         public static short Set7016ChannelSelect(CIO io, ref CmdDebug p, short SelCh)
         {
-            short dlen = 0, dTime = 0, ret = UScript.ERROR_Success;
-            p.cmdType = (int)CmdDebug.En_CmdType.setValue;
+            short dlen = 0, dTime = 0, ret = (short)ErrorCode.NoError;
+            p.cmdType = (int)CmdType.SET;
             p.cmdName = "7016_CHANNEL_SELECT";
             switch (io.useProtocol)
             {
-                case (int)CIOCommon.IOProtocol.DCON:
-                case (int)CIOCommon.IOProtocol.Unknown:
-                    if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string cmd = string.Empty, reStr = string.Empty;
-                        if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmd = string.Format("${0:X2}3{1:X1}", io.netAddress, SelCh);
                         }
@@ -671,9 +671,9 @@ namespace LANNOTRA
                             reStr = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate,
                                 ref index, string.Format("{0:X2}", Convert.ToByte(cmd[0])), "CHANNEL_SELECTED", cdStr);
                             if (index < 0)
-                                ret = UScript.ERROR_OffLine_FileLost;
+                                ret = (short)ErrorCode.TimeOut;
                             else
-                                ret = UScript.ERROR_Success;
+                                ret = (short)ErrorCode.NoError;
                         }
                         #endregion
                         #region Online IO
@@ -681,7 +681,7 @@ namespace LANNOTRA
                         {
                             ret = IOAPI.doDCONCmd(io, p, ref dlen, p.cmd, ref reStr, ref dTime);
                         }
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             p.responseTime = dTime;
                             p.rec = reStr;
@@ -689,15 +689,15 @@ namespace LANNOTRA
                             {
                             }
                             else
-                                ret = UScript.ERROR_IOChecksum;
+                                ret = (short)ErrorCode.ResultStrCheckError;
                         }
                         else System.Threading.Thread.Sleep(300);
                         #endregion
                     }
                     break;
-                case (int)CIOCommon.IOProtocol.ModBus_RTU:
-                case (int)CIOCommon.IOProtocol.ModBus_TCP:
-                case (int)CIOCommon.IOProtocol.ModBus_TCP_COM1:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
                     ushort modLoc;
                     ushort modReg; string TagName = string.Empty;
                     modLoc = 6; modReg = 489;
@@ -711,11 +711,11 @@ namespace LANNOTRA
                         byte[] rBuf = new byte[1024];
                         ret = IOAPI.doModbusCmd(io, p, (short)sCmd.Length, sCmd, ref dlen, rBuf, ref dTime);
 
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             p.responseTime = dTime;
                             p.rec = Protocol.ModbusByteToStr(rBuf, dlen);
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -726,14 +726,14 @@ namespace LANNOTRA
                     else//Use Normal
                     {
                         ret = ModFun.modWriteInt(io, ref p, modReg, SelCh);
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                     }
                     break;
                 default:
-                    ret = UScript.ERROR_IONotSupport;
+                    ret = (short)ErrorCode.CmdError;
                     break;
             }
             return ret;
@@ -747,15 +747,15 @@ namespace LANNOTRA
         /// <returns>返回码:0成功</returns>
         public static short Get7016ChannelSelect(CIO io, ref CmdDebug p, ref short SelCh)
         {
-            short dlen = 0, dTime = 0, ret = UScript.ERROR_Success;
-            p.cmdType = (int)CmdDebug.En_CmdType.getValue;
+            short dlen = 0, dTime = 0, ret = (short)ErrorCode.NoError;
+            p.cmdType = (int)CmdType.GET;
             p.cmdName = "7016_CHANNEL_SELECT";
             switch (io.useProtocol)
             {
-                case (int)CIOCommon.IOProtocol.Unknown:
-                case (int)CIOCommon.IOProtocol.DCON:
+                case (int)Protocol.Invalid:
+                case (int)Protocol.DCON:
                     string cmd = string.Empty, reStr = string.Empty;
-                    if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         cmd = string.Format("${0:X2}3", io.netAddress);
                     }
@@ -767,7 +767,7 @@ namespace LANNOTRA
                         int index = -1; string xml = "CHANNEL_SELECTED";
                         string RpCmd = OffLineIO.GetCmd(io.slotLocate, xml, ref index);
                         if (RpCmd == string.Empty || index < 0)
-                            ret = UScript.ERROR_OffLine_FileLost;
+                            ret = (short)ErrorCode.TimeOut;
                         else
                         {
                             string addr = string.Empty, data = string.Empty;
@@ -786,7 +786,7 @@ namespace LANNOTRA
                                 reStr = string.Format("{0}{1:X2}{2}", addr, io.netAddress, data);
                             }
 
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                     }
                     #endregion
@@ -796,17 +796,17 @@ namespace LANNOTRA
                         ret = IOAPI.doDCONCmd(io, p, ref dlen, p.cmd, ref reStr, ref dTime);
                     }
 
-                    if (ret == UScript.ERROR_Success)
+                    if (ret == (short)ErrorCode.NoError)
                     {
                         p.responseTime = dTime;
                         p.rec = reStr;
                         if (reStr[0] == '!')
                         {
                             SelCh = Convert.ToInt16(reStr.Substring(3, 1), 16);
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                         else
-                            ret = UScript.ERROR_IOChecksum;
+                            ret = (short)ErrorCode.ResultStrCheckError;
                     }
                     #endregion
                     break;
@@ -824,12 +824,12 @@ namespace LANNOTRA
                         byte[] rBuf = new byte[1024];
                         ret = IOAPI.doModbusCmd(io, p, (short)sCmd.Length, sCmd, ref dlen, rBuf, ref dTime);
 
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             SelCh = rBuf[4];
                             p.responseTime = dTime;
                             p.rec = Protocol.ModbusByteToStr(rBuf, dlen);
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -841,7 +841,7 @@ namespace LANNOTRA
                     {
                         ushort regV = 0;
                         ret = ModFun.modReadInt(io, ref p, modLoc, modReg, ref regV);
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             SelCh = (short)regV;
                         }
@@ -858,17 +858,17 @@ namespace LANNOTRA
         /// <returns>返回码:0成功</returns>
         public static short Set7016DualChannel(CIO io, ref CmdDebug p)
         {
-            short dlen = 0, dTime = 0, ret = UScript.ERROR_Success;
-            p.cmdType = (int)CmdDebug.En_CmdType.setValue;
+            short dlen = 0, dTime = 0, ret = (short)ErrorCode.NoError;
+            p.cmdType = (int)CmdType.SET;
             p.cmdName = "7016_DUAL_CHANNEL";
             switch (io.useProtocol)
             {
-                case (int)CIOCommon.IOProtocol.DCON:
-                case (int)CIOCommon.IOProtocol.Unknown:
-                    if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string cmd = string.Empty, reStr = string.Empty;
-                        if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmd = string.Format("${0:X2}332", io.netAddress);
                         }
@@ -882,9 +882,9 @@ namespace LANNOTRA
                             reStr = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index,
                                 string.Format("{0:X2}", Convert.ToByte(cmd[0])), "CHANNEL_SELECTED", cdStr);
                             if (index < 0)
-                                ret = UScript.ERROR_OffLine_FileLost;
+                                ret = (short)ErrorCode.TimeOut;
                             else
-                                ret = UScript.ERROR_Success;
+                                ret = (short)ErrorCode.NoError;
                         }
                         #endregion
                         #region Online IO
@@ -892,7 +892,7 @@ namespace LANNOTRA
                         {
                             ret = IOAPI.doDCONCmd(io, p, ref dlen, p.cmd, ref reStr, ref dTime);
                         }
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             p.responseTime = dTime;
                             p.rec = reStr;
@@ -900,14 +900,14 @@ namespace LANNOTRA
                             {
                             }
                             else
-                                ret = UScript.ERROR_IOChecksum;
+                                ret = (short)ErrorCode.ResultStrCheckError;
                         }
                         #endregion
                     }
                     break;
-                case (int)CIOCommon.IOProtocol.ModBus_RTU:
-                case (int)CIOCommon.IOProtocol.ModBus_TCP:
-                case (int)CIOCommon.IOProtocol.ModBus_TCP_COM1:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
                     ushort modLoc;
                     ushort modReg; string TagName = string.Empty;
                     modLoc = 6; modReg = 489;
@@ -921,11 +921,11 @@ namespace LANNOTRA
                         byte[] rBuf = new byte[1024];
                         ret = IOAPI.doModbusCmd(io, p, (short)sCmd.Length, sCmd, ref dlen, rBuf, ref dTime);
 
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             p.responseTime = dTime;
                             p.rec = Protocol.ModbusByteToStr(rBuf, dlen);
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -936,14 +936,14 @@ namespace LANNOTRA
                     else//Use Normal
                     {
                         ret = ModFun.modWriteInt(io, ref p, modReg, 2);
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                     }
                     break;
                 default:
-                    ret = UScript.ERROR_IONotSupport;
+                    ret = (short)ErrorCode.CmdError;
                     break;
             }
             return ret;
@@ -957,14 +957,14 @@ namespace LANNOTRA
         /// <returns>返回码:0成功</returns>
         public static short GetAI_Bridge(CIO io, ref CmdDebug p, ref short BridgeVal)
         {
-            short dlen = 0, dTime = 0, ret = UScript.ERROR_Success;
-            p.cmdType = (int)CmdDebug.En_CmdType.getValue;
+            short dlen = 0, dTime = 0, ret = (short)ErrorCode.NoError;
+            p.cmdType = (int)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (int)CIOCommon.IOProtocol.DCON:
-                case (int)CIOCommon.IOProtocol.Unknown:
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
                     string cmd = string.Empty, reStr = string.Empty;
-                    if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         cmd = string.Format("~{0:X2}HB", io.netAddress);
                     }
@@ -979,7 +979,7 @@ namespace LANNOTRA
                         int index = -1; string xml = "HALF_BRIGDE";
                         string RpCmd = OffLineIO.GetCmd(io.slotLocate, xml, ref index);
                         if (RpCmd == string.Empty || index < 0)
-                            ret = UScript.ERROR_OffLine_FileLost;
+                            ret = (short)ErrorCode.TimeOut;
                         else
                         {
                             string addr = Convert.ToChar(
@@ -987,7 +987,7 @@ namespace LANNOTRA
                             string data =
                                 RpCmd.Substring(4, 2);
                             reStr = string.Format("{0}{1:X2}{2}", addr, io.netAddress, data);
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                     }
                     #endregion
@@ -997,7 +997,7 @@ namespace LANNOTRA
                         ret = IOAPI.doDCONCmd(io, p, ref dlen, p.cmd, ref reStr, ref dTime);
                     }
 
-                    if (ret == UScript.ERROR_Success)
+                    if (ret == (short)ErrorCode.NoError)
                     {
                         p.responseTime = dTime;
                         p.rec = reStr;
@@ -1016,15 +1016,15 @@ namespace LANNOTRA
                                     io.netAddress, io.slotLocate, ref index, "HALF_BRIGDE", RpCmd);
                             }
                             #endregion
-                            ret = UScript.ERROR_Success;
+                            ret = (short)ErrorCode.NoError;
                         }
                         else
-                            ret = UScript.ERROR_IOChecksum;
+                            ret = (short)ErrorCode.ResultStrCheckError;
                     }
                     #endregion
                     break;
                 default:
-                    ret = UScript.ERROR_IONotSupport;
+                    ret = (short)ErrorCode.CmdError;
                     break;
             }
             return ret;
@@ -1038,16 +1038,16 @@ namespace LANNOTRA
         /// <returns>返回码:0成功</returns>
         public static short SetAI_Bridge(CIO io, ref CmdDebug p, short BridgeVal)
         {
-            short dlen = 0, dTime = 0, ret = UScript.ERROR_Success;
-            p.cmdType = (int)CmdDebug.En_CmdType.setValue;
+            short dlen = 0, dTime = 0, ret = (short)ErrorCode.NoError;
+            p.cmdType = (int)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (int)CIOCommon.IOProtocol.DCON:
-                case (int)CIOCommon.IOProtocol.Unknown:
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
                     string cmd = string.Empty, reStr = string.Empty;
-                    if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        if (io.module.moduleType == CIOCommon.ModuleType.Free)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmd = string.Format("~{0:X2}HB{1:X2}", io.netAddress, BridgeVal);
                         }
@@ -1066,9 +1066,9 @@ namespace LANNOTRA
                             reStr = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index,
                                 string.Format("{0:X2}", Convert.ToByte(cmd[0])), "HALF_BRIGDE", cdStr);
                             if (index < 0)
-                                ret = UScript.ERROR_OffLine_FileLost;
+                                ret = (short)ErrorCode.TimeOut;
                             else
-                                ret = UScript.ERROR_Success;
+                                ret = (short)ErrorCode.NoError;
                         }
                         #endregion
                         #region Online IO
@@ -1076,7 +1076,7 @@ namespace LANNOTRA
                         {
                             ret = IOAPI.doDCONCmd(io, p, ref dlen, p.cmd, ref reStr, ref dTime);
                         }
-                        if (ret == UScript.ERROR_Success)
+                        if (ret == (short)ErrorCode.NoError)
                         {
                             p.responseTime = dTime;
                             p.rec = reStr;
@@ -1084,14 +1084,14 @@ namespace LANNOTRA
                             {
                             }
                             else
-                                ret = UScript.ERROR_IOChecksum;
+                                ret = (short)ErrorCode.ResultStrCheckError;
                         }
                         #endregion
                         return ret;
                     }
                     break;
                 default:
-                    ret = UScript.ERROR_IONotSupport;
+                    ret = (short)ErrorCode.CmdError;
                     break;
             }
             return ret;

@@ -1,10 +1,8 @@
 using System;
-using IOModule;
-using CommuIO;
 
 namespace LANNOTRA
 {
-    public static class AIProtocol
+    public static partial class AIProtocol
     {
 
         public static short Set16_ExcitationAO(CIO io, ref CmdDebug p, float excitation)

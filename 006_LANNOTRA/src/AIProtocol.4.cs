@@ -10,17 +10,17 @@ namespace LANNOTRA
             short bufIdx = 0;
             short responseTime = 0;
             short ret = 0;
-            p.cmdType = (uint)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "LINEAR_MODE_ENABLE_STATUS";
             switch (io.useProtocol)//20121003
             {
-                case (int)ProtocolType.Auto:
-                case (int)ProtocolType.DCON:
+                case (int)Protocol.Invalid:
+                case (int)Protocol.DCON:
                     {
-                        if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                        if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                         {
                             string cmd = string.Empty, response = string.Empty;
-                            if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                            if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                             {
                                 if (io.module.ID.Substring(0, 4) == "7014")//20140211
                                 {
@@ -60,13 +60,13 @@ namespace LANNOTRA
                                         "LINEAR_MAPPING_STATUS",
                                         Value
                                         );
-                                if (index < 0) ret = (short)ErrList.OfflineCmdNotFound; else ret = (short)ErrList.Success;
+                                if (index < 0) ret = (short)ErrorCode.TimeOut; else ret = (short)ErrorCode.NoError;
                             }
                             if (!io.isOffline)
                             {
                                 ret = IOAPI.doDCONCmd(io, p, ref bufIdx, p.cmd, ref response, ref responseTime);//20121003
                             }
-                            if (ret == (int)ErrList.Success)
+                            if (ret == (int)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = response;
@@ -75,15 +75,15 @@ namespace LANNOTRA
                                 }
                                 else
                                 {
-                                    ret = (int)ErrList.CheckSumError;
+                                    ret = (int)ErrorCode.ResultStrCheckError;
                                 }
                             }
                         }
                     }
                     break;
-                case (int)ProtocolType.MODBUS_RTU:
-                case (int)ProtocolType.MODBUS_TCP:
-                case (int)ProtocolType.MODBUS_ASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
                     {
                         ushort Add = 0x05;
                         ushort Address = 0x20;
@@ -96,11 +96,11 @@ namespace LANNOTRA
                             byte[] command = Protocol.ModbusStrToByte(p.cmd);
                             byte[] responseBytes = new byte[1024];
                             ret = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref bufIdx, responseBytes, ref responseTime);//20121003
-                            if (ret == (int)ErrList.Success)
+                            if (ret == (int)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = Protocol.ModbusByteToStr(responseBytes, bufIdx);
-                                ret = (int)ErrList.Success;
+                                ret = (int)ErrorCode.NoError;
                             }
                             else
                             {
@@ -116,7 +116,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    ret = (int)ErrList.ProtocolNotFound;
+                    ret = (int)ErrorCode.CmdError;
                     break;
             }
             return ret;
@@ -127,12 +127,12 @@ namespace LANNOTRA
             short bufIdx = 0;
             short responseTime = 0;
             short ret = 0;
-            p.cmdType = (uint)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "LINEAR_MODE_ENABLE_STATUS";
-            if (io.useProtocol < (int)ProtocolType.MODBUS_RTU)//20121003
+            if (io.useProtocol < (int)Protocol.Modbus)//20121003
             {
                 string cmd = string.Empty, response = string.Empty;
-                if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                 {
                     if (io.module.ID.Substring(0, 4) == "7014")//20140211
                     {
@@ -161,7 +161,7 @@ namespace LANNOTRA
                     {
                         offlineRetStr = OffLineIO.GetCmd(io.slotLocate, "LINEAR_MAPPING_STATUS", ref index);
                     }
-                    if (offlineRetStr == string.Empty || index < 0) ret = (short)ErrList.OfflineCmdNotFound;
+                    if (offlineRetStr == string.Empty || index < 0) ret = (short)ErrorCode.TimeOut;
                     else
                     {
                         string first = Convert.ToChar(Convert.ToByte(offlineRetStr.Substring(
@@ -169,14 +169,14 @@ namespace LANNOTRA
                         string second = string.Empty;
                         second = offlineRetStr.Substring(3, 1);
                         response = string.Format("{0}{1:X2}{2}", first, io.netAddress, second);
-                        ret = (int)ErrList.Success;
+                        ret = (int)ErrorCode.NoError;
                     }
                 }
                 if (!io.isOffline)
                 {
                     ret = IOAPI.doDCONCmd(io, p, ref bufIdx, p.cmd, ref response, ref responseTime);//20121003
                 }
-                if (ret == (int)ErrList.Success)
+                if (ret == (int)ErrorCode.NoError)
                 {
                     p.responseTime = responseTime;
                     p.rec = response;
@@ -204,9 +204,9 @@ namespace LANNOTRA
                             string ok = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref index,
                                 cmdNameStr, offlineRetStr);
                         }
-                        ret = (int)ErrList.Success;
+                        ret = (int)ErrorCode.NoError;
                     }
-                    else ret = (int)ErrList.CheckSumError;
+                    else ret = (int)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -221,12 +221,12 @@ namespace LANNOTRA
                     byte[] command = Protocol.ModbusStrToByte(p.cmd);
                     byte[] responseBytes = new byte[1024];
                     ret = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref bufIdx, responseBytes, ref responseTime);//20121003
-                    if (ret == (int)ErrList.Success)
+                    if (ret == (int)ErrorCode.NoError)
                     {
                         LinearMode = responseBytes[3];
                         p.responseTime = responseTime;
                         p.rec = Protocol.ModbusByteToStr(responseBytes, bufIdx);
-                        ret = (int)ErrList.Success;
+                        ret = (int)ErrorCode.NoError;
                     }
                     else
                     {
@@ -247,7 +247,7 @@ namespace LANNOTRA
                         , 1
                         , data
                         );
-                    if (ret == (int)ErrList.Success)
+                    if (ret == (int)ErrorCode.NoError)
                     {
                         LinearMode = data[0];
                     }
@@ -261,17 +261,17 @@ namespace LANNOTRA
             short bufIdx = 0;
             short responseTime = 0;
             short ret = 0;
-            p.cmdType = (uint)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "LED_DATA";
             switch (io.useProtocol)//20121003
             {
-                case (int)ProtocolType.Auto:
-                case (int)ProtocolType.DCON:
+                case (int)Protocol.Invalid:
+                case (int)Protocol.DCON:
                     {
-                        if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                        if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                         {
                             string cmd = string.Empty, response = string.Empty;
-                            if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                            if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                             {
                                 if (io.module.ID == "7011")
                                 {
@@ -289,13 +289,13 @@ namespace LANNOTRA
                             if (io.isOffline)
                             {
                                 response = "!01";
-                                ret = (int)ErrList.Success;
+                                ret = (int)ErrorCode.NoError;
                             }
                             else
                             {
                                 ret = IOAPI.doDCONCmd(io, p, ref bufIdx, cmd, ref response, ref responseTime);//20121003
                             }
-                            if (ret == (int)ErrList.Success)
+                            if (ret == (int)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = response;
@@ -304,15 +304,15 @@ namespace LANNOTRA
                                 }
                                 else
                                 {
-                                    ret = (int)ErrList.CheckSumError;
+                                    ret = (int)ErrorCode.ResultStrCheckError;
                                 }
                             }
                         }
                     }
                     break;
-                case (int)ProtocolType.MODBUS_RTU:
-                case (int)ProtocolType.MODBUS_TCP:
-                case (int)ProtocolType.MODBUS_ASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
                     {
                         ushort Add = 0x06;
                         ushort Address = 0x1EF;
@@ -330,11 +330,11 @@ namespace LANNOTRA
                             byte[] command = Protocol.ModbusStrToByte(p.cmd);
                             byte[] responseBytes = new byte[1024];
                             ret = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref bufIdx, responseBytes, ref responseTime);//20121003
-                            if (ret == (int)ErrList.Success)
+                            if (ret == (int)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = Protocol.ModbusByteToStr(responseBytes, bufIdx);
-                                ret = (int)ErrList.Success;
+                                ret = (int)ErrorCode.NoError;
                             }
                             else
                             {
@@ -350,7 +350,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    ret = (int)ErrList.ProtocolNotFound;
+                    ret = (int)ErrorCode.CmdError;
                     break;
             }
             return ret;
@@ -362,16 +362,16 @@ namespace LANNOTRA
             short responseTime = 0;
             short ret = 0;
             string cmd = string.Empty, response = string.Empty; ;
-            p.cmdType = (uint)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "LED_MODE";
             switch (io.useProtocol)//20121003
             {
-                case (int)ProtocolType.Auto:
-                case (int)ProtocolType.DCON:
+                case (int)Protocol.Invalid:
+                case (int)Protocol.DCON:
                     {
-                        if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                        if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                         {
-                            if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                            if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                             {
                                 cmd = string.Format("${0:X2}8{1:X1}", io.netAddress, ledMode);
                             }
@@ -386,14 +386,14 @@ namespace LANNOTRA
                                 string Value = cmd.Substring(3);
                                 response = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index,
                                     string.Format("{0:X2}", Convert.ToByte(cmd[0])), "SET_LED_MODE", Value);
-                                if (index < 0) ret = (short)ErrList.OfflineCmdNotFound;
-                                else ret = (int)ErrList.Success;
+                                if (index < 0) ret = (short)ErrorCode.TimeOut;
+                                else ret = (int)ErrorCode.NoError;
                             }
                             if (!io.isOffline)
                             {
                                 ret = IOAPI.doDCONCmd(io, p, ref bufIdx, p.cmd, ref response, ref responseTime);//20121003
                             }
-                            if (ret == (int)ErrList.Success)
+                            if (ret == (int)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = response;
@@ -402,15 +402,15 @@ namespace LANNOTRA
                                 }
                                 else
                                 {
-                                    ret = (int)ErrList.CheckSumError;
+                                    ret = (int)ErrorCode.ResultStrCheckError;
                                 }
                             }
                         }
                     }
                     break;
-                case (int)ProtocolType.MODBUS_RTU:
-                case (int)ProtocolType.MODBUS_TCP:
-                case (int)ProtocolType.MODBUS_ASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
                     {
                         ushort Add = 0x06;
                         ushort Address = 0x1EE;
@@ -431,11 +431,11 @@ namespace LANNOTRA
                             byte[] command = Protocol.ModbusStrToByte(p.cmd);
                             byte[] responseBytes = new byte[1024];
                             ret = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref bufIdx, responseBytes, ref responseTime);//20121003
-                            if (ret == (int)ErrList.Success)
+                            if (ret == (int)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = Protocol.ModbusByteToStr(responseBytes, bufIdx);
-                                ret = (int)ErrList.Success;
+                                ret = (int)ErrorCode.NoError;
                             }
                             else
                             {
@@ -452,11 +452,11 @@ namespace LANNOTRA
                                 byte[] command = Protocol.ModbusStrToByte(p.cmd);
                                 byte[] responseBytes = new byte[1024];
                                 ret = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref bufIdx, responseBytes, ref responseTime);//20121003
-                                if (ret == (int)ErrList.Success)
+                                if (ret == (int)ErrorCode.NoError)
                                 {
                                     p.responseTime = responseTime;
                                     p.rec = Protocol.ModbusByteToStr(responseBytes, bufIdx);
-                                    ret = (int)ErrList.Success;
+                                    ret = (int)ErrorCode.NoError;
                                 }
                                 else
                                 {
@@ -472,7 +472,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    ret = (int)ErrList.ProtocolNotFound;
+                    ret = (int)ErrorCode.CmdError;
                     break;
             }
             return ret;
@@ -483,12 +483,12 @@ namespace LANNOTRA
             short bufIdx = 0;
             short responseTime = 0;
             short ret = 0;
-            p.cmdType = (uint)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "LED_MODE";
-            if (io.useProtocol < (int)ProtocolType.MODBUS_RTU)//20121003
+            if (io.useProtocol < (int)Protocol.Modbus)//20121003
             {
                 string cmd = string.Empty, response = string.Empty;
-                if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                 {
                     cmd = string.Format("${0:X2}8", io.netAddress);
                 }
@@ -502,7 +502,7 @@ namespace LANNOTRA
                 {
                     int index = -1;
                     string offlineRetStr = OffLineIO.GetCmd(io.slotLocate, "SET_LED_MODE", ref index);
-                    if (offlineRetStr == string.Empty || index < 0) ret = (short)ErrList.OfflineCmdNotFound;
+                    if (offlineRetStr == string.Empty || index < 0) ret = (short)ErrorCode.TimeOut;
                     else
                     {
                         string first = Convert.ToChar(Convert.ToByte(offlineRetStr.Substring(
@@ -510,14 +510,14 @@ namespace LANNOTRA
                         string second = string.Empty;
                         second = offlineRetStr.Substring(3, 1);
                         response = string.Format("{0}{1:X2}{2}", first, io.netAddress, second);
-                        ret = (int)ErrList.Success;
+                        ret = (int)ErrorCode.NoError;
                     }
                 }
                 if (!io.isOffline)
                 {
                     ret = IOAPI.doDCONCmd(io, p, ref bufIdx, p.cmd, ref response, ref responseTime);//20121003
                 }
-                if (ret == (int)ErrList.Success)
+                if (ret == (int)ErrorCode.NoError)
                 {
                     p.responseTime = responseTime;
                     p.rec = response;
@@ -533,9 +533,9 @@ namespace LANNOTRA
                             offlineRetStr = "248" + tmp + "21F";
                             string ok = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref index, "SET_LED_MODE", offlineRetStr);
                         }
-                        ret = (int)ErrList.Success;
+                        ret = (int)ErrorCode.NoError;
                     }
-                    else ret = (int)ErrList.CheckSumError;
+                    else ret = (int)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -559,7 +559,7 @@ namespace LANNOTRA
                     byte[] command = Protocol.ModbusStrToByte(p.cmd);
                     byte[] responseBytes = new byte[1024];
                     ret = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref bufIdx, responseBytes, ref responseTime);//20121003
-                    if (ret == (int)ErrList.Success)
+                    if (ret == (int)ErrorCode.NoError)
                     {
                         if (io.module.ID.IndexOf("7033") >= 0)//7033 modified from 7053 ;20140212
                         {
@@ -570,7 +570,7 @@ namespace LANNOTRA
                             ledMode = responseBytes[4];
                         p.responseTime = responseTime;
                         p.rec = Protocol.ModbusByteToStr(responseBytes, bufIdx);
-                        ret = (int)ErrList.Success;
+                        ret = (int)ErrorCode.NoError;
                     }
                     else
                     {
@@ -586,13 +586,13 @@ namespace LANNOTRA
                         byte[] command = Protocol.ModbusStrToByte(p.cmd);
                         byte[] responseBytes = new byte[1024];
                         ret = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref bufIdx, responseBytes, ref responseTime);//20121003
-                        if (ret == (int)ErrList.Success)
+                        if (ret == (int)ErrorCode.NoError)
                         {
                             ledMode = responseBytes[3];
                             ledFormat = responseBytes[4];
                             p.responseTime = responseTime;
                             p.rec = Protocol.ModbusByteToStr(responseBytes, bufIdx);
-                            ret = (int)ErrList.Success;
+                            ret = (int)ErrorCode.NoError;
                         }
                         else
                         {
@@ -604,10 +604,10 @@ namespace LANNOTRA
                     {
                         ushort value = 0;
                         ret = ModFun.modReadInt(io, ref p, Add, Address, ref value);
-                        if (ret == (int)ErrList.Success)
+                        if (ret == (int)ErrorCode.NoError)
                         {
                             ledMode = (Int16)value;
-                            ret = (int)ErrList.Success;
+                            ret = (int)ErrorCode.NoError;
                         }
                     }
                 }
@@ -620,17 +620,17 @@ namespace LANNOTRA
             short bufIdx = 0;
             short responseTime = 0;
             short ret = 0;
-            p.cmdType = (uint)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "TEMPERATURE_DISPLAY_FORMAT";
             switch (io.useProtocol)//20121003
             {
-                case (int)ProtocolType.Auto:
-                case (int)ProtocolType.DCON:
+                case (int)Protocol.Invalid:
+                case (int)Protocol.DCON:
                     {
-                        if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                        if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                         {
                             string cmd = string.Empty, response = string.Empty;
-                            if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                            if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                             {
                                 cmd = string.Format("~{0:X2}D{1}", io.netAddress, CF);
                             }
@@ -652,14 +652,14 @@ namespace LANNOTRA
                                     , "TEMPERATURE_FORMAT"
                                     , Value
                                     );
-                                if (index < 0) ret = (short)ErrList.OfflineCmdNotFound;
-                                else ret = (short)ErrList.Success;
+                                if (index < 0) ret = (short)ErrorCode.TimeOut;
+                                else ret = (short)ErrorCode.NoError;
                             }
                             if (!io.isOffline)
                             {
                                 ret = IOAPI.doDCONCmd(io, p, ref bufIdx, p.cmd, ref response, ref responseTime);//20121003
                             }
-                            if (ret == (int)ErrList.Success)
+                            if (ret == (int)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = response;
@@ -668,15 +668,15 @@ namespace LANNOTRA
                                 }
                                 else
                                 {
-                                    ret = (int)ErrList.CheckSumError;
+                                    ret = (int)ErrorCode.ResultStrCheckError;
                                 }
                             }
                         }
                     }
                     break;
-                case (int)ProtocolType.MODBUS_RTU:
-                case (int)ProtocolType.MODBUS_TCP:
-                case (int)ProtocolType.MODBUS_ASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
                     {
                         ushort Add = 0x05;
                         ushort Address = 0x10A;
@@ -688,14 +688,14 @@ namespace LANNOTRA
                         }
                         if (CF == "F") ret = ModFun.modWriteSingleCoil(io, ref p, Address, true);
                         else ret = ModFun.modWriteSingleCoil(io, ref p, Address, false);
-                        if (ret == (int)ErrList.Success)
+                        if (ret == (int)ErrorCode.NoError)
                         {
-                            ret = (int)ErrList.Success;
+                            ret = (int)ErrorCode.NoError;
                         }
                     }
                     break;
                 default:
-                    ret = (int)ErrList.ProtocolNotFound;
+                    ret = (int)ErrorCode.CmdError;
                     break;
             }
             return ret;
@@ -706,12 +706,12 @@ namespace LANNOTRA
             short bufIdx = 0;
             short responseTime = 0;
             short ret = 0;
-            p.cmdType = (uint)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "TEMPERATURE_DISPLAY_FORMAT";
-            if (io.useProtocol < (int)ProtocolType.MODBUS_RTU)//20121003
+            if (io.useProtocol < (int)Protocol.Modbus)//20121003
             {
                 string cmd = string.Empty, response = string.Empty;
-                if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+                if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                 {
                     cmd = string.Format("~{0:X2}D", io.netAddress);
                 }
@@ -729,7 +729,7 @@ namespace LANNOTRA
                         , "TEMPERATURE_FORMAT"
                         , ref index
                         );
-                    if (offlineRetStr == string.Empty || index < 0) ret = (short)ErrList.OfflineCmdNotFound;
+                    if (offlineRetStr == string.Empty || index < 0) ret = (short)ErrorCode.TimeOut;
                     else
                     {
                         string first = Convert.ToChar(Convert.ToByte(offlineRetStr.Substring(
@@ -738,14 +738,14 @@ namespace LANNOTRA
                         if (offlineRetStr.Substring(3, 1) == "C") second = "0";
                         else second = "1";
                         response = string.Format("{0}{1:X2}{2}", first, io.netAddress, second);
-                        ret = (int)ErrList.Success;
+                        ret = (int)ErrorCode.NoError;
                     }
                 }
                 if (!io.isOffline)
                 {
                     ret = IOAPI.doDCONCmd(io, p, ref bufIdx, p.cmd, ref response, ref responseTime);//20121003
                 }
-                if (ret == (int)ErrList.Success)
+                if (ret == (int)ErrorCode.NoError)
                 {
                     p.responseTime = responseTime;
                     p.rec = response;
@@ -774,9 +774,9 @@ namespace LANNOTRA
                                 , offlineRetStr
                                 );
                         }
-                        ret = (int)ErrList.Success;
+                        ret = (int)ErrorCode.NoError;
                     }
-                    else ret = (int)ErrList.CheckSumError;
+                    else ret = (int)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -792,12 +792,12 @@ namespace LANNOTRA
                     byte[] command = Protocol.ModbusStrToByte(p.cmd);
                     byte[] responseBytes = new byte[1024];
                     ret = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref bufIdx, responseBytes, ref responseTime);//20121003
-                    if (ret == (int)ErrList.Success)
+                    if (ret == (int)ErrorCode.NoError)
                     {
                         CF = responseBytes[3];
                         p.responseTime = responseTime;
                         p.rec = Protocol.ModbusByteToStr(responseBytes, bufIdx);
-                        ret = (int)ErrList.Success;
+                        ret = (int)ErrorCode.NoError;
                     }
                     else
                     {
@@ -815,7 +815,7 @@ namespace LANNOTRA
                         , 1
                         , 1, data
                         );
-                    if (ret == (int)ErrList.Success)
+                    if (ret == (int)ErrorCode.NoError)
                         CF = data[0];
                 }
             }
@@ -828,7 +828,7 @@ namespace LANNOTRA
             short responseTime = 0;
             short ret = 0;
             string cmd = string.Empty, response = string.Empty;
-            p.cmdType = (uint)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "AI_SAMPLE_RATE";
             cmd = string.Format("~{0:X2}D", io.netAddress);
             p.cmd = cmd;
@@ -841,21 +841,21 @@ namespace LANNOTRA
                     , "MODULE_SAMPLERATE"
                     , ref index
                     );
-                if (offlineRetStr == string.Empty || index < 0) ret = (short)ErrList.OfflineCmdNotFound;
+                if (offlineRetStr == string.Empty || index < 0) ret = (short)ErrorCode.TimeOut;
                 else
                 {
                     string first = Convert.ToChar(Convert.ToByte(offlineRetStr.Substring(
                         offlineRetStr.Length - 3, 2), 16)).ToString();
                     string second = offlineRetStr.Substring(3, 2);
                     response = string.Format("{0}{1:X2}{2}", first, io.netAddress, second);
-                    ret = (int)ErrList.Success;
+                    ret = (int)ErrorCode.NoError;
                 }
             }
             if (!io.isOffline)
             {
                 ret = IOAPI.doDCONCmd(io, p, ref bufIdx, p.cmd, ref response, ref responseTime);//20121003
             }
-            if (ret == (int)ErrList.Success)
+            if (ret == (int)ErrorCode.NoError)
             {
                 p.responseTime = responseTime;
                 p.rec = response;
@@ -884,11 +884,11 @@ namespace LANNOTRA
                             , offlineRetStr
                             );
                     }
-                    return (int)ErrList.Success;
+                    return (int)ErrorCode.NoError;
                 }
                 else
                 {
-                    return (int)ErrList.CheckSumError;
+                    return (int)ErrorCode.ResultStrCheckError;
                 }
             }//end if
             else return ret;
@@ -900,9 +900,9 @@ namespace LANNOTRA
             short responseTime = 0;
             short ret = 0;
             string cmd = string.Empty, response = string.Empty;
-            p.cmdType = (uint)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "AI_SAMPLE_RATE";
-            if (io.module.moduleType == (int)Module.Type.AI)//21120308 + SPD
+            if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
             {
                 if (hz == 1) cmd = string.Format("~{0:X2}D{1:X2}", io.netAddress, 0x10);//50
                 else cmd = string.Format("~{0:X2}D{1:X2}", io.netAddress, 0x00);//60
@@ -918,14 +918,14 @@ namespace LANNOTRA
                 string Value = cmd.Substring(3);
                 response = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index,
                     string.Format("{0:X2}", Convert.ToByte(cmd[0])), "MODULE_SAMPLERATE", Value);
-                if (index < 0) ret = (short)ErrList.OfflineCmdNotFound;
-                else ret = (int)ErrList.Success;
+                if (index < 0) ret = (short)ErrorCode.TimeOut;
+                else ret = (int)ErrorCode.NoError;
             }
             if (!io.isOffline)
             {
                 ret = IOAPI.doDCONCmd(io, p, ref bufIdx, p.cmd, ref response, ref responseTime);//20121003
             }
-            if (ret == (int)ErrList.Success)
+            if (ret == (int)ErrorCode.NoError)
             {
                 p.responseTime = responseTime;
                 p.rec = response;
@@ -934,7 +934,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    ret = (int)ErrList.CheckSumError;
+                    ret = (int)ErrorCode.ResultStrCheckError;
                 }
             }
             return ret;

@@ -1,8 +1,5 @@
 using System;
 
-using LANNOTRA.CIO;
-using LANNOTRA.AIO;
-using LANNOTRA.DIO;
 
 namespace LANNOTRA
 {
@@ -19,8 +16,8 @@ namespace LANNOTRA
             p.cmdType = 11; // User Define Type Code Settings
             switch (io.useProtocol)
             {
-                case (int)Protocol.ASCII_7565:
-                case (int)Protocol.Modbus_ASCII:
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
                     string cmdX = "";
                     string rec = "";
 
@@ -29,14 +26,14 @@ namespace LANNOTRA
 
                     p.cmd = cmdX;                   
 
-                    if ((io.slotLocate > (int)Slot.INTERNAL || io.isOffline) && !io.module.remote8K)
+                    if ((io.slotLocate > (int)Var.Slot.PROTOCOL_SLOT || io.isOffline) && !io.module.remote8K)
                     {
                         int flag = -1;
                         string cmd = cmdX.Substring(3);
                         string cmdName = string.Format("T{0:X2}_USER_DEFINE_VALUE_A", tt);
                         rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref flag, string.Format("{0:X2}", Convert.ToByte(cmdX[0])), cmdName, cmd);
                         if (flag < 0)
-                            ec = (short)ErrorCode.IoError;
+                            ec = (short)ErrorCode.TimeOut;
                         else
                             ec = (short)ErrorCode.NoError;
                     }
@@ -50,8 +47,8 @@ namespace LANNOTRA
                         p.responseTime = responseTime;
                         p.rec = rec;
 
-                        if (p.rec[(int)CH.Low] != '!')
-                            ec = (int)ErrorCode.ResponseError;
+                        if (p.rec[0] != '!')
+                            ec = (int)ErrorCode.ResultStrCheckError;
                     }
 
                     {
@@ -60,14 +57,14 @@ namespace LANNOTRA
 
                         p.cmd = cmdX;
 
-                        if ((io.slotLocate > (int)Slot.INTERNAL || io.isOffline) && !io.module.remote8K)
+                        if ((io.slotLocate > (int)Var.Slot.PROTOCOL_SLOT || io.isOffline) && !io.module.remote8K)
                         {
                             int flag = -1;
                             string cmd = cmdX.Substring(3);
                             string cmdName = string.Format("T{0:X2}_USER_DEFINE_VALUE_B", tt);
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref flag, string.Format("{0:X2}", Convert.ToByte(cmdX[0])), cmdName, cmd);
                             if (flag < 0)
-                                ec = (short)ErrorCode.IoError;
+                                ec = (short)ErrorCode.TimeOut;
                             else
                                 ec = (short)ErrorCode.NoError;
                         }
@@ -81,8 +78,8 @@ namespace LANNOTRA
                             p.responseTime = responseTime;
                             p.rec = rec;
 
-                            if (p.rec[(int)CH.Low] != '!')
-                                ec = (int)ErrorCode.ResponseError;
+                            if (p.rec[0] != '!')
+                                ec = (int)ErrorCode.ResultStrCheckError;
                         }
                     }
 
@@ -92,14 +89,14 @@ namespace LANNOTRA
 
                         p.cmd = cmdX;
 
-                        if ((io.slotLocate > (int)Slot.INTERNAL || io.isOffline) && !io.module.remote8K)
+                        if ((io.slotLocate > (int)Var.Slot.PROTOCOL_SLOT || io.isOffline) && !io.module.remote8K)
                         {
                             int flag = -1;
                             string cmd = cmdX.Substring(3);
                             string cmdName = string.Format("T{0:X2}_USER_DEFINE_VALUE_C", tt);
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref flag, string.Format("{0:X2}", Convert.ToByte(cmdX[0])), cmdName, cmd);
                             if (flag < 0)
-                                ec = (short)ErrorCode.IoError;
+                                ec = (short)ErrorCode.TimeOut;
                             else
                                 ec = (short)ErrorCode.NoError;
                         }
@@ -113,15 +110,15 @@ namespace LANNOTRA
                             p.responseTime = responseTime;
                             p.rec = rec;
 
-                            if (p.rec[(int)CH.Low] != '!')
-                                ec = (int)ErrorCode.ResponseError;
+                            if (p.rec[0] != '!')
+                                ec = (int)ErrorCode.ResultStrCheckError;
                         }
                     }
 
                     break;
-                case (int)Protocol.Modbus_RTU:
-                case (int)Protocol.Modbus_RTU7:
-                case (int)Protocol.Modbus_RTU8:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
                     
                     uint hexValue = 0;
                     ushort tempWord = 0;
@@ -153,7 +150,7 @@ namespace LANNOTRA
                     if (!ModbusTool.GetModbusCmd(io, ref p, (short)(tt - 0x70), 2, ref i, ref ii))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        i = (ushort)MFunction.WriteMultipleRegisters;
+                        i = (ushort)ModFun.writeRegisters;
 
                         if(io.module.ID == "tTH8")
                             p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, i, (tt - 0x70) * 2, byte3, byte2, byte1, byte0);
@@ -294,7 +291,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    ec = (int)ErrorCode.UseProtocolNutSetup;
+                    ec = (int)ErrorCode.CmdError;
                     break;
             }
             return ec;
@@ -309,8 +306,8 @@ namespace LANNOTRA
             p.cmdType = 10; // User Define Type Code Readings
             switch (io.useProtocol)
             {
-                case (int)Protocol.ASCII_7565:
-                case (int)Protocol.Modbus_ASCII:
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
                     string cmdX = "";
                     string rec = "";
 
@@ -319,13 +316,13 @@ namespace LANNOTRA
 
                     p.cmd = cmdX;                   
 
-                    if ((io.slotLocate > (int)Slot.INTERNAL || io.isOffline) && !io.module.remote8K)
+                    if ((io.slotLocate > (int)Var.Slot.PROTOCOL_SLOT || io.isOffline) && !io.module.remote8K)
                     {
                         int flag = -1;
                         string cmdName = string.Format("T{0:X2}_USER_DEFINE_VALUE_A", tt);
                         string varRec = OffLineIO.GetCmd(io.slotLocate, cmdName, ref flag);
                         if (varRec == string.Empty || flag < 0)
-                            ec = (short)ErrorCode.IoError;
+                            ec = (short)ErrorCode.TimeOut;
                         else
                         {
                             string high = Convert.ToChar(Convert.ToByte(varRec.Substring(varRec.Length - 3, 2), 16)).ToString();
@@ -344,13 +341,13 @@ namespace LANNOTRA
                         p.responseTime = responseTime;
                         p.rec = rec;
 
-                        if (p.rec[(int)CH.Low] != '!')
-                            ec = (int)ErrorCode.ResponseError;
+                        if (p.rec[0] != '!')
+                            ec = (int)ErrorCode.ResultStrCheckError;
                         else
                         {
                             hexA = p.rec.Substring(3, 8);
 
-                            if ((io.slotLocate > (int)Slot.INTERNAL || io.isOffline) && !io.module.remote8K)
+                            if ((io.slotLocate > (int)Var.Slot.PROTOCOL_SLOT || io.isOffline) && !io.module.remote8K)
                             {
                                 int flag = -1;
                                 string cmd = p.rec.Substring(3);
@@ -369,13 +366,13 @@ namespace LANNOTRA
 
                         p.cmd = cmdX;
 
-                        if ((io.slotLocate > (int)Slot.INTERNAL || io.isOffline) && !io.module.remote8K)
+                        if ((io.slotLocate > (int)Var.Slot.PROTOCOL_SLOT || io.isOffline) && !io.module.remote8K)
                         {
                             int flag = -1;
                             string cmdName = string.Format("T{0:X2}_USER_DEFINE_VALUE_B", tt);
                             string varRec = OffLineIO.GetCmd(io.slotLocate, cmdName, ref flag);
                             if (varRec == string.Empty || flag < 0)
-                                ec = (short)ErrorCode.IoError;
+                                ec = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string high = Convert.ToChar(Convert.ToByte(varRec.Substring(varRec.Length - 3, 2), 16)).ToString();
@@ -394,13 +391,13 @@ namespace LANNOTRA
                             p.responseTime = responseTime;
                             p.rec = rec;
 
-                            if (p.rec[(int)CH.Low] != '!')
-                                ec = (int)ErrorCode.ResponseError;
+                            if (p.rec[0] != '!')
+                                ec = (int)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 hexB = p.rec.Substring(3, 8);
 
-                                if ((io.slotLocate > (int)Slot.INTERNAL) && !io.module.remote8K)
+                                if ((io.slotLocate > (int)Var.Slot.PROTOCOL_SLOT) && !io.module.remote8K)
                                 {
                                     int flag = -1;
                                     string cmd = p.rec.Substring(3);
@@ -420,13 +417,13 @@ namespace LANNOTRA
 
                         p.cmd = cmdX;
 
-                        if ((io.slotLocate > (int)Slot.INTERNAL || io.isOffline) && !io.module.remote8K)
+                        if ((io.slotLocate > (int)Var.Slot.PROTOCOL_SLOT || io.isOffline) && !io.module.remote8K)
                         {
                             int flag = -1;
                             string cmdName = string.Format("T{0:X2}_USER_DEFINE_VALUE_C", tt);
                             string varRec = OffLineIO.GetCmd(io.slotLocate, cmdName, ref flag);
                             if (varRec == string.Empty || flag < 0)
-                                ec = (short)ErrorCode.IoError;
+                                ec = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string high = Convert.ToChar(Convert.ToByte(varRec.Substring(varRec.Length - 3, 2), 16)).ToString();
@@ -445,13 +442,13 @@ namespace LANNOTRA
                             p.responseTime = responseTime;
                             p.rec = rec;
 
-                            if (p.rec[(int)CH.Low] != '!')
-                                ec = (int)ErrorCode.ResponseError;
+                            if (p.rec[0] != '!')
+                                ec = (int)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 hexC = p.rec.Substring(3, 8);
 
-                                if ((io.slotLocate > (int)Slot.INTERNAL) && !io.module.remote8K)
+                                if ((io.slotLocate > (int)Var.Slot.PROTOCOL_SLOT) && !io.module.remote8K)
                                 {
                                     int flag = -1;
                                     string cmd = p.rec.Substring(3);
@@ -465,9 +462,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.Modbus_RTU:
-                case (int)Protocol.Modbus_RTU7:
-                case (int)Protocol.Modbus_RTU8:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
                     p = new CmdDebug("");
                     p.cmdType = 10; // User Define Type Code Readings
                     p.cmdName = "USER_DEFINED_TYPE_A";
@@ -611,7 +608,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    ec = (int)ErrorCode.UseProtocolNutSetup;
+                    ec = (int)ErrorCode.CmdError;
                     break;
             }
             return ec;
@@ -624,13 +621,13 @@ namespace LANNOTRA
             short ec = 0;
             short doChs = 0;
 
-            p.cmdType = (int)CmdType.AI; // Multi AI DIO Status
+            p.cmdType = (int)CmdType.READ; // Multi AI DIO Status
             p.cmdName = "MULTI_AI_DIO_STATUS";
             doChs = DIOProtocol.toByte(io.module.doCh);
             switch (io.useProtocol)
             {
-                case (int)Protocol.ASCII_7565:
-                case (int)Protocol.Modbus_ASCII:
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
 
                     string cmdX = "";
                     string rec = "";
@@ -646,23 +643,23 @@ namespace LANNOTRA
                         p.responseTime = responseTime;
                         p.rec = rec;
 
-                        if (rec[(int)CH.Low] == '!')
+                        if (rec[0] == '!')
                         {
                             dOVal = Convert.ToInt16(rec.Substring(3, 2), 16);
-                            Protocol.toBinary((uint)dOVal, io.module.doCh, bitArr);
+                            Utility.toBinary((uint)dOVal, io.module.doCh, bitArr);
                             ec = (int)ErrorCode.NoError;
                         }
                         else
-                            ec = (int)ErrorCode.ResponseError;
+                            ec = (int)ErrorCode.ResultStrCheckError;
                     }                    
                     break;
-                case (int)Protocol.Modbus_RTU:
-                case (int)Protocol.Modbus_RTU7:
-                case (int)Protocol.Modbus_RTU8:
-                    ushort a = (int)MFunction.ReadCoils;
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.ModbusASCII:
+                    ushort a = (int)ModFun.readDOCoils;
                     ushort b = 32;
                     string resStr = string.Empty;
-                    if (!ModbusTool.GetModbusCmd(io, ref p, (int)CmdType.AI, (int)CmdType.DO, ref a, ref b))
+                    if (!ModbusTool.GetModbusCmd(io, ref p, (int)ModbusTool.ADDRESS_TYPE.ZERO_BASE, (int)ModbusTool.COGWHEEL_TYPE.NORMAL, ref a, ref b))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                         p.cmd = string.Format("{0:X2} {1:X2} 00 00 00 {2:X2}", io.netAddress, a, io.module.doCh);
@@ -676,7 +673,7 @@ namespace LANNOTRA
                             for (int i = 0; i < doChs; i++)
                                 dOVal += (Int16)(modRes[3 + i] << (i * 8));
 
-                            Protocol.toBinary((uint)dOVal, io.module.doCh, bitArr);
+                            Utility.toBinary((uint)dOVal, io.module.doCh, bitArr);
 
                             p.responseTime = responseTime;
                             p.rec = Protocol.ModbusByteToStr(modRes, EC);
@@ -698,7 +695,7 @@ namespace LANNOTRA
                             for (int i = 0; i < doChs; i++)
                                 dOVal += (Int16)(modRes[i] << (i * 8));
 
-                            Protocol.toBinary((uint)dOVal, io.module.doCh, bitArr);
+                            Utility.toBinary((uint)dOVal, io.module.doCh, bitArr);
                         }
                     }
                     break;

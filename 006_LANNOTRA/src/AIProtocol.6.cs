@@ -58,16 +58,16 @@ namespace LANNOTRA
                                 if (io.module.ID == "7026" || io.module.ID == "tAD4P2C2")
                                 {
                                     HiCh = Convert.ToInt16(sResponse.Substring(3, 2), 16);
-                                    Protocol.toBinary((uint)HiCh, io.module.doCh, HiBitArr);
+                                    Utility.toBinary((uint)HiCh, io.module.doCh, HiBitArr);
                                     LoCh = Convert.ToInt16(sResponse.Substring(5, 2), 16);
-                                    Protocol.toBinary((uint)LoCh, io.module.doCh, LoBitArr);
+                                    Utility.toBinary((uint)LoCh, io.module.doCh, LoBitArr);
                                 }
                                 else//7006 7012...
                                 {
                                     HiCh = Convert.ToInt16(sResponse.Substring(3, 2), 16);
-                                    Protocol.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
+                                    Utility.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
                                     LoCh = Convert.ToInt16(sResponse.Substring(5, 2), 16);
-                                    Protocol.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
+                                    Utility.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
                                 }
                                 Status = 0;
                             }
@@ -115,9 +115,9 @@ namespace LANNOTRA
                                 if (Status == 0)
                                 {
                                     HiCh = responseArr[3];
-                                    Protocol.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
+                                    Utility.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
                                     LoCh = responseArr[4];
-                                    Protocol.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
+                                    Utility.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
 
                                     p.responseTime = sResponseTime;
                                     p.rec = Protocol.ModbusByteToStr(responseArr, (int)sCmdLen);
@@ -141,9 +141,9 @@ namespace LANNOTRA
                                 Status = ModFun.modReadInt(io, ref p, m_Adr, m_Len, ref l_UIval);//read HighLowN
 
                                 HiCh = (Int16)(l_UIval >> 8);
-                                Protocol.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
+                                Utility.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
                                 LoCh = (Int16)(l_UIval & 0x00FF);
-                                Protocol.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
+                                Utility.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
                             }
                         }
                         else
@@ -187,12 +187,12 @@ namespace LANNOTRA
                                         io.module.ID.IndexOf("iSN301") >= 0)
                                     {
                                         LoCh = responseArr[3];
-                                        Protocol.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
+                                        Utility.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
                                     }
                                     else
                                     {
                                         LoCh = responseArr[3];
-                                        Protocol.toBinary((uint)LoCh, io.module.doCh, LoBitArr);
+                                        Utility.toBinary((uint)LoCh, io.module.doCh, LoBitArr);
                                     }
                                     p.responseTime = sResponseTime;
                                     p.rec = Protocol.ModbusByteToStr(responseArr, (int)sCmdLen);
@@ -217,14 +217,14 @@ namespace LANNOTRA
                                     Status = ModFun.modReadCoils(io, ref p, m_Adr, m_Len, io.module.aiCh, 1, l_DIStrLow);
 
                                     LoCh = l_DIStrLow[0];
-                                    Protocol.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
+                                    Utility.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
                                 }
                                 else//DO read
                                 {
                                     Status = ModFun.modReadCoils(io, ref p, m_Adr, m_Len, io.module.doCh, 1, l_DIStrLow);
 
                                     LoCh = l_DIStrLow[0];
-                                    Protocol.toBinary((uint)LoCh, io.module.doCh, LoBitArr);
+                                    Utility.toBinary((uint)LoCh, io.module.doCh, LoBitArr);
                                 }
                             }
 
@@ -266,11 +266,11 @@ namespace LANNOTRA
                                         io.module.ID.IndexOf("CL203") >= 0 ||
                                         io.module.ID.IndexOf("iSN301") >= 0)
                                     {
-                                        Protocol.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
+                                        Utility.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
                                     }
                                     else
                                     {
-                                        Protocol.toBinary((uint)HiCh, io.module.doCh, HiBitArr);
+                                        Utility.toBinary((uint)HiCh, io.module.doCh, HiBitArr);
                                     }
                                     p.responseTime = sResponseTime;
                                     p.rec = Protocol.ModbusByteToStr(responseArr, (int)sCmdLen);
@@ -294,13 +294,13 @@ namespace LANNOTRA
                                 {
                                     Status = ModFun.modReadCoils(io, ref p, m_Adr, m_Len, io.module.aiCh, 1, l_DIStrHigh);
                                     HiCh = l_DIStrHigh[0];
-                                    Protocol.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
+                                    Utility.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
                                 }
                                 else
                                 {
                                     Status = ModFun.modReadCoils(io, ref p, m_Adr, m_Len, io.module.doCh, 1, l_DIStrHigh);
                                     HiCh = l_DIStrHigh[0];
-                                    Protocol.toBinary((uint)HiCh, io.module.doCh, HiBitArr);
+                                    Utility.toBinary((uint)HiCh, io.module.doCh, HiBitArr);
                                 }
                             }
                         }
@@ -959,9 +959,9 @@ namespace LANNOTRA
                             if (sResponse[0] == '!')
                             {
                                 HiCh = Convert.ToInt16(sResponse.Substring(3, 2), 16);
-                                Protocol.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
+                                Utility.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
                                 LoCh = Convert.ToInt16(sResponse.Substring(5, 2), 16);
-                                Protocol.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
+                                Utility.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
                                 Status = 0;
 
                                 if (io.slotLocate >= 0 && io.module.remote8K == false)
@@ -1006,9 +1006,9 @@ namespace LANNOTRA
                             if (Status == 0)
                             {
                                 HiCh = responseArr[3];
-                                Protocol.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
+                                Utility.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
                                 LoCh = responseArr[4];
-                                Protocol.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
+                                Utility.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
 
                                 p.responseTime = sResponseTime;
                                 p.rec = Protocol.ModbusByteToStr(responseArr, (int)sCmdLen);

@@ -2,7 +2,7 @@ using System;
 
 namespace LANNOTRA
 {
-    public static class AIProtocol
+    public static partial class AIProtocol
     {
         public static short ClearAI_AlarmLatch(CIO io,ref CmdDebug p, short hilo, short chIndex)
         {
@@ -18,7 +18,7 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0://DCON
-                    if (io.module.moduleType == (short)Var.AIType.NONE)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string sCmd = string.Empty;
                         string newCmd = string.Empty;
@@ -26,7 +26,7 @@ namespace LANNOTRA
                         if (io.module.ID == "PIR130" || io.module.ID == "PIR230E" || io.module.ID == "PIR131" || io.module.ID == "PIR231E")
                             chIndex = 0;
 
-                        if (io.module.moduleType == (short)Var.AIType.NONE)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             if (chIndex == -1)
                             {
@@ -65,7 +65,7 @@ namespace LANNOTRA
                                 p.rec = newCmd;
                                 if (newCmd[0] != '!') 
                                 {
-                                    aa = (short)Var.enDCON_Error.INVALIDCMD_Response;
+                                    aa = (short)ErrorCode.ResultStrCheckError;
                                     return aa;
                                 }
                             }
@@ -120,7 +120,7 @@ namespace LANNOTRA
                     aa = ModFun.modWriteSingleCoil(io, ref p, len, true);
                     break;
                 default:
-                    aa = (short)Var.enDCON_Error.Instrument_NOT_Found;
+                    aa = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -139,7 +139,7 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == (short)Var.AIType.NONE)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string sCmd = string.Empty;
                         string newCmd = string.Empty;
@@ -162,7 +162,7 @@ namespace LANNOTRA
                                 string cmdStr = sCmd.Substring(3);
                                 newCmd = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref stopBits, string.Format("{0:X2}", Convert.ToByte(sCmd[0])), "DO_POWER_ON_SAFE_VALUE", cmdStr);
                                 if (stopBits < 0)
-                                    aa = (short)Var.enDCON_Error.OfflineSetFail;
+                                    aa = (short)ErrorCode.TimeOut;
                                 else
                                     aa = 0;
                             }
@@ -180,7 +180,7 @@ namespace LANNOTRA
                             p.rec = newCmd;
                             if (newCmd[0] != '!')
                             {
-                                aa = (short)Var.enDCON_Error.INVALIDCMD_Response;
+                                aa = (short)ErrorCode.ResultStrCheckError;
                                 return aa;
                             }
                         }
@@ -280,7 +280,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    aa = (short)Var.enDCON_Error.Instrument_NOT_Found;
+                    aa = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -291,14 +291,14 @@ namespace LANNOTRA
         {
             short aa = 0, b = 0, s = 0;
 
-            p.cmdType = (short)Var.enAction.NONE;
+            p.cmdType = (short)CmdType.READ;
 
             if (io.useProtocol < 1)
             {
                 string sCmd = string.Empty;
                 string newCmd = string.Empty;
 
-                if (io.module.moduleType == (short)Var.AIType.NONE)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     sCmd = string.Format("~{0:X2}4", io.netAddress);
                 }
@@ -316,7 +316,7 @@ namespace LANNOTRA
                         int stopBits = -1;
                         string cmdStr = OffLineIO.GetCmd(io.slotLocate, "DO_POWER_ON_SAFE_VALUE", ref stopBits);
                         if (cmdStr == string.Empty || stopBits < 0)
-                            aa = (short)Var.enDCON_Error.OfflineSetFail;
+                            aa = (short)ErrorCode.TimeOut;
                         else
                         {
                             string newHeader = Convert.ToChar(Convert.ToByte(cmdStr.Substring(cmdStr.Length - 3, 2), 16)).ToString();
@@ -360,7 +360,7 @@ namespace LANNOTRA
                     }
                     else
                     {
-                        aa = (short)Var.enDCON_Error.INVALIDCMD_Response;
+                        aa = (short)ErrorCode.ResultStrCheckError;
                         return aa;
                     }
                 }
@@ -369,7 +369,7 @@ namespace LANNOTRA
             {//Modbus
 
                 p = new CmdDebug("");
-                p.cmdType = (short)Var.enAction.NONE;
+                p.cmdType = (short)CmdType.READ;
                 p.cmdName = "MF_DO_SAFE_VALUE";
 
                 //Safe value
@@ -427,7 +427,7 @@ namespace LANNOTRA
 
                 //Power On value
                 p = new CmdDebug("");
-                p.cmdType = (short)Var.enAction.NONE;
+                p.cmdType = (short)CmdType.READ;
                 p.cmdName = "MF_DO_POWER_ON";
 
                 if (!ModbusTool.GetModbusCmd(io, ref p, (short)-1, 1, ref offset, ref len))
@@ -499,11 +499,11 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if(io.module.moduleType==(short) Var.AIType.NONE)
+                    if(io.module.moduleType==(short) ModuleType.normalIO)
                     {
                         string sCmd = string.Empty;
                         string newCmd = string.Empty;
-                        if (io.module.moduleType == (short) Var.AIType.NONE)
+                        if (io.module.moduleType == (short) ModuleType.normalIO)
                         {
                             switch (pPos)
                             {
@@ -532,7 +532,7 @@ namespace LANNOTRA
                                         outBuf = string.Format("-{0:0.0000}", Math.Abs(limit));
                                     break;
                                 default:
-                                    return (short)Var.enErrorNo.ERR_PointPosition;
+                                    return (short)ErrorCode.DataError;
                             }
 
                             if (chIndex == -1)
@@ -592,7 +592,7 @@ namespace LANNOTRA
                                 }
                                 newCmd = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref stopBits, string.Format("{0:X2}", Convert.ToByte(sCmd[0])), offlineCmd, cmdStr);
                                 if (stopBits < 0)
-                                    aa = (short)Var.enDCON_Error.OfflineSetFail;
+                                    aa = (short)ErrorCode.TimeOut;
                                 else
                                     aa = 0;
                             }
@@ -609,7 +609,7 @@ namespace LANNOTRA
                             p.rec = newCmd;
                             if (newCmd[0] != '!')
                             {
-                                aa = (short)Var.enDCON_Error.INVALIDCMD_Response;
+                                aa = (short)ErrorCode.ResultStrCheckError;
                                 return aa;
                             }
                         }
@@ -645,7 +645,7 @@ namespace LANNOTRA
                     aa = ModFun.modWriteInt(io, ref p, offset, (short)limit);
                     break;
                 default:
-                    aa = (short)Var.enDCON_Error.Instrument_NOT_Found;
+                    aa = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -663,11 +663,11 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == (short)Var.AIType.NONE)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string sCmd = string.Empty;
                         string newCmd = string.Empty;
-                        if (io.module.moduleType == (short)Var.AIType.NONE)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             sCmd = string.Format("@{0:X2}DAC{1}", io.netAddress, chIndex);
                         }
@@ -684,7 +684,7 @@ namespace LANNOTRA
 
                                 newCmd = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref stopBits, string.Format("{0:X2}", Convert.ToByte(sCmd[0])), "CH" + chIndex.ToString() + "_ALARM_MODE", cmdStr);
                                 if (stopBits < 0)
-                                    aa = (short)Var.enDCON_Error.OfflineSetFail;
+                                    aa = (short)ErrorCode.TimeOut;
                                 else
                                     aa = 0;
                             }
@@ -702,7 +702,7 @@ namespace LANNOTRA
 
                             if (newCmd[0] != '!')
                             {
-                                aa = (short)Var.enDCON_Error.INVALIDCMD_Response;
+                                aa = (short)ErrorCode.ResultStrCheckError;
                                 return aa;
                             }
                         }
@@ -723,7 +723,7 @@ namespace LANNOTRA
                     aa = ModFun.modWriteSingleCoil(io, ref p, (ushort)offset, false);
                     break;
                 default:
-                    aa = (short)Var.enDCON_Error.Instrument_NOT_Found;
+                    aa = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -741,11 +741,11 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == (short)Var.AIType.NONE)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string sCmd = string.Empty;
                         string newCmd = string.Empty;
-                        if (io.module.moduleType == (short)Var.AIType.NONE)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             sCmd = string.Format("@{0:X2}EA{1}C{2}", io.netAddress, alarmType, chIndex);
                         }
@@ -761,7 +761,7 @@ namespace LANNOTRA
                                 string cmdStr = sCmd.Substring(3);
                                 newCmd = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref stopBits, string.Format("{0:X2}", Convert.ToByte(sCmd[0])), "CH" + chIndex.ToString() + "_ALARM_MODE", cmdStr);
                                 if (stopBits < 0)
-                                    aa = (short)Var.enDCON_Error.OfflineSetFail;
+                                    aa = (short)ErrorCode.TimeOut;
                                 else
                                     aa = 0;
                             }
@@ -780,7 +780,7 @@ namespace LANNOTRA
 
                             if (newCmd[0] != '!')
                             {
-                                aa = (short)Var.enDCON_Error.INVALIDCMD_Response;
+                                aa = (short)ErrorCode.ResultStrCheckError;
                                 return aa;
                             }
                         }
@@ -836,11 +836,11 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == (short)Var.AIType.NONE)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string sCmd = string.Empty;
                         string newCmd = string.Empty;
-                        if (io.module.moduleType == (short)Var.AIType.NONE)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             sCmd = string.Format("@{0:X2}EA{1}", io.netAddress, alarmType);
                         }
@@ -859,7 +859,7 @@ namespace LANNOTRA
                                 string cmdStr = sCmd.Substring(3);
                                 newCmd = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref stopBits, string.Format("{0:X2}", Convert.ToByte(sCmd[0])), "SET_ALARM_STATUS", cmdStr);
                                 if (stopBits < 0)
-                                    aa = (short)Var.enDCON_Error.OfflineSetFail;
+                                    aa = (short)ErrorCode.TimeOut;
                                 else
                                     aa = 0;
                             }
@@ -878,7 +878,7 @@ p, ref b, sCmd, ref newCmd, ref s);
 
                             if (newCmd[0] != '!')
                             {
-                                aa = (short)Var.enDCON_Error.INVALIDCMD_Response;
+                                aa = (short)ErrorCode.ResultStrCheckError;
                                 return aa;
                             }
                         }
@@ -932,7 +932,7 @@ p, ref b, sCmd, ref newCmd, ref s);
                     }
                     break;
                 default:
-                    aa = (short)Var.enDCON_Error.Instrument_NOT_Found;
+                    aa = (short)ErrorCode.CmdError;
                     break;
             }
 

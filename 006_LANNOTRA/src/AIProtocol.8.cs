@@ -1,7 +1,7 @@
 using System;
 
 namespace LANNOTRA {
-	public static class AIProtocol {
+	public static partial class AIProtocol {
 		public static short GetSimpleAI_AlarmLimit(CIO io, ref CmdDebug p, short chIndex, short HiLo, ref float limit) {  // 0 for Low, chIndex == -1 overall
 			short b = 0;
 			short s = 0;

@@ -1,5 +1,4 @@
 using System;
-using MasterConvert;
 
 namespace LANNOTRA
 {
@@ -21,7 +20,7 @@ namespace LANNOTRA
             short i = 0;
             short elapse = 0;
             short err = 0;
-            p.cmdType = (short)USER_CMD_TYPE.SET_CMD;
+            p.cmdType = (short)CmdType.SET;
             if (hilo == -1)
             {
                 // disable both
@@ -48,13 +47,13 @@ namespace LANNOTRA
             }
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.AUTO:
-                case (short)PROTOCOL.ASCII:
-                    if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
                         string receBuf = string.Empty;
-                        if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             if (chIndex == -1) // all alarm
                             {
@@ -97,28 +96,28 @@ namespace LANNOTRA
                                 receBuf = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offset, string.Format("{0:X2}", (byte)(Cmd[0])), offsetStr, value);
                             }
                             if (offset < 0)
-                                err = (short)Error.OffSetNotFound;
+                                err = (short)ErrorCode.TimeOut;
                             else
-                                err = (short)Error.Successful;
+                                err = (short)ErrorCode.NoError;
                         }
                         if (!(io.isOffline))
                         {
                             err=IOAPI.doDCONCmd(io , p, ref i, p.cmd, ref receBuf, ref elapse);
                         }
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = elapse;
                             p.rec = receBuf;
-                            if (receBuf[0] != DCON.AddressResponseMap[DCON.AddressResponse.Normal])
+                            if (receBuf[0] != (char)RspChar.RSP_COMMAND)
                             {
-                                err = (short)Error.ReceCmdFail;
+                                err = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                     }
                     break;
-                case (short)PROTOCOL.MODBUS_RTU:
-                case (short)PROTOCOL.MODBUS_ASC:
-                case (short)PROTOCOL.MODBUS_TCP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     
                     // MODBUS DISABLE_AI_ALARM command                     
                     ushort FunCode = 0x05;
@@ -150,11 +149,11 @@ namespace LANNOTRA
                         byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rec = new byte[1024];
                         err = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref i, rec, ref elapse);
-                        if (err == (short)Error.Successful) // success
+                        if (err == (short)ErrorCode.NoError) // success
                         {
                             p.responseTime = elapse;
                             p.rec = Protocol.ModbusByteToStr(rec, i);
-                            err = (short)Error.Successful; // no check
+                            err = (short)ErrorCode.NoError; // no check
                         }
                         else
                         {
@@ -166,14 +165,14 @@ namespace LANNOTRA
                     {
                         // disable
                         err = ModFun.modWriteSingleCoil(io, ref p, Offset, false);
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
-                            err = (short)Error.Successful;
+                            err = (short)ErrorCode.NoError;
                         }
                     }
                     break;
                 default:
-                    err = (short)Error.NotSupportCmd;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -197,20 +196,20 @@ namespace LANNOTRA
             short i = 0;
             short elapse = 0;
             short err = 0;
-            p.cmdType = (short)USER_CMD_TYPE.SET_CMD;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "CH" + AIChIndex.ToString() + "_MULTI_AI_" + Var.HiLoStr[HiLo] + "ALARM_CONFIG";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.AUTO:
-                case (short)PROTOCOL.ASCII:
-                    if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
                         string receBuf = string.Empty;
                         string tmp = string.Empty;
                         string offsetStr = string.Empty;
                         string value = string.Empty;
-                        if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             if (io.module.ID == "87026P" || io.module.ID == "Z2026" || io.module.ID == "ZT-2026")
                             {
@@ -315,33 +314,33 @@ namespace LANNOTRA
                             }
                             receBuf = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offset, string.Format("{0:X2}", (byte)(Cmd[0])), offsetStr, value);
                             if (offset < 0)
-                                err = (short)Error.OffSetNotFound;
+                                err = (short)ErrorCode.TimeOut;
                             else
-                                err = (short)Error.Successful;
+                                err = (short)ErrorCode.NoError;
                         }
                         if (!(io.isOffline))
                         {
                            err= IOAPI.doDCONCmd(io, p, ref i, p.cmd, ref receBuf, ref elapse);
                         }
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
                              p.responseTime = elapse;
                              p.rec = receBuf;
-                             if (receBuf[0] != DCON.AddressResponseMap[DCON.AddressResponse.Normal])
+                             if (receBuf[0] != (char)RspChar.RSP_COMMAND)
                              {
-                                 err = (short)Error.ReceCmdFail;
+                                 err = (short)ErrorCode.ResultStrCheckError;
                              }
                         }
                     }
                     break;
-                case (short)PROTOCOL.MODBUS_RTU:
-                case (short)PROTOCOL.MODBUS_ASC:
-                case (short)PROTOCOL.MODBUS_TCP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     // MODBUS ENABLE_MULTI_AI_HI/LO_ALARM command                     
                     ushort FunCode = 0x05;
                     ushort Offset = 0;
                     p = new CmdDebug("");
-                    p.cmdType = (short)USER_CMD_TYPE.SET_CMD;
+                    p.cmdType = (short)CmdType.SET;
                     p.cmdName = "CH" + AIChIndex.ToString() + "_ENABLE_MULTI_AI_" + Var.HiLoStr[HiLo] + "ALARM";
                     string cmdStr = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref FunCode, ref Offset))
@@ -368,11 +367,11 @@ namespace LANNOTRA
                         byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rec = new byte[1024];
                         err = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref i, rec, ref elapse);
-                        if (err == (short)Error.Successful) // success
+                        if (err == (short)ErrorCode.NoError) // success
                         {
                             p.responseTime = elapse;
                             p.rec = Protocol.ModbusByteToStr(rec, i);
-                            err = (short)Error.Successful; // no check
+                            err = (short)ErrorCode.NoError; // no check
                         }
                         else
                         {
@@ -386,15 +385,15 @@ namespace LANNOTRA
                         // enable
                         byte[] buf = new byte[1];
                         err = ModFun.modWriteSingleCoil(io, ref p, Offset, true);
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
-                            err = (short)Error.Successful;
+                            err = (short)ErrorCode.NoError;
                         }
                     }
 
                     // config
                     p = new CmdDebug("");
-                    p.cmdType = (short)USER_CMD_TYPE.SET_CMD;
+                    p.cmdType = (short)CmdType.SET;
                     p.cmdName = "CH" + AIChIndex.ToString() + "_MULTI_AI_" + Var.HiLoStr[HiLo] + "ALARM_MODE";
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref FunCode, ref Offset))
                     {
@@ -457,11 +456,11 @@ namespace LANNOTRA
                         byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rec = new byte[1024];
                         err = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref i, rec, ref elapse);
-                        if (err == (short)Error.Successful) // success
+                        if (err == (short)ErrorCode.NoError) // success
                         {
                             p.responseTime = elapse;
                             p.rec = Protocol.ModbusByteToStr(rec, i);
-                            err = (short)Error.Successful; // no check
+                            err = (short)ErrorCode.NoError; // no check
                         }
                         else
                         {
@@ -481,13 +480,13 @@ namespace LANNOTRA
                         {
                             err = ModFun.modWriteSingleCoil(io, ref p, Offset, true);
                         }
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
-                            err = (short)Error.Successful;
+                            err = (short)ErrorCode.NoError;
                         }
                     }
                     p = new CmdDebug("");
-                    p.cmdType = (short)USER_CMD_TYPE.SET_CMD;
+                    p.cmdType = (short)CmdType.SET;
                     p.cmdName = "CH" + AIChIndex.ToString() + "_MULTI_AI_" + Var.HiLoStr[HiLo] + "ALARM_LIMIT";
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref FunCode, ref Offset))
                     {
@@ -527,11 +526,11 @@ namespace LANNOTRA
                         byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rec = new byte[1024];
                         err = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref i, rec, ref elapse);
-                        if (err == (short)Error.Successful) // success
+                        if (err == (short)ErrorCode.NoError) // success
                         {
                             p.responseTime = elapse;
                             p.rec = Protocol.ModbusByteToStr(rec, i);
-                            err = (short)Error.Successful; // no check
+                            err = (short)ErrorCode.NoError; // no check
                         }
                         else
                         {
@@ -543,13 +542,13 @@ namespace LANNOTRA
                     {
                         // set value
                         err = ModFun.modWriteInt(io, ref p, Offset, (short)limit);
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
-                            err = (short)Error.Successful;
+                            err = (short)ErrorCode.NoError;
                         }
                     }
                     p = new CmdDebug("");
-                    p.cmdType = (short)USER_CMD_TYPE.SET_CMD;
+                    p.cmdType = (short)CmdType.SET;
                     p.cmdName = "CH" + AIChIndex.ToString() + "_MULTI_AI_" + Var.HiLoStr[HiLo] + "ALARM_DOCH";
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref FunCode, ref Offset))
                     {
@@ -572,11 +571,11 @@ namespace LANNOTRA
                         byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rec = new byte[1024];
                         err = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref i, rec, ref elapse);
-                        if (err == (short)Error.Successful) // success
+                        if (err == (short)ErrorCode.NoError) // success
                         {
                             p.responseTime = elapse;
                             p.rec = Protocol.ModbusByteToStr(rec, i);
-                            err = (short)Error.Successful; // no check
+                            err = (short)ErrorCode.NoError; // no check
                         }
                         else
                         {
@@ -588,14 +587,14 @@ namespace LANNOTRA
                     {
                         // set value
                         err = ModFun.modWriteInt(io, ref p, Offset, (short)DOChIndex);
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
-                            err = (short)Error.Successful;
+                            err = (short)ErrorCode.NoError;
                         }
                     }
                     break;
                 default:
-                    err = (short)Error.NotSupportCmd;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -612,17 +611,17 @@ namespace LANNOTRA
             short i = 0;
             short elapse = 0;
             short err = 0;
-            p.cmdType = (short)USER_CMD_TYPE.SET_CMD;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "DL30X_BUZZER";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.AUTO:
-                case (short)PROTOCOL.ASCII:
-                    if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
                         string receBuf = string.Empty;
-                        if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             Cmd = string.Format("@{0:X2}BA{1:X2}", io.netAddress, Interval);
                         }
@@ -630,38 +629,38 @@ namespace LANNOTRA
                         p.cmd = Cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
-                            err = (short)Error.Successful;
+                            err = (short)ErrorCode.NoError;
                         }
                         if (!(io.isOffline))
                         {
                             err= IOAPI.doDCONCmd(io, p, ref i, p.cmd, ref receBuf, ref elapse);
                         }
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = elapse;
                             p.rec = receBuf;
-                            if (receBuf[0] != DCON.AddressResponseMap[DCON.AddressResponse.Normal])
+                            if (receBuf[0] != (char)RspChar.RSP_COMMAND)
                             {
-                                err = (short)Error.ReceCmdFail;
+                                err = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                     }
                     break;
-                case (short)PROTOCOL.MODBUS_RTU:
-                case (short)PROTOCOL.MODBUS_ASC:
-                case (short)PROTOCOL.MODBUS_TCP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     ushort Offset = 0;
                     ushort FunCode = 0x03;
                     string tmp = string.Empty; 
                     Offset = 0x01F0; // BUZZER
                     err = ModFun.modWriteInt(io, ref p, Offset, Interval);
-                    if (err == (short)Error.Successful)
+                    if (err == (short)ErrorCode.NoError)
                     {
-                        err = (short)Error.Successful;
+                        err = (short)ErrorCode.NoError;
                     }
                     break;
                 default:
-                    err = (short)Error.NotSupportCmd;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -678,17 +677,17 @@ namespace LANNOTRA
             short i = 0;
             short elapse = 0;
             short err = 0;
-            p.cmdType = (short)USER_CMD_TYPE.GET_CMD;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "DL30X_BUZZER";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.AUTO:
-                case (short)PROTOCOL.ASCII:
-                    if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
                         string receBuf = string.Empty;
-                        if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             Cmd = string.Format("@{0:X2}BA", io.netAddress);
                         }
@@ -696,19 +695,19 @@ namespace LANNOTRA
                         p.cmd = Cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
-                            err = (short)Error.Successful;
+                            err = (short)ErrorCode.NoError;
                         }
                         if (!(io.isOffline))
                         {
                             err= IOAPI.doDCONCmd(io, p, ref i, p.cmd, ref receBuf, ref elapse);
                         }
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = elapse;
                             p.rec = receBuf;
-                            if (receBuf[0] != DCON.AddressResponseMap[DCON.AddressResponse.Normal])
+                            if (receBuf[0] != (char)RspChar.RSP_COMMAND)
                             {
-                                err = (short)Error.ReceCmdFail;
+                                err = (short)ErrorCode.ResultStrCheckError;
                             }
                             else
                             {
@@ -717,22 +716,22 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)PROTOCOL.MODBUS_RTU:
-                case (short)PROTOCOL.MODBUS_ASC:
-                case (short)PROTOCOL.MODBUS_TCP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     ushort Offset = 0;
                     ushort FunCode = 0x04;
                     string tmp = string.Empty; 
                     Offset = 0x01F0; // BUZZER
                     ushort value = 0;
                     err = ModFun.modReadInt(io, ref p, FunCode, Offset, ref value);
-                    if (err == (short)Error.Successful)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         Interval = (short)value;
                     }
                     break;
                 default:
-                    err = (short)Error.NotSupportCmd;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -750,43 +749,43 @@ namespace LANNOTRA
             short i = 0;
             short elapse = 0;
             short err = 0;
-            p.cmdType = (short)USER_CMD_TYPE.SET_CMD;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "DL_BUZZER_STATUS";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.AUTO:
-                case (short)PROTOCOL.ASCII:
-                    if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
                         string receBuf = string.Empty;
-                        if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             Cmd = string.Format("@{0:X2}BE{1:X2}", io.netAddress ,Status);
                         }
                         p.cmd = Cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
-                            err = (short)Error.Successful;
+                            err = (short)ErrorCode.NoError;
                         }
                         if (!(io.isOffline))
                         {
                             err= IOAPI.doDCONCmd(io, p, ref i, p.cmd, ref receBuf, ref elapse);
                         }
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = elapse;
                             p.rec = receBuf;
-                            if (receBuf[0] != DCON.AddressResponseMap[DCON.AddressResponse.Normal])
+                            if (receBuf[0] != (char)RspChar.RSP_COMMAND)
                             {
-                                err = (short)Error.ReceCmdFail;
+                                err = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                     }
                     break;
-                case (short)PROTOCOL.MODBUS_RTU:
-                case (short)PROTOCOL.MODBUS_ASC:
-                case (short)PROTOCOL.MODBUS_TCP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     ushort Offset = 0;
                     ushort FunCode = 0x0f;
                     byte[] value = new byte[1];
@@ -794,13 +793,13 @@ namespace LANNOTRA
                     Offset = 0x01c0; // BUZZER
                     value[0] = (byte)Status;
                     err = ModFun.modWriteCoils(io, ref p, Offset, io.module.aiCh, 1, value);
-                    if (err == (short)Error.Successful)
+                    if (err == (short)ErrorCode.NoError)
                     {
-                        err = (short)Error.Successful;
+                        err = (short)ErrorCode.NoError;
                     }
                     break;
                 default:
-                    err = (short)Error.NotSupportCmd;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -819,36 +818,36 @@ namespace LANNOTRA
             short i = 0;
             short elapse = 0;
             short err = 0;
-            p.cmdType = (short)USER_CMD_TYPE.GET_CMD;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "DL_BUZZER_ENSTATUS";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.AUTO:
-                case (short)PROTOCOL.ASCII:
-                    if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
                         string receBuf = string.Empty;
-                        if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             Cmd = string.Format("@{0:X2}BE", io.netAddress);
                         }
                         p.cmd = Cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
-                            err = (short)Error.Successful;
+                            err = (short)ErrorCode.NoError;
                         }
                         if (!(io.isOffline))
                         {
                             err= IOAPI.doDCONCmd(io, p, ref i, p.cmd, ref receBuf, ref elapse);
                         }
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = elapse;
                             p.rec = receBuf;
-                            if (receBuf[0] != DCON.AddressResponseMap[DCON.AddressResponse.Normal])
+                            if (receBuf[0] != (char)RspChar.RSP_COMMAND)
                             {
-                                err = (short)Error.ReceCmdFail;
+                                err = (short)ErrorCode.ResultStrCheckError;
                             }
                             else
                             {
@@ -858,9 +857,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)PROTOCOL.MODBUS_RTU:
-                case (short)PROTOCOL.MODBUS_ASC:
-                case (short)PROTOCOL.MODBUS_TCP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     ushort Offset = 0;
                     byte[] value = new byte[7];
                     ushort FunCode = 0x01;
@@ -868,14 +867,14 @@ namespace LANNOTRA
                     Offset = 0x01c0; // BUZZER
                     ushort inStatus = 0;
                     err = ModFun.modReadCoils(io, ref p, FunCode, Offset,io.module.aiCh,1, value);
-                    if (err == (short)Error.Successful)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         Status = value[0];
                         Utility.toBinary((uint)Status, io.module.aiCh, enBits);
                     }
                     break;
                 default:
-                    err = (short)Error.NotSupportCmd;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -893,17 +892,17 @@ namespace LANNOTRA
             short i = 0;
             short elapse = 0;
             short err = 0;
-            p.cmdType = (short)USER_CMD_TYPE.SET_CMD;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "DL30X_AUTO_BASELINE";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.AUTO:
-                case (short)PROTOCOL.ASCII:
-                    if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
                         string receBuf = string.Empty;
-                        if (io.module.moduleType == (short)MODULE_TYPE.AI)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             Cmd = string.Format("@{0:X2}ABC{1:X}", io.netAddress, enStatus);
                         }
@@ -911,26 +910,26 @@ namespace LANNOTRA
                         p.cmd = Cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
-                            err = (short)Error.Successful;
+                            err = (short)ErrorCode.NoError;
                         }
                         if (!(io.isOffline))
                         {
                             err= IOAPI.doDCONCmd(io, p, ref i, p.cmd, ref receBuf, ref elapse);
                         }
-                        if (err == (short)Error.Successful)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = elapse;
                             p.rec = receBuf;
-                            if (receBuf[0] != DCON.AddressResponseMap[DCON.AddressResponse.Normal])
+                            if (receBuf[0] != (char)RspChar.RSP_COMMAND)
                             {
-                                err = (short)Error.ReceCmdFail;
+                                err = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                     }
                     break;
-                case (short)PROTOCOL.MODBUS_RTU:
-                case (short)PROTOCOL.MODBUS_ASC:
-                case (short)PROTOCOL.MODBUS_TCP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     ushort Offset = 0;
                     ushort FunCode = 0x06;
                     string tmp = string.Empty;
@@ -941,13 +940,13 @@ namespace LANNOTRA
                     }
                     // set enable status 
                     err = ModFun.modWriteInt(io, ref p, Offset, enStatus);
-                    if (err == (short)Error.Successful)
+                    if (err == (short)ErrorCode.NoError)
                     {
-                        err = (short)Error.Successful;
+                        err = (short)ErrorCode.NoError;
                     }
                     break;
                 default:
-                    err = (short)Error.NotSupportCmd;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;

@@ -2,7 +2,7 @@ using System;
 
 namespace LANNOTRA
 {
-    public static class AIProtocol
+    public static partial class AIProtocol
     {
         public static short ReadAI(CIO io, ref CmdDebug p, short chIndex, short format, short typeCode, ref float fValue, ref short hValue)
         {
@@ -12,13 +12,13 @@ namespace LANNOTRA
             short m_errCode = 0;
 
             p = new CmdDebug("");
-            p.cmdType = (short)CommandType.None;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "AI";
             if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string m_uCmd = string.Empty;
                 string m_rec = string.Empty;
-                if (io.module.moduleType == (short)TutilType.none)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     if (io.module.aiCh > 2 && io.module.aiCh <= 16)
                        m_uCmd = "#" + string.Format("{0:X2}", io.netAddress) + string.Format("{0:X1}", chIndex);
@@ -55,17 +55,17 @@ namespace LANNOTRA
                 {
                     fValue = 0;
                     hValue = 0;
-                    return (short)ExceptionCode.Ok;
+                    return (short)ErrorCode.NoError;
                 }
                 m_errCode = IOAPI.doDCONCmd(io, p, ref m_bb, m_uCmd, ref m_rec, ref m_cc);
-                if (m_errCode != (short)ExceptionCode.Ok)
+                if (m_errCode != (short)ErrorCode.NoError)
                     return m_errCode;
-                if (m_errCode == (short)ExceptionCode.Ok)
+                if (m_errCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = m_cc;
                     p.rec = m_rec;
                     if (m_rec[0] != '>')
-                        m_errCode = (short)ExceptionCode.Parameter;
+                        m_errCode = (short)ErrorCode.ResultStrCheckError;
                     else
                     {
                         if (format == (short)ReadingFormat.EngHex)
@@ -75,14 +75,14 @@ namespace LANNOTRA
                                 if (m_rec.Length == 6)
                                     hValue = Convert.ToInt16(m_rec.Substring(2), 16);
                                 else
-                                    return (short)ExceptionCode.Tcp;
+                                    return (short)ErrorCode.DataError;
                             }
                             else
                             {
                                 if (m_rec.Length == 5)
                                     hValue = Convert.ToInt16(m_rec.Substring(1), 16);
                                 else
-                                    return (short)ExceptionCode.Tcp;
+                                    return (short)ErrorCode.DataError;
                             }
                             fValue = Protocol.ScaleHexToFloat(io, 1, typeCode, hValue);
 
@@ -96,28 +96,28 @@ namespace LANNOTRA
                             {
                                 if (m_rec.IndexOf(">-0000") >= 0)
                                 {
-                                    m_errCode = (short)ExceptionCode.ModbusMemoryParityError;
+                                    m_errCode = (short)ErrorCode.UnderInputRange;
                                 }
                                 else if (m_rec.IndexOf(">8000") >= 0)
                                 {
-                                    m_errCode = (short)ExceptionCode.ModbusMemoryParityError;
+                                    m_errCode = (short)ErrorCode.UnderInputRange;
                                 }
                                 else if (m_rec.IndexOf(">+9999") >= 0)
                                 {
-                                    m_errCode = (short)ExceptionCode.ModbusPathNA;
+                                    m_errCode = (short)ErrorCode.ExceedInputRange;
                                 }
                                 else if (m_rec.IndexOf(">9999") >= 0)
                                 {
-                                    m_errCode = (short)ExceptionCode.ModbusPathNA;
+                                    m_errCode = (short)ErrorCode.ExceedInputRange;
                                 }
                                 else if (m_rec.IndexOf(">7FFF") >= 0)
                                 {
-                                    m_errCode = (short)ExceptionCode.ModbusPathNA;
+                                    m_errCode = (short)ErrorCode.ExceedInputRange;
                                 }
                             }
                             else
                             {
-                                m_errCode = (short)ExceptionCode.Ok;
+                                m_errCode = (short)ErrorCode.NoError;
                             }
                         }
                         else
@@ -137,17 +137,17 @@ namespace LANNOTRA
                             {
                                 if (m_rec == ">-0000" && m_rec.Length != 8  || m_rec == ">-9999.9" || m_rec == ">-999.99")
                                 {
-                                    m_errCode = (short)ExceptionCode.ModbusMemoryParityError;
+                                    m_errCode = (short)ErrorCode.UnderInputRange;
                                     EventCenter.OnIOConfigEvent(io, 4, "Analog Input Under Range", "Please connect to input source or check the input connector");
                                 }
                                 else if (m_rec == ">+9999" || m_rec == ">+9999.9" || m_rec == ">+999.99")
                                 {
-                                    m_errCode = (short)ExceptionCode.ModbusPathNA;
+                                    m_errCode = (short)ErrorCode.ExceedInputRange;
                                     EventCenter.OnIOConfigEvent(io, 4, "Analog Input Exceed Range", "Please connect to input source or check the input connector");
                                 }
                             }
                             else
-                                m_errCode = (short)ExceptionCode.Ok;
+                                m_errCode = (short)ErrorCode.NoError;
                         }
                         return m_errCode;
                     }
@@ -155,7 +155,7 @@ namespace LANNOTRA
             }
             else
             {
-                ushort m_func = (int)Protocol.ModbusInputRegs;
+                ushort m_func = (int)ModFun.readAIRegisters;
                 ushort m_addr = 0;
 
                 byte[] m_uCmd, m_cCmd;
@@ -166,7 +166,7 @@ namespace LANNOTRA
                     m_uCmd = Protocol.ModbusStrToByte(p.cmd);
                     m_cCmd = new byte[1024];
                     m_errCode = IOAPI.doModbusCmd(io, p, (short)m_uCmd.Length, m_uCmd, ref m_bb, m_cCmd, ref m_cc);
-                    if (m_errCode == (short)ExceptionCode.Ok)
+                    if (m_errCode == (short)ErrorCode.NoError)
                     {
                         hValue = (short)((m_cCmd[3] << 8) + m_cCmd[4]);
                         if ((typeCode >= (short)Typecode.type14 && typeCode <= (short)Typecode.type25)||
@@ -177,13 +177,13 @@ namespace LANNOTRA
                         {
                             if (hValue == 0x7fff)
                             {
-                                m_errCode = (short)ExceptionCode.ModbusPathNA;
+                                m_errCode = (short)ErrorCode.ExceedInputRange;
                                 EventCenter.OnIOConfigEvent(io, 4, "Analog Input Exceed Range", "Please connect to input source or check the input connector");
                             }
 
                             if (hValue == -32768)
                             {
-                                m_errCode = (short)ExceptionCode.ModbusMemoryParityError;
+                                m_errCode = (short)ErrorCode.UnderInputRange;
                                 EventCenter.OnIOConfigEvent(io, 4, "Analog Input Under Range", "Please connect to input source or check the input connector");
                             }
                         }
@@ -195,13 +195,13 @@ namespace LANNOTRA
                         else
                         {
                             fValue = Protocol.ScaleHexToFloat(io, 1, typeCode, hValue);
-                            m_errCode = (short)ExceptionCode.Ok;
+                            m_errCode = (short)ErrorCode.NoError;
                         }
 
                         p.responseTime = m_cc;
                         p.rec = Protocol.ModbusByteToStr(m_cCmd, m_bb);
 
-                        return (short)ExceptionCode.Ok;
+                        return (short)ErrorCode.NoError;
                     }
                     p.responseTime = m_cc;
                     p.rec = Protocol.ModbusByteToStr(m_cCmd, m_bb);
@@ -212,7 +212,7 @@ namespace LANNOTRA
                 {
                     ushort val = 0;
                     m_errCode = ModFun.modReadInt(io, ref p, m_func, m_addr, ref val);
-                    if (m_errCode == (short)ExceptionCode.Ok)
+                    if (m_errCode == (short)ErrorCode.NoError)
                     {
                         hValue = (short)val;
                         if ((typeCode >= (short)Typecode.type14 && typeCode <= (short)Typecode.type25)||
@@ -224,12 +224,12 @@ namespace LANNOTRA
                         {
                             if (hValue == 0x7fff)
                             {
-                                m_errCode = (short)ExceptionCode.ModbusPathNA;
+                                m_errCode = (short)ErrorCode.ExceedInputRange;
                                 EventCenter.OnIOConfigEvent(io, 4, "Analog Input Exceed Range", "Please connect to input source or check the input connector");
                             }
                             else if (hValue == -32768)
                             {
-                                m_errCode = (short)ExceptionCode.ModbusMemoryParityError;
+                                m_errCode = (short)ErrorCode.UnderInputRange;
                                 EventCenter.OnIOConfigEvent(io, 4, "Analog Input Under Range", "Please connect to input source or check the input connector");
                             }
                             else
@@ -238,12 +238,12 @@ namespace LANNOTRA
                                 if (format == (short)ReadingFormat.EngDec)
                                 {
                                     fValue = hValue;
-                                    m_errCode = (short)ExceptionCode.Ok;
+                                    m_errCode = (short)ErrorCode.NoError;
                                 }
                                 else
                                 {
                                     fValue = Protocol.ScaleHexToFloat(io, 1, typeCode, hValue);
-                                    m_errCode = (short)ExceptionCode.Ok;
+                                    m_errCode = (short)ErrorCode.NoError;
                                 }
                             }
                         }
@@ -252,12 +252,12 @@ namespace LANNOTRA
                             if (format == (short)ReadingFormat.EngDec)
                             {
                                 fValue = hValue;
-                                m_errCode = (short)ExceptionCode.Ok;
+                                m_errCode = (short)ErrorCode.NoError;
                             }
                             else
                             {
                                 fValue = Protocol.ScaleHexToFloat(io, 1, typeCode, hValue);
-                                m_errCode = (short)ExceptionCode.Ok;
+                                m_errCode = (short)ErrorCode.NoError;
                             }
                         }
                     }
@@ -273,13 +273,13 @@ namespace LANNOTRA
             short m_errCode = 0;
 
             p = new CmdDebug("");
-            p.cmdType = (short)CommandType.None;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "AI";
             if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string m_uCmd = string.Empty;
                 string m_rec = string.Empty;
-                if (io.module.moduleType == (short)TutilType.none)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     m_uCmd = "#" + string.Format("{0:X2}", io.netAddress) + string.Format("{0:X1}", chIndex);
                 }
@@ -288,37 +288,37 @@ namespace LANNOTRA
                 if (io.isOffline)
                 {
                     hValue = 0;
-                    return (short)ExceptionCode.Ok;
+                    return (short)ErrorCode.NoError;
                 }
                 m_errCode = IOAPI.doDCONCmd(io, p, ref m_bb, m_uCmd, ref m_rec, ref m_cc);
-                if (m_errCode != (short)ExceptionCode.Ok)
+                if (m_errCode != (short)ErrorCode.NoError)
                     return m_errCode;
-                if (m_errCode == (short)ExceptionCode.Ok)
+                if (m_errCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = m_cc;
                     p.rec = m_rec;
                     if (m_rec[0] != '>')
-                        m_errCode = (short)ExceptionCode.Parameter;
+                        m_errCode = (short)ErrorCode.ResultStrCheckError;
                     else
                     {
                         if (m_rec.Length == 8)
                             hValue = Convert.ToInt32(m_rec.Substring(1));
 
-                        m_errCode = (short)ExceptionCode.Ok;
+                        m_errCode = (short)ErrorCode.NoError;
                         return m_errCode;
                     }
                 }
             }
             else
             {
-                ushort m_func = (int)Protocol.ModbusInputRegs;
+                ushort m_func = (int)ModFun.readAIRegisters;
                 ushort m_addr = (ushort)chIndex;
                 uint val = 0;
                 m_errCode = ModFun.modReadLong(io, ref p, m_func, m_addr,ref val,false);
-                if (m_errCode == (short)ExceptionCode.Ok)
+                if (m_errCode == (short)ErrorCode.NoError)
                 {
                     hValue = (int)val;
-                    m_errCode = (short)ExceptionCode.Ok;
+                    m_errCode = (short)ErrorCode.NoError;
                 }
             }
             return m_errCode;
@@ -329,19 +329,19 @@ namespace LANNOTRA
             short m_aa = 0;
             short m_bb = 0;
             short m_cc = 0;
-            p.cmdType = (short)CommandType.Write;
+            p.cmdType = (short)CmdType.SET;
 
-            p.cmdType = (short)CommandType.Write;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "17Z_SINGLE_ENDED";
             switch (io.useProtocol)
             {
-                case (short)Protocol.None:
-                case (short)Protocol.Pascal:
-                    if (io.module.moduleType == (short)TutilType.none)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string uCmd = string.Empty;
                         string rec = string.Empty;
-                        if (io.module.moduleType == (short)TutilType.none)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             uCmd = string.Format("@{0:X2}S{1:X1}", io.netAddress, ifSingleEnded);
                         }
@@ -357,10 +357,10 @@ namespace LANNOTRA
                             string val = uCmd.Substring(3);
                             string bb = string.Format("SINGLEENDED_DIFFERENTIAL");
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref rH, string.Format("{0:X2}", Convert.ToByte(uCmd[0])), bb, val);
-                            if (rH < (short)ResponseType.Ok)
-                                m_cc = (short)ExceptionCode.IllDataValue;
+                            if (rH < 0)
+                                m_cc = (short)ErrorCode.TimeOut;
                             else
-                                m_cc = (short)ExceptionCode.Ok;
+                                m_cc = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
@@ -368,13 +368,13 @@ namespace LANNOTRA
 
                             m_cc = IOAPI.doDCONCmd(io, p, ref m_bb, uCmd, ref rec, ref m_aa);
                         }
-                        if (m_cc == (short)ExceptionCode.Ok)
+                        if (m_cc == (short)ErrorCode.NoError)
                         {
                             p.responseTime = m_aa;
                             p.rec = rec;
                             if (rec[0] != '!')
                             {
-                                m_cc = (short)ExceptionCode.Parameter;
+                                m_cc = (short)ErrorCode.ResultStrCheckError;
                             }
 
                         }
@@ -384,26 +384,26 @@ namespace LANNOTRA
                     break;
 
                 case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTcp:
-                case (short)Protocol.ModbusTcpNoResp:
-                    ushort ww = (ushort)Protocol.ModbusCoil;
+                case (short)Protocol.ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                    ushort ww = (ushort)ModFun.writeSingleDO;
                     ushort cMode = 0x114;
                     if(!ModbusTool.GetModbusCmd(io,ref p,-1,1,ref ww,ref cMode))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                     }
-                    if(ifSingleEnded==(short)BoolType.TrueValue)
+                    if(ifSingleEnded==1)
                         m_cc = ModFun.modWriteSingleCoil(io, ref p,cMode, true);
                     else
                         m_cc = ModFun.modWriteSingleCoil(io, ref p, cMode, false);
-                    if (m_cc == (short)ExceptionCode.Ok)
+                    if (m_cc == (short)ErrorCode.NoError)
                     {
 
-                        m_cc = (short)ExceptionCode.Ok;
+                        m_cc = (short)ErrorCode.NoError;
                     }
                     break;
                 default:
-                    m_cc = (short)ExceptionCode.IllFunction;
+                    m_cc = (short)ErrorCode.CmdError;
                     break;
             }
             return m_cc;
@@ -413,7 +413,7 @@ namespace LANNOTRA
             short m_aa = 0;
             short m_bb = 0;
             short errCode = 0;
-            p.cmdType = (short)CommandType.None;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = "17Z_SINGLE_ENDED";
 
             string originalCmd = string.Empty;
@@ -422,7 +422,7 @@ namespace LANNOTRA
             {
                 string uCmd = string.Empty;
                 string rec = string.Empty;
-                if (io.module.moduleType == (short)TutilType.none)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     uCmd = string.Format("@{0:X2}S", io.netAddress);
                 }
@@ -436,20 +436,20 @@ namespace LANNOTRA
                 {
                     int rH = -1;
                     originalCmd = OffLineIO.GetCmd(io.slotLocate, "SINGLEENDED_DIFFERENTIAL", ref rH);
-                    if (originalCmd == string.Empty || rH < (short)ResponseType.Ok)
-                        errCode = (short)ExceptionCode.IllDataValue;
+                    if (originalCmd == string.Empty || rH < 0)
+                        errCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string val = Convert.ToChar(Convert.ToByte(originalCmd.Substring(originalCmd.Length - 3, 2), 16)).ToString();
                         string bb = originalCmd.Substring(3, 1);
                         rec = string.Format("{0}{1:X2}{2}", val, io.netAddress, bb);
-                        errCode = (short)ExceptionCode.Ok;
+                        errCode = (short)ErrorCode.NoError;
                     }
                 }
 
                 if (io.isOffline)
                 {
-                    errCode = (short)ExceptionCode.Ok;
+                    errCode = (short)ErrorCode.NoError;
                     if (io.module.ID.IndexOf("87017Z") >= 0 || io.module.ID.IndexOf("87017D") >= 0 || io.module.ID.IndexOf("97017Z") >= 0)
                     {
                         if(io.module.ID.IndexOf("87017D") >= 0)
@@ -473,7 +473,7 @@ namespace LANNOTRA
                 {
                     errCode = IOAPI.doDCONCmd(io, p, ref m_bb, p.cmd, ref rec, ref m_aa);
                 }
-                if (errCode == (short)ExceptionCode.Ok)
+                if (errCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = m_aa;
                     p.rec = rec;
@@ -487,10 +487,10 @@ namespace LANNOTRA
                             string bb = "40S" + val + "21F";
                             originalCmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref rH, "SINGLEENDED_DIFFERENTIAL", bb);
                         }
-                        errCode = (short)ExceptionCode.Ok;
+                        errCode = (short)ErrorCode.NoError;
                     }
                     else
-                        errCode = (short)ExceptionCode.Parameter;
+                        errCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -504,12 +504,12 @@ namespace LANNOTRA
                     byte[] cCmd = Protocol.ModbusStrToByte(p.cmd);
                     byte[] uCmd = new byte[1024];
                     errCode = IOAPI.doModbusCmd(io, p, (short)cCmd.Length, cCmd, ref m_bb, uCmd, ref m_aa);
-                    if (errCode == (short)ExceptionCode.Ok)
+                    if (errCode == (short)ErrorCode.NoError)
                     {
                         ifSingleEnded = uCmd[3];
                         p.responseTime = m_aa;
                         p.rec = Protocol.ModbusByteToStr(uCmd, m_bb);
-                        errCode= (short)ExceptionCode.Ok;
+                        errCode= (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -521,10 +521,10 @@ namespace LANNOTRA
                 {
                     byte[] lData = new byte[1];
                     errCode = ModFun.modReadCoils(io, ref p,m_StartAddress,m_nRegisters, 1, 1, lData);
-                    if (errCode == (short)ExceptionCode.Ok)
+                    if (errCode == (short)ErrorCode.NoError)
                     {
                         ifSingleEnded = lData[0];
-                        errCode = (short)ExceptionCode.Ok;
+                        errCode = (short)ErrorCode.NoError;
                     }
                 }
             }
@@ -537,16 +537,16 @@ namespace LANNOTRA
             short m_aa = 0;
             short m_bb = 0;
             short m_cc = 0;
-            p.cmdType = (short)CommandType.Write;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "CJC_ENABLE_STATUS";
 
             switch (io.useProtocol)
             {
-                case (short)Protocol.None:
-                case (short)Protocol.Pascal:
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
                     string uCmd = string.Empty;
                     string rec = string.Empty;
-                    if (io.module.moduleType == (short)TutilType.none)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         uCmd = string.Format("~{0:X2}C{1:X1}", io.netAddress, CJCStatus);
                     }
@@ -560,40 +560,40 @@ namespace LANNOTRA
                         int rH = -1;
                         string val = uCmd.Substring(3);
                         rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref rH, string.Format("{0:X2}", Convert.ToByte(uCmd[0])), "CJC_ENABLE_STATUS", val);
-                        if (rH < (short)ResponseType.Ok)
-                            m_cc = (short)ExceptionCode.IllDataValue;
+                        if (rH < 0)
+                            m_cc = (short)ErrorCode.TimeOut;
                         else
-                            m_cc = (short)ExceptionCode.Ok;
+                            m_cc = (short)ErrorCode.NoError;
                     }
                     if (!io.isOffline)
                     {
                         m_cc = IOAPI.doDCONCmd(io, p, ref m_bb, p.cmd, ref rec, ref m_aa);
                     }
-                    if (m_cc == (short)ExceptionCode.Ok)
+                    if (m_cc == (short)ErrorCode.NoError)
                     {
                         p.responseTime = m_aa;
                         p.rec = rec;
                         if (rec[0] != '!')
                         {
-                            m_cc = (short)ExceptionCode.Parameter;
+                            m_cc = (short)ErrorCode.ResultStrCheckError;
                         }
 
                     }
                     break;
                     
                 case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTcp:
-                case (short)Protocol.ModbusTcpNoResp:
+                case (short)Protocol.ModbusTCP:
+                case (short)Protocol.ModbusASCII:
                     short regAdd = 0x46;
                     p.cmd = string.Format("{0:X2} {1:X2} 2E 00 {2:X2}", io.netAddress, regAdd, CJCStatus);
                     byte[] cCmd = Protocol.ModbusStrToByte(p.cmd);
                     byte[] bCmd = new byte[1024];
                     m_cc = IOAPI.doModbusCmd(io, p, (short)cCmd.Length, cCmd, ref m_bb, bCmd, ref m_aa);
-                    if (m_cc == (short)ExceptionCode.Ok)
+                    if (m_cc == (short)ErrorCode.NoError)
                     {
                         p.responseTime = m_aa;
                         p.rec = Protocol.ModbusByteToStr(bCmd, m_bb);
-                        m_cc = (short)ExceptionCode.Ok;
+                        m_cc = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -602,7 +602,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    m_cc = (short)ExceptionCode.IllFunction;
+                    m_cc = (short)ErrorCode.CmdError;
                     break;
             }
             return m_cc;
@@ -612,14 +612,14 @@ namespace LANNOTRA
             short m_aa = 0;
             short m_bb = 0;
             short errCode = 0;
-            p.cmdType = (short)CommandType.Read;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "CJC_ENABLE_STATUS";
 
             if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string uCmd = string.Empty;
                 string rec = string.Empty;
-                if (io.module.moduleType == (short)TutilType.none)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     uCmd = string.Format("~{0:X2}C", io.netAddress);
                 }
@@ -632,14 +632,14 @@ namespace LANNOTRA
                 {
                     int rH = -1;
                     string originalCmd = OffLineIO.GetCmd(io.slotLocate, "CJC_ENABLE_STATUS", ref rH);
-                    if (originalCmd == string.Empty || rH < (short)ResponseType.Ok)
-                        errCode = (short)ExceptionCode.IllDataValue;
+                    if (originalCmd == string.Empty || rH < 0)
+                        errCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string val = Convert.ToChar(Convert.ToByte(originalCmd.Substring(originalCmd.Length - 3, 2), 16)).ToString();
                         string bb = originalCmd.Substring(3, 1);
                         rec = string.Format("{0}{1:X2}{2}", val, io.netAddress, bb);
-                        errCode = (short)ExceptionCode.Ok;
+                        errCode = (short)ErrorCode.NoError;
                     }
                 }
 
@@ -647,7 +647,7 @@ namespace LANNOTRA
                 {
                     errCode = IOAPI.doDCONCmd(io, p, ref m_bb, p.cmd, ref rec, ref m_aa);
                 }
-                if (errCode == (short)ExceptionCode.Ok)
+                if (errCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = m_aa;
                     p.rec = rec;
@@ -663,10 +663,10 @@ namespace LANNOTRA
                             string uohCmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref rH, "CJC_ENABLE_STATUS", originalCmd);
                         }
                         
-                        errCode = (short)ExceptionCode.Ok;
+                        errCode = (short)ErrorCode.NoError;
                     }
                     else
-                        errCode = (short)ExceptionCode.Parameter;
+                        errCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -681,12 +681,12 @@ namespace LANNOTRA
                 byte[] cCmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] uCmd = new byte[1024];
                 errCode = IOAPI.doModbusCmd(io, p, (short)cCmd.Length, cCmd, ref m_bb, uCmd, ref m_aa);
-                if (errCode == (short)ExceptionCode.Ok)
+                if (errCode == (short)ErrorCode.NoError)
                 {
                     CJCStatus = uCmd[3];
                     p.responseTime = m_aa;
                     p.rec = Protocol.ModbusByteToStr(uCmd, m_bb);
-                    errCode = (short)ExceptionCode.Ok;
+                    errCode = (short)ErrorCode.NoError;
                 }
                 else
                 {
@@ -705,7 +705,7 @@ namespace LANNOTRA
             short m_bb = 0;
             short m_cc = 0;
             p = new CmdDebug("");
-            p.cmdType = (short)CommandType.Write;
+            p.cmdType = (short)CmdType.SET;
             if (chIndex == -1)
                 p.cmdName = "MODULE_CJC_OFFSET";
             else
@@ -713,12 +713,12 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (short)Protocol.None:
-                case (short)Protocol.Pascal:
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
                     
                     string uCmd = string.Empty;
                     string rec = string.Empty;
-                    if (io.module.moduleType == (short)TutilType.none)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         if (chIndex == -1)
                         {
@@ -781,31 +781,31 @@ namespace LANNOTRA
                             bb = string.Format("CH{0}_CJC_OFFSET", chIndex);
 
                         rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref rH, string.Format("{0:X2}", Convert.ToByte(uCmd[0])), bb, val);
-                        if (rH < (short)ResponseType.Ok)
-                            m_cc = (short)ExceptionCode.IllDataValue;
+                        if (rH < 0)
+                            m_cc = (short)ErrorCode.TimeOut;
                         else
-                            m_cc = (short)ExceptionCode.Ok;
+                            m_cc = (short)ErrorCode.NoError;
                     }
                     if (!io.isOffline)
                     {
                         m_cc = IOAPI.doDCONCmd(io, p, ref m_bb, p.cmd, ref rec, ref m_aa);
                     }
 
-                    if (m_cc == (short)ExceptionCode.Ok)
+                    if (m_cc == (short)ErrorCode.NoError)
                     {
                         p.responseTime = m_aa;
                         p.rec = rec;
                         if (rec[0] != '!')
                         {
-                            m_cc = (short)ExceptionCode.Parameter;
+                            m_cc = (short)ErrorCode.ResultStrCheckError;
                         }
 
                     }
                     break;
                     
                 case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTcp:
-                case (short)Protocol.ModbusTcpNoResp:
+                case (short)Protocol.ModbusTCP:
+                case (short)Protocol.ModbusASCII:
                     short val2 = 0;
                     ushort regAdd = 0x46;
                     ushort cMode = 0;
@@ -826,11 +826,11 @@ namespace LANNOTRA
                     byte[] cCmd = Protocol.ModbusStrToByte(p.cmd);
                     byte[] bCmd = new byte[1024];
                     m_cc = IOAPI.doModbusCmd(io, p, (short)cCmd.Length, cCmd, ref m_bb, bCmd, ref m_aa);
-                    if (m_cc == (short)ExceptionCode.Ok)
+                    if (m_cc == (short)ErrorCode.NoError)
                     {
                         p.responseTime = m_aa;
                         p.rec = Protocol.ModbusByteToStr(bCmd, m_bb);
-                        m_cc = (short)ExceptionCode.Ok;
+                        m_cc = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -839,7 +839,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    m_cc = (short)ExceptionCode.IllFunction;
+                    m_cc = (short)ErrorCode.CmdError;
                     break;
             }
             return m_cc;

@@ -27,7 +27,7 @@ namespace LANNOTRA
             short rCode = 0;
             string strSend = string.Empty;
             p = new CmdDebug("");
-            p.cmdType = (short)CmdType.WRITE_AO;
+            p.cmdType = (short)CmdType.OUTPUT;
             if (chIndex == -1) p.cmdName = "EXCITATION_AO"; else p.cmdName = Var.CHStr(chIndex) + "AO";
             if (io.useProtocol < 1)
             {
@@ -198,13 +198,13 @@ namespace LANNOTRA
                         strTemp = strSend.Substring(3);
                         strName = "EXCITATION_AO";
                         strRec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref ret, string.Format("{0:X2}", Convert.ToByte(strSend[0])), strName, strTemp);
-                        if (ret < 0) rCode = (short)ReCode.RE_WRITE;
-                        else rCode = (short)ReCode.NO_ERROR;
+                        if (ret < 0) rCode = (short)ErrorCode.TimeOut;
+                        else rCode = (short)ErrorCode.NoError;
                     }
                     else
                     {
                         strRec = ">";
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                 }
 
@@ -214,7 +214,7 @@ namespace LANNOTRA
                     rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, p.cmd, ref strRec, ref lTimeRec);
                 }
 
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = lTimeRec;
                     p.rec = strRec;
@@ -224,10 +224,10 @@ namespace LANNOTRA
                         {
                             EventCenter.OnIOConfigEvent(io, 1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
-                        return (short)ReCode.NO_ERROR;
+                        return (short)ErrorCode.NoError;
                     }
                     else
-                        return (short)ReCode.REC_FORMAT_ERROR;
+                        return (short)ErrorCode.ResultStrCheckError;
                 }
                 else
                     return rCode;
@@ -275,7 +275,7 @@ namespace LANNOTRA
                 if (rCode == 0)
                 {
                     if (io.wdtTimeout) EventCenter.OnIOConfigEvent(io, 1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
-                    rCode = (short)ReCode.NO_ERROR;
+                    rCode = (short)ErrorCode.NoError;
                 }
                 return rCode;
             }
@@ -290,7 +290,7 @@ namespace LANNOTRA
             string strRec = string.Empty;
             short rCode = 0;
             p = new CmdDebug("");
-            p.cmdType = (short)CmdType.INITIALIZED;
+            p.cmdType = (short)CmdType.READ;
             if (chIndex < 0) p.cmdName = "EXCITATION_AO"; else p.cmdName = Var.CHStr(chIndex) + "AO";
             if (io.useProtocol < 1)
             {
@@ -334,7 +334,7 @@ namespace LANNOTRA
                     {
                         strTemp = OffLineIO.GetCmd(io.slotLocate, "CH" + chIndex.ToString() + "_AO_POWER_ON_VALUE_EEP", ref ret);
                     }
-                    if (strTemp == string.Empty || ret < 0) rCode = (short)ReCode.RE_WRITE;
+                    if (strTemp == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str1 = Convert.ToChar(Convert.ToByte(strTemp.Substring(strTemp.Length - 3, 2), 16)).ToString();
@@ -342,7 +342,7 @@ namespace LANNOTRA
                         if (io.module.ID.IndexOf("7016") >= 0) str2 = strTemp.Substring(3, 7);
                         else str2 = strTemp.Substring(5, strTemp.Length - 8);
                         strRec = string.Format("{0}{1:X2}{2}", str1, io.netAddress, str2);
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                 }
 
@@ -351,7 +351,7 @@ namespace LANNOTRA
                     rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, p.cmd, ref strRec, ref lTimeRec);
                 }
 
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = lTimeRec;
                     p.rec = strRec;
@@ -359,18 +359,18 @@ namespace LANNOTRA
                     {
                         if (fmt == 2)
                         {
-                            if (strRec.Length < 5) return (short)ReCode.LENGTH_ERROR;
+                            if (strRec.Length < 5) return (short)ErrorCode.DataError;
                             lValue = Convert.ToInt16(strRec.Substring(3), 16);
                         }
                         else
                         {
-                            if (strRec.Length < 7) return (short)ReCode.LENGTH_ERROR;
+                            if (strRec.Length < 7) return (short)ErrorCode.DataError;
                             fValue = Convert.ToSingle(strRec.Substring(3), Var.provider);
                         }
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                     else
-                        rCode = (short)ReCode.REC_FORMAT_ERROR;
+                        rCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -385,7 +385,7 @@ namespace LANNOTRA
                 }
                 ushort sValue = 0;
                 rCode = ModFun.modReadInt(io, ref p, qty, addr, ref sValue);
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     if (fmt == 2)
                     {
@@ -407,7 +407,7 @@ namespace LANNOTRA
             short cmdNo = 0;
             short lTimeRec = 0;
             short rCode = 0;
-            p.cmdType = (short)CmdType.INITIALIZED;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "LAST_AO";
             if (io.useProtocol < 1)
             {
@@ -435,13 +435,13 @@ namespace LANNOTRA
 
                     strTemp = OffLineIO.GetCmd(io.slotLocate, "CH" + chIndex.ToString() + "_AO_POWER_ON_VALUE_EEP", ref ret);
 
-                    if (strTemp == string.Empty || ret < 0) rCode = (short)ReCode.RE_WRITE;
+                    if (strTemp == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str1 = Convert.ToChar(Convert.ToByte(strTemp.Substring(strTemp.Length - 3, 2), 16)).ToString();
                         string str2 = strTemp.Substring(5, strTemp.Length - 8);
                         strRec = string.Format("{0}{1:X2}{2}", str1, io.netAddress, str2);
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                 }
 
@@ -450,7 +450,7 @@ namespace LANNOTRA
                     rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, p.cmd, ref strRec, ref lTimeRec);
                 }
 
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = lTimeRec;
                     p.rec = strRec;
@@ -458,18 +458,18 @@ namespace LANNOTRA
                     {
                         if (fmt == 2)
                         {
-                            if (strRec.Length < 5) return (short)ReCode.LENGTH_ERROR;
+                            if (strRec.Length < 5) return (short)ErrorCode.DataError;
                             lValue = Convert.ToInt16(strRec.Substring(3), 16);
                         }
                         else
                         {
-                            if (strRec.Length < 7) return (short)ReCode.LENGTH_ERROR;
+                            if (strRec.Length < 7) return (short)ErrorCode.DataError;
                             fValue = Convert.ToSingle(strRec.Substring(3), Var.provider);
                         }
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                     else
-                        rCode = (short)ReCode.REC_FORMAT_ERROR;
+                        rCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -484,7 +484,7 @@ namespace LANNOTRA
                 }
                 ushort sValue = 0;
                 rCode = ModFun.modReadInt(io, ref p, addr, qty, ref sValue);
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     if (fmt == 2)
                     {
@@ -506,12 +506,12 @@ namespace LANNOTRA
             short cmdNo = 0;
             short lTimeRec = 0;
             short rCode = 0;
-            p.cmdType = (short)CmdType.INITIALIZED;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = "WIRING_STATUS";
             switch (io.useProtocol)
             {
-                case (int)CMD.DCON_PROTOCOL:
-                case (int)CMD.NULL:
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
                     string strSend = string.Empty;
                     string strRec = string.Empty;
                     if (io.module.moduleType == -1)
@@ -524,23 +524,23 @@ namespace LANNOTRA
                     }
                     p.cmd = strSend;
                     rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, strSend, ref strRec, ref lTimeRec);
-                    if (rCode == (short)ReCode.NO_ERROR)
+                    if (rCode == (short)ErrorCode.NoError)
                     {
                         p.responseTime = lTimeRec;
                         p.rec = strRec;
                         if (strRec[0] == '!')
                         {
                             ChStatus = Convert.ToUInt32(strRec.Substring(3, 2), 16);
-                            Protocol.toBinary(ChStatus, io.module.aoCh, ChBitArr);
-                            rCode = (short)ReCode.NO_ERROR;
+                            Utility.toBinary(ChStatus, io.module.aoCh, ChBitArr);
+                            rCode = (short)ErrorCode.NoError;
                         }
                         else
-                            rCode = (short)ReCode.REC_FORMAT_ERROR;
+                            rCode = (short)ErrorCode.ResultStrCheckError;
                     }
                     break;
-                case (int)CMD.TCP_STYLE:
-                case (int)CMD.MODBUS_RTU:
-                case (int)CMD.MODBUS_ASCII:
+                case (int)Protocol.ModbusTCP:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusASCII:
                     ushort addr = 0, qty = 0;
                     string strTemp = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref addr, ref qty))
@@ -554,8 +554,8 @@ namespace LANNOTRA
                         if(rCode == 0)
                         {
                             ChStatus = values[0];
-                            Protocol.toBinary(ChStatus, io.module.aoCh, ChBitArr);
-                            rCode = (short)ReCode.NO_ERROR;
+                            Utility.toBinary(ChStatus, io.module.aoCh, ChBitArr);
+                            rCode = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -572,7 +572,7 @@ namespace LANNOTRA
             short lTimeRec = 0;
             string strRec = string.Empty;
             short rCode = 0;
-            p.cmdType = (short)CmdType.INITIALIZED;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = "AO_LINESTATUS";
             if (io.useProtocol < 1)
             {
@@ -584,23 +584,23 @@ namespace LANNOTRA
                 else p.cmd = strSend;
 
                 rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, strSend, ref strRec, ref lTimeRec);            
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = lTimeRec;
                     p.rec = strRec;
                     if (strRec[0] == '!')
                     {
                         status = Convert.ToInt16(strRec.Substring(3), 16);
-                        Protocol.toBinary((uint)status, io.module.aoCh, bitArr);
-                        rCode = (short)ReCode.NO_ERROR;
+                        Utility.toBinary((uint)status, io.module.aoCh, bitArr);
+                        rCode = (short)ErrorCode.NoError;
                     }
                     else
-                        rCode = (short)ReCode.REC_FORMAT_ERROR;
+                        rCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
             {
-                rCode = (short)ReCode.INA;
+                rCode = (short)ErrorCode.CmdError;
             }
             return rCode;
         }
@@ -612,7 +612,7 @@ namespace LANNOTRA
             short cmdNo = 0;
             short lTimeRec = 0;
             short rCode = 0;
-            p.cmdType = (int)CmdType.SET_CONFIG;
+            p.cmdType = (int)CmdType.SET;
             p.cmdName = Var.CHStr((int)chIndex) + "AO_POWERON";
             if (io.useProtocol < 1)
             {
@@ -761,8 +761,8 @@ namespace LANNOTRA
                         }
                     }
                     strRec = "!01";
-                    if (ret < 0) rCode = (short)ReCode.RE_WRITE;
-                    else rCode = (short)ReCode.NO_ERROR;
+                    if (ret < 0) rCode = (short)ErrorCode.TimeOut;
+                    else rCode = (short)ErrorCode.NoError;
                 }
 
 
@@ -771,14 +771,14 @@ namespace LANNOTRA
                     rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, p.cmd, ref strRec, ref lTimeRec);
                 }
 
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = lTimeRec;
                     p.rec = strRec;
                     if (strRec.Substring(0, 1) == "!")
-                        return (short)ReCode.NO_ERROR;
+                        return (short)ErrorCode.NoError;
                     else
-                        return (short)ReCode.REC_FORMAT_ERROR;
+                        return (short)ErrorCode.ResultStrCheckError;
                 }
                 else
                     return rCode;
@@ -812,11 +812,11 @@ namespace LANNOTRA
                     byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rc = new byte[1024];
                     rCode = IOAPI.doModbusCmd(io, p,(short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                    if (rCode == (short)ReCode.NO_ERROR)
+                    if (rCode == (short)ErrorCode.NoError)
                     {
                         p.responseTime = lTimeRec;
                         p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -842,7 +842,7 @@ namespace LANNOTRA
             short cmdNo = 0;
             short lTimeRec = 0;
             short rCode = 0;
-            p.cmdType = (int)CmdType.INITIALIZED;
+            p.cmdType = (int)CmdType.READ;
             p.cmdName = Var.CHStr((int)chIndex) + "AO_POWERON";
             if (io.useProtocol < 1)
             {
@@ -884,13 +884,13 @@ namespace LANNOTRA
                             }
                         }
 
-                        if (strTemp == string.Empty || ret < 0) rCode = (short)ReCode.RE_WRITE;
+                        if (strTemp == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;
                         else
                         {
                             str1 = "!";
                             str2 = strTemp.Substring(2, strTemp.Length - 5);
                             strRec = string.Format("{0}{1:X2}{2}", str1, io.netAddress, str2);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                     }
                     else
@@ -906,13 +906,13 @@ namespace LANNOTRA
                                 SetSafeValue_AO(io, ref p, 2, chIndex, 0, 0);
                             }
                         }
-                        if (strTemp == string.Empty || ret < 0) rCode = (short)ReCode.RE_WRITE;
+                        if (strTemp == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;
                         else
                         {
                             str1 = "!";
                             str2 = strTemp.Substring(3, strTemp.Length - 6);
                             strRec = string.Format("{0}{1:X2}{2}", str1, io.netAddress, str2);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                     }
                 }
@@ -923,7 +923,7 @@ namespace LANNOTRA
                     rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, p.cmd, ref strRec, ref lTimeRec);
                 }
 
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = lTimeRec;
                     p.rec = strRec;
@@ -933,11 +933,11 @@ namespace LANNOTRA
                         {
                             case 0:
                             case 1:
-                                if (strRec.Length != 10) return (short)ReCode.LENGTH_ERROR;
+                                if (strRec.Length != 10) return (short)ErrorCode.DataError;
                                 fValue = Convert.ToSingle(strRec.Substring(3), Var.provider);
                                 break;
                             case 2:
-                                if (strRec.Length > 8) return (short)ReCode.LENGTH_ERROR;
+                                if (strRec.Length > 8) return (short)ErrorCode.DataError;
                                 if (io.module.ID.IndexOf("7022") >=0) lValue = Convert.ToInt16(strRec.Substring(3, 3), 16);
                                 else lValue = Convert.ToInt16(strRec.Substring(3, 4), 16);
                                 break;
@@ -987,10 +987,10 @@ namespace LANNOTRA
                             }
                         }
 
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                     else
-                        rCode = (short)ReCode.REC_FORMAT_ERROR;
+                        rCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -1006,7 +1006,7 @@ namespace LANNOTRA
                     byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rc = new byte[1024];
                     rCode = IOAPI.doModbusCmd(io, p, (short)sv.Length,sv,ref cmdNo, rc,ref lTimeRec);
-                    if (rCode == (short)ReCode.NO_ERROR)
+                    if (rCode == (short)ErrorCode.NoError)
                     {
                         if (fmt == 2)
                             lValue = rc[3] * 256 + rc[4];
@@ -1014,7 +1014,7 @@ namespace LANNOTRA
                             fValue = rc[3] * 256 + rc[4];
                         p.responseTime = lTimeRec;
                         p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                     else 
                     {
@@ -1026,13 +1026,13 @@ namespace LANNOTRA
                 {
                     ushort mValue = 0;
                     rCode = ModFun.modReadInt(io, ref p, addr, qty, ref mValue);
-                    if (rCode == (short)ReCode.NO_ERROR)
+                    if (rCode == (short)ErrorCode.NoError)
                     {
                         if (fmt == 2)
                             lValue = (short)mValue;
                         else
                             fValue = (short)mValue;
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                 }
             }
@@ -1047,7 +1047,7 @@ namespace LANNOTRA
             short lTimeRec = 0;
             short rCode = 0;
             p = new CmdDebug("");
-            p.cmdType = (int)CmdType.SET_CONFIG;
+            p.cmdType = (int)CmdType.SET;
             p.cmdName = Var.CHStr((int)chIndex) + "AO_SAFE_VALUE";
 
             if (io.useProtocol < 1)
@@ -1175,8 +1175,8 @@ namespace LANNOTRA
                         }
                     }
                     strRec = "!01";
-                    if (ret < 0) rCode = (short)ReCode.RE_WRITE;
-                    else rCode = (short)ReCode.NO_ERROR;
+                    if (ret < 0) rCode = (short)ErrorCode.TimeOut;
+                    else rCode = (short)ErrorCode.NoError;
                 }
 
 
@@ -1185,14 +1185,14 @@ namespace LANNOTRA
                     rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, p.cmd, ref strRec, ref lTimeRec);
                 }
 
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = lTimeRec;
                     p.rec = strRec;
                     if (strRec.Substring(0, 1) == "!")
-                        return (short)ReCode.NO_ERROR;
+                        return (short)ErrorCode.NoError;
                     else
-                        return (short)ReCode.REC_FORMAT_ERROR;
+                        return (short)ErrorCode.ResultStrCheckError;
                 }
                 else
                     return rCode;
@@ -1227,11 +1227,11 @@ namespace LANNOTRA
                     byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rc = new byte[1024];
                     rCode = IOAPI.doModbusCmd(io, p, (short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                    if (rCode == (short)ReCode.NO_ERROR)
+                    if (rCode == (short)ErrorCode.NoError)
                     {
                         p.responseTime = lTimeRec;
                         p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                     else 
                     {
@@ -1261,7 +1261,7 @@ namespace LANNOTRA
             string strRec = string.Empty;
             string str1 = string.Empty, str2 = string.Empty;
             p = new CmdDebug("");
-            p.cmdType = (int)CmdType.INITIALIZED;
+            p.cmdType = (int)CmdType.READ;
             p.cmdName = Var.CHStr((int)chIndex) + "AO_SAFE_VALUE";
             if (io.useProtocol < 1)
             {
@@ -1292,13 +1292,13 @@ namespace LANNOTRA
                     {
                         str1 = string.Format("CH0_AO_FOR_SAFE");
                         strRec = OffLineIO.GetCmd(io.slotLocate, str1, ref ret);
-                        if (strRec == string.Empty || ret < 0) rCode = (short)ReCode.RE_WRITE;
+                        if (strRec == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;
                         else
                         {
                             str1 = "!";
                             str2 = strRec.Substring(2,strRec.Length-5);
                             strRec = string.Format("{0}{1:X2}{2}", str1, io.netAddress, str2);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                     }
                     else
@@ -1308,13 +1308,13 @@ namespace LANNOTRA
                         {
                             str1 = string.Format("CH{0}_AO_FOR_SAFE", chIndex);
                             strRec = OffLineIO.GetCmd(io.slotLocate, str1, ref ret);
-                            if (strRec == string.Empty || ret < 0) rCode = (short)ReCode.RE_WRITE;
+                            if (strRec == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 str1 = "!";
                                 str2 = strRec.Substring(3, strRec.Length - 6);
                                 strRec = string.Format("{0}{1:X2}{2}", str1, io.netAddress, str2);
-                                rCode = (short)ReCode.NO_ERROR;
+                                rCode = (short)ErrorCode.NoError;
                             }
                         }
                         if (io.module.ID != "7022" && io.module.ID != "87022" &&
@@ -1323,13 +1323,13 @@ namespace LANNOTRA
                         {
                             str1 = string.Format("CH{0}_AO_SAFE_VALUE_EEP", chIndex);
                             strRec = OffLineIO.GetCmd(io.slotLocate, str1, ref ret);
-                            if (strRec == string.Empty || ret < 0) rCode = (short)ReCode.RE_WRITE;
+                            if (strRec == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 str1 = Convert.ToChar(Convert.ToByte(strRec.Substring(strRec.Length - 3, 2), 16)).ToString();
                                 str2 = strRec.Substring(5, strRec.Length - 8);
                                 strRec = string.Format("{0}{1:X2}{2}", str1, io.netAddress, str2);
-                                rCode = (short)ReCode.NO_ERROR;
+                                rCode = (short)ErrorCode.NoError;
                             }
                         }
                     }   
@@ -1341,7 +1341,7 @@ namespace LANNOTRA
                     rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, p.cmd, ref strRec, ref lTimeRec);
                 }
 
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = lTimeRec;
                     p.rec = strRec;
@@ -1349,12 +1349,12 @@ namespace LANNOTRA
                     {
                         if (fmt == 2)
                         {
-                            if (strRec.Length < 3) return (short)ReCode.LENGTH_ERROR;
+                            if (strRec.Length < 3) return (short)ErrorCode.DataError;
                             lValue = Convert.ToInt16(strRec.Substring(3), 16);
                         }
                         else
                         {
-                            if (strRec.Length < 7) return (short)ReCode.LENGTH_ERROR;
+                            if (strRec.Length < 7) return (short)ErrorCode.DataError;
                             fValue = Convert.ToSingle(strRec.Substring(3), Var.provider);
                         }
 
@@ -1402,10 +1402,10 @@ namespace LANNOTRA
                             }
                         }
 
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                     else
-                        rCode = (short)ReCode.REC_FORMAT_ERROR;
+                        rCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -1421,7 +1421,7 @@ namespace LANNOTRA
                     byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rc = new byte[1024];
                     rCode = IOAPI.doModbusCmd(io, p, (short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                    if (rCode == (short)ReCode.NO_ERROR)
+                    if (rCode == (short)ErrorCode.NoError)
                     {
                         if (fmt == 2)
                             lValue = rc[3] * 256 + rc[4];
@@ -1429,7 +1429,7 @@ namespace LANNOTRA
                             fValue = rc[3] * 256 + rc[4];
                         p.responseTime = lTimeRec;
                         p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                     else 
                     {
@@ -1441,13 +1441,13 @@ namespace LANNOTRA
                 {
                     ushort mValue = 0;
                     rCode = ModFun.modReadInt(io, ref p, addr,value, ref mValue);
-                    if (rCode == (short)ReCode.NO_ERROR)
+                    if (rCode == (short)ErrorCode.NoError)
                     {
                         if (fmt == 2)
                             lValue = (short)mValue;
                         else
                             fValue = (short)mValue;
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                 }
             }
@@ -1462,7 +1462,7 @@ namespace LANNOTRA
             short lTimeRec = 0;
             short rCode = 0;
             p.cmdName = Var.CHStr(chIndex) + "AO_RANGE_SLEW";
-            p.cmdType = (int)CmdType.SET_CONFIG;
+            p.cmdType = (int)CmdType.SET;
             if (io.useProtocol < 1)
             {
                 string strSend = string.Empty;
@@ -1490,8 +1490,8 @@ namespace LANNOTRA
                     pextName = string.Empty;
                     pextName = string.Format("CH{0}_SET_RANGE_SLEW",chIndex);
                     strRec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref ret, string.Format("{0:X2}", Convert.ToByte(strSend[0])), pextName, pextValue);
-                    if (ret < 0) rCode = (short)ReCode.RE_WRITE;
-                    else rCode = (short)ReCode.NO_ERROR;
+                    if (ret < 0) rCode = (short)ErrorCode.TimeOut;
+                    else rCode = (short)ErrorCode.NoError;
                 }
 
 
@@ -1500,14 +1500,14 @@ namespace LANNOTRA
                     rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, p.cmd, ref strRec, ref lTimeRec);
                 }
 
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = lTimeRec;
                     p.rec = strRec;
                     if (strRec.Substring(0, 1) == "!")
-                        return (short)ReCode.NO_ERROR;
+                        return (short)ErrorCode.NoError;
                     else
-                        return (short)ReCode.REC_FORMAT_ERROR;
+                        return (short)ErrorCode.ResultStrCheckError;
                 }
                 else
                     return rCode;
@@ -1518,7 +1518,7 @@ namespace LANNOTRA
                 string strTemp = string.Empty;
 
                 p = new CmdDebug("");
-                p.cmdType = (short)CmdType.SET_CONFIG;
+                p.cmdType = (short)CmdType.SET;
                 if (chIndex < 0)
                 {
                     p.cmdName = "AO_TYPE_CODE";
@@ -1549,11 +1549,11 @@ namespace LANNOTRA
                         byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rc = new byte[1024];
                         rCode = IOAPI.doModbusCmd(io, p, (short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             p.responseTime = lTimeRec;
                             p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                         else 
                         {
@@ -1570,11 +1570,11 @@ namespace LANNOTRA
                         byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rc = new byte[1024];
                         rCode = IOAPI.doModbusCmd(io, p,(short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             p.responseTime = lTimeRec;
                             p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                         else 
                         {
@@ -1586,7 +1586,7 @@ namespace LANNOTRA
                 }
 
                 p = new CmdDebug("");
-                p.cmdType = (short)CmdType.SET_CONFIG;
+                p.cmdType = (short)CmdType.SET;
                 if (chIndex <0)
                 {
                     p.cmdName = "AO_SLEW_RATE";
@@ -1615,11 +1615,11 @@ namespace LANNOTRA
                         byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rc = new byte[1024];
                         rCode = IOAPI.doModbusCmd(io, p, (short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             p.responseTime = lTimeRec;
                             p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                         else 
                         {
@@ -1637,11 +1637,11 @@ namespace LANNOTRA
                         byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rc = new byte[1024];
                         rCode = IOAPI.doModbusCmd(io, p, (short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             p.responseTime = lTimeRec;
                             p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                         else 
                         {
@@ -1665,7 +1665,7 @@ namespace LANNOTRA
             string strSend = string.Empty;
             string strRec = string.Empty;
             string pextValue = string.Empty;
-            p.cmdType = (int)CmdType.GET_CONFIG;
+            p.cmdType = (int)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "AO_RANGE_SLEW";
             if (io.useProtocol < 1)
             {
@@ -1686,7 +1686,7 @@ namespace LANNOTRA
                     pextName = string.Format("CH{0}_SET_RANGE_SLEW",chIndex);
                     pextValue = string.Empty;
                     pextValue = OffLineIO.GetCmd(io.slotLocate, pextName, ref ret);
-                    if (pextValue == string.Empty || ret < 0) rCode = (short)ReCode.RE_WRITE;
+                    if (pextValue == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str1 = Convert.ToChar(Convert.ToByte(pextValue.Substring(pextValue.Length - 3, 2), 16)).ToString();
@@ -1695,7 +1695,7 @@ namespace LANNOTRA
                         else str2 = pextValue.Substring(4, 2);
                         
                         strRec = string.Format("{0}{1:X2}{2}", str1, io.netAddress, str2);
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                 }
                 if (!io.isOffline)
@@ -1703,7 +1703,7 @@ namespace LANNOTRA
                     rCode = IOAPI.doDCONCmd(io, p, ref cmdNo, p.cmd, ref strRec, ref lTimeRec);
                 }
 
-                if (rCode == (short)ReCode.NO_ERROR)
+                if (rCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = lTimeRec;
                     p.rec = strRec;
@@ -1734,17 +1734,17 @@ namespace LANNOTRA
                                 io.slotLocate, ref ret, pextName, pextValue);
                         }
 
-                        rCode = (short)ReCode.NO_ERROR;
+                        rCode = (short)ErrorCode.NoError;
                     }
                     else
-                        rCode = (short)ReCode.REC_FORMAT_ERROR;
+                        rCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
             {
                 ushort addr = 3, value = 0;
                 p = new CmdDebug("");
-                p.cmdType = (short)CmdType.GET_CONFIG;
+                p.cmdType = (short)CmdType.GET;
                 if (chIndex < 0)
                 {
                     p.cmdName = "AO_TYPE_CODE";
@@ -1768,7 +1768,7 @@ namespace LANNOTRA
                             else value = (ushort)(416+chIndex);
                         ushort VALUE = 0;
                         rCode = ModFun.modReadInt(io, ref p, addr, value, ref VALUE);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             tt = (byte)VALUE;
                         }
@@ -1781,12 +1781,12 @@ namespace LANNOTRA
                         byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rc = new byte[1024];
                         rCode = IOAPI.doModbusCmd(io, p, (short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             tt = rc[3];
                             p.responseTime = lTimeRec;
                             p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                         else 
                         {
@@ -1805,12 +1805,12 @@ namespace LANNOTRA
                         byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rc = new byte[1024];
                         rCode = IOAPI.doModbusCmd(io, p, (short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             tt = rc[3];
                             p.responseTime = lTimeRec;
                             p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                         else 
                         {
@@ -1822,7 +1822,7 @@ namespace LANNOTRA
                     {
                         ushort mValue = 0;
                         rCode = ModFun.modReadInt(io, ref p, addr, value, ref mValue);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             tt = (byte)mValue;
                         }
@@ -1830,7 +1830,7 @@ namespace LANNOTRA
                 }
 
                 p = new CmdDebug("");
-                p.cmdType = (short)CmdType.GET_CONFIG;
+                p.cmdType = (short)CmdType.GET;
                 if (chIndex <0)
                 {
                     p.cmdName = "AO_SLEW_RATE";
@@ -1851,7 +1851,7 @@ namespace LANNOTRA
                         value = (ushort)(288+chIndex);
                         ushort VALUE = 0;
                         rCode = ModFun.modReadInt(io, ref p, addr, value, ref VALUE);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             slw = (byte)VALUE;
                         }
@@ -1865,18 +1865,18 @@ namespace LANNOTRA
                         byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rc = new byte[1024];
                         rCode = IOAPI.doModbusCmd(io, p, (short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             slw = rc[3];
                             p.responseTime = lTimeRec;
                             p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                         else 
                         {
                             p.responseTime = lTimeRec;
                             p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                            rCode = (short)ReCode.INA;
+                            rCode = (short)ErrorCode.CmdError;
                         }
                     }
                 }
@@ -1891,25 +1891,25 @@ namespace LANNOTRA
                         byte[] sv = Protocol.ModbusStrToByte(p.cmd);
                         byte[] rc = new byte[1024];
                         rCode = IOAPI.doModbusCmd(io, p, (short)sv.Length, sv,ref cmdNo, rc,ref lTimeRec);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             slw = rc[3];
                             p.responseTime = lTimeRec;
                             p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                            rCode = (short)ReCode.NO_ERROR;
+                            rCode = (short)ErrorCode.NoError;
                         }
                         else 
                         {
                             p.responseTime = lTimeRec;
                             p.rec = Protocol.ModbusByteToStr(rc, cmdNo);
-                            rCode = (short)ReCode.INA;
+                            rCode = (short)ErrorCode.CmdError;
                         }
                     }
                     else
                     {
                         ushort mValue = 0;
                         rCode = ModFun.modReadInt(io, ref p, addr, value, ref mValue);
-                        if (rCode == (short)ReCode.NO_ERROR)
+                        if (rCode == (short)ErrorCode.NoError)
                         {
                             slw = (byte)mValue;
                         }
@@ -1926,7 +1926,7 @@ namespace LANNOTRA
             short cmdNo = 0;
             short lTimeRec = 0;
             short rCode = 0;
-            p.cmdType = (int)CmdType.GET_CONFIG;
+            p.cmdType = (int)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "PTO";
 
             ushort addr = 3, value = 0;
@@ -1936,7 +1936,7 @@ namespace LANNOTRA
             short nLen = 16;
             byte[] bitArr = new byte[16];
             rCode = ModFun.modReadInt(io, ref p, addr, value, ref nValue);
-            if (rCode == (short)ReCode.NO_ERROR)
+            if (rCode == (short)ErrorCode.NoError)
             {
                 Utility.toBinary((uint)nValue, nLen, bitArr);
                 //0-3(bit)
@@ -1954,7 +1954,7 @@ namespace LANNOTRA
             short cmdNo = 0;
             short lTimeRec = 0;
             short rCode = 0;
-            p.cmdType = (int)CmdType.SET_CONFIG;
+            p.cmdType = (int)CmdType.SET;
             p.cmdName = Var.CHStr(chIndex) + "PTO";
 
             ushort addr = 0, value = 0;

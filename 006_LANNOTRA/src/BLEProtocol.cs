@@ -1,6 +1,4 @@
 using System;
-using CommuIO;
-using Utility;
 
 namespace LANNOTRA
 {

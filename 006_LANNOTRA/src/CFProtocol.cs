@@ -16,13 +16,13 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (short)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "COUNTER_FREQ";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = "#" + string.Format("{0:X2}", io.netAddress) + string.Format("{0:X1}", chIndex);
                 }
@@ -33,7 +33,7 @@ namespace LANNOTRA
                 p.cmd = stCmd;
                 if (io.isOffline)
                 {
-                    retCode = Var.NO_ERROR;
+                    retCode = (short)ErrorCode.NoError;
                     CFVal = 0;
                 }
                 else
@@ -44,7 +44,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = responseTime;
                         p.rec = stRet;
-                        if (stRet[0] != '>') retCode = Var.DCON_SYNTAXERR;
+                        if (stRet[0] != '>') retCode = (short)ErrorCode.ResultStrCheckError;
                         else
                         {
                             if (stRet.Length == 12) CFVal = Convert.ToInt32(stRet.Substring(1, 11));
@@ -98,20 +98,20 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (short)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "SYNC_ENCODER";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = "$" + string.Format("{0:X2}Z", io.netAddress) + string.Format("{0:X1}", chIndex);
                 }
                 p.cmd = stCmd;
                 if (io.isOffline)
                 {
-                    retCode = Var.NO_ERROR;
+                    retCode = (short)ErrorCode.NoError;
                     CFVal = 0;
                 }
                 else
@@ -122,7 +122,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = responseTime;
                         p.rec = stRet;
-                        if (stRet[0] != '>') retCode = Var.DCON_SYNTAXERR;
+                        if (stRet[0] != '>') retCode = (short)ErrorCode.ResultStrCheckError;
                         else
                         {
                             CFVal = Convert.ToInt32(stRet.Substring(1, 8), 16);
@@ -175,13 +175,13 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (short)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "FLOAT_FREQ";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = "#" + string.Format("{0:X2}", io.netAddress) + string.Format("{0:X1}", chIndex);
                 }
@@ -192,7 +192,7 @@ namespace LANNOTRA
                 p.cmd = stCmd;
                 if (io.isOffline)
                 {
-                    retCode = Var.NO_ERROR;
+                    retCode = (short)ErrorCode.NoError;
                     CFVal = 0.0f;
                 }
                 else
@@ -203,7 +203,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = responseTime;
                         p.rec = stRet;
-                        if (stRet[0] != '>') retCode = Var.DCON_SYNTAXERR;
+                        if (stRet[0] != '>') retCode = (short)ErrorCode.ResultStrCheckError;
                         else
                         {
                             CFVal = Convert.ToSingle(stRet.Substring(1), Var.provider);
@@ -260,7 +260,7 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (short)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
 		    if (chIndex ==  -1 ) p.cmdName = "COUNTER_OVERFLOW";
 			else p.cmdName = Var.CHStr(chIndex) + "COUNTER_OVERFLOW";
            
@@ -269,7 +269,7 @@ namespace LANNOTRA
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     if (io.module.cfCh == 8)
                     {
@@ -294,7 +294,7 @@ namespace LANNOTRA
                 p.cmd = stCmd;
                 if (io.isOffline)
                 {
-                    retCode = Var.NO_ERROR;
+                    retCode = (short)ErrorCode.NoError;
                     OVal = 0;
                 }
                 else
@@ -305,7 +305,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = responseTime;
                         p.rec = stRet;
-                        if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                        if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         else
                         {
                             if (module.IndexOf("84") >= 0) OVal = Convert.ToInt16(stRet.Substring(3, 2), 16);
@@ -372,7 +372,7 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = String.Format("CH{0}_PRESET_COUNTER", chIndex);
             switch (io.useProtocol)
             {
@@ -381,7 +381,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = String.Format("@{0:X2}P{1:X1}{2:X8}", io.netAddress, chIndex, preset);
                         }
@@ -395,7 +395,7 @@ namespace LANNOTRA
                             int slotNum = -1;
                             string val = stCmd.Substring(3);
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (p.cmdName), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = 0;
                         }
                         if (!io.isOffline)
@@ -406,13 +406,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
 
@@ -451,7 +451,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -465,7 +465,7 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = String.Format("En_Float_Freq");
             switch (io.useProtocol)
             {
@@ -474,7 +474,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                         }
                         else//remote
@@ -487,7 +487,7 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }            
@@ -503,7 +503,7 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = String.Format("En_Float_Freq");
             switch (io.useProtocol)
             {
@@ -512,7 +512,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                         }
                         else//remote
@@ -525,7 +525,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 en = Convert.ToInt16(stRet.Substring(3, 1));
@@ -545,13 +545,13 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = String.Format("CH{0}_PRESET_COUNTER", chIndex);
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = String.Format("@{0:X2}G{1:X1}", io.netAddress, chIndex);
                 }
@@ -566,7 +566,7 @@ namespace LANNOTRA
                 {
                     slotNum = -1;
                     str = OffLineIO.GetCmd(io.slotLocate, p.cmdName, ref slotNum);
-                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str1 = Convert.ToChar(Convert.ToByte(str.Substring(str.Length - 3, 2), 16)).ToString();
@@ -596,7 +596,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -643,7 +643,7 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = String.Format("CH{0}_MAX_COUNTER", chIndex);
             switch (io.useProtocol)
             {
@@ -652,7 +652,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = String.Format("${0:X2}3{1:X1}{2:X8}", io.netAddress, chIndex, max);
                         }
@@ -666,7 +666,7 @@ namespace LANNOTRA
                             int slotNum = -1;
                             string val = stCmd.Substring(3);
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (p.cmdName), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = 0;
                         }
                         if (!io.isOffline)
@@ -677,13 +677,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
 
@@ -722,7 +722,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -736,13 +736,13 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = String.Format("CH{0}_MAX_COUNTER", chIndex);
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = String.Format("${0:X2}3{1:X1}", io.netAddress, chIndex);
                 }
@@ -757,7 +757,7 @@ namespace LANNOTRA
                 {
                     slotNum = -1;
                     str = OffLineIO.GetCmd(io.slotLocate, p.cmdName, ref slotNum);
-                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str1 = Convert.ToChar(Convert.ToByte(str.Substring(str.Length - 3, 2), 16)).ToString();
@@ -787,7 +787,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -833,7 +833,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType =  (byte)CommuType.SetValue;
+            p.cmdType =  (byte)CmdType.SET;
             p.cmdName = "CF_ALARM_MODE";
             switch (io.useProtocol)
             {
@@ -842,7 +842,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = "~" + string.Format("{0:X2}A{1:X1}", io.netAddress,mode);
                         }
@@ -856,7 +856,7 @@ namespace LANNOTRA
                             int slotNum = -1;
                             string val = stCmd.Substring(3);
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (p.cmdName), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = 0;
                         }
                         if (!io.isOffline)
@@ -867,13 +867,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     short start = 5;
                     if (mode == 0) p.cmd = string.Format("{0:X2} {1:X2} 00 8B 00 00", io.netAddress, start);
                     else p.cmd = string.Format("{0:X2} {1:X2} 00 8B FF 00", io.netAddress, start);
@@ -894,7 +894,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -907,13 +907,13 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "CF_ALARM_MODE";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = "~" + string.Format("{0:X2}A", io.netAddress);
                 }
@@ -928,7 +928,7 @@ namespace LANNOTRA
                 {
                     slotNum = -1;
                     str = OffLineIO.GetCmd(io.slotLocate, p.cmdName, ref slotNum);
-                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str1 = Convert.ToChar(Convert.ToByte(str.Substring(str.Length - 3, 2), 16)).ToString();
@@ -958,7 +958,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -992,7 +992,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Write;
+            p.cmdType = (byte)CmdType.CLEAR;
             p.cmdName = "COUNTER_ALARM_LATCH";
             switch (io.useProtocol)
             {
@@ -1001,7 +1001,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                              stCmd = "@" + string.Format("{0:X2}CA", io.netAddress);
                         }
@@ -1022,14 +1022,14 @@ namespace LANNOTRA
                             {                            
                                 p.responseTime = responseTime;
                                 p.rec = stRet;
-                                if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                                if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     short start = 5;
                     p.cmd = string.Format("{0:X2} {1:X2} 00 8C FF 00", io.netAddress, start);
                     byte[] aCmd = Protocol.ModbusStrToByte(p.cmd);
@@ -1049,7 +1049,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -1064,7 +1064,7 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (byte)CommuType.Write;
+            p.cmdType = (byte)CmdType.CLEAR;
             p.cmdName = String.Format("CH{0}_COUNTER", chIndex);
             switch (io.useProtocol)
             {
@@ -1073,7 +1073,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = "$" + string.Format("{0:X2}6{1:X1}", io.netAddress, chIndex);
                         }
@@ -1087,7 +1087,7 @@ namespace LANNOTRA
                             int slotNum = -1;
                             string val = stCmd.Substring(3);
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (p.cmdName), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = 0;
                         }
                         if (!io.isOffline)
@@ -1098,13 +1098,13 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     short start = 5;
                     if ((io.module.ID.IndexOf("7088") >= 0)) p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} FF 00", io.netAddress, start, 64 + (byte)chIndex);
                     else if (io.module.ID == "7084") p.cmd = String.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, start, (byte)chIndex);
@@ -1126,7 +1126,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -1141,7 +1141,7 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = String.Format("CH{0}_CF_ALARM_VALUE", chIndex);
             switch (io.useProtocol)
             {
@@ -1150,7 +1150,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             if (chIndex == 0)
                             {
@@ -1178,7 +1178,7 @@ namespace LANNOTRA
                             int slotNum = -1;
                             string val = stCmd.Substring(3);
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (p.cmdName), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = 0;
                         }
                         if (!io.isOffline)
@@ -1189,13 +1189,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     short start = 16;
                     ushort tmp = 0;
                     byte h = 0, l = 0, hh = 0, hl = 0;
@@ -1223,7 +1223,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -1238,13 +1238,13 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p= new CmdDebug("");
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = String.Format("CH{0}_CF_ALARM_VALUE", chIndex);
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     if (chIndex == 0)
                     {
@@ -1273,7 +1273,7 @@ namespace LANNOTRA
                 {
                     slotNum = -1;
                     str = OffLineIO.GetCmd(io.slotLocate, p.cmdName, ref slotNum);
-                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str1 = Convert.ToChar(Convert.ToByte(str.Substring(str.Length - 3, 2), 16)).ToString();
@@ -1304,7 +1304,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -1339,7 +1339,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "CF_DO_OUTPUT";
             switch (io.useProtocol)
             {
@@ -1348,7 +1348,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                              stCmd = "@" + string.Format("{0:X2}DO{1:X2}", io.netAddress,DOut);
                         }
@@ -1362,7 +1362,7 @@ namespace LANNOTRA
                             int slotNum = -1;
                             string val = stCmd.Substring(3);
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (p.cmdName), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = 0;
                         }
                         if (!io.isOffline)
@@ -1373,13 +1373,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0x0F;
                     ushort len=0;
                     
@@ -1413,7 +1413,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -1437,7 +1437,7 @@ namespace LANNOTRA
                         string stRet = String.Empty;
                         string stCmd1 = String.Empty;
                         string stRet1 = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             if (mode == 0)
                             {
@@ -1458,14 +1458,14 @@ namespace LANNOTRA
                                 }
                                 p = new CmdDebug("");
                                 p.cmd = stCmd;
-                                p.cmdType = (byte)CommuType.SetValue;
+                                p.cmdType = (byte)CmdType.SET;
                                 p.cmdName = "CH0_CF_ALARM_STATUS";
                                 if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                                 {
                                     int slotNum = -1;
                                     string val = stCmd.Substring(3);
                                     stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (p.cmdName), val);
-                                    if (slotNum < 0) retCode = (short)Error.OffLineError;
+                                    if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                                     else retCode = 0;
                                 }
                                 if (!io.isOffline)
@@ -1476,19 +1476,19 @@ namespace LANNOTRA
                                 {                                    
                                     p.responseTime = responseTime;
                                     p.rec = stRet;
-                                    if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                                    if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                                 }
                                 Thread.Sleep(10);
                                 p = new CmdDebug("");
                                 p.cmd = stCmd1;
-                                p.cmdType = (byte)CommuType.SetValue;
+                                p.cmdType = (byte)CmdType.SET;
                                 p.cmdName = "CH1_CF_ALARM_STATUS";
                                 if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                                 {
                                     int slotNum = -1;
                                     string val = stCmd1.Substring(3);
                                     stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), "CH1_CF_ALARM_STATUS", val);
-                                    if (slotNum < 0) retCode = (short)Error.OffLineError;
+                                    if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                                     else retCode = 0;
                                 }
                                 if (!io.isOffline)
@@ -1499,7 +1499,7 @@ namespace LANNOTRA
                                 {                                    
                                     p.responseTime = responseTime;
                                     p.rec = stRet1;
-                                    if (stRet1[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                                    if (stRet1[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                                 }
                             }
                             else
@@ -1512,14 +1512,14 @@ namespace LANNOTRA
                                 }
                                 p = new CmdDebug("");
                                 p.cmd = stCmd;
-                                p.cmdType = (byte)CommuType.SetValue;
+                                p.cmdType = (byte)CmdType.SET;
                                 p.cmdName = "CH0_CF_ALARM_STATUS";
                                 if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                                 {
                                     int slotNum = -1;
                                     string val = stCmd.Substring(3);
                                     stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), "CH0_CF_ALARM_STATUS", val);
-                                    if (slotNum < 0) retCode = (short)Error.OffLineError;
+                                    if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                                     else retCode = 0;
                                 }
                                 if (!io.isOffline)
@@ -1530,7 +1530,7 @@ namespace LANNOTRA
                                 {                                    
                                     p.responseTime = responseTime;
                                     p.rec = stRet;
-                                    if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                                    if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                                 }
                             }
 
@@ -1556,26 +1556,26 @@ namespace LANNOTRA
                                 }
                                 p = new CmdDebug("");
                                 p.cmd = stCmd;
-                                p.cmdType = (byte)CommuType.SetValue;
+                                p.cmdType = (byte)CmdType.SET;
                                 p.cmdName = "CH0_CF_ALARM_STATUS";
                                 retCode = IOAPI.doDCONCmd(io, p, ref dataLen, stCmd, ref stRet, ref responseTime);
                                 if (retCode == NoError)
                                 {
                                     p.responseTime = responseTime;
                                     p.rec = stRet;
-                                    if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                                    if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                                 }
                                 Thread.Sleep(10);
                                 p = new CmdDebug("");
                                 p.cmd = stCmd1;
-                                p.cmdType = (byte)CommuType.SetValue;
+                                p.cmdType = (byte)CmdType.SET;
                                 p.cmdName = "CH1_CF_ALARM_STATUS";
                                 retCode = IOAPI.doDCONCmd(io, p, ref dataLen, stCmd1, ref stRet1, ref responseTime);
                                 if (retCode == NoError)
                                 {
                                     p.responseTime = responseTime;
                                     p.rec = stRet1;
-                                    if (stRet1[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                                    if (stRet1[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                                 }
                             }
                             else
@@ -1588,14 +1588,14 @@ namespace LANNOTRA
                                 }
                                 p = new CmdDebug("");
                                 p.cmd = stCmd;
-                                p.cmdType = (byte)CommuType.SetValue;
+                                p.cmdType = (byte)CmdType.SET;
                                 p.cmdName = "CH0_CF_ALARM_STATUS";
                                 retCode = IOAPI.doDCONCmd(io, p, ref dataLen, stCmd, ref stRet, ref responseTime);
                                 if (retCode == NoError)
                                 {
                                     p.responseTime = responseTime;
                                     p.rec = stRet;
-                                    if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                                    if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                                 }
                             }
                         }
@@ -1603,10 +1603,10 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
-                    p.cmdType = (byte)CommuType.SetValue;
+                    p.cmdType = (byte)CmdType.SET;
                     p.cmdName = "CF_ALARM_MODE_STATUS";                    
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref start, ref len))
                     {
@@ -1642,7 +1642,7 @@ namespace LANNOTRA
                         short n = 2;
                         short aoCh = 1;
                         byte[] aBuf = new byte[aoCh];
-                        p.cmdType = (byte)CommuType.SetValue;
+                        p.cmdType = (byte)CmdType.SET;
                         if (mode == 0) aBuf[0] = (byte)status;
                         else
                         {
@@ -1660,7 +1660,7 @@ namespace LANNOTRA
 
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -1674,13 +1674,13 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (short)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = "CF_ALARM_DO_STATUS";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = "@" + string.Format("{0:X2}DI", io.netAddress);
                 }
@@ -1696,7 +1696,7 @@ namespace LANNOTRA
                 {
                     slotNum = -1;
                     string str = OffLineIO.GetCmd(io.slotLocate, p.cmdName, ref slotNum);
-                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str1 = Convert.ToChar(Convert.ToByte(str.Substring(str.Length - 3, 2), 16)).ToString();
@@ -1718,7 +1718,7 @@ namespace LANNOTRA
                     {
                         status = Convert.ToInt16(stRet.Substring(3, 1), 16);
                         short HL = Convert.ToInt16(stRet.Substring(4, 2), 16);
-                        Protocol.toBinary((uint)HL, io.module.doCh, DOBitArr);
+                        Utility.toBinary((uint)HL, io.module.doCh, DOBitArr);
                         
                         if ((io.slotLocate >= 0) && (!io.module.remote8K))
                         {
@@ -1793,7 +1793,7 @@ namespace LANNOTRA
 								    break;
 							    }				
 						    }
-						    if (str3 == String.Empty || slotNum < 0) retCode = (short)Error.OffLineError;
+						    if (str3 == String.Empty || slotNum < 0) retCode = (short)ErrorCode.TimeOut;
 						    else {
 							    str4 = Convert.ToChar(Convert.ToByte(str3.Substring(str3.Length - 3, 2), 16)).ToString();
 							    string str1 = str3.Substring(4, 2);
@@ -1804,7 +1804,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
 
                 return retCode;
@@ -1812,7 +1812,7 @@ namespace LANNOTRA
             else
             {
                 p = new CmdDebug("");
-                p.cmdType = (short)CommuType.Invalid;
+                p.cmdType = (short)CmdType.READ;
 		        p.cmdName = "CF_ALARM_DO_STATUS";
                 ushort start = 0;
                 ushort len = 0;
@@ -1828,7 +1828,7 @@ namespace LANNOTRA
                     retCode = IOAPI.doModbusCmd(io, p, (short)aCmd.Length, aCmd, ref dataLen, aBuf, ref responseTime);
                     if (retCode == NoError)
                     {
-                        Protocol.toBinary(aBuf[3], io.module.doCh, DOBitArr);
+                        Utility.toBinary(aBuf[3], io.module.doCh, DOBitArr);
 
 						p.responseTime = responseTime;
 						p.rec = Protocol.ModbusByteToStr(aBuf, dataLen);
@@ -1847,12 +1847,12 @@ namespace LANNOTRA
                     retCode = ModFun.modReadCoils(io, ref p, start, len, len1, (short)1, bits);
                     if (retCode == NoError)
                     {
-                        Protocol.toBinary(bits[0], io.module.doCh, DOBitArr);
+                        Utility.toBinary(bits[0], io.module.doCh, DOBitArr);
                     }
                 }
                 System.Threading.Thread.Sleep(10);
                 p = new CmdDebug("");
-                p.cmdType = (short)CommuType.Invalid;
+                p.cmdType = (short)CmdType.READ;
 		        p.cmdName = "CF_ALARM_MODE_STATUS";
                 if (!ModbusTool.GetModbusCmd(io, ref p, (short)-1, 1, ref start, ref len))
                 {
@@ -1916,7 +1916,7 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             if (chIndex == -1) p.cmdName = "COUNTER_ENABLE_STATUS";
             else p.cmdName = Var.CHStr(chIndex) + "COUNTER_ENABLE_STATUS";
             switch (io.useProtocol)
@@ -1926,7 +1926,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             if (io.module.cfCh == 8)
                             {
@@ -1950,7 +1950,7 @@ namespace LANNOTRA
 						    if (chIndex == -1) str = "ENABLE_COUNTSTATUS";
 						    else str = String.Format("CH{0}_COUNT_STATUS", chIndex);
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (str), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = NoError;
                         }
                         if (!io.isOffline)
@@ -1961,13 +1961,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 5;
                     ushort len = 0;
 
@@ -2017,7 +2017,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -2031,14 +2031,14 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             p = new CmdDebug("");
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             if (chIndex == -1) p.cmdName = "COUNTER_ENABLE_STATUS";
             else p.cmdName = Var.CHStr(chIndex) + "COUNTER_ENABLE_STATUS";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     if (io.module.cfCh == 8)
                     {
@@ -2063,7 +2063,7 @@ namespace LANNOTRA
 				    if (chIndex == -1) str = "ENABLE_COUNTSTATUS";
 				    else str = string.Format("CH{0}_COUNT_STATUS", chIndex);
                     str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                    if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -2107,7 +2107,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -2183,7 +2183,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = Var.CHStr(chIndex) + "INPUT_SIGNAL";
             switch (io.useProtocol)
             {
@@ -2192,7 +2192,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = "$" + string.Format("{0:X2}B{1:X1}", io.netAddress, isolate);
                         }
@@ -2206,7 +2206,7 @@ namespace LANNOTRA
                             int slotNum = -1;
                             string val = stCmd.Substring(3);
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), "INPUT_MODE", val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = 0;
                         }
                         if (!io.isOffline)
@@ -2217,13 +2217,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0x0F;
                     ushort len=0;
                     if (!ModbusTool.GetModbusCmd(io,ref p, chIndex, 1, ref start, ref len))
@@ -2275,7 +2275,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -2288,13 +2288,13 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "INPUT_SIGNAL";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = String.Format("${0:X2}B", io.netAddress);
                 }
@@ -2309,7 +2309,7 @@ namespace LANNOTRA
                 {
                     slotNum = -1;
                     str = OffLineIO.GetCmd(io.slotLocate, "INPUT_MODE", ref slotNum);
-                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str1 = Convert.ToChar(Convert.ToByte(str.Substring(str.Length - 3, 2), 16)).ToString();
@@ -2339,7 +2339,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -2364,7 +2364,7 @@ namespace LANNOTRA
 						case 2: signal = 2; break;
 						case 3: signal = 1; break;
 						default:
-							retCode = Var.NO_DCON;
+							retCode = (short)ErrorCode.CmdError;
 							break;
 						}
 
@@ -2392,7 +2392,7 @@ namespace LANNOTRA
 						case 2: signal = 2; break;
 						case 3: signal = 1; break;
 						default:
-							retCode = Var.NO_DCON;
+							retCode = (short)ErrorCode.CmdError;
 							break;
 						}
                         retCode = NoError;
@@ -2410,11 +2410,11 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
             short tmp=0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = Var.HiLoStr[hilo] + "TRIGGER_LEVEL_VOLTAGE";
             float trigger1=trigger *10f;
-            if (trigger1>50) return Var.ERROR_OVER_MAX;
-            else if (trigger<0) return Var.ERROR_NEGATIVE;
+            if (trigger1>50) return (short)ErrorCode.ExceedInputRange;
+            else if (trigger<0) return (short)ErrorCode.UnderInputRange;
             else {
                 tmp = (short)trigger1; 
             }
@@ -2425,7 +2425,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             if (hilo == 0)
                             {
@@ -2455,7 +2455,7 @@ namespace LANNOTRA
                             string val = stCmd.Substring(3);
                             if (hilo == 0) stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), "LOW_TRIGGER_LEVEL", val);
                             else stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), "HIGH_TRIGGER_LEVEL", val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = 0;
                         }
                         if (!io.isOffline)
@@ -2466,13 +2466,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0x06;
                     ushort len=0;
                     
@@ -2505,7 +2505,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -2518,13 +2518,13 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = Var.HiLoStr[hilo] + "TRIGGER_LEVEL_VOLTAGE";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     if (hilo == 0)
                     {
@@ -2558,7 +2558,7 @@ namespace LANNOTRA
                     if (hilo == 0) str = "LOW_TRIGGER_LEVEL";
                     else str = "HIGH_TRIGGER_LEVEL";
                     str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                    if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -2599,7 +2599,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -2650,7 +2650,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = Var.HiLoStr[hilo] + "SIGNAL_WIDTH";
             switch (io.useProtocol)
             {
@@ -2659,7 +2659,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             if (hilo == 0)
                             {
@@ -2689,7 +2689,7 @@ namespace LANNOTRA
                             string val = stCmd.Substring(3);
                             if (hilo == 0) stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), "LOW_LEVEL_MIN_WIDTH", val);
                             else stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), "HIGH_LEVEL_MAX_WIDTH", val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = 0;
                         }
                         if (!io.isOffline)
@@ -2700,13 +2700,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0x00;
                     ushort len=0;
                     
@@ -2738,7 +2738,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -2751,13 +2751,13 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = Var.HiLoStr[hilo] + "SIGNAL_WIDTH";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     if (hilo == 0)
                     {
@@ -2791,7 +2791,7 @@ namespace LANNOTRA
                     if (hilo == 0) str = "LOW_LEVEL_MIN_WIDTH";
                     else str = "HIGH_LEVEL_MAX_WIDTH";
                     str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                    if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -2832,7 +2832,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -2883,7 +2883,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "GATE_MODE";
             switch (io.useProtocol)
             {
@@ -2892,7 +2892,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = "$" + string.Format("{0:X2}A{1:X1}", io.netAddress, mode);
                         }
@@ -2907,7 +2907,7 @@ namespace LANNOTRA
                             string val = stCmd.Substring(3);
 						    string str = "GATE_MODE";
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (str), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = 0;
                         }
                         if (!io.isOffline)
@@ -2918,13 +2918,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0x0F;
                     ushort len=0;
                     if (!ModbusTool.GetModbusCmd(io, ref p, (short)-1, 1, ref start, ref len))
@@ -2957,7 +2957,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -2970,13 +2970,13 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "GATE_MODE";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = String.Format("${0:X2}A", io.netAddress);
                 }
@@ -2994,7 +2994,7 @@ namespace LANNOTRA
 				    str = String.Empty;
 				    str = "GATE_MODE";
                     str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                    if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -3025,7 +3025,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -3077,7 +3077,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "LOW_PASS_FILTER_ENABLE_STATUS";
             switch (io.useProtocol)
             {
@@ -3086,7 +3086,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             if (io.module.cfCh == 8)
                             {
@@ -3109,7 +3109,7 @@ namespace LANNOTRA
 						    string str = String.Empty;
 						    str = "FILTER_STATUS";
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (str), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = NoError;
                         }
                         if (!io.isOffline)
@@ -3120,13 +3120,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p,-1, 1, ref start, ref len))
@@ -3181,7 +3181,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -3194,13 +3194,13 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "LOW_PASS_FILTER_ENABLE_STATUS";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = String.Format("${0:X2}4", io.netAddress);
                 }
@@ -3218,7 +3218,7 @@ namespace LANNOTRA
 				    str = String.Empty;
 				    str = "FILTER_STATUS";
                     str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                    if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                    if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -3254,7 +3254,7 @@ namespace LANNOTRA
                         }
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -3320,19 +3320,19 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "FREQ_GATE_TIME";
             switch (io.useProtocol)
             {
                 case (int)Protocol.Invalid:
                 case (int)Protocol.DCON:
                     {
-                        retCode = Var.NO_DCON;
+                        retCode = (short)ErrorCode.CmdError;
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref start, ref len))
@@ -3365,7 +3365,7 @@ namespace LANNOTRA
 
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -3378,11 +3378,11 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "FREQ_GATE_TIME";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
-                retCode = Var.NO_DCON;
+                retCode = (short)ErrorCode.CmdError;
             }
             else
             {
@@ -3432,7 +3432,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "LED_MODE";
             switch (io.useProtocol)
             {
@@ -3441,13 +3441,13 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                              stCmd = "$" + string.Format("{0:X2}8{1:X1}", io.netAddress,mode);
                         }
                         else//remote
                         {
-                            retCode = Var.NO_DCON;
+                            retCode = (short)ErrorCode.CmdError;
                             break;
                         }
                         p.cmd = stCmd;
@@ -3456,13 +3456,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p,-1, 1, ref start, ref len))
@@ -3495,7 +3495,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -3508,19 +3508,19 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "LED_MODE";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = String.Format("${0:X2}8", io.netAddress);
                 }
                 else//remote
                 {
-                    return Var.NO_DCON;
+                    return (short)ErrorCode.CmdError;
                 }
                 p.cmd = stCmd;
                 retCode = IOAPI.doDCONCmd(io, p, ref dataLen, stCmd, ref stRet, ref responseTime);
@@ -3533,7 +3533,7 @@ namespace LANNOTRA
                         mode = Convert.ToInt16(stRet.Substring(3, 1));
                         retCode = NoError;
                     }
-                    else retCode = Var.DCON_SYNTAXERR;
+                    else retCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -3584,7 +3584,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "LED_DATA";
             switch (io.useProtocol)
             {
@@ -3593,13 +3593,13 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                              stCmd = "$" + String.Format("{0:X2}9{1}", io.netAddress, data);
                         }
                         else//remote
                         {
-                            retCode = Var.NO_DCON;
+                            retCode = (short)ErrorCode.CmdError;
                             break;
                         }
                         p.cmd = stCmd;
@@ -3608,14 +3608,14 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
-                    retCode = Var.NO_DCON;
+                case (int)Protocol.ModbusTCP:
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -3628,7 +3628,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "LED_DATA";
             switch (io.useProtocol)
             {
@@ -3637,13 +3637,13 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                              stCmd = String.Format("${0:X2}9", io.netAddress);
                         }
                         else//remote
                         {
-                            retCode = Var.NO_DCON;
+                            retCode = (short)ErrorCode.CmdError;
                             break;
                         }
                         p.cmd = stCmd;
@@ -3652,7 +3652,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 ledData = Convert.ToInt16(stRet.Substring(3, 2), 16);
@@ -3662,8 +3662,8 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
-                    retCode = Var.NO_DCON;
+                case (int)Protocol.ModbusTCP:
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -3676,7 +3676,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "FREQ_MODE";
             switch (io.useProtocol)
             {
@@ -3685,7 +3685,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                              stCmd = "@" + string.Format("{0:X2}FH{1:X2}", io.netAddress, freqMode);
                         }
@@ -3701,7 +3701,7 @@ namespace LANNOTRA
 						    string str = String.Empty;
 						    str = "MODULE_FREQMODE";
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (str), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = NoError;
                         }
                         if (!io.isOffline)
@@ -3712,13 +3712,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref start, ref len))
@@ -3753,7 +3753,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -3766,7 +3766,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "FREQ_MODE";
             switch (io.useProtocol)
             {
@@ -3775,7 +3775,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = String.Format("@{0:X2}FH", io.netAddress);
                         }
@@ -3793,7 +3793,7 @@ namespace LANNOTRA
 				            str = String.Empty;
 				            str = "MODULE_FREQMODE";
                             str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -3810,7 +3810,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 freqMode = Convert.ToInt16(stRet.Substring(3, 2), 16);
@@ -3829,7 +3829,7 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     {
                         ushort start = 0;
                         ushort len = 0;
@@ -3871,7 +3871,7 @@ namespace LANNOTRA
                     }
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -3884,7 +3884,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "FREQ_TIMEOUT";
             switch (io.useProtocol)
             {
@@ -3893,7 +3893,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = "@" + string.Format("{0:X2}FT{1:X2}", io.netAddress, freqTimeout);
                         }
@@ -3909,7 +3909,7 @@ namespace LANNOTRA
 						    string str = String.Empty;
 						    str = "MODULE_FREQTIMEOUT";
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (str), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = NoError;
                         }
                         if (!io.isOffline)
@@ -3920,13 +3920,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io,ref p, (short)-1, 1, ref start, ref len))
@@ -3957,7 +3957,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -3970,7 +3970,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "FREQ_TIMEOUT";
             switch (io.useProtocol)
             {
@@ -3979,7 +3979,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = String.Format("@{0:X2}FT", io.netAddress);
                         }
@@ -3997,7 +3997,7 @@ namespace LANNOTRA
 				            str = String.Empty;
 				            str = "MODULE_FREQTIMEOUT";
                             str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -4014,7 +4014,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 freqTimeout = Convert.ToInt16(stRet.Substring(3, 2), 16);
@@ -4033,7 +4033,7 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     {
                         ushort start = 0;
                         ushort len = 0;
@@ -4072,7 +4072,7 @@ namespace LANNOTRA
                     }
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4086,7 +4086,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "CF_XOR";
             switch (io.useProtocol)
             {
@@ -4095,7 +4095,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = "$" + string.Format("{0:X2}X{1:X2}", io.netAddress, xor);
                         }
@@ -4111,7 +4111,7 @@ namespace LANNOTRA
 						    string str = String.Empty;
 						    str = "MODULE_XOR";
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (str), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = NoError;
                         }
                         if (!io.isOffline)
@@ -4122,13 +4122,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p,-1, 1, ref start, ref len))
@@ -4163,7 +4163,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4176,7 +4176,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "CF_XOR";
             switch (io.useProtocol)
             {
@@ -4185,7 +4185,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = String.Format("${0:X2}X", io.netAddress);
                         }
@@ -4203,7 +4203,7 @@ namespace LANNOTRA
 				            str = String.Empty;
 				            str = "MODULE_XOR";
                             str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -4220,7 +4220,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 xor = Convert.ToInt16(stRet.Substring(3, 2), 16);
@@ -4239,7 +4239,7 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     {
                         ushort start = 0;
                         ushort len = 0;
@@ -4281,7 +4281,7 @@ namespace LANNOTRA
                     }
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4294,7 +4294,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "STOP_ON_OVERFLOW";
             switch (io.useProtocol)
             {
@@ -4303,7 +4303,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = "@" + string.Format("{0:X2}SC{1:X2}", io.netAddress, ovf);
                         }
@@ -4319,7 +4319,7 @@ namespace LANNOTRA
 						    string str = String.Empty;
 						    str = "MODULE_STOPONOVERFLOW";
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (str), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = NoError;
                         }
                         if (!io.isOffline)
@@ -4330,13 +4330,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
 
@@ -4372,7 +4372,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4385,7 +4385,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "STOP_ON_OVERFLOW";
             switch (io.useProtocol)
             {
@@ -4394,7 +4394,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = String.Format("@{0:X2}SC", io.netAddress);
                         }
@@ -4412,7 +4412,7 @@ namespace LANNOTRA
 				            str = String.Empty;
 				            str = "MODULE_STOPONOVERFLOW";
                             str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -4429,7 +4429,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 ovf = Convert.ToInt16(stRet.Substring(3, 2), 16);
@@ -4448,7 +4448,7 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     {
                         ushort start = 0;
                         ushort len = 0;
@@ -4490,7 +4490,7 @@ namespace LANNOTRA
                     }
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4504,7 +4504,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "CH" + chIndex.ToString()+"_LOW_PASS_FILTER";
             switch (io.useProtocol)
             {
@@ -4513,7 +4513,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = "$" + string.Format("{0:X2}0{1:X1}{2:D5}", io.netAddress, chIndex, filter);
                         }
@@ -4529,7 +4529,7 @@ namespace LANNOTRA
 						    string str = String.Empty;
 						    str = string.Format("CH{0}_LOWPASS_FILTERTIME", chIndex);
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (str), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = NoError;
                         }
                         if (!io.isOffline)
@@ -4540,13 +4540,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p,chIndex, 1, ref start, ref len))
@@ -4594,7 +4594,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4607,7 +4607,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "LOW_PASS_FILTER";
             switch (io.useProtocol)
             {
@@ -4616,7 +4616,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = String.Format("${0:X2}0{1:X1}", io.netAddress, chIndex);
                         }
@@ -4634,7 +4634,7 @@ namespace LANNOTRA
 						    str = String.Empty;
 						    str = string.Format("CH{0}_LOWPASS_FILTERTIME", chIndex);
                             str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -4651,7 +4651,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 filter = Convert.ToUInt16(stRet.Substring(3, 5));
@@ -4670,7 +4670,7 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref start, ref len))
@@ -4725,7 +4725,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4745,9 +4745,9 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
-                            retCode = Var.NO_DCON;
+                            retCode = (short)ErrorCode.CmdError;
                             break;
                         }
                         else
@@ -4760,14 +4760,14 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
-                    retCode = Var.NO_DCON;
+                case (int)Protocol.ModbusTCP:
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4780,7 +4780,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = Var.CHStr(chIndex) + "ENCODER_MODE";
             switch (io.useProtocol)
             {
@@ -4789,13 +4789,13 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                              stCmd = "$" + String.Format("{0:X2}D{1:X1}{2:X1}", io.netAddress,chIndex,mode);
                         }
                         else//remote
                         {
-                            retCode = Var.NO_DCON;
+                            retCode = (short)ErrorCode.CmdError;
                             break;
                         }
                         p.cmd = stCmd;
@@ -4806,7 +4806,7 @@ namespace LANNOTRA
 						    string str = string.Format("{0:X2}",Convert.ToByte(stCmd[0]));
 						    string str1 = "CH" + chIndex.ToString()+"_ENCODER_MODE";
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, str, (str1), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = NoError;
                         }
                         if (!io.isOffline)
@@ -4817,14 +4817,14 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
-                    retCode = Var.NO_DCON;
+                case (int)Protocol.ModbusTCP:
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4837,7 +4837,7 @@ namespace LANNOTRA
             short DataLen = 0;
             short retCode = 0;
             short ResponseTime = 0;
-            p.cmdType = (byte)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
             switch (io.useProtocol)
             {
                 case (int)Protocol.Invalid:
@@ -4845,13 +4845,13 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = "#**";
                         }
                         else//remote
                         {
-                            retCode = Var.NO_DCON;
+                            retCode = (short)ErrorCode.CmdError;
                             break;
                         }
                         p.cmd = stCmd;
@@ -4861,8 +4861,8 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
-                    retCode = Var.NO_DCON;
+                case (int)Protocol.ModbusTCP:
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4875,7 +4875,7 @@ namespace LANNOTRA
             short DataLen = 0;
             short retCode = 0;
             short ResponseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             switch (io.useProtocol)
             {
                 case (int)Protocol.Invalid:
@@ -4883,9 +4883,9 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
-                            retCode = Var.NO_DCON;
+                            retCode = (short)ErrorCode.CmdError;
                             break;
                         }
                         else
@@ -4898,7 +4898,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = ResponseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 cnt = Convert.ToUInt16(stRet.Substring(3, 5));
@@ -4908,8 +4908,8 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
-                    retCode = Var.NO_DCON;
+                case (int)Protocol.ModbusTCP:
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4922,7 +4922,7 @@ namespace LANNOTRA
             short DataLen = 0;
             short retCode = 0;
             short ResponseTime = 0;
-            p.cmdType = (short)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
             switch (io.useProtocol)
             {
                 case (int)Protocol.Invalid:
@@ -4930,9 +4930,9 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
-                            retCode = Var.NO_DCON;
+                            retCode = (short)ErrorCode.CmdError;
                             break;
                         }
                         else
@@ -4945,7 +4945,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = ResponseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 status = Convert.ToInt16(stRet.Substring(3, 1));
@@ -4955,8 +4955,8 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
-                    retCode = Var.NO_DCON;
+                case (int)Protocol.ModbusTCP:
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -4970,7 +4970,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (short)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = "ENCODER_MODE";
             switch (io.useProtocol)
             {
@@ -4979,7 +4979,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                              stCmd = "$" + String.Format("{0:X2}S{1:X1}", io.netAddress,chIndex);
                         }
@@ -4991,7 +4991,7 @@ namespace LANNOTRA
 						    string str1 = "CH" + chIndex.ToString()+"_ENCODER_MODE";
 						    if (chIndex < 3) {
 							    string str = OffLineIO.GetCmd(io.slotLocate, (str1), ref slotNum);
-							    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+							    if ((str == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
 							    else {
 								    string str2 = Convert.ToChar(Convert.ToByte(str.Substring(str.Length - 3, 2), 16)).ToString();
 								    string str3 = str.Substring(4, 1);
@@ -5012,13 +5012,13 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 uint tmp = Convert.ToUInt32(stRet.Substring(3, 1), 16);
-                                Protocol.toBinary(tmp, 4, mode);
+                                Utility.toBinary(tmp, 4, mode);
                                 tmp = Convert.ToUInt32(stRet.Substring(4, 1), 16);
-                                Protocol.toBinary(tmp, 4, status);
+                                Utility.toBinary(tmp, 4, status);
 						        if (chIndex < 3) {
                                     if ((io.slotLocate >= 0) && (!io.module.remote8K))
                                     {
@@ -5037,8 +5037,8 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
-                    retCode = Var.NO_DCON;
+                case (int)Protocol.ModbusTCP:
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -5052,13 +5052,13 @@ namespace LANNOTRA
             short retCode = 0;
             short responseTime = 0;
 
-            p.cmdType = (short)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = "DI_XOR_LOW_PASS_FILTER";
             if (io.useProtocol < (int)Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
-                if (io.module.moduleType == (short)ModType.High85Series)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     stCmd = "@" + string.Format("{0:X2}DI", io.netAddress);
                 }
@@ -5079,7 +5079,7 @@ namespace LANNOTRA
                 {
                     p.responseTime = responseTime;
                     p.rec = stRet;
-                    if (io.module.moduleType == (short)ModType.High85Series)//ex:87080
+                    if (io.module.moduleType == (short)ModuleType.normalIO)//ex:87080
                     {
                         if (stRet[0] == '!')
                         {
@@ -5088,10 +5088,10 @@ namespace LANNOTRA
 
                             retCode = 0;
                         }
-                        else return Var.DCON_SYNTAXERR;
+                        else return (short)ErrorCode.ResultStrCheckError;
                     }
-                    Protocol.toBinary(diXOR, io.module.cfCh, diXORBit);
-                    Protocol.toBinary(diLPF, io.module.cfCh, diLPFBit);
+                    Utility.toBinary(diXOR, io.module.cfCh, diXORBit);
+                    Utility.toBinary(diLPF, io.module.cfCh, diLPFBit);
                 }
                 return retCode;
             }
@@ -5099,7 +5099,7 @@ namespace LANNOTRA
             {
                 p = new CmdDebug("");
                 p.cmdName = "CF_DI_XOR";
-                p.cmdType = (short)CommuType.Invalid;
+                p.cmdType = (short)CmdType.READ;
                 ushort start = 1;
                 ushort len = 32;
                 ushort NN = 1;
@@ -5141,7 +5141,7 @@ namespace LANNOTRA
                 NN = 1;
                 p = new CmdDebug("");
                 p.cmdName = "CF_DI_LOW_PASS_FILTER";
-                p.cmdType = (short)CommuType.Invalid;
+                p.cmdType = (short)CmdType.READ;
                 if (!ModbusTool.GetModbusCmd(io, ref p, (short)-1, 1, ref start, ref len))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
@@ -5175,8 +5175,8 @@ namespace LANNOTRA
                         retCode = NoError;
                     }
                 }
-                Protocol.toBinary(diXOR, io.module.cfCh,diXORBit);
-                Protocol.toBinary(diLPF, io.module.cfCh,diLPFBit);
+                Utility.toBinary(diXOR, io.module.cfCh,diXORBit);
+                Utility.toBinary(diLPF, io.module.cfCh,diLPFBit);
                 return 13;
             }
 	    }
@@ -5188,7 +5188,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.SetValue;
+            p.cmdType = (byte)CmdType.SET;
             p.cmdName = "BATTERY_BACKUP_ENABLE_STATUS";
             switch (io.useProtocol)
             {
@@ -5197,7 +5197,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                              stCmd = "@" + string.Format("{0:X2}BB{1:X2}", io.netAddress,status);
                         }
@@ -5209,7 +5209,7 @@ namespace LANNOTRA
 						    string str = String.Empty;
 						    str = "BATTERY_BACKUP_STATUS";
                             stRet = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref slotNum, string.Format("{0:X2}", Convert.ToByte(stCmd[0])), (str), val);
-                            if (slotNum < 0) retCode = (short)Error.OffLineError;
+                            if (slotNum < 0) retCode = (short)ErrorCode.TimeOut;
                             else retCode = NoError;
                         }
                         if (!io.isOffline)
@@ -5220,13 +5220,13 @@ namespace LANNOTRA
                         {                            
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         break;
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0x0F;
                     ushort len = 0x0300;
                     if (!ModbusTool.GetModbusCmd(io, ref p, (short)-1, 1, ref start, ref len))
@@ -5247,7 +5247,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -5260,7 +5260,7 @@ namespace LANNOTRA
             short dataLen = 0;
             short retCode = 0;
             short responseTime = 0;
-            p.cmdType = (byte)CommuType.Read;
+            p.cmdType = (byte)CmdType.GET;
             p.cmdName = "BATTERY_BACKUP_ENABLE_STATUS";
             switch (io.useProtocol)
             {
@@ -5269,7 +5269,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = String.Format("@{0:X2}BB", io.netAddress);
                         }
@@ -5283,7 +5283,7 @@ namespace LANNOTRA
 						    str = String.Empty;
 						    str = "BATTERY_BACKUP_STATUS";
                             str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)Error.OffLineError;
+                            if ((str1 == String.Empty) || (slotNum < 0)) retCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string str2 = Convert.ToChar(Convert.ToByte(str1.Substring(str1.Length - 3, 2), 16)).ToString();
@@ -5300,7 +5300,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '!') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '!') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 status = Convert.ToInt16(stRet.Substring(3, 2), 16);
@@ -5319,7 +5319,7 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
+                case (int)Protocol.ModbusTCP:
                     ushort start = 0x01;
                     ushort len = 0x300;
                     if (!ModbusTool.GetModbusCmd(io, ref p, (short)-1, 1, ref start, ref len))
@@ -5339,7 +5339,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    retCode = Var.NO_DCON;
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -5353,7 +5353,7 @@ namespace LANNOTRA
             short DataLen = 0;
             short retCode = 0;
             short ResponseTime = 0;
-            p.cmdType = (short)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
             switch (io.useProtocol)
             {
                 case (int)Protocol.Invalid:
@@ -5361,7 +5361,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                              stCmd = "$" + string.Format("{0:X2}Z{1:X1}", io.netAddress, chIndex);
                         }
@@ -5380,7 +5380,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = ResponseTime;
                             p.rec = stRet;
-                            if (stRet[0] != '>') retCode = Var.DCON_SYNTAXERR;
+                            if (stRet[0] != '>') retCode = (short)ErrorCode.ResultStrCheckError;
                             else
                             {
                                 EncoderVal = Convert.ToInt32(stRet.Substring(1, 8), 16);
@@ -5390,8 +5390,8 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
-                    retCode = Var.NO_DCON;
+                case (int)Protocol.ModbusTCP:
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;
@@ -5405,7 +5405,7 @@ namespace LANNOTRA
             short DataLen = 0;
             short retCode = 0;
             short ResponseTime = 0;
-            p.cmdType = (byte)CommuType.Invalid;
+            p.cmdType = (short)CmdType.READ;
             switch (io.useProtocol)
             {
                 case (int)Protocol.Invalid:
@@ -5413,7 +5413,7 @@ namespace LANNOTRA
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
-                        if (io.module.moduleType == (short)ModType.High85Series)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             stCmd = "#**";
                         }
@@ -5436,8 +5436,8 @@ namespace LANNOTRA
                     }
                 case (int)Protocol.Modbus:
                 case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusUDP:
-                    retCode = Var.NO_DCON;
+                case (int)Protocol.ModbusTCP:
+                    retCode = (short)ErrorCode.CmdError;
                     break;
             }
             return retCode;

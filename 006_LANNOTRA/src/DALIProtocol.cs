@@ -337,7 +337,7 @@ namespace LANNOTRA
             ret = DALI_SendRec(io, ref p, addr, cmd, ref resp, ref status, ref waitTime, ref statusDesc);
             if (ret == 0)
             {
-                LANNOTRA.Protocol.toBinary((uint)resp, 8, binaryBuf);
+                Utility.toBinary((uint)resp, 8, binaryBuf);
                 gearStatus = boolParser[binaryBuf[0]];
                 lampStatus = boolParser[binaryBuf[1]];
                 isPowerON = boolParser[binaryBuf[2]];
@@ -424,7 +424,7 @@ namespace LANNOTRA
             short high7byte = resp;
 
             byte[] bin = new byte[16];
-            LANNOTRA.Protocol.toBinary((uint)(high7byte * 256 + low7byte), 16, bin);
+            Utility.toBinary((uint)(high7byte * 256 + low7byte), 16, bin);
             for (int i = 0; i < 16; i++) groupsArr[i] = bin[i];
             return ret;
         }
@@ -584,7 +584,7 @@ namespace LANNOTRA
                 if (tryTime == 0 && rec[0] == (char)0x21)
                 {
 				    status = Convert.ToInt16(rec.Substring(3,2),16);
-                    LANNOTRA.Protocol.toBinary((uint)status, 8, bitArry);
+                    Utility.toBinary((uint)status, 8, bitArry);
                     p.responseTime = responseTime;
 				    p.rec = rec;
 			    }
@@ -601,7 +601,7 @@ namespace LANNOTRA
                 if (tryTime == 0)
                 {
                     status = (short)_dacgc;
-                    LANNOTRA.Protocol.toBinary((uint)status, 8, bitArry);
+                    Utility.toBinary((uint)status, 8, bitArry);
                     tryTime = 0;
                 }
     			break;
@@ -846,11 +846,11 @@ namespace LANNOTRA
 			    tryTime = IOAPI.doDCONCmd(io, p, ref recSize, cmd, ref rec, ref responseTime);
 			    if(tryTime == 0 && rec[0] == (char)0x21){
 				    status1 = Convert.ToUInt32(rec.Substring(11, 8),16);
-				    LANNOTRA.Protocol.toBinary(status1, 32,  bitArryTemp);
+				    Utility.toBinary(status1, 32,  bitArryTemp);
 				    for(int i = 0;i < 32;i++)
 					    bitArray[i] = bitArryTemp[i];
 				    status2 = Convert.ToUInt32(rec.Substring(3, 8),16);
-				    LANNOTRA.Protocol.toBinary(status2 ,32, bitArryTemp);
+				    Utility.toBinary(status2 ,32, bitArryTemp);
 				    for(int i = 0; i < 32; i++)
 					    bitArray[i+32] = bitArryTemp[i];
                     p.responseTime = responseTime;
@@ -869,11 +869,11 @@ namespace LANNOTRA
                 if (tryTime == 0)
                 {
                     status1 = (uint)_idmb[0] + ((uint)_idmb[1] << 16);
-                    LANNOTRA.Protocol.toBinary(status1, 32, bitArryTemp);
+                    Utility.toBinary(status1, 32, bitArryTemp);
                     for (int i = 0; i < 32; i++)
                         bitArray[i] = bitArryTemp[i];
                     status2 = (uint)_idmb[2] + ((uint)_idmb[3] << 16);
-                    LANNOTRA.Protocol.toBinary(status2, 32, bitArryTemp);
+                    Utility.toBinary(status2, 32, bitArryTemp);
                     for (int i = 0; i < 32; i++)
                         bitArray[i + 32] = bitArryTemp[i];
                     tryTime = 0;

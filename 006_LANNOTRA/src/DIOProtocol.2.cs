@@ -17,7 +17,7 @@ namespace LANNOTRA
             short timeout = 0, rspTime = 0, doBytes = 0, ret = 0;
             doBytes = toByte(io.module.doCh);
 
-            p.cmdType = (int)CommType.CWRITE;
+            p.cmdType = (int)CmdType.SET;
             p.cmdName = "DO_SAFE_VALUE";
             if (io.useProtocol < 1) //DCON
             {
@@ -252,7 +252,7 @@ namespace LANNOTRA
                             safeValue = Convert.ToUInt32(respon.Substring(3, (int)doBytes * 2), 16);
                         }
 
-                        Protocol.toBinary(safeValue, io.module.doCh, bitArr);
+                        Utility.toBinary(safeValue, io.module.doCh, bitArr);
                         return 0;
 
                     }
@@ -287,7 +287,7 @@ namespace LANNOTRA
                     {
                         for (int i = 0; i < doBytes; i++)
                             safeValue += (uint)(robuRec[3 + i] << (i * 8));
-                        Protocol.toBinary(safeValue, io.module.doCh, bitArr);
+                        Utility.toBinary(safeValue, io.module.doCh, bitArr);
                         p.responseTime = rspTime;
                         p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
                     }
@@ -313,7 +313,7 @@ namespace LANNOTRA
                                 safeValue += (uint)(rec[i] << (i * 8));
                             }
                         }
-                        Protocol.toBinary(safeValue, io.module.doCh, bitArr);
+                        Utility.toBinary(safeValue, io.module.doCh, bitArr);
                         ret = 0;
                     }
 
@@ -406,7 +406,7 @@ namespace LANNOTRA
                             else return 12;
                         }
                     }
-                    Protocol.toBinary(diValue, io.module.diCh, diBitArr);
+                    Utility.toBinary(diValue, io.module.diCh, diBitArr);
                 }
                 return ret;
             }
@@ -433,7 +433,7 @@ namespace LANNOTRA
                     {
                         for (short i = 0; i < diBytes; i++)
                             diValue += (uint)(robuRec[3 + i] << (i * 8));
-                        Protocol.toBinary(diValue, io.module.diCh, diBitArr);
+                        Utility.toBinary(diValue, io.module.diCh, diBitArr);
                         p.responseTime = rspTime;
                         p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
                     }
@@ -455,7 +455,7 @@ namespace LANNOTRA
                             diValue += (uint)(recData[j] << (j * 8));
                         }
 
-                        Protocol.toBinary(diValue, io.module.diCh, diBitArr);
+                        Utility.toBinary(diValue, io.module.diCh, diBitArr);
                         ret = 0;
                     }
                     return ret;
@@ -640,7 +640,7 @@ namespace LANNOTRA
         {
             short ret = 0;
 
-            p.cmdType = (int)CommType.CREAD;
+            p.cmdType = (int)CmdType.GET;
             p.cmdName = "CNT_EDGE";
 
             ushort iFun = 1;
@@ -665,7 +665,7 @@ namespace LANNOTRA
         {
             short ret = 0;
 
-            p.cmdType = (int)CommType.CWRITE;
+            p.cmdType = (int)CmdType.SET;
             p.cmdName = "CNT_EDGE";
 
             ushort iFun = 6;
@@ -700,7 +700,7 @@ namespace LANNOTRA
             short timeout = 0, rspTime = 0, ret = 0;
             p = new CmdDebug("");
 
-            p.cmdType = (int)CommType.CCLEAR;
+            p.cmdType = (int)CmdType.CLEAR;
             p.cmdName = Var.CHStr(chIndex) + "DI_COUNTER";
 
 
@@ -861,7 +861,7 @@ namespace LANNOTRA
                         else return 12;
                     }
                 }
-                LANNOTRA.Protocol.toBinary(latchValue, io.module.diCh, latchBitArr);
+                Utility.toBinary(latchValue, io.module.diCh, latchBitArr);
                 return ret;
             }
             else //Modbus
@@ -885,7 +885,7 @@ namespace LANNOTRA
                     {
                         for (short i = 0; i < diBytes; i++)
                             latchValue += (uint)(robuRec[3 + i] << (i * 8));
-                        Protocol.toBinary(latchValue, io.module.diCh, latchBitArr);
+                        Utility.toBinary(latchValue, io.module.diCh, latchBitArr);
                         p.responseTime = rspTime;
                         p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
                     }
@@ -905,7 +905,7 @@ namespace LANNOTRA
                         for (int j = 0; j < diBytes; j++)
                             latchValue += (uint)(recData[j] << (j * 8));
 
-                        Protocol.toBinary(latchValue, io.module.diCh, latchBitArr);
+                        Utility.toBinary(latchValue, io.module.diCh, latchBitArr);
                     }
                 }
                 return ret;

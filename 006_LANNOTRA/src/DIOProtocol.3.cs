@@ -1,13 +1,11 @@
 using System;
 using System.Threading;
 
-using Utility;
-using DDL.AnalogIO;
 using System.Runtime.CompilerServices;
 
 namespace LANNOTRA
 {
-    public static class DIOProtocol
+    public static partial class DIOProtocol
     {        
         /// <summary>
         /// Clear the DIO latch data
@@ -21,14 +19,14 @@ namespace LANNOTRA
             short TimeCost = 0;
             short Errstate = 0;
             #region DCON Format
-            p.cmdType = (short)p.COMMAND.DI_LATCH;
+            p.cmdType = (short)CmdType.CLEAR;
             p.cmdName = "DI_LATCH";
-            if (io.useProtocol < (short)p.PROTOCOL.MODBUS)
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty;
                 string Response = string.Empty;
                 //不可以全域搜尋,每個字串會有不一樣
-                if (io.module.moduleType == (int)DeviceType.REMOTEIO)//如果是遠端模組則送出的封包要有位置
+                if (io.module.moduleType == (int)ModuleType.normalIO)//如果是遠端模組則送出的封包要有位置
                 {
                     cmd = string.Format("${0:X2}C", io.netAddress);
                 }
@@ -52,7 +50,7 @@ namespace LANNOTRA
                         p.rec = Response;
                         if (Response[0] != '!')
                         {
-                            Errstate = p.E_CODE.ERR_TRANSFER;
+                            Errstate = (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                 }
@@ -67,7 +65,7 @@ namespace LANNOTRA
                 ushort RegAddr = 0;
                 string datastr = string.Empty;
                 byte[] data;
-                if (!ModbusTool.GetModbusCmd(io, ref p, (short)CmdDebug.COMMAND.DI_LATCH, 1, ref slot, ref RegAddr))
+                if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
                     if (io.module.ID.Substring(0, 2) == "XV" || io.module.ID == "7065" || io.module.ID.IndexOf("LC") >= 0 || io.module.ID.IndexOf("SC") >= 0 || io.module.aiCh > 0 || io.module.aoCh > 0)
@@ -153,7 +151,7 @@ namespace LANNOTRA
                     TimeCost = 0;
                 }
                 else
-                    return p.E_CODE.ERR_TRANSFER;
+                    return (short)ErrorCode.ResultStrCheckError;
             }
             return TimeCost;
         }
@@ -166,7 +164,7 @@ namespace LANNOTRA
 
             string cmd = string.Empty;
             string Response = string.Empty;
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_CONFIG;
+            p.cmdType = (short)CmdType.SET;
             cmd = string.Format("~{0:X2}P{1:X1}{2:X2}", io.netAddress, chIndex + 1, cycle & 0xFF);
 
             p.cmd = cmd;
@@ -180,7 +178,7 @@ namespace LANNOTRA
                     TimeCost = 0;
                 }
                 else
-                    return p.E_CODE.ERR_TRANSFER;
+                    return (short)ErrorCode.ResultStrCheckError;
             }
             return TimeCost;
         }
@@ -197,7 +195,7 @@ namespace LANNOTRA
 
             string cmd = string.Empty;
             string Response = string.Empty;
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_CONFIG;
+            p.cmdType = (short)CmdType.SET;
             cmd = string.Format("~{0:X2}E1{1:X2}{2:X2}", io.netAddress, addr % 32, data & 0xFF);
 
             p.cmd = cmd;
@@ -211,7 +209,7 @@ namespace LANNOTRA
                     TimeCost = 0;
                 }
                 else
-                    return p.E_CODE.ERR_TRANSFER;
+                    return (short)ErrorCode.ResultStrCheckError;
             }
             return TimeCost;
         }
@@ -239,7 +237,7 @@ namespace LANNOTRA
                     TimeCost = 0;
                 }
                 else
-                    return p.E_CODE.ERR_TRANSFER;
+                    return (short)ErrorCode.ResultStrCheckError;
             }
             return TimeCost;
         }
@@ -252,7 +250,7 @@ namespace LANNOTRA
 
             string cmd = string.Empty;
             string Response = string.Empty;
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_STATUS_TIMER;
+            p.cmdType = (short)CmdType.GET;
             cmd = string.Format("~{0:X2}E0{1:X2}", io.netAddress, addr % 32);
 
             p.cmd = cmd;
@@ -267,7 +265,7 @@ namespace LANNOTRA
                     TimeCost = 0;
                 }
                 else
-                    return p.E_CODE.ERR_TRANSFER;
+                    return (short)ErrorCode.ResultStrCheckError;
             }
             return TimeCost;
         }
@@ -276,15 +274,15 @@ namespace LANNOTRA
             short ToGet = 0;
             short TimeCost = 0;
             short Errstate = 0;
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_CONFIG;
-            if (io.useProtocol < (short)p.PROTOCOL.MODBUS)
+            p.cmdType = (short)CmdType.SET;
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 p.cmdName = "WDT_TIMER_ENABLE";
 
                 string cmd = string.Empty;
                 string Response = string.Empty;
                 //不可以全域搜尋,每個字串會有不一樣
-                if (io.module.moduleType == (int)DeviceType.REMOTEIO)//如果是遠端模組則送出的封包要有位置
+                if (io.module.moduleType == (int)ModuleType.normalIO)//如果是遠端模組則送出的封包要有位置
                 {
                     if (io.module.ID == "WDT03")
                         cmd = string.Format("~{0:X2}3{1}{2:X4}", io.netAddress, wdtEnable, wdtTime);
@@ -304,7 +302,7 @@ namespace LANNOTRA
                     string cmdstr = cmd.Substring(3);
                     Response = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index, string.Format("{0:X2}", Convert.ToByte(cmd[0])), "SET_WDT_STATUS_TIMER", cmdstr);
                     if (index < 0)
-                        Errstate = p.E_CODE.ERR_NOTFOUND;
+                        Errstate = (short)ErrorCode.TimeOut;
                     else
                         Errstate = 0;
                 }
@@ -319,7 +317,7 @@ namespace LANNOTRA
                     p.rec = Response;
                     if (Response[0] != '!')
                     {
-                        Errstate = p.E_CODE.ERR_TRANSFER;
+                        Errstate = (short)ErrorCode.ResultStrCheckError;
                     }
                 }
                 return Errstate;
@@ -329,21 +327,21 @@ namespace LANNOTRA
             {
 
                 p = new CmdDebug("");
-                p.cmdType = (short)CmdDebug.COMMAND.WDT_CONFIG;
+                p.cmdType = (short)CmdType.SET;
                 p.cmdName = "WDT_TIMER";
 
                 ushort slot = 0;
                 ushort RegAddr = 0;
                 string datastr = string.Empty;
                 //寫入WDT值
-                if (io.useProtocol == (short)p.PROTOCOL.NEXDRIVER)
+                if (io.useProtocol == (short)Protocol.ModbusTCP)
                 {
                     RegAddr = 557;
                     Errstate = ModFun.modWriteInt(io, ref p, RegAddr, wdtTime);
                 }
                 else
                 {
-                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)p.COMMAND.WDT_CONFIG, 1, ref slot, ref RegAddr))
+                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                         p.cmd = string.Format("{0:X2}", io.netAddress) + " 06 01 E8 00 " + string.Format("{0:X2}", wdtTime);
@@ -370,10 +368,10 @@ namespace LANNOTRA
 
                     //設定WDT Enable
                     p = new CmdDebug("");
-                    p.cmdType = (short)CmdDebug.COMMAND.WDT_CONFIG;
+                    p.cmdType = (short)CmdType.SET;
                     p.cmdName = "WDT_ENABLE";
 
-                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)p.COMMAND.WDT_CONFIG, 1, ref slot, ref RegAddr))
+                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                         if (wdtEnable > 0)
@@ -414,8 +412,8 @@ namespace LANNOTRA
             short ToGet = 0;
             short TimeCost = 0;
             short Errstate = 0;
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_STATUS_TIMER;
-            if (io.useProtocol < (short)p.PROTOCOL.MODBUS)
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 #region Dcon Format
                 string cmd = string.Empty;
@@ -427,7 +425,7 @@ namespace LANNOTRA
                     int index = -1;
                     string icpCmd = OffLineIO.GetCmd(io.slotLocate, "SET_WDT_STATUS_TIMER", ref index);
                     if (icpCmd == string.Empty || index < 0)
-                        Errstate = p.E_CODE.ERR_NOTFOUND;
+                        Errstate = (short)ErrorCode.TimeOut;
                     else
                     {
                         string tStr = Convert.ToChar(Convert.ToByte(icpCmd.Substring(icpCmd.Length - 3, 2), 16)).ToString();
@@ -450,7 +448,7 @@ namespace LANNOTRA
                     {
                         wdtEnable = Convert.ToInt16(Response.Substring(3, 1));
 
-                        if (io.module.moduleType == (int)DeviceType.REMOTEIO)
+                        if (io.module.moduleType == (int)ModuleType.normalIO)
                         {
                             if (io.module.ID == "WDT03")
                             {
@@ -467,21 +465,21 @@ namespace LANNOTRA
                         Errstate = 0;
                     }
                     else
-                        return p.E_CODE.ERR_TRANSFER;
+                        return (short)ErrorCode.ResultStrCheckError;
                 }
                 return Errstate;
             }
             else//如果是Modbus TCP 用Modbus驅動
             {
                 p = new CmdDebug("");
-                p.cmdType = (short)CmdDebug.COMMAND.WDT_STATUS_TIMER;
+                p.cmdType = (short)CmdType.GET;
                 p.cmdName = "WDT_TIMER";
 
                 ushort slot = 3;
                 ushort RegAddr = 0;
                 string datastr = string.Empty;
                 //讀取WDT值
-                if (io.useProtocol == (short)p.PROTOCOL.NEXDRIVER)
+                if (io.useProtocol == (short)Protocol.ModbusTCP)
                 {
                     ushort tval = 0;
                     RegAddr = 557;
@@ -494,7 +492,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)p.COMMAND.WDT_STATUS_TIMER, 1, ref slot, ref RegAddr))
+                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                         p.cmd = string.Format("{0:X2}", io.netAddress) + " 03 01 E8 00 01";
@@ -525,10 +523,10 @@ namespace LANNOTRA
 
                     //讀取WDT Enable
                     p = new CmdDebug("");
-                    p.cmdType = (short)CmdDebug.COMMAND.WDT_STATUS_TIMER;
+                    p.cmdType = (short)CmdType.GET;
                     p.cmdName = "WDT_ENABLE";
 
-                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)p.COMMAND.WDT_STATUS_TIMER, 1, ref slot, ref RegAddr))
+                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                         p.cmd = string.Format("{0:X2}", io.netAddress) + " 01 01 04 00 01";
@@ -570,15 +568,15 @@ namespace LANNOTRA
             short ToGet = 0;
             short TimeCost = 0;
             short Errstate = 0;
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_STATUS_TIMER;//WDT狀態查詢
+            p.cmdType = (short)CmdType.GET;//WDT狀態查詢
 
             p = new CmdDebug("");
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_STATUS_TIMER;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "WDT_TIMER";
             ushort slot = 3;
             ushort RegAddr = 558;
             string datastr = string.Empty;
-            if (io.useProtocol == (short)p.PROTOCOL.NEXDRIVER)
+            if (io.useProtocol == (short)Protocol.ModbusTCP)
             {
                 ushort noWdtCount = 0;
                 RegAddr = 558;
@@ -596,8 +594,8 @@ namespace LANNOTRA
             short ToGet = 0;
             short TimeCost = 0;
             short Errstate = 0;
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_CONFIG;
-            if (io.useProtocol < (short)p.PROTOCOL.MODBUS)
+            p.cmdType = (short)CmdType.SET;
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 Errstate = 13;
                 return Errstate;
@@ -605,7 +603,7 @@ namespace LANNOTRA
             else//如果是Modbus TCP 用Modbus驅動
             {
                 p = new CmdDebug("");
-                p.cmdType = (short)CmdDebug.COMMAND.WDT_CONFIG;
+                p.cmdType = (short)CmdType.SET;
                 p.cmdName = "WDT_OVERWRITE";
 
                 ushort slot = 0;
@@ -617,7 +615,7 @@ namespace LANNOTRA
                     dataToWrite[0] = 0x01;
                 else dataToWrite[0] = 0;
 
-                if (!ModbusTool.GetModbusCmd(io, ref p, (short)p.COMMAND.WDT_CONFIG, 1, ref slot, ref RegAddr))
+                if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
                 }
@@ -631,15 +629,15 @@ namespace LANNOTRA
             short ToGet = 0;
             short TimeCost = 0;
             short Errstate = 0;
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_STATUS_TIMER;
-            if (io.useProtocol < (short)p.PROTOCOL.MODBUS)
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 return 13;
             }
             else//如果是Modbus TCP 用Modbus驅動
             {
                 p = new CmdDebug("");
-                p.cmdType = (short)CmdDebug.COMMAND.WDT_STATUS_TIMER;
+                p.cmdType = (short)CmdType.GET;
                 p.cmdName = "WDT_OVERWRITE";
 
                 ushort slot = 0;
@@ -647,7 +645,7 @@ namespace LANNOTRA
                 string datastr = string.Empty;
                 byte[] dataToRead = new byte[1];
                 short byteLen = 1;
-                if (!ModbusTool.GetModbusCmd(io, ref p, (short)p.COMMAND.WDT_STATUS_TIMER, 1, ref slot, ref RegAddr))
+                if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
                 }
@@ -668,9 +666,9 @@ namespace LANNOTRA
             short ToGet = 0;
             short TimeCost = 0;
             short Errstate = 0;
-            p.cmdType = (short)CmdDebug.COMMAND.GET_STATUS;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = "WDT_STATUS";
-            if (io.useProtocol < (short)p.PROTOCOL.MODBUS)
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty;
                 string Response = string.Empty;
@@ -699,7 +697,7 @@ namespace LANNOTRA
                         Errstate = 0;
                     }
                     else
-                        return p.E_CODE.ERR_TRANSFER;
+                        return (short)ErrorCode.ResultStrCheckError;
                 }
                 return Errstate;
             }//end of else
@@ -708,7 +706,7 @@ namespace LANNOTRA
                 ushort slot = 1;
                 ushort RegAddr = 0;
                 string datastr = string.Empty;
-                if (!ModbusTool.GetModbusCmd(io, ref p, (short)p.COMMAND.GET_STATUS, 1, ref slot, ref RegAddr))
+                if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
                     p.cmd = string.Format("{0:X2} {1:X2} 01 0D 00 01", io.netAddress, slot);
@@ -752,9 +750,9 @@ namespace LANNOTRA
             short ToGet = 0;
             short TimeCost = 0;
             short Errstate = 0;
-            p.cmdType = (short)p.COMMAND.WDT_ALARM;
+            p.cmdType = (short)CmdType.GET_QUIET;
             p.cmdName = "WDT_ALARM";
-            if (io.useProtocol < (short)p.PROTOCOL.MODBUS)
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty;
                 string Response = string.Empty;
@@ -777,7 +775,7 @@ namespace LANNOTRA
                     p.rec = Response;
                     if (Response[0] != '!')
                     {
-                        Errstate = p.E_CODE.ERR_TRANSFER;
+                        Errstate = (short)ErrorCode.ResultStrCheckError;
                     }
                 }
                 return Errstate;
@@ -790,7 +788,7 @@ namespace LANNOTRA
                 ushort RegAddr = 270;
                 string datastr = string.Empty;
                 byte[] data;
-                if (!ModbusTool.GetModbusCmd(io, ref p, (short)p.COMMAND.WDT_ALARM, 1, ref slot, ref RegAddr))
+                if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
                     p.cmd = string.Format("{0:X2}", io.netAddress) + " 05 01 0D FF 00";
@@ -832,12 +830,12 @@ namespace LANNOTRA
             short Errstate = 0;
 
             short Config = 0;
-            p.cmdType = (short)CmdDebug.COMMAND.DO7026_MODE;//1;
+            p.cmdType = (short)CmdType.SET_INIT;//1;
             string cmd = string.Empty;
             string Response = string.Empty;
             for (int i = 0; i < 8; i++) Config += (short)(io.module.dioConfig[i] << i);
 
-            if (io.module.moduleType == (int)DeviceType.REMOTEIO)
+            if (io.module.moduleType == (int)ModuleType.normalIO)
             {
                 cmd = string.Format("~{0:X2}D{1:X2}", io.netAddress, Config);
             }
@@ -848,7 +846,7 @@ namespace LANNOTRA
                 string cmdstr = cmd.Substring(3);
                 Response = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index, string.Format("{0:X2}", Convert.ToByte(cmd[0])), "DIO_CONFIG", cmdstr);
                 if (index < 0)
-                    Errstate = p.E_CODE.ERR_NOTFOUND;
+                    Errstate = (short)ErrorCode.TimeOut;
                 else
                     Errstate = 0;
             }
@@ -864,7 +862,7 @@ namespace LANNOTRA
                 p.rec = Response;
                 if (Response[0] != '!')
                 {
-                    Errstate = p.E_CODE.ERR_TRANSFER;
+                    Errstate = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             return Errstate;
@@ -885,26 +883,26 @@ namespace LANNOTRA
             #endregion
             switch (io.useProtocol)
             {
-                case (short)CmdDebug.PROTOCOL.DCON:
-                case (short)CmdDebug.PROTOCOL.AUTO:
-                    if (io.module.moduleType == (short)DeviceType.REMOTEIO)
+                case (short)Protocol.DCON:
+                case (short)Protocol.Invalid:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        p.cmdType = (short)CmdDebug.COMMAND.DO7026_MODE;
+                        p.cmdType = (short)CmdType.SET_INIT;
                         Errstate = SetDIOConfig(io, ref p);
 
                     }
                     break;
 
-                case (short)CmdDebug.PROTOCOL.MODBUS:
-                case (short)CmdDebug.PROTOCOL.NEXDRIVER:
-                case (short)CmdDebug.PROTOCOL.SOCKET:
-                    p.cmdType = (short)CmdDebug.COMMAND.WDT_CONFIG;
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                    p.cmdType = (short)CmdType.SET;
 
                     ushort slot = 0;
                     ushort RegAddr = 0;
                     string datastr = string.Empty;
                     byte[] data;
-                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)CmdDebug.COMMAND.DO7026_MODE, 1, ref slot, ref RegAddr))
+                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                         slot = 5;
@@ -1009,12 +1007,12 @@ namespace LANNOTRA
             short ToGet = 0;
             short TimeCost = 0;
             short Errstate = 0;
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_STATUS_TIMER;
-            if (io.useProtocol < (short)p.PROTOCOL.MODBUS)
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty;
                 string Response = string.Empty;
-                if (io.module.moduleType == (int)DeviceType.REMOTEIO)//如果是遠端模組則送出的封包要有位置
+                if (io.module.moduleType == (int)ModuleType.normalIO)//如果是遠端模組則送出的封包要有位置
                 {
                     cmd = string.Format("~{0:X2}D", io.netAddress);
                 }
@@ -1024,7 +1022,7 @@ namespace LANNOTRA
                     int index = -1;
                     string icpCmd = OffLineIO.GetCmd(io.slotLocate, "DIO_CONFIG", ref index);
                     if (icpCmd == string.Empty || index < 0)
-                        Errstate = p.E_CODE.ERR_NOTFOUND;
+                        Errstate = (short)ErrorCode.TimeOut;
                     else
                     {
                         string tStr = Convert.ToChar(Convert.ToByte(icpCmd.Substring(icpCmd.Length - 3, 2), 16)).ToString();
@@ -1045,7 +1043,7 @@ namespace LANNOTRA
                     if (Response[0] == '!')
                     {
                         Flag = Convert.ToInt16(Response.Substring(3, 2), 16);
-                        Protocol.toBinary((ushort)Flag, 8, io.module.dioConfig);
+                        Utility.toBinary((ushort)Flag, 8, io.module.dioConfig);
                         //if online then write the cmd to EEProm
                         if (io.slotLocate >= 0 && !io.module.remote8K)
                         {
@@ -1059,7 +1057,7 @@ namespace LANNOTRA
                         Errstate = 0;
                     }
                     else
-                        return p.E_CODE.ERR_TRANSFER;
+                        return (short)ErrorCode.ResultStrCheckError;
                 }
             }
             return Errstate;
@@ -1072,25 +1070,25 @@ namespace LANNOTRA
         {
             short ToGet = 0;
             p.cmdName = "DI_DIMMING";
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_CONFIG;
+            p.cmdType = (short)CmdType.SET;
 
             switch (io.useProtocol)
             {
-                case (short)CmdDebug.PROTOCOL.DCON:
-                case (short)CmdDebug.PROTOCOL.AUTO:
-                    if (io.module.moduleType == (short)DeviceType.REMOTEIO)
+                case (short)Protocol.DCON:
+                case (short)Protocol.Invalid:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         ToGet = 13;
                     }
                     break;
 
-                case (short)CmdDebug.PROTOCOL.MODBUS:
-                case (short)CmdDebug.PROTOCOL.NEXDRIVER:
-                case (short)CmdDebug.PROTOCOL.SOCKET:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
+                case (short)Protocol.ModbusASCII:
                     ushort slot = 0;
                     ushort RegAddr = 0;
                     string datastr = string.Empty;
-                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)CmdDebug.COMMAND.DODIMMING, 1, ref slot, ref RegAddr))
+                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                     }
@@ -1116,25 +1114,25 @@ namespace LANNOTRA
         {
             short ToGet = 0;
             p.cmdName = "DI_DIMMING";
-            p.cmdType = (short)CmdDebug.COMMAND.WDT_STATUS_TIMER;
+            p.cmdType = (short)CmdType.GET;
 
             switch (io.useProtocol)
             {
-                case (short)CmdDebug.PROTOCOL.DCON:
-                case (short)CmdDebug.PROTOCOL.AUTO:
-                    if (io.module.moduleType == (short)DeviceType.REMOTEIO)
+                case (short)Protocol.DCON:
+                case (short)Protocol.Invalid:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         ToGet = 13;
                     }
                     break;
 
-                case (short)CmdDebug.PROTOCOL.MODBUS:
-                case (short)CmdDebug.PROTOCOL.NEXDRIVER:
-                case (short)CmdDebug.PROTOCOL.SOCKET:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
+                case (short)Protocol.ModbusASCII:
                     ushort slot = 0;
                     ushort RegAddr = 0;
                     string datastr = string.Empty;
-                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)CmdDebug.COMMAND.DODIMMING, 1, ref slot, ref RegAddr))
+                    if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                     }

@@ -12,19 +12,19 @@ namespace LANNOTRA
         {
             short err = 0;
             p.cmdName = "DI_DIMMING_TYPE";
-            p.cmdType = (short)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
-                    if (io.module.moduleType == ModuleType.IO)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -48,19 +48,19 @@ namespace LANNOTRA
         {
             short err = 0;
             p.cmdName = "DI_DIMMING_TYPE";
-            p.cmdType = (short)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
-                    if (io.module.moduleType == ModuleType.IO)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -110,19 +110,19 @@ namespace LANNOTRA
                 }
             }
 
-            p.cmdType = (short)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
-                    if (io.module.moduleType == ModuleType.IO)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -165,19 +165,19 @@ namespace LANNOTRA
                     p.cmdName = "DI2_RISING_DIMMING_RANGE";
                 }
             }
-            p.cmdType = (short)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
-                    if (io.module.moduleType == ModuleType.IO)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -188,7 +188,7 @@ namespace LANNOTRA
                     else
                     {
                         ushort val = 0;
-                        err = ModFun.modReadInt(io, ref p, (ushort)Modbus.FunCode.READ_HOLDING_REGISTERS, add, ref val);
+                        err = ModFun.modReadInt(io, ref p, (ushort)ModFun.readAORegisters, add, ref val);
                         range = (short)val;
                     }
                     break;
@@ -201,19 +201,19 @@ namespace LANNOTRA
             short err = 0;
             p.cmdName = "DI_TOGGLE_OFFTIME_TURNOFF";
             
-            p.cmdType = (short)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
-                    if (io.module.moduleType == ModuleType.IO)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -235,19 +235,19 @@ namespace LANNOTRA
         {
             short err = 0;
             p.cmdName = "DI_TOGGLE_OFFTIME_TURNOFF";
-            p.cmdType = (short)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
-                    if (io.module.moduleType == ModuleType.IO)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -258,7 +258,7 @@ namespace LANNOTRA
                     else
                     {
                         ushort val = 0;
-                        err = ModFun.modReadInt(io, ref p, (ushort)Modbus.FunCode.READ_HOLDING_REGISTERS, add, ref val);
+                        err = ModFun.modReadInt(io, ref p, (ushort)ModFun.readAORegisters, add, ref val);
                         offtime = (short)val;
                     }
                     break;
@@ -272,19 +272,19 @@ namespace LANNOTRA
             short err = 0;
             p.cmdName = "MINI_VOLTAGE";
 
-            p.cmdType = (short)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
-                    if (io.module.moduleType == ModuleType.IO)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -306,19 +306,19 @@ namespace LANNOTRA
         {
             short err = 0;
             p.cmdName = "MINI_VOLTAGE";
-            p.cmdType = (short)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
-                    if (io.module.moduleType == ModuleType.IO)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -329,7 +329,7 @@ namespace LANNOTRA
                     else
                     {
                         ushort val = 0;
-                        err = ModFun.modReadInt(io, ref p, (ushort)Modbus.FunCode.READ_HOLDING_REGISTERS, add, ref val);
+                        err = ModFun.modReadInt(io, ref p, (ushort)ModFun.readAORegisters, add, ref val);
                         voltage = (short)val;
                     }
                     break;
@@ -346,7 +346,7 @@ namespace LANNOTRA
             short tag = 0;
             short what = 0;
             
-            p.cmdType = (short)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "DI_REVERSE";
 
             if (io.useProtocol < 1)
@@ -363,10 +363,10 @@ namespace LANNOTRA
                 if (ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref funCode, ref add) == false)
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
-                    funCode = (ushort)Modbus.FunCode.READ_COIL_STATUS;
+                    funCode = (ushort)ModFun.readDOCoils;
                     if (io.module.ID == "7088" || (io.module.ID.IndexOf("2026") >= 0))
                     {
-                        funCode = (ushort)Modbus.FunCode.READ_COIL_STATUS;
+                        funCode = (ushort)ModFun.readDOCoils;
                         p.cmd = string.Format("{0:X2} {1:X2} 01 15 00 01", io.netAddress, funCode);                     
                     }
                     else if (io.module.ID == "7024U" ||
@@ -375,7 +375,7 @@ namespace LANNOTRA
                             io.module.ID == "7026" ||
                             io.module.ID == "7002")
                     {
-                        funCode = (ushort)Modbus.FunCode.READ_COIL_STATUS;
+                        funCode = (ushort)ModFun.readDOCoils;
                         p.cmd = string.Format("{0:X2} {1:X2} 01 08 00 01", io.netAddress, funCode);
                     }
                     else
@@ -394,12 +394,12 @@ namespace LANNOTRA
                     byte[] buf = new byte[1024];
 
                     err = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref bufLen, buf, ref tag);
-                    if (err == (short)Modbus.Err.NONE)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         DIFlag = buf[3];
                         p.responseTime = tag;
                         p.rec = Protocol.ModbusByteToStr(buf, bufLen);
-                        err = (short)Modbus.Err.NONE;
+                        err = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -423,12 +423,12 @@ namespace LANNOTRA
                         byte[] buf = new byte[1024];
 
                         err = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref bufLen, buf, ref tag);
-                        if (err == (short)Modbus.Err.NONE)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             DIFlag = buf[3];
                             p.responseTime = tag;
                             p.rec = Protocol.ModbusByteToStr(buf, bufLen);
-                            err = (short)Modbus.Err.NONE;
+                            err = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -467,15 +467,15 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
-                    if (io.module.moduleType == ModuleType.IO)
-                    { return (short)Err.DCON_CMD_NOT_SUPPORT; }
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
+                    { return (short)ErrorCode.CmdError; }
                     break; 
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
-                    p.cmdType = (short)CmdType.Set;
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
+                    p.cmdType = (short)CmdType.SET;
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -489,7 +489,7 @@ namespace LANNOTRA
                     }			
                     break;
                 default:
-                    err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -502,12 +502,12 @@ namespace LANNOTRA
             short tag = 0;
             short what = 0;
 
-            p.cmdType = (short)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "DO_REVERSE";
 
             if (io.useProtocol < 1)
             {
-                return  (short)Err.DCON_CMD_NOT_SUPPORT;
+                return  (short)ErrorCode.CmdError;
             }
             else
             {
@@ -545,18 +545,18 @@ namespace LANNOTRA
             
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
-                    if (io.module.moduleType == ModuleType.IO)
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        p.cmdType = (short)CmdType.SetDCON;
+                        p.cmdType = (short)CmdType.SET_INIT;
                         err = SetDIOConfig(io, ref p);
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
-                    p.cmdType = (short)CmdType.Set;
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
+                    p.cmdType = (short)CmdType.SET;
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -574,13 +574,13 @@ namespace LANNOTRA
                             if ((enVal & 0x04) == 0)
                                 err = ModFun.modWriteSingleCoil(io, ref p, add, false);
                             else
-                                err = (short)Err.DCON_PAR_VAL;
+                                err = (short)ErrorCode.DataError;
                         }
 
                     }			
                     break;
                 default:
-                    err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -596,13 +596,13 @@ namespace LANNOTRA
             short bufLen = 0;
             short tag = 0;
 
-            p.cmdType = (short)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "32BIT_DICNT";
 
             if (io.useProtocol < 1)
             {
                  err = GetDIOConfig(io, ref p, ref bufLen);
-                 if (err == (short)Err.NONE)
+                 if (err == (short)ErrorCode.NoError)
                      enVal = io.module.dioConfig[2];
                  else
                     enVal = 0;
@@ -642,7 +642,7 @@ namespace LANNOTRA
             string b = "";
             string ret = "";
 
-            p.cmdType = (short)CmdType.Else;
+            p.cmdType = (short)CmdType.NO_REPLY;
             p.cmdName = "HOST_OK";
             
 
@@ -688,16 +688,16 @@ namespace LANNOTRA
             short bufLen = 0;
             short tag = 0;
 
-            p.cmdType = (short)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = Var.CHStr(chIndex) + "PWM_DUTY";
 
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
                     string cmd = string.Empty;
                     string ret = string.Empty;
-                    if (io.module.moduleType == ModuleType.IO)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         cmd = string.Format("${0:X2}C{1:X1}D{2:00.0}", io.netAddress, chIndex, duty);
                     }
@@ -715,7 +715,7 @@ namespace LANNOTRA
                         chsName = string.Format("CH{0}_PWM_DUTY", chIndex);
                         ret = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref optLen, string.Format("{0:X2}", Convert.ToByte(cmd[0])), chsName, ocmd);
                         if (optLen < 0)
-                            err = (short)Modbus.Err.SLAVE_BUSY;
+                            err = (short)ErrorCode.TimeOut;
                         else
                             err = 0;
                     }
@@ -723,19 +723,19 @@ namespace LANNOTRA
                     {
                         err = IOAPI.doDCONCmd(io, p, ref bufLen, p.cmd, ref ret, ref tag);
                     }
-                    if (err == (short)Modbus.Err.NONE)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         p.responseTime = tag;
                         p.rec = ret;
                         if (ret[0] != '!')
                         {
-                            err = (short)Modbus.Err.CHECK_SUM;
+                            err = (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -743,7 +743,7 @@ namespace LANNOTRA
                     if (ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref funCode, ref add) == false)
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        funCode = (ushort)Modbus.FunCode.PRESET_SINGLE_REGISTER;
+                        funCode = (ushort)ModFun.writeSingleAO;
 
                         p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} {3:X2} {4:X2}",
                                      io.netAddress, funCode, 0x0C + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
@@ -751,11 +751,11 @@ namespace LANNOTRA
                         byte[] buf = new byte[1024];
 
                         err = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref bufLen, buf, ref tag);
-                        if (err == (short)Modbus.Err.NONE)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = tag;
                             p.rec = Protocol.ModbusByteToStr(buf, bufLen);
-                            err = (short)Modbus.Err.NONE;
+                            err = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -769,7 +769,7 @@ namespace LANNOTRA
                     }			
                     break;
                 default:
-                    err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -780,13 +780,13 @@ namespace LANNOTRA
             short bufLen = 0;
             short tag = 0;
 
-            p.cmdType = (short)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "PWM_DUTY";
             if (io.useProtocol < 1)
             {
                 string cmd = string.Empty;
                 string ret = string.Empty;
-                if (io.module.moduleType == ModuleType.IO)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     cmd = string.Format("${0:X2}C{1:X1}D", io.netAddress, chIndex);
                 }
@@ -803,7 +803,7 @@ namespace LANNOTRA
                     chsName = string.Format("CH{0}_PWM_DUTY", chIndex);
                     string res = OffLineIO.GetCmd(io.slotLocate, chsName, ref optLen);
                     if (res == string.Empty || optLen < 0)
-                        err = (short)Modbus.Err.SLAVE_BUSY;
+                        err = (short)ErrorCode.TimeOut;
                     else
                     {
                         string head = Convert.ToChar(Convert.ToByte(res.Substring(res.Length - 3, 2), 16)).ToString();
@@ -816,7 +816,7 @@ namespace LANNOTRA
                 {
                     err = IOAPI.doDCONCmd(io, p, ref bufLen, p.cmd, ref ret, ref tag);
                 }
-                if (err == (short)Modbus.Err.NONE)
+                if (err == (short)ErrorCode.NoError)
                 {
                     p.responseTime = tag;
                     p.rec = ret;
@@ -834,10 +834,10 @@ namespace LANNOTRA
                             cmd1 = "24C" + chIndex.ToString() + "D" + sendBuf + "21F";
                             string res = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref optLen, chsName, cmd1);
                         }
-                        err = (short)Err.NONE;
+                        err = (short)ErrorCode.NoError;
                     }
                     else
-                        err = (short)Modbus.Err.CHECK_SUM;
+                        err = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -849,19 +849,19 @@ namespace LANNOTRA
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
 
-                    funCode = (ushort)Modbus.FunCode.READ_HOLDING_REGISTERS;
+                    funCode = (ushort)ModFun.readAORegisters;
                     p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 01",
                                  io.netAddress, funCode, 0xC0 + chIndex);
                     byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                     byte[] buf = new byte[1024];
 
                     err = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref bufLen, buf, ref tag);
-                    if (err == (short)Modbus.Err.NONE)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         duty = (buf[3] * 256 + buf[4]) / 10.0f;
                         p.responseTime = tag;
                         p.rec = Protocol.ModbusByteToStr(buf, bufLen);
-                        err = (short)Modbus.Err.NONE;
+                        err = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -873,7 +873,7 @@ namespace LANNOTRA
                 {
                     ushort val = 0;
                     err = ModFun.modReadInt(io, ref p, funCode, add, ref val);
-                    if (err == (short)Err.NONE)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         duty = (short)val / 10.0f;
                     }
@@ -892,16 +892,16 @@ namespace LANNOTRA
             short bufLen = 0;
             short tag = 0;
 
-            p.cmdType = (short)CmdType.Set;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = Var.CHStr(chIndex) + "PWM_FREQ";
 
             switch (io.useProtocol)
             {
-                case (short)UseProtocol.Protocol_Unknow:
-                case (short)UseProtocol.Protocol_Ascii:
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
                     string cmd = string.Empty;
                     string ret = string.Empty;
-                    if (io.module.moduleType == ModuleType.IO)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         cmd = string.Format("${0:X2}C{1:X1}F{2:000000}", io.netAddress, chIndex, freq);
                     }
@@ -919,7 +919,7 @@ namespace LANNOTRA
                         chsName = string.Format("CH{0}_PWM_FREQUENCY", chIndex);
                         ret = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref optLen, string.Format("{0:X2}", Convert.ToByte(cmd[0])), chsName, ocmd);
                         if (optLen < 0)
-                            err = (short)Modbus.Err.SLAVE_BUSY;
+                            err = (short)ErrorCode.TimeOut;
                         else
                             err = 0;
                     }
@@ -927,19 +927,19 @@ namespace LANNOTRA
                     {
                         err = IOAPI.doDCONCmd(io, p, ref bufLen, p.cmd, ref ret, ref tag);
                     }
-                    if (err == (short)Modbus.Err.NONE)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         p.responseTime = tag;
                         p.rec = ret;
                         if (ret[0] != '!')
                         {
-                            err = (short)Modbus.Err.CHECK_SUM;
+                            err = (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                     break;
-                case (short)UseProtocol.Protocol_ModbusASCII:
-                case (short)UseProtocol.Protocol_ModbusRTU:
-                case (short)UseProtocol.Protocol_ModbusTCP:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -947,7 +947,7 @@ namespace LANNOTRA
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
 
-                        funCode = (ushort)Modbus.FunCode.PRESET_MULTIPLE_REGISTERS;
+                        funCode = (ushort)ModFun.writeRegisters;
 
                         ushort high = (ushort)(freq / 65536);
                         ushort low = (ushort)(freq % 65536);
@@ -958,11 +958,11 @@ namespace LANNOTRA
                         byte[] buf = new byte[1024];
 
                         err = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref bufLen, buf, ref tag);
-                        if (err == (short)Modbus.Err.NONE)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = tag;
                             p.rec = Protocol.ModbusByteToStr(buf, bufLen);
-                            err = (short)Modbus.Err.NONE;
+                            err = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -976,7 +976,7 @@ namespace LANNOTRA
                     }		
                     break;
                 default:
-                    err = (short)Err.DCON_CMD_NOT_SUPPORT;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -989,14 +989,14 @@ namespace LANNOTRA
             short bufLen = 0;
             short tag = 0;
 
-            p.cmdType = (short)CmdType.Get;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "PWM_FREQ";
 
             if (io.useProtocol < 1)
             {
                 string cmd = string.Empty;
                 string ret = string.Empty;
-                if (io.module.moduleType == ModuleType.IO)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     cmd = string.Format("${0:X2}C{1:X1}F", io.netAddress, chIndex);
                 }
@@ -1014,7 +1014,7 @@ namespace LANNOTRA
                     chsName = string.Format("CH{0}_PWM_FREQUENCY", chIndex);
                     string res = OffLineIO.GetCmd(io.slotLocate, chsName, ref optLen);
                     if (res == string.Empty || optLen < 0)
-                        err = (short)Modbus.Err.SLAVE_BUSY;
+                        err = (short)ErrorCode.TimeOut;
                     else
                     {
                         string head = Convert.ToChar(Convert.ToByte(res.Substring(res.Length - 3, 2), 16)).ToString();
@@ -1027,7 +1027,7 @@ namespace LANNOTRA
                 {
                     err = IOAPI.doDCONCmd(io, p, ref bufLen, p.cmd, ref ret, ref tag);
                 }
-                if (err == (short)Modbus.Err.NONE)
+                if (err == (short)ErrorCode.NoError)
                 {
                     p.responseTime = tag;
                     p.rec = ret;
@@ -1045,10 +1045,10 @@ namespace LANNOTRA
                             cmd1 = "24C" + chIndex.ToString() + "F" + sendBuf + "21F";
                             string res = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref optLen, chsName, cmd1);
                         }
-                        err = (short)Err.NONE;
+                        err = (short)ErrorCode.NoError;
                     }
                     else
-                        err = (short)Modbus.Err.CHECK_SUM;
+                        err = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -1059,21 +1059,21 @@ namespace LANNOTRA
                 if (ModbusTool.GetModbusCmd(io, ref p, chIndex, 2, ref funCode, ref add) == false)
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
-                    funCode = (ushort)Modbus.FunCode.READ_HOLDING_REGISTERS;
+                    funCode = (ushort)ModFun.readAORegisters;
                     p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 02",
                                     io.netAddress, funCode, 0xe0 + chIndex*2);
                     byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                     byte[] buf = new byte[1024];
 
                     err = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref bufLen, buf, ref tag);
-                    if (err == (short)Modbus.Err.NONE)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         
                         freq = buf[3] * 256u + buf[4] + buf[5] * 16777216u + buf[6] * 65536u;
 
                         p.responseTime = tag;
                         p.rec = Protocol.ModbusByteToStr(buf, bufLen);
-                        err = (short)Modbus.Err.NONE;
+                        err = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -1085,7 +1085,7 @@ namespace LANNOTRA
                 {
                     uint val = 0;
                     err = ModFun.modReadLong(io, ref p, funCode, add, ref val, false);
-                    if (err == (short)Err.NONE)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         freq = val;
                     }

@@ -12,14 +12,14 @@ namespace LANNOTRA
         {
             short retryTimes = 0, responseTime = 0;       //數據傳輸響應時間 0：非常好  >     
             short iRet = 0;
-            p.cmdType = Cmd.CMD_WRITE_PWM;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = Var.CHStr(chIndex) + "PWM_PULSE_MODE";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.COMM_UNKOWN:
-                case (short)PROTOCOL.COMM_DCON_DEFAULT:
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == (short)IOModuleType.IO_REMOTE)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         cmd = string.Format("${0:X2}C{1:X1}M{2}", io.netAddress, chIndex, mode);
                     }
@@ -38,8 +38,8 @@ namespace LANNOTRA
                             string varName=string.Empty;
                             varName=string.Format("CH{0}_PWM_PULSEMODE",chIndex);
                             rec = OffLineIO.SetCmd(io,io.netAddress, io.slotLocate,ref iLocate, string.Format("{0:X2}",System.Convert.ToByte(cmd[0])), varName, cmdName);
-                            if (iLocate < 0) iRet = (short)ERROR.ERROR_IO_NET_NOT_EXIST;
-                            else iRet = (short)ERROR.ERROR_NOERROR;
+                            if (iLocate < 0) iRet = (short)ErrorCode.TimeOut;
+                            else iRet = (short)ErrorCode.NoError;
                         }
                         
                     }
@@ -47,35 +47,35 @@ namespace LANNOTRA
                     {
                         iRet = IOAPI.doDCONCmd(io, p, ref retryTimes, p.cmd, ref rec, ref responseTime);
                     }
-                    if (iRet == (short)ERROR.ERROR_NOERROR)
+                    if (iRet == (short)ErrorCode.NoError)
                     {
                         p.responseTime = responseTime;
                         p.rec = rec;
                         if (rec[0] != '!')
                         {
-                            iRet = (short)ERROR.ERROR_RCERR;
+                            iRet = (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                     break;
-                case (short)PROTOCOL.COMM_MODBUS_RTU:
-                case (short)PROTOCOL.COMM_MODBUS_ASCII:
-                case (short)PROTOCOL.COMM_MODBUS_TCPIP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     ushort function = 0, reg = 0;
                     string stx = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        function = Function.FUN_WRITE_COIL;         //write to coil                        
+                        function = (ushort)ModFun.writeSingleDO;         //write to coil                        
                         if (mode == 1) p.cmd = string.Format("{0:X2} {1:X2} {2} {3:X2} ff 00", io.netAddress, function, "03", (96 + chIndex));
                         else p.cmd = string.Format("{0:X2} {1:X2} {2} {3:X2} 00 00", io.netAddress, function, "03", (96 + chIndex));
                         byte[] command = Protocol.ModbusStrToByte(p.cmd);
                         byte[] reply = new byte[1024];
                         iRet = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref retryTimes, reply, ref responseTime);
-                        if (iRet == (short)ERROR.ERROR_NOERROR)
+                        if (iRet == (short)ErrorCode.NoError)
                         {
                             p.responseTime = responseTime;
                             p.rec = Protocol.ModbusByteToStr(reply, retryTimes);
-                            iRet = (short)ERROR.ERROR_NOERROR;
+                            iRet = (short)ErrorCode.NoError;
                             return iRet;
                         }
                         else
@@ -92,7 +92,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    iRet = (short)ERROR.ERROR_NotSupportFun;
+                    iRet = (short)ErrorCode.CmdError;
                     break;
             }
             return iRet;
@@ -102,12 +102,12 @@ namespace LANNOTRA
         {
             short retryTimes = 0, responseTime = 0;
             short iRet = 0;
-            p.cmdType = Cmd.CMD_READ_PWM;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "PWM_PULSE_MODE";
-            if (io.useProtocol < (short)PROTOCOL.COMM_MODBUS_RTU)
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
-                if (io.module.moduleType == (short)IOModuleType.IO_REMOTE)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     cmd = string.Format("${0:X2}C{1:X1}M", io.netAddress, chIndex);
                 }
@@ -124,13 +124,13 @@ namespace LANNOTRA
                         string varName = string.Empty;
                         varName = string.Format("CH{0}_PWM_PULSEMODE", chIndex);
                         string str = OffLineIO.GetCmd(io.slotLocate, varName, ref iLocate);
-                        if (str == string.Empty || iLocate < 0) iRet = (short)ERROR.ERROR_IO_NET_NOT_EXIST;
+                        if (str == string.Empty || iLocate < 0) iRet = (short)ErrorCode.TimeOut;
                         else//更新cmd
                         {
                             string moduleAddr = System.Convert.ToChar(System.Convert.ToByte(str.Substring(str.Length - 3, 2), 16)).ToString();
                             string chStr = str.Substring(5, 1);
                             rec = string.Format("{0}{1:X2}{2}", moduleAddr, io.netAddress, chStr);
-                            iRet = (short)ERROR.ERROR_NOERROR;
+                            iRet = (short)ErrorCode.NoError;
                         }
                     }                    
                 }
@@ -138,7 +138,7 @@ namespace LANNOTRA
                 {
                     iRet = IOAPI.doDCONCmd(io, p, ref retryTimes, p.cmd, ref rec, ref responseTime);
                 }
-                if (iRet == (short)ERROR.ERROR_NOERROR)
+                if (iRet == (short)ErrorCode.NoError)
                 {
                     p.responseTime = responseTime;
                     p.rec = rec;
@@ -158,9 +158,9 @@ namespace LANNOTRA
                                 string info = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref iLocate, varName, str);
                             }
                         }
-                        iRet = (short)ERROR.ERROR_NOERROR;
+                        iRet = (short)ErrorCode.NoError;
                     }
-                    else iRet = (short)ERROR.ERROR_RCERR;
+                    else iRet = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -170,17 +170,17 @@ namespace LANNOTRA
                 if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
-                    function = Function.FUN_READ_COIL;         //read coils
+                    function = (ushort)ModFun.readDOCoils;         //read coils
                     p.cmd = string.Format("{0:X2} {1:X2} {2} {3:X2} 00 01", io.netAddress, function, "03", (96 + chIndex));
                     byte[] command = Protocol.ModbusStrToByte(p.cmd);
                     byte[] reply = new byte[1024];
                     iRet = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref retryTimes, reply, ref responseTime);
-                    if (iRet == (short)ERROR.ERROR_NOERROR)
+                    if (iRet == (short)ErrorCode.NoError)
                     {
                         mode = reply[3];
                         p.responseTime = responseTime;
                         p.rec = Protocol.ModbusByteToStr(reply, retryTimes);
-                        iRet = (short)ERROR.ERROR_NOERROR;
+                        iRet = (short)ErrorCode.NoError;
                         return iRet;
                     }
                     else
@@ -195,7 +195,7 @@ namespace LANNOTRA
                     byte[] d = new byte[1];
                     short length = 1;
                     iRet = ModFun.modReadCoils(io, ref p, function, reg, length, 1, d);
-                    if (iRet == (short)ERROR.ERROR_NOERROR)
+                    if (iRet == (short)ErrorCode.NoError)
                     {
                         mode = d[0];
                     }
@@ -208,14 +208,14 @@ namespace LANNOTRA
         {
             short retryTimes = 0, responseTime = 0;       //數據傳輸響應時間 0：非常好  >     
             short iRet = 0;
-            p.cmdType = Cmd.CMD_WRITE_PWM;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = Var.CHStr(chIndex) + "PULSE_COUNT";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.COMM_UNKOWN:
-                case (short)PROTOCOL.COMM_DCON_DEFAULT:
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == (short)IOModuleType.IO_REMOTE)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         cmd = string.Format("${0:X2}C{1:X1}P{2:X4}", io.netAddress, chIndex, cnt);
                     }
@@ -234,27 +234,27 @@ namespace LANNOTRA
                             string varName = string.Empty;
                             varName = string.Format("CH{0}_PWM_PULSECNT", chIndex);
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref iLocate, string.Format("{0:X2}", System.Convert.ToByte(cmd[0])), varName, cmdName);
-                            if (iLocate < 0) iRet = (short)ERROR.ERROR_IO_NET_NOT_EXIST;
-                            else iRet = (short)ERROR.ERROR_NOERROR;
+                            if (iLocate < 0) iRet = (short)ErrorCode.TimeOut;
+                            else iRet = (short)ErrorCode.NoError;
                         }                        
                     }
                     if (!io.isOffline)
                     {
                         iRet = IOAPI.doDCONCmd(io, p, ref retryTimes, p.cmd, ref rec, ref responseTime);
                     }
-                    if (iRet == (short)ERROR.ERROR_NOERROR)
+                    if (iRet == (short)ErrorCode.NoError)
                     {
                         p.responseTime = responseTime;
                         p.rec = rec;
                         if (rec[0] != '!')
                         {
-                            iRet = (short)ERROR.ERROR_RCERR;
+                            iRet = (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                     break;
-                case (short)PROTOCOL.COMM_MODBUS_RTU:
-                case (short)PROTOCOL.COMM_MODBUS_ASCII:
-                case (short)PROTOCOL.COMM_MODBUS_TCPIP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     ushort function = 0, reg = 0;
                     string stx = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))
@@ -267,11 +267,11 @@ namespace LANNOTRA
                         byte[] command = Protocol.ModbusStrToByte(p.cmd);
                         byte[] reply = new byte[1024];
                         iRet = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref retryTimes, reply, ref responseTime);
-                        if (iRet == (short)ERROR.ERROR_NOERROR)
+                        if (iRet == (short)ErrorCode.NoError)
                         {
                             p.responseTime = responseTime;
                             p.rec = Protocol.ModbusByteToStr(reply, retryTimes);
-                            iRet = (short)ERROR.ERROR_NOERROR;
+                            iRet = (short)ErrorCode.NoError;
                             return iRet;
                         }
                         else
@@ -287,7 +287,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    iRet = (short)ERROR.ERROR_NotSupportFun;
+                    iRet = (short)ErrorCode.CmdError;
                     break;
             }
             return iRet;
@@ -297,12 +297,12 @@ namespace LANNOTRA
         {
             short retryTimes = 0, responseTime = 0;
             short iRet = 0;
-            p.cmdType = Cmd.CMD_READ_PWM;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "PULSE_COUNT";
-            if (io.useProtocol < (short)PROTOCOL.COMM_MODBUS_RTU)
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
-                if (io.module.moduleType == (short)IOModuleType.IO_REMOTE)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     cmd = string.Format("${0:X2}C{1:X1}P", io.netAddress, chIndex);
                 }
@@ -319,13 +319,13 @@ namespace LANNOTRA
                         string varName = string.Empty;
                         varName = string.Format("CH{0}_PWM_PULSECNT", chIndex);
                         string str = OffLineIO.GetCmd(io.slotLocate, varName, ref iLocate);
-                        if (str == string.Empty || iLocate < 0) iRet = (short)ERROR.ERROR_IO_NET_NOT_EXIST;
+                        if (str == string.Empty || iLocate < 0) iRet = (short)ErrorCode.TimeOut;
                         else//更新cmd
                         {
                             string moduleAddr = System.Convert.ToChar(System.Convert.ToByte(str.Substring(str.Length - 3, 2), 16)).ToString();
                             string previous4byte = str.Substring(5, 4);
                             rec = string.Format("{0}{1:X2}{2}", moduleAddr, io.netAddress, previous4byte);
-                            iRet = (short)ERROR.ERROR_NOERROR;
+                            iRet = (short)ErrorCode.NoError;
                         }
                     }
                     
@@ -334,7 +334,7 @@ namespace LANNOTRA
                 {
                     iRet = IOAPI.doDCONCmd(io, p, ref retryTimes, p.cmd, ref rec, ref responseTime);
                 }
-                if (iRet == (short)ERROR.ERROR_NOERROR)
+                if (iRet == (short)ErrorCode.NoError)
                 {
                     p.responseTime = responseTime;
                     p.rec = rec;
@@ -354,9 +354,9 @@ namespace LANNOTRA
                                 string info = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref iLocate, varName, str);
                             }
                         }
-                        iRet = (short)ERROR.ERROR_NOERROR;
+                        iRet = (short)ErrorCode.NoError;
                     }
-                    else iRet = (short)ERROR.ERROR_RCERR;
+                    else iRet = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -366,17 +366,17 @@ namespace LANNOTRA
                 if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
-                    function = Function.FUN_READ_HOLDING_REGISTER;          //read holding register
+                    function = (ushort)ModFun.readAORegisters;          //read holding register
                     p.cmd = string.Format("{0:X2} {1:X2} {2} {3:X2} 00 01", io.netAddress, function, "03", (32 + chIndex));
                     byte[] command = Protocol.ModbusStrToByte(p.cmd);
                     byte[] reply = new byte[1024];
                     iRet = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref retryTimes, reply, ref responseTime);
-                    if (iRet == (short)ERROR.ERROR_NOERROR)
+                    if (iRet == (short)ErrorCode.NoError)
                     {
                         cnt = reply[3] * 256 + reply[4];
                         p.responseTime = responseTime;
                         p.rec = Protocol.ModbusByteToStr(reply, retryTimes);
-                        iRet = (short)ERROR.ERROR_NOERROR;
+                        iRet = (short)ErrorCode.NoError;
                         return iRet;
                     }
                     else
@@ -390,7 +390,7 @@ namespace LANNOTRA
                 {
                     ushort pulseCount = 0;
                     iRet = ModFun.modReadInt(io, ref p, function, reg, ref pulseCount);
-                    if (iRet == (short)ERROR.ERROR_NOERROR)
+                    if (iRet == (short)ErrorCode.NoError)
                     {
                         cnt = (short)pulseCount;
                     }
@@ -403,14 +403,14 @@ namespace LANNOTRA
         {
             short retryTimes = 0, responseTime = 0;       //數據傳輸響應時間 0：非常好  >     
             short iRet = 0;
-            p.cmdType = Cmd.CMD_WRITE_PWM;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = Var.CHStr(chIndex) + "DI_TRIGGER_CONFIG";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.COMM_UNKOWN:
-                case (short)PROTOCOL.COMM_DCON_DEFAULT:
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == (short)IOModuleType.IO_REMOTE)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         cmd = string.Format("${0:X2}C{1:X1}T{2:X1}", io.netAddress, chIndex, config);
                     }
@@ -429,46 +429,46 @@ namespace LANNOTRA
                             string varName = string.Empty;
                             varName = string.Format("CH{0}_PWM_TRIGSTATE", chIndex);
                             rec = OffLineIO.SetCmd(io,io.netAddress, io.slotLocate,ref iLocate, string.Format("{0:X2}", System.Convert.ToByte(cmd[0])), varName, cmdName);
-                            if (iLocate < 0) iRet = (short)ERROR.ERROR_IO_NET_NOT_EXIST;
-                            else iRet = (short)ERROR.ERROR_NOERROR;
+                            if (iLocate < 0) iRet = (short)ErrorCode.TimeOut;
+                            else iRet = (short)ErrorCode.NoError;
                         }                        
                     }
                     if (!io.isOffline)
                     {
                         iRet = IOAPI.doDCONCmd(io, p, ref retryTimes, p.cmd, ref rec, ref responseTime);
                     }
-                    if (iRet == (short)ERROR.ERROR_NOERROR)
+                    if (iRet == (short)ErrorCode.NoError)
                     {
                         p.responseTime = responseTime;
                         p.rec = rec;
                         if (rec[0] != '!')
                         {
-                            iRet = (short)ERROR.ERROR_RCERR;
+                            iRet = (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                     break;
-                case (short)PROTOCOL.COMM_MODBUS_RTU:
-                case (short)PROTOCOL.COMM_MODBUS_ASCII:
-                case (short)PROTOCOL.COMM_MODBUS_TCPIP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     ushort function = 0, reg = 0;
                     string stx = string.Empty;
                     p = new CmdDebug("");
-                    p.cmdType = Cmd.CMD_WRITE_PWM;
+                    p.cmdType = (short)CmdType.SET;
                     p.cmdName = Var.CHStr(chIndex) + "ENABLE_DI_TRIGGER";
                     if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        function = Function.FUN_WRITE_COIL;         //write to coil
+                        function = (ushort)ModFun.writeSingleDO;         //write to coil
                         if (config == 0) p.cmd = string.Format("{0:X2} {1:X2} {2} {3:X2} 00 00", io.netAddress, function, "03", (128 + chIndex));
                         else p.cmd = string.Format("{0:X2} {1:X2} {2} {3:X2} ff 00", io.netAddress, function, "03", (128 + chIndex));
                         byte[] command = Protocol.ModbusStrToByte(p.cmd);
                         byte[] reply = new byte[1024];
                         iRet = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref retryTimes, reply, ref responseTime);
-                        if (iRet == (short)ERROR.ERROR_NOERROR)
+                        if (iRet == (short)ErrorCode.NoError)
                         {
                             p.responseTime = responseTime;
                             p.rec = Protocol.ModbusByteToStr(reply, retryTimes);
-                            iRet = (short)ERROR.ERROR_NOERROR;
+                            iRet = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -482,7 +482,7 @@ namespace LANNOTRA
                         else iRet = ModFun.modWriteSingleCoil(io, ref p, reg, true);
                     }
                     p = new CmdDebug("");
-                    p.cmdType = Cmd.CMD_WRITE_PWM;
+                    p.cmdType = (short)CmdType.SET;
                     p.cmdName = Var.CHStr(chIndex) + "DI_TRIGGER_STATE";
 
                     if (config > 0)
@@ -495,11 +495,11 @@ namespace LANNOTRA
                             byte[] command = Protocol.ModbusStrToByte(p.cmd);
                             byte[] reply = new byte[1024];
                             iRet = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref retryTimes, reply, ref responseTime);
-                            if (iRet == (short)ERROR.ERROR_NOERROR)
+                            if (iRet == (short)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = Protocol.ModbusByteToStr(reply, retryTimes);
-                                iRet = (short)ERROR.ERROR_NOERROR;
+                                iRet = (short)ErrorCode.NoError;
                             }
                             else
                             {
@@ -515,7 +515,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    iRet = (short)ERROR.ERROR_NotSupportFun;
+                    iRet = (short)ErrorCode.CmdError;
                     break;
             }
             return iRet;
@@ -525,12 +525,12 @@ namespace LANNOTRA
         {
             short retryTimes = 0, responseTime = 0;
             short iRet = 0;
-            p.cmdType = Cmd.CMD_READ_PWM;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "DI_TRIGGER_CONFIG";
-            if (io.useProtocol < (short)PROTOCOL.COMM_MODBUS_RTU)
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
-                if (io.module.moduleType == (short)IOModuleType.IO_REMOTE)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     cmd = string.Format("${0:X2}C{1:X1}T", io.netAddress, chIndex);
                 }
@@ -547,13 +547,13 @@ namespace LANNOTRA
                         string varName = string.Empty;
                         varName = string.Format("CH{0}_PWM_TRIGSTATE", chIndex);
                         string str = OffLineIO.GetCmd(io.slotLocate, varName, ref iLocate);
-                        if (str == string.Empty || iLocate < 0) iRet = (short)ERROR.ERROR_IO_NET_NOT_EXIST;
+                        if (str == string.Empty || iLocate < 0) iRet = (short)ErrorCode.TimeOut;
                         else//更新cmd
                         {
                             string moduleAddr = System.Convert.ToChar(System.Convert.ToByte(str.Substring(str.Length - 3, 2), 16)).ToString();
                             string chStr = str.Substring(5, 1);
                             rec = string.Format("{0}{1:X2}{2}", moduleAddr, io.netAddress, chStr);
-                            iRet = (short)ERROR.ERROR_NOERROR;
+                            iRet = (short)ErrorCode.NoError;
                         }
                     }                    
                 }
@@ -561,7 +561,7 @@ namespace LANNOTRA
                 {
                     iRet = IOAPI.doDCONCmd(io, p, ref retryTimes, p.cmd, ref rec, ref responseTime);
                 }
-                if (iRet == (short)ERROR.ERROR_NOERROR)
+                if (iRet == (short)ErrorCode.NoError)
                 {
                     p.responseTime = responseTime;
                     p.rec = rec;
@@ -581,9 +581,9 @@ namespace LANNOTRA
                                 string info = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref iLocate, varName, str);
                             }
                         }
-                        iRet = (short)ERROR.ERROR_NOERROR;
+                        iRet = (short)ErrorCode.NoError;
                     }
-                    else iRet = (short)ERROR.ERROR_RCERR;
+                    else iRet = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -591,25 +591,25 @@ namespace LANNOTRA
                 ushort function = 0, reg = 0;
                 string stx = string.Empty;
                 p = new CmdDebug("");
-                p.cmdType = Cmd.CMD_READ_PWM;
+                p.cmdType = (short)CmdType.GET;
                 p.cmdName = Var.CHStr(chIndex) + "ENABLE_DI_TRIGGER";
 
                 if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
-                    function = Function.FUN_READ_COIL;         //read coils
+                    function = (ushort)ModFun.readDOCoils;         //read coils
                     p.cmd = string.Format("{0:X2} {1:X2} {2} {3:X2} 00 08", io.netAddress, function, "03", 128);
                     byte[] command = Protocol.ModbusStrToByte(p.cmd);
                     byte[] reply = new byte[1024];
                     iRet = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref retryTimes, reply, ref responseTime);
-                    if (iRet == (short)ERROR.ERROR_NOERROR)
+                    if (iRet == (short)ErrorCode.NoError)
                     {
                         byte[] ch = new byte[8];
-                        Protocol.toBinary(reply[3], 8, ch);
+                        Utility.toBinary(reply[3], 8, ch);
                         config = ch[chIndex];
                         p.responseTime = responseTime;
                         p.rec = Protocol.ModbusByteToStr(reply, retryTimes);
-                        iRet = (short)ERROR.ERROR_NOERROR;
+                        iRet = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -624,13 +624,13 @@ namespace LANNOTRA
                     ushort msg;
                     ushort state = 0;
                     iRet = ModFun.modReadCoils(io, ref p, function, reg, length, 1, d);
-                    if (iRet == (short)ERROR.ERROR_NOERROR)
+                    if (iRet == (short)ErrorCode.NoError)
                     {
                         msg = d[0];
                         if (msg == 1)
                         {
                             p = new CmdDebug("");
-                            p.cmdType = Cmd.CMD_READ_PWM;
+                            p.cmdType = (short)CmdType.GET;
                             p.cmdName = Var.CHStr(chIndex) + "DI_TRIGGER_STATE";
                             ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg);
                             ModFun.modReadCoils(io, ref p, function, reg, length, 1, d);
@@ -649,14 +649,14 @@ namespace LANNOTRA
         {
             short retryTimes = 0, responseTime = 0;
             short iRet = 0;
-            p.cmdType = Cmd.CMD_WRITE_DO;
+            p.cmdType = (short)CmdType.OUTPUT;
             p.cmdName = "PWM";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.COMM_UNKOWN:
-                case (short)PROTOCOL.COMM_DCON_DEFAULT:
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == (short)IOModuleType.IO_REMOTE)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         cmd = string.Format("@{0:X2}DO{1:X2}", io.netAddress, enStatus);
                     }
@@ -667,13 +667,13 @@ namespace LANNOTRA
                     p.cmd = cmd;
                     if (io.isOffline)
                     {
-                        iRet = (short)ERROR.ERROR_NOERROR;
+                        iRet = (short)ErrorCode.NoError;
                         rec = "!01";
                     }
                     else
                     {
                         iRet = IOAPI.doDCONCmd(io, p, ref retryTimes, cmd, ref rec, ref responseTime);
-                        if (iRet == (short)ERROR.ERROR_NOERROR)
+                        if (iRet == (short)ErrorCode.NoError)
                         {
                             p.responseTime = responseTime;
                             p.rec = rec;
@@ -686,26 +686,26 @@ namespace LANNOTRA
                                 {
                                     EventCenter.OnIOConfigEvent(io, 1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                                 }
-                                iRet = (short)ERROR.ERROR_RCERR;
+                                iRet = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                     }
                     break;
-                case (short)PROTOCOL.COMM_MODBUS_RTU:
-                case (short)PROTOCOL.COMM_MODBUS_ASCII:
-                case (short)PROTOCOL.COMM_MODBUS_TCPIP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     ushort function = 0, reg = 0;
                     string stx = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref function, ref reg))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        function = Function.FUN_FORCE_MUTIPLE_COILS;         //write to mutli coils
+                        function = (ushort)ModFun.writeCoils;         //write to mutli coils
                         short length = 1;
                         p.cmd = string.Format("{0:X2} {1:X2} {2} {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, function, "00 00", "00", io.module.pwmCh, length, enStatus & 0xFF);
                         byte[] command = Protocol.ModbusStrToByte(p.cmd);
                         byte[] reply = new byte[1024];
                         iRet = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref retryTimes, reply, ref responseTime);
-                        if (iRet == (short)ERROR.ERROR_NOERROR)
+                        if (iRet == (short)ErrorCode.NoError)
                         {
                             if (io.wdtTimeout)
                             {
@@ -713,7 +713,7 @@ namespace LANNOTRA
                             }                            
                             p.responseTime = responseTime;
                             p.rec = Protocol.ModbusByteToStr(reply, retryTimes);
-                            iRet = (short)ERROR.ERROR_NOERROR;
+                            iRet = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -731,7 +731,7 @@ namespace LANNOTRA
                         d[0] = (byte)enStatus;
                         short pwmCH = io.module.pwmCh;
                         iRet = ModFun.modWriteCoils(io, ref p, reg, pwmCH, 1, d);
-                        if (iRet == (short)ERROR.ERROR_NOERROR)
+                        if (iRet == (short)ErrorCode.NoError)
                         {
                             if (io.wdtTimeout)
                             {
@@ -748,7 +748,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    iRet = (short)ERROR.ERROR_NotSupportFun;
+                    iRet = (short)ErrorCode.CmdError;
                     break;
             }
             return iRet;
@@ -758,14 +758,14 @@ namespace LANNOTRA
         {
             short retryTimes = 0, responseTime = 0;       //數據傳輸響應時間 0：非常好  >     
             short iRet = 0;
-            p.cmdType = Cmd.CMD_WRITE_PWM;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = Var.CHStr(chIndex) + "SYNC_PWM";
             switch (io.useProtocol)
             {
-                case (short)PROTOCOL.COMM_UNKOWN:
-                case (short)PROTOCOL.COMM_DCON_DEFAULT:
+                case (short)Protocol.Invalid:
+                case (short)Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == (short)IOModuleType.IO_REMOTE)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         cmd = string.Format("${0:X2}C{1:X1}N{2}", io.netAddress, chIndex, (enStatus & 0x01));
                     }
@@ -784,43 +784,43 @@ namespace LANNOTRA
                             string varName = string.Empty;
                             varName = string.Format("CH{0}_PWM_SYNCSTATE", chIndex);
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref iLocate, string.Format("{0:X2}", System.Convert.ToByte(cmd[0])), varName, cmdName);
-                            if (iLocate < 0) iRet = (short)ERROR.ERROR_IO_NET_NOT_EXIST;
-                            else iRet = (short)ERROR.ERROR_NOERROR;
+                            if (iLocate < 0) iRet = (short)ErrorCode.TimeOut;
+                            else iRet = (short)ErrorCode.NoError;
                         }                        
                     }
                     if (!io.isOffline)
                     {
                         iRet = IOAPI.doDCONCmd(io, p, ref retryTimes, p.cmd, ref rec, ref responseTime);
                     }
-                    if (iRet == (short)ERROR.ERROR_NOERROR)
+                    if (iRet == (short)ErrorCode.NoError)
                     {
                         p.responseTime = responseTime;
                         p.rec = rec;
                         if (rec[0] != '!')
                         {
-                            iRet = (short)ERROR.ERROR_RCERR;
+                            iRet = (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                     break;
-                case (short)PROTOCOL.COMM_MODBUS_RTU:
-                case (short)PROTOCOL.COMM_MODBUS_ASCII:
-                case (short)PROTOCOL.COMM_MODBUS_TCPIP:
+                case (short)Protocol.Modbus:
+                case (short)Protocol.ModbusASCII:
+                case (short)Protocol.ModbusTCP:
                     ushort function = 0, reg = 0;
                     string stx = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        function = Function.FUN_WRITE_COIL;         //write to coil
+                        function = (ushort)ModFun.writeSingleDO;         //write to coil
                         if (enStatus == 1) p.cmd = string.Format("{0:X2} {1:X2} {2} {3:X2} ff 00", io.netAddress, function, "03", 192 + chIndex);
                         else p.cmd = string.Format("{0:X2} {1:X2} {2} {3:X2} 00 00", io.netAddress, function, "03", 192 + chIndex);
                         byte[] command = Protocol.ModbusStrToByte(p.cmd);
                         byte[] reply = new byte[1024];
                         iRet = IOAPI.doModbusCmd(io, p, (short)command.Length, command, ref retryTimes, reply, ref responseTime);
-                        if (iRet == (short)ERROR.ERROR_NOERROR)
+                        if (iRet == (short)ErrorCode.NoError)
                         {
                             p.responseTime = responseTime;
                             p.rec = Protocol.ModbusByteToStr(reply, retryTimes);
-                            iRet = (short)ERROR.ERROR_NOERROR;
+                            iRet = (short)ErrorCode.NoError;
                         }
                         else
                         {
@@ -835,7 +835,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    iRet = (short)ERROR.ERROR_NotSupportFun;
+                    iRet = (short)ErrorCode.CmdError;
                     break;
             }
             return iRet;

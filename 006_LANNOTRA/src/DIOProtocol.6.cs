@@ -19,13 +19,13 @@ namespace LANNOTRA
         public static short GetPWMSynChannel(CIO io, ref CmdDebug p, short chIndex, ref short enStatus)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
-            p.cmdType = CmdType.COMMAND_10;
+            short errCode = (short)ErrorCode.NoError;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "SYNC_PWM";
-            if (io.useProtocol < CommuSetting.ProtocolIndex_Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmdStr = string.Empty, result = string.Empty;
-                if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     cmdStr = string.Format("${0:X2}C{1:X1}N", io.netAddress, chIndex);
                 }
@@ -42,20 +42,20 @@ namespace LANNOTRA
                     string readback = OffLineIO.GetCmd(io.slotLocate, cmdPart, ref  index);
 
                     if (readback == string.Empty || index < 0)
-                        errCode = (short)ErrorList.ERR_COMMAND_NOT_FOUND;
+                        errCode = (short)ErrorCode.TimeOut;
                     else
                     {
                         string temp = Convert.ToChar(Convert.ToByte(readback.Substring(readback.Length - 3, 2), 16)).ToString();
                         string response = readback.Substring(5, 1);
                         result = string.Format("{0}{1:X2}{2}", temp, io.netAddress, response);
-                        errCode = (short)ErrorList.OPERATION_SUCCESS;
+                        errCode = (short)ErrorCode.NoError;
                     }
                 }
                 if (!io.isOffline)
                 {
                     errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, p.cmd, ref result, ref responseTime);
                 }
-                if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                if (errCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = responseTime;
                     p.rec = result;
@@ -76,10 +76,10 @@ namespace LANNOTRA
                           
                             string response = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref  index, cmdPart, readback);
                         }
-                        errCode = (short)ErrorList.OPERATION_SUCCESS;
+                        errCode = (short)ErrorCode.NoError;
                     }
                     else
-                        errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                        errCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
@@ -91,20 +91,20 @@ namespace LANNOTRA
                 if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref baseAddr, ref addr))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
-                    baseAddr = (ushort)ModbusAddr.COMMANDCODE_01H;
+                    baseAddr = (ushort)ModFun.readDOCoils;
 
                     p.cmd = string.Format("{0:X2} {1:X2} 03 C0 00 08", io.netAddress, baseAddr);
                     byte[] dataValue = Protocol.ModbusStrToByte(p.cmd);
                     byte[] byteRes = new byte[1024];
                     errCode = IOAPI.doModbusCmd(io, p, (short)dataValue.Length, dataValue, ref cmdLen, byteRes, ref responseTime);
-                    if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                    if (errCode == (short)ErrorCode.NoError)
                     {
                         byte[] binaryData = new byte[8];
-                        Protocol.toBinary(byteRes[3], 8, binaryData);
+                        Utility.toBinary(byteRes[3], 8, binaryData);
                         enStatus = binaryData[chIndex];
                         p.responseTime = responseTime;
                         p.rec = Protocol.ModbusByteToStr(byteRes, cmdLen);
-                        errCode = (short)ErrorList.OPERATION_SUCCESS;
+                        errCode = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -118,7 +118,7 @@ namespace LANNOTRA
                     byte[] syncPWMArray = new byte[1];
                     short pwmChNo = 1;
                     errCode = ModFun.modReadCoils(io, ref p, baseAddr, addr, pwmChNo, 1, syncPWMArray);
-                    if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                    if (errCode == (short)ErrorCode.NoError)
                     {
                         enStatus = syncPWMArray[0];
                     }
@@ -137,16 +137,16 @@ namespace LANNOTRA
         public static short SyncPWMStart(CIO io, ref CmdDebug p, short enStatus)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
-            p.cmdType = CmdType.COMMAND_2;
+            short errCode = (short)ErrorCode.NoError;
+            p.cmdType = (short)CmdType.OUTPUT;
             p.cmdName = "SYNC_PWM";
             switch (io.useProtocol)
             {
-                case CommuSetting.ProtocolIndex_DCON:
-                case CommuSetting.ProtocolIndex_AdamDCON:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     {
                         string cmdStr = string.Empty, result = string.Empty;
-                        if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmdStr = string.Format("${0:X2}Y{1:X1}", io.netAddress, enStatus);
                         }
@@ -159,13 +159,13 @@ namespace LANNOTRA
                         //fot test do not remove
                         if (io.isOffline)
                         {
-                            errCode = (short)ErrorList.OPERATION_SUCCESS;
+                            errCode = (short)ErrorCode.NoError;
                             result = "!01";
                         }
                         else
                         {
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, cmdStr, ref result, ref responseTime);
-                            if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                            if (errCode == (short)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = result;
@@ -178,22 +178,22 @@ namespace LANNOTRA
                                     {
                                         EventCenter.OnIOConfigEvent(io, 1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                                     }
-                                    errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                                    errCode = (short)ErrorCode.ResultStrCheckError;
                                 }
                             }
                         }
                         break;
                     }
-                case CommuSetting.ProtocolIndex_Modbus:
-                case CommuSetting.ProtocolIndex_ModbusPoll:
-                case CommuSetting.ProtocolIndex_ModbusMinimalist:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort baseAddr = 0, addr = 0;
                         string result = string.Empty;
                         if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref baseAddr, ref addr))
                         {
                             Document.TLog(io.module.ID, p.cmdName + " not supported");
-                            baseAddr = (ushort)ModbusAddr.COMMANDCODE_05H;
+                            baseAddr = (ushort)ModFun.writeSingleDO;
                             if (enStatus == 1)
                                 p.cmd = string.Format("{0:X2} {1:X2} 01 21 ff 00", io.netAddress, baseAddr);
                             else
@@ -201,7 +201,7 @@ namespace LANNOTRA
                             byte[] dataValue = Protocol.ModbusStrToByte(p.cmd);
                             byte[] byteRes = new byte[1024];
                             errCode = IOAPI.doModbusCmd(io, p, (short)dataValue.Length, dataValue, ref cmdLen, byteRes, ref responseTime);
-                            if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                            if (errCode == (short)ErrorCode.NoError)
                             {
                                 if (io.wdtTimeout)
                                 {
@@ -209,7 +209,7 @@ namespace LANNOTRA
                                 }
                                 p.responseTime = responseTime;
                                 p.rec = Protocol.ModbusByteToStr(byteRes, cmdLen);
-                                errCode = (short)ErrorList.OPERATION_SUCCESS;
+                                errCode = (short)ErrorCode.NoError;
                             }
                             else
                             {
@@ -232,7 +232,7 @@ namespace LANNOTRA
                     }
                 default:
                     {
-                        errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                        errCode = (short)ErrorCode.CmdError;
                         break;
                     }
             }
@@ -246,19 +246,19 @@ namespace LANNOTRA
         public static short SavePWMConfig(CIO io, ref CmdDebug p)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
-            p.cmdType = CmdType.COMMAND_11;
+            short errCode = (short)ErrorCode.NoError;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "SAVE_PWM_CONFIG";
             short tmp = io.useTimeout;
             io.useTimeout = 500;
 
             switch (io.useProtocol)
             {
-                case CommuSetting.ProtocolIndex_DCON:
-                case CommuSetting.ProtocolIndex_AdamDCON:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     {
                         string cmdStr = string.Empty, result = string.Empty;
-                        if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmdStr = string.Format("${0:X2}W", io.netAddress);
                         }
@@ -273,9 +273,9 @@ namespace LANNOTRA
                             cmdName = "SAVE_PWM";
                             result = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref  index, string.Format("{0:X2}", Convert.ToByte(cmdStr[0])), cmdName, partCmd);
                             if (index < 0)
-                                errCode = (short)ErrorList.ERR_COMMAND_NOT_FOUND;
+                                errCode = (short)ErrorCode.TimeOut;
                             else
-                                errCode = (short)ErrorList.OPERATION_SUCCESS;
+                                errCode = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
@@ -284,20 +284,20 @@ namespace LANNOTRA
                             io.useTimeout = tmp;
                         }
 
-                        if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                        if (errCode == (short)ErrorCode.NoError)
                         {
                             p.responseTime = responseTime;
                             p.rec = result;
                             if (result[0] != (byte)RspChar.RSP_COMMAND)
                             {
-                                errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                                errCode = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                         break;
                     }
-                case CommuSetting.ProtocolIndex_Modbus:
-                case CommuSetting.ProtocolIndex_ModbusPoll:
-                case CommuSetting.ProtocolIndex_ModbusMinimalist:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort baseAddr = 0, addr = 0;
                         string result = string.Empty;
@@ -305,7 +305,7 @@ namespace LANNOTRA
                         if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref baseAddr, ref addr))
                         {
                             Document.TLog(io.module.ID, p.cmdName + " not supported");
-                            baseAddr = (ushort)ModbusAddr.COMMANDCODE_05H;
+                            baseAddr = (ushort)ModFun.writeSingleDO;
 
                             p.cmd = string.Format("{0:X2} {1:X2} 01 20 ff 00", io.netAddress, baseAddr);
                             byte[] dataValue = Protocol.ModbusStrToByte(p.cmd);
@@ -313,11 +313,11 @@ namespace LANNOTRA
                             errCode = IOAPI.doModbusCmd(io, p, (short)dataValue.Length, dataValue, ref cmdLen, byteRes, ref responseTime);
                             io.useTimeout = tmp;
 
-                            if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                            if (errCode == (short)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = Protocol.ModbusByteToStr(byteRes, cmdLen);
-                                errCode = (short)ErrorList.OPERATION_SUCCESS;
+                                errCode = (short)ErrorCode.NoError;
                             }
                             else
                             {
@@ -333,7 +333,7 @@ namespace LANNOTRA
                     }
                 default:
                     {
-                        errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                        errCode = (short)ErrorCode.CmdError;
                         break;
                     }
             }
@@ -352,13 +352,13 @@ namespace LANNOTRA
         public static short GetPWMDIOStatus(CIO io, ref CmdDebug p, byte[] pwmBitArr, byte[] diBitArr)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
-            p.cmdType = CmdType.NA;
+            short errCode = (short)ErrorCode.NoError;
+            p.cmdType = (short)CmdType.READ;
             p.cmdName = "PWM_DIO_STATUS";
-            if (io.useProtocol < CommuSetting.ProtocolIndex_Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string strCmd = string.Empty, strResult = string.Empty;
-                if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     strCmd = string.Format("@{0:X2}DI", io.netAddress);
                 }
@@ -372,12 +372,12 @@ namespace LANNOTRA
                 if (io.isOffline)
                 {
                     strResult = "!010000";
-                    errCode = (short)ErrorList.OPERATION_SUCCESS;
+                    errCode = (short)ErrorCode.NoError;
                 }
                 else
                     errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, strCmd, ref strResult, ref responseTime);
 
-                if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                if (errCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = responseTime;
                     p.rec = strResult;
@@ -385,19 +385,19 @@ namespace LANNOTRA
                     {
                         //High: PWM status Low: DI Status
                         ushort i = Convert.ToUInt16(strResult.Substring(3, 2), 16);
-                        Protocol.toBinary(i, io.module.pwmCh, pwmBitArr);
+                        Utility.toBinary(i, io.module.pwmCh, pwmBitArr);
                         i = Convert.ToUInt16(strResult.Substring(5, 2), 16);
-                        Protocol.toBinary(i, io.module.diCh, diBitArr);
-                        errCode = (short)ErrorList.OPERATION_SUCCESS;
+                        Utility.toBinary(i, io.module.diCh, diBitArr);
+                        errCode = (short)ErrorCode.NoError;
                     }
                     else
-                        errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                        errCode = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
             {
                 p = new CmdDebug("");
-                p.cmdType = CmdType.NA;
+                p.cmdType = (short)CmdType.READ;
                 p.cmdName = "PWM_ON_STATUS";
 
                 ushort baseAddr = 0, addr = 0;
@@ -405,18 +405,18 @@ namespace LANNOTRA
                 if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref baseAddr, ref addr))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
-                    baseAddr = (ushort)ModbusAddr.COMMANDCODE_01H;
+                    baseAddr = (ushort)ModFun.readDOCoils;
 
                     p.cmd = string.Format("{0:X2} {1:X2} 00 00 00 {2:X2}", io.netAddress, baseAddr, io.module.pwmCh);
                     byte[] dataValue = Protocol.ModbusStrToByte(p.cmd);
                     byte[] byteRes = new byte[1024];
                     errCode = IOAPI.doModbusCmd(io, p, (short)dataValue.Length, dataValue, ref cmdLen, byteRes, ref responseTime);
-                    if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                    if (errCode == (short)ErrorCode.NoError)
                     {
-                        Protocol.toBinary(byteRes[3], io.module.pwmCh, pwmBitArr);
+                        Utility.toBinary(byteRes[3], io.module.pwmCh, pwmBitArr);
                         p.responseTime = responseTime;
                         p.rec = Protocol.ModbusByteToStr(byteRes, cmdLen);
-                        errCode = (short)ErrorList.OPERATION_SUCCESS;
+                        errCode = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -429,30 +429,30 @@ namespace LANNOTRA
                     byte[] pwmArr = new byte[1];
                     short pwmChNo = io.module.pwmCh;
                     errCode = ModFun.modReadCoils(io, ref p, baseAddr, addr, pwmChNo, 1, pwmArr);
-                    if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                    if (errCode == (short)ErrorCode.NoError)
                     {
-                        Protocol.toBinary(pwmArr[0], io.module.pwmCh, pwmBitArr);
+                        Utility.toBinary(pwmArr[0], io.module.pwmCh, pwmBitArr);
                     }
                 }
                 p = new CmdDebug("");
-                p.cmdType = CmdType.NA;
+                p.cmdType = (short)CmdType.READ;
                 p.cmdName = "PWM_DI_STATUS";
 
                 if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref baseAddr, ref addr))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
-                    baseAddr = (ushort)ModbusAddr.COMMANDCODE_01H;
+                    baseAddr = (ushort)ModFun.readDOCoils;
 
                     p.cmd = string.Format("{0:X2} {1:X2} 00 20 00 {2:X2}", io.netAddress, baseAddr, io.module.diCh);
                     byte[] dataValue = Protocol.ModbusStrToByte(p.cmd);
                     byte[] byteRes = new byte[1024];
                     errCode = IOAPI.doModbusCmd(io, p, (short)dataValue.Length, dataValue, ref cmdLen, byteRes, ref responseTime);
-                    if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                    if (errCode == (short)ErrorCode.NoError)
                     {
-                        Protocol.toBinary(byteRes[3], io.module.diCh, diBitArr);
+                        Utility.toBinary(byteRes[3], io.module.diCh, diBitArr);
                         p.responseTime = responseTime;
                         p.rec = Protocol.ModbusByteToStr(byteRes, cmdLen);
-                        errCode = (short)ErrorList.OPERATION_SUCCESS;
+                        errCode = (short)ErrorCode.NoError;
                     }
                     else
                     {
@@ -465,9 +465,9 @@ namespace LANNOTRA
                     byte[] diArr = new byte[1];
                     short diChNo = io.module.diCh;
                     errCode = ModFun.modReadCoils(io, ref p, baseAddr, addr, diChNo, 1, diArr);
-                    if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                    if (errCode == (short)ErrorCode.NoError)
                     {
-                        Protocol.toBinary(diArr[0], io.module.diCh, diBitArr);
+                        Utility.toBinary(diArr[0], io.module.diCh, diBitArr);
                     }
                 }
             }
@@ -484,44 +484,44 @@ namespace LANNOTRA
         public static short EnableDICh(CIO io, ref CmdDebug p, uint ChStatus)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
+            short errCode = (short)ErrorCode.NoError;
             switch (io.useProtocol)
             {
-                case CommuSetting.ProtocolIndex_DCON:
-                case CommuSetting.ProtocolIndex_AdamDCON:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     {
-                        if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             string cmdStr = string.Empty, result = string.Empty;
-                            if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                            if (io.module.moduleType == (short)ModuleType.normalIO)
                             {
                                 cmdStr = string.Format("${0:X2}D{1:X2}", io.netAddress, ChStatus);
                             }
                             p.cmd = cmdStr;
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, cmdStr, ref result, ref responseTime);
-                            if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                            if (errCode == (short)ErrorCode.NoError)
                             {
                                 p.responseTime = responseTime;
                                 p.rec = result;
                                 if (result[0] != (byte)RspChar.RSP_COMMAND)
                                 {
-                                    errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                                    errCode = (short)ErrorCode.ResultStrCheckError;
                                 }
                             }
                             return errCode;
                         }
                         break;
                     }
-                case CommuSetting.ProtocolIndex_Modbus:
-                case CommuSetting.ProtocolIndex_ModbusPoll:
-                case CommuSetting.ProtocolIndex_ModbusMinimalist:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
-                        errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                        errCode = (short)ErrorCode.CmdError;
                         break;
                     }
                 default:
                     {
-                        errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                        errCode = (short)ErrorCode.CmdError;
                         break;
                     }
             }
@@ -539,35 +539,35 @@ namespace LANNOTRA
         public static short GetEnableDICh(CIO io, ref CmdDebug p, ref uint ChStatus, byte[] ChBitArr)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
-            p.cmdType = CmdType.COMMAND_10;
-            if (io.useProtocol < CommuSetting.ProtocolIndex_Modbus)
+            short errCode = (short)ErrorCode.NoError;
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string strCmd = string.Empty, strResult = string.Empty;
-                if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     strCmd = string.Format("${0:X2}D", io.netAddress);
                 }
                 p.cmd = strCmd;
                 errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, strCmd, ref strResult, ref responseTime);
-                if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                if (errCode == (short)ErrorCode.NoError)
                 {
                     p.responseTime = responseTime;
                     p.rec = strResult;
                     if (strResult[0] == (byte)RspChar.RSP_COMMAND)
                     {
                         ChStatus = Convert.ToUInt32(strResult.Substring(3, 2));
-                        Protocol.toBinary(ChStatus, io.module.diCh, ChBitArr);
-                        errCode = (short)ErrorList.OPERATION_SUCCESS;
+                        Utility.toBinary(ChStatus, io.module.diCh, ChBitArr);
+                        errCode = (short)ErrorCode.NoError;
                     }
                     else
-                        errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                        errCode = (short)ErrorCode.ResultStrCheckError;
                 }
                 return errCode;
             }
             else
             {
-                errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                errCode = (short)ErrorCode.CmdError;
                 return errCode;
             }
         }
@@ -583,16 +583,16 @@ namespace LANNOTRA
         public static short SetDIConnection(CIO io, ref CmdDebug p, short enableFlag)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
-            p.cmdType = CmdType.COMMAND_11;
+            short errCode = (short)ErrorCode.NoError;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "DI_CONNECTION";
             switch (io.useProtocol)
             {
-                case CommuSetting.ProtocolIndex_DCON:
-                case CommuSetting.ProtocolIndex_AdamDCON:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     {
                         string cmdStr = string.Empty, result = string.Empty;
-                        if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmdStr = string.Format("${0:X2}LC0{1:X1}", io.netAddress, enableFlag);
                         }
@@ -607,29 +607,29 @@ namespace LANNOTRA
                             cmdName = "ENABLE_DI_CONNECTION";
                             result = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref  index, temp, cmdName, partCmd);
                             if (index < 0)
-                                errCode = (short)ErrorList.ERR_COMMAND_NOT_FOUND;
+                                errCode = (short)ErrorCode.TimeOut;
                             else
-                                errCode = (short)ErrorList.OPERATION_SUCCESS;
+                                errCode = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
                         {
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, cmdStr, ref result, ref responseTime);
                         }
-                        if (errCode == (short)ErrorList.OPERATION_SUCCESS && result[0] == (byte)RspChar.RSP_COMMAND)
+                        if (errCode == (short)ErrorCode.NoError && result[0] == (byte)RspChar.RSP_COMMAND)
                         {
                             p.responseTime = responseTime;
                             p.rec = result;
                             if (result[0] != (byte)RspChar.RSP_COMMAND)
                             {
-                                errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                                errCode = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                         return errCode;
                     }
-                case CommuSetting.ProtocolIndex_Modbus:
-                case CommuSetting.ProtocolIndex_ModbusPoll:
-                case CommuSetting.ProtocolIndex_ModbusMinimalist:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort addr = 0x111;
                         ushort[] dataValue = new ushort[14];
@@ -654,7 +654,7 @@ namespace LANNOTRA
                     }
                 default:
                     {
-                        errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                        errCode = (short)ErrorCode.CmdError;
                         return errCode;
                     }
             }
@@ -670,16 +670,16 @@ namespace LANNOTRA
         public static short GetDIConnection(CIO io, ref CmdDebug p, ref short enableFlag)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
-            p.cmdType = CmdType.COMMAND_10;
+            short errCode = (short)ErrorCode.NoError;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "DI_CONNECTION";
             switch (io.useProtocol)
             {
-                case CommuSetting.ProtocolIndex_DCON:
-                case CommuSetting.ProtocolIndex_AdamDCON:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     {
                         string cmdStr = string.Empty, result = string.Empty;
-                        if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmdStr = string.Format("${0:X2}LC1", io.netAddress);
                         }
@@ -693,22 +693,22 @@ namespace LANNOTRA
                             string readBack = OffLineIO.GetCmd(io.slotLocate, cmdName, ref  index);
 
                             if (readBack == string.Empty || index < 0)
-                                errCode = (short)ErrorList.ERR_COMMAND_NOT_FOUND;
+                                errCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string temp = Convert.ToChar(Convert.ToByte(readBack.Substring(readBack.Length - 3, 2), 16)).ToString();
                                 string response = readBack.Substring(5, 1);
                                 result = string.Format("{0}{1:X2}{2}", temp, io.netAddress, response);
-                                errCode = (short)ErrorList.OPERATION_SUCCESS;
+                                errCode = (short)ErrorCode.NoError;
                             }
-                            errCode = (short)ErrorList.OPERATION_SUCCESS;
+                            errCode = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
                         {
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, cmdStr, ref result, ref responseTime);
                         }
-                        if (errCode == (short)ErrorList.OPERATION_SUCCESS && result[0] == (byte)RspChar.RSP_COMMAND)
+                        if (errCode == (short)ErrorCode.NoError && result[0] == (byte)RspChar.RSP_COMMAND)
                         {
                             p.responseTime = responseTime;
                             p.rec = result;
@@ -728,14 +728,14 @@ namespace LANNOTRA
                             }
                             if (result[0] != (byte)RspChar.RSP_COMMAND)
                             {
-                                errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                                errCode = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                         return errCode;
                     }
-                case CommuSetting.ProtocolIndex_Modbus:
-                case CommuSetting.ProtocolIndex_ModbusPoll:
-                case CommuSetting.ProtocolIndex_ModbusMinimalist:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort baseAddr = 0x03, addr = 0x111;
                         string response = string.Empty;
@@ -761,7 +761,7 @@ namespace LANNOTRA
                             errCode = ModFun.modReadCoils(io, ref p, baseAddr, addr, readNumber, tempLen, dataValue);
                         }
 
-                        if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                        if (errCode == (short)ErrorCode.NoError)
                         {
                             if (io.module.ID == "LC104" || io.module.ID == "SC4104" || io.module.ID == "SC6104")
                                 enableFlag = (short)repValue;
@@ -772,7 +772,7 @@ namespace LANNOTRA
                     }
                 default:
                     {
-                        errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                        errCode = (short)ErrorCode.CmdError;
                         return errCode;
                     }
             }
@@ -806,10 +806,10 @@ namespace LANNOTRA
         public static short SetONDelayTime(CIO io, ref CmdDebug p, short delayTime)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
+            short errCode = (short)ErrorCode.NoError;
             byte[] hex = new byte[13];
             byte ch0 = 0, ch1 = 0, ch2 = 0, ch3 = 0;
-            p.cmdType = CmdType.COMMAND_11;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "ON_DELAY_TIME";
             if (!(delayTime < 3000))
                 delayTime = 3000;
@@ -821,11 +821,11 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case CommuSetting.ProtocolIndex_DCON:
-                case CommuSetting.ProtocolIndex_AdamDCON:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     {
                         string cmdStr = string.Empty, result = string.Empty;
-                        if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             if (io.module.ID == "PIR130")
                             {
@@ -851,9 +851,9 @@ namespace LANNOTRA
                             cmdName = "SET_POWERON_DELAY";
                             result = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref  index, temp, cmdName, partCmd);
                             if (index < 0)
-                                errCode = (short)ErrorList.ERR_COMMAND_NOT_FOUND;
+                                errCode = (short)ErrorCode.TimeOut;
                             else
-                                errCode = (short)ErrorList.OPERATION_SUCCESS;
+                                errCode = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
@@ -861,20 +861,20 @@ namespace LANNOTRA
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, p.cmd, ref result, ref responseTime);
                         }
 
-                        if (errCode == (short)ErrorList.OPERATION_SUCCESS && result[0] == (byte)RspChar.RSP_COMMAND)
+                        if (errCode == (short)ErrorCode.NoError && result[0] == (byte)RspChar.RSP_COMMAND)
                         {
                             p.responseTime = responseTime;
                             p.rec = result;
                             if (result[0] != (byte)RspChar.RSP_COMMAND)
                             {
-                                errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                                errCode = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                         return errCode;
                     }
-                case CommuSetting.ProtocolIndex_Modbus:
-                case CommuSetting.ProtocolIndex_ModbusPoll:
-                case CommuSetting.ProtocolIndex_ModbusMinimalist:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort addr = 0x203;
                         ushort[] dataValue = new ushort[14];
@@ -893,7 +893,7 @@ namespace LANNOTRA
                     }
                 default:
                     {
-                        errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                        errCode = (short)ErrorCode.CmdError;
                         return errCode;
                     }
             }
@@ -909,17 +909,17 @@ namespace LANNOTRA
         public static short GetONDelayTime(CIO io, ref CmdDebug p, ref short delayTime)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
+            short errCode = (short)ErrorCode.NoError;
 
-            p.cmdType = CmdType.COMMAND_10;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "ON_DELAY_TIME";
             switch (io.useProtocol)
             {
-                case CommuSetting.ProtocolIndex_DCON:
-                case CommuSetting.ProtocolIndex_AdamDCON:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     {
                         string cmdStr = string.Empty, result = string.Empty;
-                        if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmdStr = string.Format("${0:X2}LC3", io.netAddress);
                         }
@@ -933,7 +933,7 @@ namespace LANNOTRA
                             string readBack = OffLineIO.GetCmd(io.slotLocate, cmdName, ref  index);
 
                             if (readBack == string.Empty || index < 0)
-                                errCode = (short)ErrorList.ERR_COMMAND_NOT_FOUND;
+                                errCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string temp = Convert.ToChar(Convert.ToByte(readBack.Substring(readBack.Length - 3, 2), 16)).ToString();
@@ -943,9 +943,9 @@ namespace LANNOTRA
                                 else
                                     response = readBack.Substring(5, 4);
                                 result = string.Format("{0}{1:X2}{2}", temp, io.netAddress, response);
-                                errCode = (short)ErrorList.OPERATION_SUCCESS;
+                                errCode = (short)ErrorCode.NoError;
                             }
-                            errCode = (short)ErrorList.OPERATION_SUCCESS;
+                            errCode = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
@@ -953,7 +953,7 @@ namespace LANNOTRA
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, cmdStr, ref result, ref responseTime);
                         }
 
-                        if (errCode == (short)ErrorList.OPERATION_SUCCESS && result[0] == (byte)RspChar.RSP_COMMAND)
+                        if (errCode == (short)ErrorCode.NoError && result[0] == (byte)RspChar.RSP_COMMAND)
                         {
                             p.responseTime = responseTime;
                             p.rec = result;
@@ -973,14 +973,14 @@ namespace LANNOTRA
                             }
                             if (result[0] != (byte)RspChar.RSP_COMMAND)
                             {
-                                errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                                errCode = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                         return errCode;
                     }
-                case CommuSetting.ProtocolIndex_Modbus:
-                case CommuSetting.ProtocolIndex_ModbusPoll:
-                case CommuSetting.ProtocolIndex_ModbusMinimalist:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort baseAddr = 0x03, addr = 0x203;
                         string response = string.Empty;
@@ -994,7 +994,7 @@ namespace LANNOTRA
 
                         ushort repValue = 0;
                         errCode = ModFun.modReadInt(io, ref p, baseAddr, addr, ref repValue);
-                        if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                        if (errCode == (short)ErrorCode.NoError)
                         {
                             delayTime = (short)repValue;
                         }
@@ -1002,7 +1002,7 @@ namespace LANNOTRA
                     }
                 default:
                     {
-                        errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                        errCode = (short)ErrorCode.CmdError;
                         return errCode;
                     }
             }
@@ -1018,16 +1018,16 @@ namespace LANNOTRA
         public static short SetPIR_Luminance(CIO io, ref CmdDebug p, short value)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
-            p.cmdType = CmdType.COMMAND_11;
+            short errCode = (short)ErrorCode.NoError;
+            p.cmdType = (short)CmdType.SET;
             p.cmdName = "PIR_LUMINANCE";
             switch (io.useProtocol)
             {
-                case CommuSetting.ProtocolIndex_DCON:
-                case CommuSetting.ProtocolIndex_AdamDCON:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     {
                         string cmdStr = string.Empty, result = string.Empty;
-                        if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmdStr = string.Format("${0:X2}LC5C0{1:X2}", io.netAddress, value);
                         }
@@ -1042,9 +1042,9 @@ namespace LANNOTRA
                             cmdName = "SET_PIR_LUMINANCE";
                             result = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref  index, temp, cmdName, partCmd);
                             if (index < 0)
-                                errCode = (short)ErrorList.ERR_COMMAND_NOT_FOUND;
+                                errCode = (short)ErrorCode.TimeOut;
                             else
-                                errCode = (short)ErrorList.OPERATION_SUCCESS;
+                                errCode = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
@@ -1052,20 +1052,20 @@ namespace LANNOTRA
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, p.cmd, ref result, ref responseTime);
                         }
 
-                        if (errCode == (short)ErrorList.OPERATION_SUCCESS && result[0] == (byte)RspChar.RSP_COMMAND)
+                        if (errCode == (short)ErrorCode.NoError && result[0] == (byte)RspChar.RSP_COMMAND)
                         {
                             p.responseTime = responseTime;
                             p.rec = result;
                             if (result[0] != (byte)RspChar.RSP_COMMAND)
                             {
-                                errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                                errCode = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                         return errCode;
                     }
-                case CommuSetting.ProtocolIndex_Modbus:
-                case CommuSetting.ProtocolIndex_ModbusPoll:
-                case CommuSetting.ProtocolIndex_ModbusMinimalist:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort addr = 0x1F1;
                         ushort[] dataValue = new ushort[14];
@@ -1084,7 +1084,7 @@ namespace LANNOTRA
                     }
                 default:
                     {
-                        errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                        errCode = (short)ErrorCode.CmdError;
                         return errCode;
                     }
             }
@@ -1098,16 +1098,16 @@ namespace LANNOTRA
         public static short GetPIR_Luminance(CIO io, ref CmdDebug p, ref short value)
         {
             short cmdLen = 0, responseTime = 0;
-            short errCode = (short)ErrorList.OPERATION_SUCCESS;
-            p.cmdType = CmdType.COMMAND_10;
+            short errCode = (short)ErrorCode.NoError;
+            p.cmdType = (short)CmdType.GET;
             p.cmdName = "PIR_LUMINANCE";
             switch (io.useProtocol)
             {
-                case CommuSetting.ProtocolIndex_DCON:
-                case CommuSetting.ProtocolIndex_AdamDCON:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     {
                         string cmdStr = string.Empty, result = string.Empty;
-                        if (io.module.moduleType == MODULE_TYPE.MODULE_TYPE_8K_5KU_TCP)
+                        if (io.module.moduleType == (short)ModuleType.normalIO)
                         {
                             cmdStr = string.Format("${0:X2}LC6C0", io.netAddress);
                         }
@@ -1121,15 +1121,15 @@ namespace LANNOTRA
                             string readBack = OffLineIO.GetCmd(io.slotLocate, cmdName, ref  index);
 
                             if (readBack == string.Empty || index < 0)
-                                errCode = (short)ErrorList.ERR_COMMAND_NOT_FOUND;
+                                errCode = (short)ErrorCode.TimeOut;
                             else
                             {
                                 string temp = Convert.ToChar(Convert.ToByte(readBack.Substring(readBack.Length - 3, 2), 16)).ToString();
                                 string response = readBack.Substring(7, 2);
                                 result = string.Format("{0}{1:X2}{2}", temp, io.netAddress, response);
-                                errCode = (short)ErrorList.OPERATION_SUCCESS;
+                                errCode = (short)ErrorCode.NoError;
                             }
-                            errCode = (short)ErrorList.OPERATION_SUCCESS;
+                            errCode = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
@@ -1137,7 +1137,7 @@ namespace LANNOTRA
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, cmdStr, ref result, ref responseTime);
                         }
 
-                        if (errCode == (short)ErrorList.OPERATION_SUCCESS && result[0] == (byte)RspChar.RSP_COMMAND)
+                        if (errCode == (short)ErrorCode.NoError && result[0] == (byte)RspChar.RSP_COMMAND)
                         {
                             p.responseTime = responseTime;
                             p.rec = result;
@@ -1157,14 +1157,14 @@ namespace LANNOTRA
                             }
                             if (result[0] != (byte)RspChar.RSP_COMMAND)
                             {
-                                errCode = (short)ErrorList.ERR_COMMUNICATION_SEND;
+                                errCode = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                         return errCode;
                     }
-                case CommuSetting.ProtocolIndex_Modbus:
-                case CommuSetting.ProtocolIndex_ModbusPoll:
-                case CommuSetting.ProtocolIndex_ModbusMinimalist:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort baseAddr = 0x03, addr = 0x1F1;
                         string response = string.Empty;
@@ -1178,7 +1178,7 @@ namespace LANNOTRA
 
                         ushort repValue = 0;
                         errCode = ModFun.modReadInt(io, ref p, baseAddr, addr, ref repValue);
-                        if (errCode == (short)ErrorList.OPERATION_SUCCESS)
+                        if (errCode == (short)ErrorCode.NoError)
                         {
                             value = (short)repValue;
                         }
@@ -1186,7 +1186,7 @@ namespace LANNOTRA
                     }
                 default:
                     {
-                        errCode = (short)ErrorList.OPERATION_NOT_SUPPORT;
+                        errCode = (short)ErrorCode.CmdError;
                         return errCode;
                     }
             }

@@ -9,17 +9,17 @@ namespace LANNOTRA
         public static short SetPIR_ONDelayTime(CIO io, ref CmdDebug p, short delayTime)
         {
             short loop = 0, dataLength = 0;
-            short stat = (short)ErrMessage.NONE;
+            short stat = (short)ErrorCode.NoError;
 
             p.cmdType = (int)CmdType.SET;
             p.cmdName = "PIR_ON_DELAY_TIME";
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("${0:X2}LC7C0{1:X2}", io.netAddress, delayTime);
                     p.cmd = cmd;
 
@@ -33,8 +33,8 @@ namespace LANNOTRA
                             string dataName = "SET_PIR_ON_DELAY";
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref codeIndex, dataFormat, dataName, subCmd);
 
-                            if (codeIndex < 0) stat = (short)ErrMessage.CODE_FAIL;
-                            else stat = (short)ErrMessage.NONE;
+                            if (codeIndex < 0) stat = (short)ErrorCode.TimeOut;
+                            else stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -43,16 +43,16 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref loop, cmd, ref rec, ref dataLength);
                     }
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = dataLength;
                         p.rec = rec;
-                        if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort cmdAddr = (ushort)CModuleHomePos.PIR_PARA;
                     ushort modType = 6;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref modType, ref cmdAddr))
@@ -63,7 +63,7 @@ namespace LANNOTRA
                     stat = ModFun.modWriteInt(io, ref p, cmdAddr, delayTime);
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -73,7 +73,7 @@ namespace LANNOTRA
         public static short GetPIR_ONDelayTime(CIO io, ref CmdDebug p, ref short delayTime)
         {
             short loop = 0, dataLength = 0;
-            short stat = (short)ErrMessage.NONE;
+            short stat = (short)ErrorCode.NoError;
 
             p.cmdType = (int)CmdType.GET;
             p.cmdName = "PIR_ON_DELAY_TIME";
@@ -85,11 +85,11 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     cmd = string.Empty;
                     rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("${0:X2}LC8C0", io.netAddress);
                     p.cmd = cmd;
 
@@ -101,16 +101,16 @@ namespace LANNOTRA
                             subCmd = "SET_PIR_ON_DELAY";
                             rxDataFormat = OffLineIO.GetCmd(io.slotLocate, subCmd, ref codeIndex);
 
-                            if (rxDataFormat == string.Empty || codeIndex < 0) stat = (short)ErrMessage.CODE_FAIL;
+                            if (rxDataFormat == string.Empty || codeIndex < 0) stat = (short)ErrorCode.TimeOut;
                             else
                             {
                                 dataName = Convert.ToChar(Convert.ToByte(rxDataFormat.Substring(rxDataFormat.Length - 3, 2), 16)).ToString();
                                 sFromLoc = rxDataFormat.Substring(7, 2);
                                 rec = string.Format("{0}{1:X2}{2}", dataName, io.netAddress, sFromLoc);
-                                stat = (short)ErrMessage.NONE;
+                                stat = (short)ErrorCode.NoError;
                             }
 
-                            stat = (short)ErrMessage.NONE;
+                            stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -119,7 +119,7 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref loop, cmd, ref rec, ref dataLength);
                     }
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = dataLength;
                         p.rec = rec;
@@ -137,30 +137,30 @@ namespace LANNOTRA
                             same = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref codeIndex, subCmd, rxDataFormat);
                         }
 
-                        if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
-                    ushort funcode = (ushort)CmdRWCode.HOLD_REGISTER_READ;
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                    ushort funcode = (ushort)ModFun.readAORegisters;
                     ushort cmdAddr = (ushort)CModuleHomePos.PIR_PARA;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref funcode, ref cmdAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        funcode = (int)CmdRWCode.HOLD_REGISTER_READ;
+                        funcode = (int)ModFun.readAORegisters;
                         cmdAddr = (int)CModuleHomePos.PIR_PARA;
                     }
 
                     ushort hex_delayTime = new ushort();
                     stat = ModFun.modReadInt(io, ref p, funcode, cmdAddr, ref hex_delayTime);
-                    if (stat == (short)ErrMessage.NONE)
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         delayTime = (Int16)hex_delayTime;
                     }
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -169,17 +169,17 @@ namespace LANNOTRA
         public static short SetPIR_BuzzerMode(CIO io, ref CmdDebug p, short mode)
         {
             short loop = 0, dataLength = 0;
-            short stat = (short)ErrMessage.NONE;
+            short stat = (short)ErrorCode.NoError;
 
             p.cmdType = (int)CmdType.SET;
             p.cmdName = "PIR_BUZZER_MODE";
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("${0:X2}LC9C0{1:X2}", io.netAddress, mode);
                     p.cmd = cmd;
 
@@ -193,8 +193,8 @@ namespace LANNOTRA
                             string dataName = "SET_PIR_BUZZER_MODE";
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref codeIndex, dataFormat, dataName, subCmd);
 
-                            if (codeIndex < 0) stat = (short)ErrMessage.CODE_FAIL;
-                            else stat = (short)ErrMessage.NONE;
+                            if (codeIndex < 0) stat = (short)ErrorCode.TimeOut;
+                            else stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -203,22 +203,22 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref loop, cmd, ref rec, ref dataLength);
                     }
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = dataLength;
                         p.rec = rec;
-                        if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort cmdAddr = 276;
                     byte[] coilON = new byte[1]; coilON[0] = (byte)(mode & 0x00ff);
                     stat = ModFun.modWriteCoils(io, ref p, cmdAddr, 2, 1, coilON);
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -228,7 +228,7 @@ namespace LANNOTRA
         public static short GetPIR_BuzzerMode(CIO io, ref CmdDebug p, ref short mode)
         {
             short loop = 0, dataLength = 0;
-            short stat = (short)ErrMessage.NONE;
+            short stat = (short)ErrorCode.NoError;
 
             p.cmdType = (int)CmdType.GET;
             p.cmdName = "PIR_BUZZER_MODE";
@@ -240,11 +240,11 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     cmd = string.Empty;
                     rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("${0:X2}LCAC0", io.netAddress);
                     p.cmd = cmd;
 
@@ -256,16 +256,16 @@ namespace LANNOTRA
                             subCmd = "SET_PIR_BUZZER_MODE";
                             rxDataFormat = OffLineIO.GetCmd(io.slotLocate, subCmd, ref codeIndex);
 
-                            if (rxDataFormat == string.Empty || codeIndex < 0) stat = (short)ErrMessage.CODE_FAIL;
+                            if (rxDataFormat == string.Empty || codeIndex < 0) stat = (short)ErrorCode.TimeOut;
                             else
                             {
                                 dataName = Convert.ToChar(Convert.ToByte(rxDataFormat.Substring(rxDataFormat.Length - 3, 2), 16)).ToString();
                                 sFromLoc = rxDataFormat.Substring(7, 2);
                                 rec = string.Format("{0}{1:X2}{2}", dataName, io.netAddress, sFromLoc);
-                                stat = (short)ErrMessage.NONE;
+                                stat = (short)ErrorCode.NoError;
                             }
 
-                            stat = (short)ErrMessage.NONE;
+                            stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -274,7 +274,7 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref loop, cmd, ref rec, ref dataLength);
                     }
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = dataLength;
                         p.rec = rec;
@@ -292,23 +292,23 @@ namespace LANNOTRA
                             same = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref codeIndex, subCmd, rxDataFormat);
                         }
 
-                        if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
-                    ushort funcode = (ushort)CmdRWCode.COIL_READ;
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                    ushort funcode = (ushort)ModFun.readDOCoils;
                     ushort cmdAddr = 276;
                     byte[] coilON = new byte[4]; 
                     stat = ModFun.modReadCoils(io, ref p, funcode, cmdAddr, 2, 1, coilON);
-                    if (stat == (short)ErrMessage.NONE)
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         mode = (Int16)coilON[0];
                     }
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -317,17 +317,17 @@ namespace LANNOTRA
         public static short Set_PIR_Sensitivity(CIO io, ref CmdDebug p, short value)
         {
             short loop = 0, dataLength = 0;
-            short stat = (short)ErrMessage.NONE;
+            short stat = (short)ErrorCode.NoError;
 
             p.cmdType = (int)CmdType.SET;
             p.cmdName = "PIR_SENSITIVITY";
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("${0:X2}LCBC0{1:X2}", io.netAddress, value);
                     p.cmd = cmd;
 
@@ -341,8 +341,8 @@ namespace LANNOTRA
                             string dataName = "SET_PIR_SENSITIVITY";
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref codeIndex, dataFormat, dataName, subCmd);
 
-                            if (codeIndex < 0) stat = (short)ErrMessage.CODE_FAIL;
-                            else stat = (short)ErrMessage.NONE;
+                            if (codeIndex < 0) stat = (short)ErrorCode.TimeOut;
+                            else stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -351,16 +351,16 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref loop, cmd, ref rec, ref dataLength);
                     }
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = dataLength;
                         p.rec = rec;
-                        if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort cmdAddr = (ushort)CModuleHomePos.PIR_SENSITIV;
                     ushort modType = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref modType, ref cmdAddr))
@@ -371,7 +371,7 @@ namespace LANNOTRA
                     stat = ModFun.modWriteInt(io, ref p, cmdAddr, value);
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -381,7 +381,7 @@ namespace LANNOTRA
         public static short Get_PIR_Sensitivity(CIO io, ref CmdDebug p, ref short value)
         {
             short loop = 0, dataLength = 0;
-            short stat = (short)ErrMessage.NONE;
+            short stat = (short)ErrorCode.NoError;
 
             p.cmdType = (int)CmdType.GET;
             p.cmdName = "PIR_SENSITIVITY";
@@ -393,11 +393,11 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     cmd = string.Empty;
                     rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("${0:X2}LCCC0", io.netAddress);
                     p.cmd = cmd;
 
@@ -409,16 +409,16 @@ namespace LANNOTRA
                             subCmd = "SET_PIR_SENSITIVITY";
                             rxDataFormat = OffLineIO.GetCmd(io.slotLocate, subCmd, ref codeIndex);
 
-                            if (rxDataFormat == string.Empty || codeIndex < 0) stat = (short)ErrMessage.CODE_FAIL;
+                            if (rxDataFormat == string.Empty || codeIndex < 0) stat = (short)ErrorCode.TimeOut;
                             else
                             {
                                 dataName = Convert.ToChar(Convert.ToByte(rxDataFormat.Substring(rxDataFormat.Length - 3, 2), 16)).ToString();
                                 sFromLoc = rxDataFormat.Substring(7, 2);
                                 rec = string.Format("{0}{1:X2}{2}", dataName, io.netAddress, sFromLoc);
-                                stat = (short)ErrMessage.NONE;
+                                stat = (short)ErrorCode.NoError;
                             }
 
-                            stat = (short)ErrMessage.NONE;
+                            stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -427,7 +427,7 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref loop, cmd, ref rec, ref dataLength);
                     }
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = dataLength;
                         p.rec = rec;
@@ -445,30 +445,30 @@ namespace LANNOTRA
                             same = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref codeIndex, subCmd, rxDataFormat);
                         }
 
-                        if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
-                    ushort funcode = (ushort)CmdRWCode.HOLD_REGISTER_READ;
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                    ushort funcode = (ushort)ModFun.readAORegisters;
                     ushort cmdAddr = (ushort)CModuleHomePos.PIR_SENSITIV;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref funcode, ref cmdAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        funcode = (int)CmdRWCode.HOLD_REGISTER_READ;
+                        funcode = (int)ModFun.readAORegisters;
                         cmdAddr = (int)CModuleHomePos.PIR_SENSITIV;
                     }
 
                     ushort hex_sensitity = new ushort();
                     stat = ModFun.modReadInt(io, ref p, funcode, cmdAddr, ref hex_sensitity);
-                    if (stat == (short)ErrMessage.NONE)
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         value = (Int16)hex_sensitity;
                     }
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -483,17 +483,17 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
-                    if (io.module.moduleType == CModules.PIR528.Code) return (short)ErrMessage.GET_FAIL;
+                case Protocol.Invalid:
+                case Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO) return (short)ErrorCode.CmdError;
                     cmd = string.Format("~{0:X2}S{1:X1}5PC", io.netAddress, io.slotLocate);
                     p.cmd = cmd;
                     loop = IOAPI.doDCONCmd(io, p, ref dataLength, cmd, ref rec, ref stat);
 
-                    if (loop == (int)ErrMessage.NONE)
+                    if (loop == (int)ErrorCode.NoError)
                     {
-                        if (rec[0] == '!') loop = (short)ErrMessage.NONE;
-                        else loop = (short)ErrMessage.SET_FAIL;
+                        if (rec[0] == '!') loop = (short)ErrorCode.NoError;
+                        else loop = (short)ErrorCode.ResultStrCheckError;
                     }
                     break;
             }
@@ -510,21 +510,21 @@ namespace LANNOTRA
             p.cmdType = (int)CmdType.GET;
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
-                    if (io.module.moduleType == CModules.PIR528.Code) return (short)ErrMessage.GET_FAIL;
+                case Protocol.Invalid:
+                case Protocol.DCON:
+                    if (io.module.moduleType == (short)ModuleType.normalIO) return (short)ErrorCode.CmdError;
                     cmd = string.Format("~{0:X2}S{1:X1}4PS", io.netAddress, io.slotLocate);
                     p.cmd = cmd;
                     loop = IOAPI.doDCONCmd(io, p, ref dataLength, cmd, ref rec, ref stat);
 
-                    if (loop == (int)ErrMessage.NONE)
+                    if (loop == (int)ErrorCode.NoError)
                     {
                         if (rec[0] == '!')
                         {
                             S = Convert.ToInt16(rec.Substring(3, 1));
-                            loop = (short)ErrMessage.NONE;
+                            loop = (short)ErrorCode.NoError;
                         }
-                        else loop = (short)ErrMessage.SET_FAIL;
+                        else loop = (short)ErrorCode.ResultStrCheckError;
                     }
                     break;
             }
@@ -535,19 +535,19 @@ namespace LANNOTRA
         public static short SetUIOConfig(CIO io, ref CmdDebug p, UInt16 UConfig)
         {
             short loop = -1, dataLength = 0;
-            short stat = (short)ErrMessage.NONE;
+            short stat = (short)ErrorCode.NoError;
             string cmd = string.Empty, rec = string.Empty;
             p.cmdType = (int)CmdType.SET;
 
-            if (io.module.moduleType == CModules.PIR528.Code) return (short)ErrMessage.GET_FAIL;
+            if (io.module.moduleType == (short)ModuleType.normalIO) return (short)ErrorCode.CmdError;
             cmd = string.Format("#{0:X2}S{1:X1}U{2:X4}", io.netAddress, io.slotLocate, UConfig);
             p.cmd = cmd;
             loop = IOAPI.doDCONCmd(io, p, ref dataLength, cmd, ref rec, ref stat);
 
-            if (loop == (int)ErrMessage.NONE)
+            if (loop == (int)ErrorCode.NoError)
             {
-                if (rec[0] == '>') loop = (short)ErrMessage.NONE;
-                else loop = (short)ErrMessage.SET_FAIL;
+                if (rec[0] == '>') loop = (short)ErrorCode.NoError;
+                else loop = (short)ErrorCode.ResultStrCheckError;
             }
 
             return loop;
@@ -556,23 +556,23 @@ namespace LANNOTRA
         public static short GetUIOConfig(CIO io, ref CmdDebug p, ref UInt16 UConfig, byte[] UBitArr)
         {
             short loop = -1, dataLength = 0;
-            short stat = (short)ErrMessage.NONE;
+            short stat = (short)ErrorCode.NoError;
             short buf = 0;
             string cmd = string.Empty, rec = string.Empty;
             p.cmdType = (int)CmdType.GET;
 
             buf = toByte(io.module.doCh);
 
-            if (io.module.moduleType == CModules.PIR528.Code) return (short)ErrMessage.GET_FAIL;
+            if (io.module.moduleType == (short)ModuleType.normalIO) return (short)ErrorCode.CmdError;
             cmd = string.Format("${0:X2}S{1:X1}U2", io.netAddress, io.slotLocate);
             p.cmd = cmd;
             loop = IOAPI.doDCONCmd(io, p, ref dataLength, cmd, ref rec, ref stat);
 
-            if (loop == (int)ErrMessage.NONE)
+            if (loop == (int)ErrorCode.NoError)
             {
                 UConfig = Convert.ToUInt16(rec.Substring(3), 16);
-                Protocol.toBinary(UConfig, 16, UBitArr);
-                loop = (short)ErrMessage.NONE;
+                Utility.toBinary(UConfig, 16, UBitArr);
+                loop = (short)ErrorCode.NoError;
             }
 
             return loop;
@@ -580,35 +580,35 @@ namespace LANNOTRA
 
         public static short GetDIChShortCircuitAlarmConig(CIO io, ref CmdDebug p, ref UInt32 val, byte[] bitArr)
         {
-            short b = (short)ErrMessage.NONE;
-            short s = 0, stat = (short)ErrMessage.NONE;
+            short b = (short)ErrorCode.NoError;
+            short s = 0, stat = (short)ErrorCode.NoError;
 
             p.cmdType = (int)CmdType.GET;
             p.cmdName = "DI_SHORT_CIRCUIT_ALARM_CONFIG";
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("@{0:X2}AS", io.netAddress);
                     p.cmd = cmd;
 
                     stat = IOAPI.doDCONCmd(io, p, ref b, cmd, ref rec, ref s);
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = s;
                         p.rec = rec;
                         val = Convert.ToUInt32(rec.Substring(3, 2), 16);
-                        Protocol.toBinary(val, io.module.diCh, bitArr);
-                        if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                        Utility.toBinary(val, io.module.diCh, bitArr);
+                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
 
                     ushort funcode = 2;
                     ushort cmdAddr = (ushort)CModuleHomePos.PIRDI_SHORT_CIRCUIT_ALARM;
@@ -618,15 +618,15 @@ namespace LANNOTRA
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                     }
                     stat = ModFun.modReadCoils(io, ref p, funcode, cmdAddr, io.module.diCh, 1, coilON);
-                    if (stat == (short)ErrMessage.NONE)
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         val = coilON[0];
-                        Protocol.toBinary(val, io.module.diCh, bitArr);
-                        stat = (short)ErrMessage.NONE;
+                        Utility.toBinary(val, io.module.diCh, bitArr);
+                        stat = (short)ErrorCode.NoError;
                     }
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -634,18 +634,18 @@ namespace LANNOTRA
         }
         public static short SetDIChShortCircuitAlarmConig(CIO io, ref CmdDebug p, short status)
         {
-            short b = (short)ErrMessage.NONE;
-            short s = 0, stat = (short)ErrMessage.NONE;
+            short b = (short)ErrorCode.NoError;
+            short s = 0, stat = (short)ErrorCode.NoError;
 
             p.cmdType = (int)CmdType.SET;
             p.cmdName = "DI_SHORT_CIRCUIT_ALARM_CONFIG";
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("@{0:X2}AS{1:X2}", io.netAddress, status);
                     p.cmd = cmd;
 
@@ -659,8 +659,8 @@ namespace LANNOTRA
                             string dataName = "DI_CHSHORTALARM";
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref codeIndex, dataFormat, dataName, subCmd);
 
-                            if (codeIndex < 0) stat = (short)ErrMessage.CODE_FAIL;
-                            else stat = (short)ErrMessage.NONE;
+                            if (codeIndex < 0) stat = (short)ErrorCode.TimeOut;
+                            else stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -669,16 +669,16 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref b, cmd, ref rec, ref s);
                     }
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = s;
                         p.rec = rec;
-                        if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort cmdAddr = (ushort)CModuleHomePos.PIRDI_SHORT_CIRCUIT_ALARM;
                     byte[] coilON = new byte[1];
                     coilON[0] = (byte)(status & 0x00ff);
@@ -691,7 +691,7 @@ namespace LANNOTRA
                     stat = ModFun.modWriteCoils(io, ref p, cmdAddr, 3, 1, coilON);
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -716,11 +716,11 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     cmd = string.Empty;
                     rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("@{0:X2}AD", io.netAddress);
                     p.cmd = cmd;
 
@@ -732,16 +732,16 @@ namespace LANNOTRA
                             subCmd = "DI_CHALARM";
                             rxDataFormat = OffLineIO.GetCmd(io.slotLocate, subCmd, ref codeIndex);
 
-                            if (rxDataFormat == string.Empty || codeIndex < 0) stat = (short)ErrMessage.CODE_FAIL;
+                            if (rxDataFormat == string.Empty || codeIndex < 0) stat = (short)ErrorCode.TimeOut;
                             else
                             {
                                 dataName = Convert.ToChar(Convert.ToByte(rxDataFormat.Substring(rxDataFormat.Length - 3, 2), 16)).ToString();
                                 sFromLoc = rxDataFormat.Substring(4, 2);
                                 rec = string.Format("{0}{1:X2}{2}", dataName, io.netAddress, sFromLoc);
-                                stat = (short)ErrMessage.NONE;
+                                stat = (short)ErrorCode.NoError;
                             }
 
-                            stat = (short)ErrMessage.NONE;
+                            stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -750,12 +750,12 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref b, cmd, ref rec, ref s);
                     }
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = s;
                         p.rec = rec;
                         val = Convert.ToUInt32(rec.Substring(3, 2), 16);
-                        Protocol.toBinary(val, io.module.diCh, bitArr);
+                        Utility.toBinary(val, io.module.diCh, bitArr);
 
                         if (io.slotLocate >= 0 && io.module.remote8K == false)
                         {
@@ -770,11 +770,11 @@ namespace LANNOTRA
 
                         stat = 0;
                     }
-                    else if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                    else if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
 
                     funcode = 2;
                     cmdAddr = (ushort)CModuleHomePos.PIRDI_ALARM;
@@ -786,15 +786,15 @@ namespace LANNOTRA
                         cmdAddr = (int)CModuleHomePos.PIRDI_ALARM;
                     }
                     stat = ModFun.modReadCoils(io, ref p, funcode, cmdAddr, io.module.diCh, 1, coilON);
-                    if (stat == (short)ErrMessage.NONE)
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         val = coilON[0];
-                        Protocol.toBinary(val, io.module.diCh, bitArr);
-                        stat = (short)ErrMessage.NONE;
+                        Utility.toBinary(val, io.module.diCh, bitArr);
+                        stat = (short)ErrorCode.NoError;
                     }
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -811,10 +811,10 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("@{0:X2}AD{1:X2}", io.netAddress, status);
                     p.cmd = cmd;
 
@@ -828,8 +828,8 @@ namespace LANNOTRA
                             string dataName = "DI_CHALARM";
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref codeIndex, dataFormat, dataName, subCmd);
 
-                            if (codeIndex < 0) stat = (short)ErrMessage.CODE_FAIL;
-                            else stat = (short)ErrMessage.NONE;
+                            if (codeIndex < 0) stat = (short)ErrorCode.TimeOut;
+                            else stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -838,16 +838,16 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref b, cmd, ref rec, ref s);
                     }
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = s;
                         p.rec = rec;
                     }
-                    else if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                    else if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort cmdAddr = (ushort)CModuleHomePos.PIRDI_ALARM;
                     byte[] coilON = new byte[1];
                     coilON[0] = (byte)(status & 0x00ff);
@@ -860,7 +860,7 @@ namespace LANNOTRA
                     stat = ModFun.modWriteCoils(io, ref p, cmdAddr, 3, 1, coilON);
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -885,11 +885,11 @@ namespace LANNOTRA
             short locate;
             switch (io.useProtocol)
             {
-                case CModules.NO_PROTOCOL.Code:
-                case CModules.DCON.Code:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     cmd = string.Empty;
                     rec = string.Empty;
-                    if (io.module.moduleType == CModules.PIR528.Code)
+                    if (io.module.moduleType == (short)ModuleType.normalIO)
                         cmd = string.Format("@{0:X2}DI", io.netAddress);
                     p.cmd = cmd;
 
@@ -901,17 +901,17 @@ namespace LANNOTRA
                             subCmd = "SET_ALARM_STATUS";
                             rxDataFormat = OffLineIO.GetCmd(io.slotLocate, subCmd, ref codeIndex);
 
-                            if (rxDataFormat == string.Empty || codeIndex < 0) stat = (short)ErrMessage.CODE_FAIL;
+                            if (rxDataFormat == string.Empty || codeIndex < 0) stat = (short)ErrorCode.TimeOut;
                             else
                             {
                                 dataName = Convert.ToChar(Convert.ToByte(rxDataFormat.Substring(rxDataFormat.Length - 3, 2), 16)).ToString();
                                 if (rxDataFormat.Substring(2, 1) == "D") rec = "!0100000";
                                 else if (rxDataFormat.IndexOf("M") >= 0) rec = "!0110000";
                                 else if (rxDataFormat.IndexOf("L") >= 0) rec = "!0120000";
-                                stat = (short)ErrMessage.NONE;
+                                stat = (short)ErrorCode.NoError;
                             }
 
-                            stat = (short)ErrMessage.NONE;
+                            stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -920,7 +920,7 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref b, cmd, ref rec, ref s);
                     }
 
-                    if (stat == (short)ErrMessage.NONE && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = s;
                         p.rec = rec;
@@ -929,8 +929,8 @@ namespace LANNOTRA
                         shortCircuitAlarm = Convert.ToUInt32(rec.Substring(4, 2), 16);
                         diAlarm = Convert.ToUInt32(rec.Substring(6, 2), 16);
 
-                        Protocol.toBinary(shortCircuitAlarm, io.module.diCh, shortBitArr);
-                        Protocol.toBinary(diAlarm, io.module.diCh, diBitArr);
+                        Utility.toBinary(shortCircuitAlarm, io.module.diCh, shortBitArr);
+                        Utility.toBinary(diAlarm, io.module.diCh, diBitArr);
 
                         if (io.slotLocate >= 0 || io.isOffline)
                         {
@@ -952,13 +952,13 @@ namespace LANNOTRA
 
                         stat = 0;
                     }
-                    else if (rec[0] != '!') { stat = (short)ErrMessage.SET_FAIL; }
+                    else if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     break;
-                case CModules.MODBUS_RTU.Code:
-                case CModules.MODBUS_TCP.Code:
-                case CModules.MODBUS_ASCII.Code:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
 
-                    funcode = (ushort)CmdRWCode.COIL_READ;
+                    funcode = (ushort)ModFun.readDOCoils;
                     cmdAddr = (ushort)CModuleHomePos.PIRDI_ALARM_ENABLE_STATUS;
                     coilON = new byte[1];
                     md = 0;
@@ -969,12 +969,12 @@ namespace LANNOTRA
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref funcode, ref cmdAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        funcode = (int)CmdRWCode.COIL_READ;
+                        funcode = (int)ModFun.readDOCoils;
                         cmdAddr = (int)CModuleHomePos.PIRDI_ALARM_ENABLE_STATUS;
                     }
 
                     stat = ModFun.modReadCoils(io, ref p, funcode, cmdAddr, 1, 1, coilON);
-                    if (stat == (short)ErrMessage.NONE)
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         p = new CmdDebug("");
                         p.cmdType = -1;
@@ -987,7 +987,7 @@ namespace LANNOTRA
                             if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref funcode, ref cmdAddr))
                             {
                                 Document.TLog(io.module.ID, p.cmdName + " not supported");
-                                funcode = (int)CmdRWCode.COIL_READ;
+                                funcode = (int)ModFun.readDOCoils;
                                 cmdAddr = (int)CModuleHomePos.PIRDI_ALARM_MODE;
                             }
 
@@ -1004,14 +1004,14 @@ namespace LANNOTRA
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref funcode, ref cmdAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        funcode = (int)CmdRWCode.COIL_READ;
+                        funcode = (int)ModFun.readDOCoils;
                         cmdAddr = 584;
                     }
                     stat = ModFun.modReadCoils(io, ref p, funcode, cmdAddr, 3, 1, coilON);
-                    if (stat == (short)ErrMessage.NONE)
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         shortCircuitAlarm = coilON[0];
-                        Protocol.toBinary(shortCircuitAlarm, io.module.diCh, shortBitArr);
+                        Utility.toBinary(shortCircuitAlarm, io.module.diCh, shortBitArr);
                     }
 
                     p = new CmdDebug("");
@@ -1021,17 +1021,17 @@ namespace LANNOTRA
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
                         cmdAddr = 576;
-                        funcode = (int)CmdRWCode.COIL_READ;
+                        funcode = (int)ModFun.readDOCoils;
                     }
                     stat = ModFun.modReadCoils(io, ref p, funcode, cmdAddr, 3, 1, coilON);
-                    if (stat == (short)ErrMessage.NONE)
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         diAlarm = coilON[0];
-                        Protocol.toBinary(diAlarm, io.module.diCh, diBitArr);
+                        Utility.toBinary(diAlarm, io.module.diCh, diBitArr);
                     }
                     break;
                 default:
-                    stat = (short)ErrMessage.GET_FAIL;
+                    stat = (short)ErrorCode.CmdError;
                     break;
             }
 

@@ -10,12 +10,12 @@ namespace LANNOTRA
             Int16 timeRead = 0;
             Int16 timeWrite = 0;
             short err = 0;
-            p.cmdType = (int)CmdDebug.cmd_type.READ_ONLY;
+            p.cmdType = (int)CmdType.READ;
             p.cmdName = IOModule.DIO_Const.DI_SHORT_CIRCUIT.ToString();
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)CIO.UseProtocolKind.DCON:
+                case (int)Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;                        
                         if (io.module.moduleType == -1)
@@ -26,21 +26,21 @@ namespace LANNOTRA
 
                         err = IOAPI.doDCONCmd(io, p, ref timeWrite, cmd, ref rec, ref timeRead);
 
-                        if (err == IOAPI.ERR_NO_ERROR && rec[0] == '!')
+                        if (err == (short)ErrorCode.NoError && rec[0] == '!')
                         {
                             p.responseTime = timeRead;
                             p.rec = rec;
                             val = Convert.ToUInt32(rec.Substring(3, 1));
-                            Protocol.toBinary(val, io.module.diCh, bitArr);
+                            Utility.toBinary(val, io.module.diCh, bitArr);
 
                             if (rec[0] != '!')
-                                err = IOAPI.ERR_UNKNOWN_RESPONSE;
+                                err = (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                     break;
-                case (int)CIO.UseProtocolKind.MODBUS_ASCII:
-                case (int)CIO.UseProtocolKind.MODBUS_RTU:
-                case (int)CIO.UseProtocolKind.MODBUS_TCP:
+                case (int)Protocol.ModbusASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
                     ushort resNo = 2;
                     ushort address = 0x00E0;
                     byte[] resBit = new byte[1];
@@ -54,15 +54,15 @@ namespace LANNOTRA
                     }
 
                     err = ModFun.modReadCoils(io, ref p, resNo, address, 3, 1, resBit);
-                    if (err == IOAPI.ERR_NO_ERROR)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         val = (uint)resBit[0];
-                        Protocol.toBinary(val, io.module.diCh, bitArr);					
-                        err = IOAPI.ERR_NO_ERROR;						
+                        Utility.toBinary(val, io.module.diCh, bitArr);					
+                        err = (short)ErrorCode.NoError;						
                     }
                     break;
                 default:
-                    err = IOAPI.ERR_UNKNOWN_PROTOCOL;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
 
@@ -74,12 +74,12 @@ namespace LANNOTRA
             Int16 timeRead = 0;
             Int16 timeWrite = 0;
             short err = 0;
-            p.cmdType = (int)CmdDebug.cmd_type.CONTROL;
+            p.cmdType = (int)CmdType.CLEAR;
             p.cmdName = IOModule.DIO_Const.DI_ALARM_LATCH.ToString();
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)CIO.UseProtocolKind.DCON:
+                case (int)Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;
                         if (io.module.moduleType == -1)
@@ -90,28 +90,28 @@ namespace LANNOTRA
 
                         if (io.isOffline)
                         {
-                            err = IOAPI.ERR_NO_ERROR;
+                            err = (short)ErrorCode.NoError;
                             rec = "!01";
                         }
                         else
                         {
                             err = IOAPI.doDCONCmd(io, p, ref timeWrite, cmd, ref rec, ref timeRead);
-                            if (err == IOAPI.ERR_NO_ERROR)
+                            if (err == (short)ErrorCode.NoError)
                             {
                                 p.responseTime = timeRead;
                                 p.rec = rec;
 
                                 if (rec[0] != '!')
                                 {
-                                    err = IOAPI.ERR_UNKNOWN_RESPONSE;
+                                    err = (short)ErrorCode.ResultStrCheckError;
                                 }
                             }
                         }
                     }
                     break;
-                case (int)CIO.UseProtocolKind.MODBUS_ASCII:
-                case (int)CIO.UseProtocolKind.MODBUS_RTU:
-                case (int)CIO.UseProtocolKind.MODBUS_TCP:
+                case (int)Protocol.ModbusASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
                     ushort address = 0x0119, count = 0;
                     byte[] value = new byte[1];					
                     String name = String.Empty;
@@ -125,7 +125,7 @@ namespace LANNOTRA
                     err = ModFun.modWriteSingleCoil(io, ref p, address, true);
                     break;
                 default:
-                    err = IOAPI.ERR_UNKNOWN_PROTOCOL;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }			
 
@@ -138,11 +138,11 @@ namespace LANNOTRA
             Int16 timeRead = 0;
             Int16 timeWrite = 0;
             short err = 0;
-            p.cmdType = (int)CmdDebug.cmd_type.CONFIGURATION;
+            p.cmdType = (int)CmdType.SET;
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)CIO.UseProtocolKind.DCON:
+                case (int)Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;
                         String tlog = String.Empty;
@@ -171,9 +171,9 @@ namespace LANNOTRA
                                 String value = cmd.Substring(3);
                                 rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref line, String.Format("{0:X2}", Convert.ToByte(cmd[0])), IOModule.DIO_Const.SET_ALARM_STATUS.ToString(), value);
                                 if(line < 0)
-                                    err = IOAPI.ERR_READ_DATA_FAIL;
+                                    err = (short)ErrorCode.TimeOut;
                                 else
-                                    err = IOAPI.ERR_NO_ERROR;
+                                    err = (short)ErrorCode.NoError;
                             }
 
                             if (!io.isOffline)
@@ -181,21 +181,21 @@ namespace LANNOTRA
                                 err = IOAPI.doDCONCmd(io, p, ref timeWrite, p.cmd, ref rec, ref timeRead);
                             }
 
-                            if (err == IOAPI.ERR_NO_ERROR)
+                            if (err == (short)ErrorCode.NoError)
                             {
                                 p.responseTime = timeRead;
                                 p.rec = rec;
                                 if (rec[0] != '!')
                                 {
-                                    err = IOAPI.ERR_UNKNOWN_RESPONSE;
+                                    err = (short)ErrorCode.ResultStrCheckError;
                                 }
                             }
                         }
                     }
                     break;
-                case (int)CIO.UseProtocolKind.MODBUS_ASCII:
-                case (int)CIO.UseProtocolKind.MODBUS_RTU:
-                case (int)CIO.UseProtocolKind.MODBUS_TCP:
+                case (int)Protocol.ModbusASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
                     ushort address = 0x0105, count = 0; //alarm enable
                     byte[] coils = new byte[1];					
                     ///-------------------------------------------
@@ -203,7 +203,7 @@ namespace LANNOTRA
                     /// ------------------------------------------
                     //  Set DI Alarm Enable
                     p = new CmdDebug("");
-                    p.cmdType = (int)CmdDebug.cmd_type.CONFIGURATION;
+                    p.cmdType = (int)CmdType.SET;
                     p.cmdName = IOModule.DIO_Const.DI_ALARM_ENABLE_STATUS.ToString();
 
                     String name = String.Empty;
@@ -219,11 +219,11 @@ namespace LANNOTRA
                     else
                         err = ModFun.modWriteSingleCoil(io, ref p, address, true);
 
-                    if (err == IOAPI.ERR_NO_ERROR)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         //  Set DI Alarm Mode
                         p = new CmdDebug("");
-                        p.cmdType = (int)CmdDebug.cmd_type.CONFIGURATION;
+                        p.cmdType = (int)CmdType.SET;
                         p.cmdName = IOModule.DIO_Const.DI_ALARM_MODE.ToString();
 
                         if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref count, ref address))
@@ -240,7 +240,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    err = IOAPI.ERR_UNKNOWN_PROTOCOL;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }			
 
@@ -250,12 +250,12 @@ namespace LANNOTRA
         public static short SetDOPWMMode(CIO io, ref CmdDebug p, byte g0, byte g1)
         {
             Int16 timeRead = 0; Int16 timeWrite = 0; short err = 0;
-            p.cmdType = (int)CmdDebug.cmd_type.CONFIGURATION;
+            p.cmdType = (int)CmdType.SET;
             p.cmdName = IOModule.DIO_Const.DO_PWM_MODE.ToString();
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)CIO.UseProtocolKind.DCON:
+                case (int)Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;
                         String tlog = String.Empty;
@@ -270,9 +270,9 @@ namespace LANNOTRA
                                 String value = cmd.Substring(3);
                                 rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref line, String.Format("{0:X2}", Convert.ToByte(cmd[0])), IOModule.DIO_Const.DO_PWM_MODE.ToString(), value);
                                 if(line < 0)
-                                    err = IOAPI.ERR_READ_DATA_FAIL;
+                                    err = (short)ErrorCode.TimeOut;
                                 else
-                                    err = IOAPI.ERR_NO_ERROR;
+                                    err = (short)ErrorCode.NoError;
                             }
 
                             if (!io.isOffline)
@@ -280,21 +280,21 @@ namespace LANNOTRA
                                 err = IOAPI.doDCONCmd(io, p, ref timeWrite, p.cmd, ref rec, ref timeRead);
                             }
 
-                            if (err == IOAPI.ERR_NO_ERROR)
+                            if (err == (short)ErrorCode.NoError)
                             {
                                 p.responseTime = timeRead;
                                 p.rec = rec;
                                 if (rec[0] != '!')
                                 {
-                                    err = IOAPI.ERR_UNKNOWN_RESPONSE;
+                                    err = (short)ErrorCode.ResultStrCheckError;
                                 }
                             }
                         }
                     }
                     break;
-                case (int)CIO.UseProtocolKind.MODBUS_ASCII:
-                case (int)CIO.UseProtocolKind.MODBUS_RTU:
-                case (int)CIO.UseProtocolKind.MODBUS_TCP:
+                case (int)Protocol.ModbusASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
                     ushort address = 0x01EC;
                     byte[] g = new byte[1];					
                     short pwmValue = (short)((short)g1 << 8 | (short)g0);					
@@ -311,7 +311,7 @@ namespace LANNOTRA
                     err = ModFun.modWriteInt(io, ref p, address, pwmValue);										
                     break;
                 default:
-                    err = IOAPI.ERR_UNKNOWN_PROTOCOL;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }			
 
@@ -321,12 +321,12 @@ namespace LANNOTRA
         public static short GetDOPWMMode(CIO io, ref CmdDebug p, ref byte g0, ref byte g1)
         {
             Int16 timeRead = 0; Int16 timeWrite = 0; short err = 0;
-            p.cmdType = (int)CmdDebug.cmd_type.READ_CONFIGURATION;
+            p.cmdType = (int)CmdType.GET;
             p.cmdName = IOModule.DIO_Const.DO_PWM_MODE.ToString();
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)CIO.UseProtocolKind.DCON:
+                case (int)Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;
                         
@@ -342,13 +342,13 @@ namespace LANNOTRA
                                 name = String.Format(IOModule.DIO_Const.DOPWM_MODE.ToString(), new object[0]);
                                 String conf = OffLineIO.GetCmd(io.slotLocate, name, ref line);
                                 if (conf == String.Empty || line < 0)
-                                    err = IOAPI.ERR_READ_DATA_FAIL;
+                                    err = (short)ErrorCode.TimeOut;
                                 else
                                 {
                                     String prefix = Convert.ToChar(Convert.ToByte(conf.Substring(conf.Length - 3, 2), 16)).ToString();
                                     String value = conf.Substring(4, 4);
                                     rec = String.Format("{0}{1:X2}{2}", prefix, io.netAddress, value);
-                                    err = IOAPI.ERR_NO_ERROR;
+                                    err = (short)ErrorCode.NoError;
                                 }
                             }
 
@@ -357,13 +357,13 @@ namespace LANNOTRA
                                 err = IOAPI.doDCONCmd(io, p, ref timeWrite, p.cmd, ref rec, ref timeRead);
                             }
 
-                            if (err == IOAPI.ERR_NO_ERROR)
+                            if (err == (short)ErrorCode.NoError)
                             {
                                 p.responseTime = timeRead;
                                 p.rec = rec;
                                 if (rec[0] != '!')
                                 {
-                                    return IOAPI.ERR_UNKNOWN_RESPONSE;
+                                    return (short)ErrorCode.ResultStrCheckError;
                                 }
                                 else
                                 {	//$AAPM
@@ -381,15 +381,15 @@ namespace LANNOTRA
                                         conf = "24PM"+value+"21F";
                                         String rets = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref line, name, conf);
                                     }
-                                    err = IOAPI.ERR_NO_ERROR;
+                                    err = (short)ErrorCode.NoError;
                                 }
                             }
                         }
                     }
                     break;
-                case (int)CIO.UseProtocolKind.MODBUS_ASCII:
-                case (int)CIO.UseProtocolKind.MODBUS_RTU:
-                case (int)CIO.UseProtocolKind.MODBUS_TCP:
+                case (int)Protocol.ModbusASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
                     ushort resNum=4;
                     ushort address=0x01EC;
                     ushort resWord;
@@ -407,7 +407,7 @@ namespace LANNOTRA
 
                     resWord = 0;
                     err = ModFun.modReadInt(io, ref p, resNum, address, ref resWord);
-                    if (err == IOAPI.ERR_NO_ERROR)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         g1 = (byte)(resWord >> 8);
                         g0 = (byte)(resWord & 0xFF);
@@ -415,7 +415,7 @@ namespace LANNOTRA
 
                     break;
                 default:
-                    err = IOAPI.ERR_UNKNOWN_PROTOCOL;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -424,12 +424,12 @@ namespace LANNOTRA
         public static short SetDIFIlterTime(CIO io, ref CmdDebug p, Int16 filterTime)
         {
             Int16 timeRead = 0; Int16 timeWrite = 0; short err = 0;
-            p.cmdType = (int)CmdDebug.cmd_type.CONFIGURATION;
+            p.cmdType = (int)CmdType.SET;
             p.cmdName = IOModule.DIO_Const.FILTER_WIDTH.ToString();
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)CIO.UseProtocolKind.DCON:
+                case (int)Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;
                         if (io.module.moduleType == -1)
@@ -448,9 +448,9 @@ namespace LANNOTRA
                             String value = cmd.Substring(3);
                             rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref line, String.Format("{0:X2}", Convert.ToByte(cmd[0])), IOModule.DIO_Const.SET_FILTER_WIDTH.ToString(), value);
                             if(line < 0)
-                                err = IOAPI.ERR_READ_DATA_FAIL;
+                                err = (short)ErrorCode.TimeOut;
                             else
-                                err = IOAPI.ERR_NO_ERROR;
+                                err = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
@@ -458,20 +458,20 @@ namespace LANNOTRA
                             err = IOAPI.doDCONCmd(io, p, ref timeWrite, cmd, ref rec, ref timeRead);
                         }
 
-                        if (err == IOAPI.ERR_NO_ERROR && rec[0] == '!')
+                        if (err == (short)ErrorCode.NoError && rec[0] == '!')
                         {
                             p.responseTime = timeRead;
                             p.rec = rec;
                             if (rec[0] != '!')
                             {
-                                err = IOAPI.ERR_UNKNOWN_RESPONSE;
+                                err = (short)ErrorCode.ResultStrCheckError;
                             }
                         }
                     }
                     break;
-                case (int)CIO.UseProtocolKind.MODBUS_ASCII:
-                case (int)CIO.UseProtocolKind.MODBUS_RTU:
-                case (int)CIO.UseProtocolKind.MODBUS_TCP:
+                case (int)Protocol.ModbusASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
                     ushort address = 498;
                     ushort[] result = new ushort[14];					
                     ushort count = 0;
@@ -487,7 +487,7 @@ namespace LANNOTRA
                     err = ModFun.modWriteInt(io, ref p, address, filterTime);				
                     break;
                 default:
-                    err = IOAPI.ERR_UNKNOWN_PROTOCOL;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             
@@ -497,12 +497,12 @@ namespace LANNOTRA
         public static short GetDIFIlterTime(CIO io, ref CmdDebug p,ref Int16 filterTime)
         {
             Int16 timeRead = 0; Int16 timeWrite = 0; short err = 0;
-            p.cmdType = (int)CmdDebug.cmd_type.READ_CONFIGURATION;
+            p.cmdType = (int)CmdType.GET;
             p.cmdName = IOModule.DIO_Const.FILTER_WIDTH.ToString();
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)CIO.UseProtocolKind.DCON:
+                case (int)Protocol.DCON:
                     String cmd = String.Empty, rec = String.Empty;
                     if (io.module.moduleType == -1)
                     {
@@ -520,13 +520,13 @@ namespace LANNOTRA
                         String name = IOModule.DIO_Const.SET_FILTER_WIDTH.ToString();
                         String conf = OffLineIO.GetCmd(io.slotLocate, name, ref line);
                         if (conf == String.Empty || line < 0)
-                            err = IOAPI.ERR_READ_DATA_FAIL;
+                            err = (short)ErrorCode.TimeOut;
                         else
                         {
                             String prefix = Convert.ToChar(Convert.ToByte(conf.Substring(conf.Length - 3, 2), 16)).ToString();
                             String value = conf.Substring(5, 2);
                             rec = String.Format("{0}{1:X2}{2}", prefix, io.netAddress, value);
-                            err = IOAPI.ERR_NO_ERROR;
+                            err = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -535,7 +535,7 @@ namespace LANNOTRA
                         err = IOAPI.doDCONCmd(io, p, ref timeWrite, cmd, ref rec, ref timeRead);
                     }
 
-                    if (err == IOAPI.ERR_NO_ERROR && rec[0] == '!')
+                    if (err == (short)ErrorCode.NoError && rec[0] == '!')
                     {
                         p.responseTime = timeRead;
                         p.rec = rec;
@@ -553,13 +553,13 @@ namespace LANNOTRA
 
                         if (rec[0] != '!')
                         {
-                            err = IOAPI.ERR_UNKNOWN_RESPONSE;
+                            err = (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                     break;
-                case (int)CIO.UseProtocolKind.MODBUS_ASCII:
-                case (int)CIO.UseProtocolKind.MODBUS_RTU:
-                case (int)CIO.UseProtocolKind.MODBUS_TCP:
+                case (int)Protocol.ModbusASCII:
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusTCP:
                     ///--------------------------
                     /// Refer to DCON default value
                     /// -------------------------
@@ -578,13 +578,13 @@ namespace LANNOTRA
                     }
                     resWord = 0;
                     err = ModFun.modReadInt(io, ref p, resNum, address, ref resWord);
-                    if (err == IOAPI.ERR_NO_ERROR)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         filterTime = (Int16)resWord;
                     }
                     break;
                 default:
-                    err = IOAPI.ERR_UNKNOWN_PROTOCOL;
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
 

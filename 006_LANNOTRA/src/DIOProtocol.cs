@@ -72,7 +72,7 @@ namespace LANNOTRA
                             {
                                 EventCenter.OnIOConfigEvent(io, 1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                             }
-                            err = (short)Error.CMD_FORMAT_ERR;
+                            err = (short)ErrorCode.ResultStrCheckError;
                         }
                         else err = 0;
                     }
@@ -84,7 +84,7 @@ namespace LANNOTRA
                             {
                                 EventCenter.OnIOConfigEvent(io, 1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                             }
-                            err = (short)Error.CMD_FORMAT_ERR;
+                            err = (short)ErrorCode.ResultStrCheckError;
                         }
                         else err = 0;
                     }
@@ -200,7 +200,7 @@ namespace LANNOTRA
                         {
                             EventCenter.OnIOConfigEvent(io, 1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
-                        err = (short)Error.CMD_FORMAT_ERR;
+                        err = (short)ErrorCode.ResultStrCheckError;
                     }
                     else err = 0;
                 }
@@ -296,7 +296,7 @@ namespace LANNOTRA
                     int cmdChecksum = -1;
                     string cmdPwValue = OffLineIO.GetCmd(io.slotLocate, "DO_POWER_ON_VALUE", ref cmdChecksum);
                     if (cmdPwValue == string.Empty || cmdChecksum < 0)
-                        err = (short)Error.CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.TimeOut;
                     else
                     {
                         string era = Convert.ToChar(Convert.ToByte(cmdPwValue.Substring(cmdPwValue.Length - 3, 2), 16)).ToString();
@@ -325,7 +325,7 @@ namespace LANNOTRA
                                 doValue = Convert.ToUInt32(response.Substring(1, doCh * 2), 16);
                                 err = 0;
                             }
-                            else return (short)Error.CMD_FORMAT_ERR;
+                            else return (short)ErrorCode.ResultStrCheckError;
                         }
                         else
                         {
@@ -333,14 +333,14 @@ namespace LANNOTRA
                             {
                                 if (response.Length < 1 + doCh * 2)
                                 {
-                                    err = (short)Error.CMD_FORMAT_ERR;
+                                    err = (short)ErrorCode.ResultStrCheckError;
                                 }
                                 else
                                 {
                                     doValue = Convert.ToUInt32(response.Substring(1, doCh * 2), 16);
                                 }
                             }
-                            else return (short)Error.CMD_FORMAT_ERR;
+                            else return (short)ErrorCode.ResultStrCheckError;
                         }
                     }
                     else
@@ -350,10 +350,10 @@ namespace LANNOTRA
                             doValue = Convert.ToUInt32(response.Substring(3, doCh * 2), 16);
                             err = 0;
                         }
-                        else return (short)Error.CMD_FORMAT_ERR;
+                        else return (short)ErrorCode.ResultStrCheckError;
 
                     }
-                    Protocol.toBinary(doValue, io.module.doCh, doBitArr);
+                    Utility.toBinary(doValue, io.module.doCh, doBitArr);
                 }
             }
             else //Modbus Io
@@ -372,7 +372,7 @@ namespace LANNOTRA
                     {
                         for (int i = 0; i < doCh; i++)
                             doValue = doValue + ((UInt32)response[3 + i] << i * 8);
-                        Protocol.toBinary(doValue, io.module.doCh, doBitArr);
+                        Utility.toBinary(doValue, io.module.doCh, doBitArr);
                         p.responseTime = responseLen;
                         p.rec = Protocol.ModbusByteToStr(response, cmdLen);
                     }
@@ -390,7 +390,7 @@ namespace LANNOTRA
                     if (err == 0)
                     {
                         for (int i = 0; i < doCh; i++) doValue = doValue + ((UInt32)diV[i] << i * 8);
-                        Protocol.toBinary(doValue, io.module.doCh, doBitArr);
+                        Utility.toBinary(doValue, io.module.doCh, doBitArr);
                     }
                     
                 }
@@ -475,7 +475,7 @@ namespace LANNOTRA
                     response = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref cmdChecksum, string.Format("{0:X2}", Convert.ToByte('@')), "DO_POWER_ON_VALUE", pwValue);
                     response = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref cmdChecksum, string.Format("{0:X2}", Convert.ToByte('~')), "SET_DO_POWER_ON_VALUE_EEP", "6P" + pwValue);
                     if (cmdChecksum < 0)
-                        err = (short)Error.CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.TimeOut;
                     else err = 0;
                 }
                 if (!io.isOffline)
@@ -488,9 +488,9 @@ namespace LANNOTRA
                     p.rec = response;
                     if (response.Substring(0, 1) == "!")
                     {
-                        return (short)Error.SUCCESS;
+                        return (short)ErrorCode.NoError;
                     }
-                    return (short)Error.CMD_FORMAT_ERR;
+                    return (short)ErrorCode.ResultStrCheckError;
                 }
                 else
                     return err;
@@ -635,7 +635,7 @@ namespace LANNOTRA
                     int cmdChecksum = -1;
                     string cmdSafeValue = OffLineIO.GetCmd(io.slotLocate, "COMPARE_DO_POWER", ref cmdChecksum);
                     if (cmdSafeValue == string.Empty || cmdChecksum < 0)
-                        err = (short)Error.CMD_NOT_SUPPORT;
+                        err = (short)ErrorCode.TimeOut;
                     else
                     {
                         string era = Convert.ToChar(Convert.ToByte(cmdSafeValue.Substring(cmdSafeValue.Length - 3, 2), 16)).ToString();
@@ -698,10 +698,10 @@ namespace LANNOTRA
                         }
                         else
                             poweron = Convert.ToUInt32(response.Substring(3, outChannel * 2), 16);
-                        Protocol.toBinary(poweron, io.module.doCh, bitArr);
+                        Utility.toBinary(poweron, io.module.doCh, bitArr);
                         err = 0;
                     }
-                    else return (short)Error.CMD_FORMAT_ERR;
+                    else return (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else //Modbus Io
@@ -723,7 +723,7 @@ namespace LANNOTRA
                         if (err == 0)
                         {
                             for (int i = 0; i < outChannel; i++) poweron = poweron + ((UInt32)diV[i] << i * 8);
-                            Protocol.toBinary(poweron, io.module.doCh, bitArr);
+                            Utility.toBinary(poweron, io.module.doCh, bitArr);
                             err = 0;
                         }
                     }
@@ -736,7 +736,7 @@ namespace LANNOTRA
                         if (err == 0)
                         {
                             for (int i = 0; i < outChannel; i++) poweron = poweron + ((UInt32)response[3 + i] << i * 8);
-                            Protocol.toBinary(poweron, io.module.doCh, bitArr);
+                            Utility.toBinary(poweron, io.module.doCh, bitArr);
                             p.responseTime = responseLen;
                             p.rec = Protocol.ModbusByteToStr(response, cmdLen);
                             err = 0;
@@ -765,7 +765,7 @@ namespace LANNOTRA
                             {
                                 for (int i = 0; i < outChannel; i++) poweron = poweron + ((UInt32)response[3 + i] << i * 8);
                             }
-                            Protocol.toBinary(poweron, io.module.doCh, bitArr);
+                            Utility.toBinary(poweron, io.module.doCh, bitArr);
                             p.responseTime = responseLen;
                             p.rec = Protocol.ModbusByteToStr(response, cmdLen);
                             err = 0;
@@ -783,7 +783,7 @@ namespace LANNOTRA
                         if (err == 0)
                         {
                             for (int i = 0; i < outChannel; i++) poweron = poweron + ((UInt32)diV[i] << i * 8);
-                            Protocol.toBinary(poweron, io.module.doCh, bitArr);
+                            Utility.toBinary(poweron, io.module.doCh, bitArr);
                             err = 0;
                         }
                     }

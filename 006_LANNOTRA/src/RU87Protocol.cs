@@ -14,12 +14,12 @@ namespace LANNOTRA
 		/// <returns></returns>
 		public static short GetETConfig(CIO io, ref CmdDebug p, short type, ref string configStr)
 		{
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 			short timeout = 0, wlen = 0;
 
 			string cmd = string.Empty, rec = string.Empty;
 
-			p.cmdType = (short)cmdTypeVal.WriteCmd;
+			p.cmdType = (short)CmdType.GET;
 			switch (type)
 			{
 				case 0:
@@ -34,15 +34,15 @@ namespace LANNOTRA
 			}
 			p.cmd = cmd;
 			err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-			if (err == (short)errType.NoneError)
+			if (err == (short)ErrorCode.NoError)
 			{
 				if (rec[0] == '!')
 				{
 					configStr = rec.Substring(3);
-					err = (short)errType.NoneError;
+					err = (short)ErrorCode.NoError;
 				}
 				else
-					err = (short)errType.DCON_CommunicationError;
+					err = (short)ErrorCode.ResultStrCheckError;
 			}
 			return err;		
 		}
@@ -58,35 +58,35 @@ namespace LANNOTRA
 		public static short GetHotSwapSlotID(CIO io, ref CmdDebug p, short slotIndex, ref string tempID)
 		{
 			short timeout = 0, wlen = 0;
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 
-			p.cmdType = (short)cmdTypeVal.ReadCmd;
-			if (io.useProtocol < (int)protocolType.RU87P)
+			p.cmdType = (short)CmdType.GET_QUIET;
+			if (io.useProtocol < (int)Protocol.Modbus)
 			{
 				string cmd = string.Empty, rec = string.Empty;
 
-				if (io.module.moduleType == (int)moduleProp.RU87)
+				if (io.module.moduleType == (int)ModuleType.normalIO)
 				{
 					cmd = String.Format("~{0:X2}HN{1:X1}", io.netAddress, slotIndex);
 				}
 				p.cmd = cmd;
 				err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-				if (err == (short)errType.NoneError)
+				if (err == (short)ErrorCode.NoError)
 				{
 					p.responseTime = wlen;
 					p.rec = rec;
 					if (rec[0] == '!')
 					{
 						tempID = rec.Substring(3);
-						err = (short)errType.NoneError;
+						err = (short)ErrorCode.NoError;
 					}
 					else
-						err = (short)errType.DCON_CommunicationError;
+						err = (short)ErrorCode.ResultStrCheckError;
 				}
 			}
 			else
 			{
-				err = (short)errType.NonSupportOperation;
+				err = (short)ErrorCode.CmdError;
 			}
 			return err;
 		}
@@ -102,38 +102,38 @@ namespace LANNOTRA
         public static short WriteSlotEEPID(CIO io, ref CmdDebug p, short slotIndex, string tempid)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
             switch (io.useProtocol)
             {
-                case (int)protocolNow.DCON:
-                case (int)protocolNow.D87P:
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
 
-                    if (io.module.moduleType == (int)moduleProp.RU87)
+                    if (io.module.moduleType == (int)ModuleType.normalIO)
                     {
                         string cmd = string.Empty, rec = string.Empty;
 
-                        if (io.module.moduleType == (int)moduleProp.RU87)
+                        if (io.module.moduleType == (int)ModuleType.normalIO)
                         {
                             cmd = String.Format("~{0:X2}HO{1:X1}{2}", io.netAddress, slotIndex, tempid);
                         }
                         p.cmd = cmd;
                         err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-                        if (err == (short)errType.NoneError)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = wlen;
                             p.rec = rec;
                             if (rec[0] == '!')
                             { }
                             else
-                                err = (short)errType.DCON_CommunicationError;
+                                err = (short)ErrorCode.ResultStrCheckError;
                         }
                         return err;
                     }
                     break;
-                case (int)protocolNow.RU87P:
-                case (int)protocolNow.COMMON:
-                    err = (short)errType.NonSupportOperation;
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusASCII:
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -149,35 +149,35 @@ namespace LANNOTRA
         public static short GetSlotEEPID(CIO io, ref CmdDebug p, short slotIndex, ref string tempID)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.WriteCmd;
-            if (io.useProtocol < (int)protocolType.RU87P)
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (int)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (int)moduleProp.RU87)
+                if (io.module.moduleType == (int)ModuleType.normalIO)
                 {
                     cmd = String.Format("~{0:X2}HM{1:X1}", io.netAddress, slotIndex);
                 }
                 p.cmd = cmd;
                 err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-                if (err == (short)errType.NoneError)
+                if (err == (short)ErrorCode.NoError)
                 {
                     p.responseTime = wlen;
                     p.rec = rec;
                     if (rec[0] == '!')
                     {
                         tempID = rec.Substring(3);
-                        err = (short)errType.NoneError;
+                        err = (short)ErrorCode.NoError;
                     }
                     else
-                        err = (short)errType.DCON_CommunicationError;
+                        err = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
             }
             return err;
         }
@@ -191,39 +191,39 @@ namespace LANNOTRA
         public static short SetEEPSlotFirm(CIO io, ref CmdDebug p, short slotIndex, uint verLng)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.ChecksumCmd;
+            p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (int)protocolNow.DCON:
-                case (int)protocolNow.D87P:
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
 
-                    if (io.module.moduleType == (int)moduleProp.RU87)
+                    if (io.module.moduleType == (int)ModuleType.normalIO)
                     {
                         string cmd = string.Empty, rec = string.Empty;
 
-                        if (io.module.moduleType == (int)moduleProp.RU87)
+                        if (io.module.moduleType == (int)ModuleType.normalIO)
                         {
                             cmd = String.Format("~{0:X2}CF{1:X1}{2:X4}", io.netAddress, slotIndex, verLng);
                         }
                         p.cmd = cmd;
                         err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-                        if (err == (short)errType.NoneError)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = wlen;
                             p.rec = rec;
                             if (rec[0] == '!')
                             { }
                             else
-                                err = (short)errType.DCON_CommunicationError;
+                                err = (short)ErrorCode.ResultStrCheckError;
                         }
                         return err;
                     }
                     break;
-                case (int)protocolNow.RU87P:
-                case (int)protocolNow.COMMON:
-                    err = (short)errType.NonSupportOperation;
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusASCII:
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -240,23 +240,23 @@ namespace LANNOTRA
         public static short GetEEPSlotFirm(CIO io, ref CmdDebug p, short slotIndex, ref uint verLng)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
             short rlen;
             uint msb, lsb;
 
-            p.cmdType = (short)cmdTypeVal.ReadCmd;
-            if (io.useProtocol < (int)protocolType.RU87P)
+            p.cmdType = (short)CmdType.GET_QUIET;
+            if (io.useProtocol < (int)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (int)moduleProp.RU87)
+                if (io.module.moduleType == (int)ModuleType.normalIO)
                 {
                     cmd = String.Format("~{0:X2}CF{1:X1}", io.netAddress, slotIndex);
                 }
                 p.cmd = cmd;
                 err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-                if (err == (short)errType.NoneError)
+                if (err == (short)ErrorCode.NoError)
                 {
                     p.responseTime = wlen;
                     p.rec = rec;
@@ -274,15 +274,15 @@ namespace LANNOTRA
                             lsb = Convert.ToUInt32(rec.Substring(6, 2), 16);
                         }
                         verLng = msb * 256 + lsb;
-                        err = (short)errType.NoneError;
+                        err = (short)ErrorCode.NoError;
                     }
                     else
-                        err = (short)errType.DCON_CommunicationError;
+                        err = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
             }
             return err;
         }
@@ -302,24 +302,24 @@ namespace LANNOTRA
 		public static short GetHotSwapSlotCMD(CIO io, ref CmdDebug p, short slotIndex, short addressIndex, ref short cmdStatus, ref string cmdStr, ref byte schk, ref short slen)
 		{
 			short timeout = 0, wlen = 0;
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 
 			int rlen = 0;
 
-			p.cmdType = (short)cmdTypeVal.WriteCmd;
-			if (io.useProtocol < (int)protocolType.RU87P)
+			p.cmdType = (short)CmdType.GET;
+			if (io.useProtocol < (int)Protocol.Modbus)
 			{
 				byte[] inbuf;
 
 				string cmd = string.Empty, rec = string.Empty;
 
-				if (io.module.moduleType == (int)moduleProp.RU87)
+				if (io.module.moduleType == (int)ModuleType.normalIO)
 				{
 					cmd = String.Format("~{0:X2}HG{1:X1}{2:X2}", io.netAddress, slotIndex, addressIndex);
 				}
 				p.cmd = cmd;
 				err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-				if (err == (short)errType.NoneError)
+				if (err == (short)ErrorCode.NoError)
 				{
 					p.responseTime = wlen;
 					p.rec = rec;
@@ -338,13 +338,13 @@ namespace LANNOTRA
 
 						if (schk != checkSum)
 						{
-							err = (short)errType.DCON_ChkSumEqualError;
+							err = (short)ErrorCode.CheckSumError;
 							return err;
 						}
 
 						if (slen != inbuf.Length)
 						{
-							err = (short)errType.DCON_CommunicationError;
+							err = (short)ErrorCode.ResultStrCheckError;
 							return err;
 						}
                         cmdStr = String.Format("{0:X2}", inbuf[0]) +
@@ -353,15 +353,15 @@ namespace LANNOTRA
                             Convert.ToChar(inbuf[inbuf.Length - 1]);
 
 						cmdStatus = Convert.ToInt16(rec.Substring(rlen - 1, 1), 16);
-						err = (short)errType.NoneError;
+						err = (short)ErrorCode.NoError;
 					}
 					else
-						err = (short)errType.DCON_CommunicationError;
+						err = (short)ErrorCode.ResultStrCheckError;
 				}
 			}
 			else
 			{
-				err = (short)errType.NonSupportOperation;
+				err = (short)ErrorCode.CmdError;
 			}
 			return err;
 		}
@@ -378,7 +378,7 @@ namespace LANNOTRA
 		public static short SetHotSwapSlotCmd(CIO io, ref CmdDebug p, short slotIndex, short reSend, string cmdStr)
 		{
 			short timeout = 0, wlen = 0;
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 
 			byte[] writeBuf;
 
@@ -387,17 +387,17 @@ namespace LANNOTRA
 
             string chkStr = string.Empty, outStr = string.Empty;
 
-			p.cmdType = (short)cmdTypeVal.ChecksumCmd;
+			p.cmdType = (short)CmdType.SET;
 			switch (io.useProtocol)
 			{
-				case (int)protocolNow.DCON:
-				case (int)protocolNow.D87P:
+				case (int)Protocol.DCON:
+				case (int)Protocol.Invalid:
 					
-					if (io.module.moduleType == (int)moduleProp.RU87)
+					if (io.module.moduleType == (int)ModuleType.normalIO)
 					{
 						string cmd = string.Empty, rec = string.Empty;
 
-						if (io.module.moduleType == (int)moduleProp.RU87)
+						if (io.module.moduleType == (int)ModuleType.normalIO)
 						{
 							//compute command checksum
 							cmdLen = (int)cmdStr.Length;
@@ -419,19 +419,19 @@ namespace LANNOTRA
                         }
 						p.cmd = cmd;
 						err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-						if (err == (short)errType.NoneError)
+						if (err == (short)ErrorCode.NoError)
 						{
 							p.responseTime = wlen;
 							p.rec = rec;
 							if (rec[0] != '!')
-								err = (short)errType.DCON_CommunicationError;
+								err = (short)ErrorCode.ResultStrCheckError;
 						}
 						return err;
 					}
 					break;
-				case (int)protocolNow.RU87P:
-				case (int)protocolNow.COMMON:
-					err = (short)errType.NonSupportOperation;
+				case (int)Protocol.Modbus:
+				case (int)Protocol.ModbusASCII:
+					err = (short)ErrorCode.CmdError;
 					break;
 			}
 			return err;
@@ -445,36 +445,36 @@ namespace LANNOTRA
 		public static short GetHotSwapSlotStatus(CIO io, ref CmdDebug p, short slotIndex, ref short status)
 		{
 			short timeout = 0, wlen = 0;
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 
-			p.cmdType = (short)cmdTypeVal.ReadCmd;
-			if (io.useProtocol < (int)protocolType.RU87P)
+			p.cmdType = (short)CmdType.GET_QUIET;
+			if (io.useProtocol < (int)Protocol.Modbus)
 			{
 				string cmd = string.Empty, rec = string.Empty;
 
-				if (io.module.moduleType == (int)moduleProp.RU87)
+				if (io.module.moduleType == (int)ModuleType.normalIO)
 				{
 					cmd = String.Format("~{0:X2}HZ{1:X1}", io.netAddress, slotIndex);
 				}
 
 				p.cmd = cmd;
 				err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-				if (err == (short)errType.NoneError)
+				if (err == (short)ErrorCode.NoError)
 				{
 					p.responseTime = wlen;
 					p.rec = rec;
 					if (rec[0] == '!')
 					{
 						status = Convert.ToInt16(rec.Substring(3, 2), 16);
-						err = (short)errType.NoneError;
+						err = (short)ErrorCode.NoError;
 					}
 					else
-						err = (short)errType.DCON_CommunicationError;
+						err = (short)ErrorCode.ResultStrCheckError;
 				}
 			}
 			else
 			{
-				err = (short)errType.NonSupportOperation;
+				err = (short)ErrorCode.CmdError;
 			}
 			return err;
 		}
@@ -489,35 +489,35 @@ namespace LANNOTRA
 		public static short GetHotSwapIOResetTime(CIO io, ref CmdDebug p, ref short resetTime)
 		{
 			short timeout = 0, wlen = 0;
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 
-			p.cmdType = (short)cmdTypeVal.WriteCmd;
-            if (io.useProtocol < (int)protocolType.RU87P)
+			p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (int)Protocol.Modbus)
 			{
 				string cmd = string.Empty, rec = string.Empty;
 
-				if (io.module.moduleType == (int)moduleProp.RU87)
+				if (io.module.moduleType == (int)ModuleType.normalIO)
 				{
 					cmd = String.Format("~{0:X2}RC", io.netAddress);
 				}
 				p.cmd = cmd;
 				err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-				if (err == (short)errType.NoneError)
+				if (err == (short)ErrorCode.NoError)
 				{
 					p.responseTime = wlen;
 					p.rec = rec;
 					if (rec[0] == '!')
 					{
 						resetTime = Convert.ToInt16(rec.Substring(3, 2), 16);
-						err = (short)errType.NoneError;
+						err = (short)ErrorCode.NoError;
 					}
 					else
-						err = (short)errType.DCON_CommunicationError;
+						err = (short)ErrorCode.ResultStrCheckError;
 				}
 			}
 			else
 			{
-				err = (short)errType.NonSupportOperation;
+				err = (short)ErrorCode.CmdError;
 			}
 			return err;
 		}
@@ -533,23 +533,23 @@ namespace LANNOTRA
 		public static short GetHotSwapSlotFirm(CIO io, ref CmdDebug p, short slotIndex, ref uint verLng)
 		{
 			short timeout = 0, wlen = 0;
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 
 			short rlen;
 			uint msb, lsb;
 
-			p.cmdType = (short)cmdTypeVal.ReadCmd;
-			if (io.useProtocol < (int)protocolType.RU87P)
+			p.cmdType = (short)CmdType.GET_QUIET;
+			if (io.useProtocol < (int)Protocol.Modbus)
 			{
 				string cmd = string.Empty, rec = string.Empty;
 
-				if (io.module.moduleType == (int)moduleProp.RU87)
+				if (io.module.moduleType == (int)ModuleType.normalIO)
 				{
 					cmd = String.Format("~{0:X2}HF{1:X1}", io.netAddress, slotIndex);
 				}
 				p.cmd = cmd;
 				err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-				if (err == (short)errType.NoneError)
+				if (err == (short)ErrorCode.NoError)
 				{
 					p.responseTime = wlen;
 					p.rec = rec;
@@ -567,15 +567,15 @@ namespace LANNOTRA
 							lsb = Convert.ToUInt32(rec.Substring(6, 2), 16);
 						}
 						verLng = msb * 256 + lsb;
-						err = (short)errType.NoneError;
+						err = (short)ErrorCode.NoError;
 					}
 					else
-						err = (short)errType.DCON_CommunicationError;
+						err = (short)ErrorCode.ResultStrCheckError;
 				}
 			}
 			else
 			{
-				err = (short)errType.NonSupportOperation;
+				err = (short)ErrorCode.CmdError;
 			}
 			return err;
 		}
@@ -590,38 +590,38 @@ namespace LANNOTRA
 		public static short SetHotSwapIOResetTime(CIO io, ref CmdDebug p, short resetTime)
 		{
 			short timeout = 0, wlen = 0;
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 
-			p.cmdType = (short)cmdTypeVal.ChecksumCmd;    //checkSum
+			p.cmdType = (short)CmdType.SET;    //checkSum
 			switch (io.useProtocol)
 			{
-				case (int)protocolNow.DCON:					
-				case (int)protocolNow.D87P:
+				case (int)Protocol.DCON:					
+				case (int)Protocol.Invalid:
 
-					if (io.module.moduleType == (int)moduleProp.RU87)
+					if (io.module.moduleType == (int)ModuleType.normalIO)
 					{
 						string cmd = string.Empty, rec = string.Empty;
 
-						if (io.module.moduleType == (int)moduleProp.RU87)
+						if (io.module.moduleType == (int)ModuleType.normalIO)
 						{
 							cmd = String.Format("~{0:X2}RC{1:X2}", io.netAddress, resetTime);
 						}
 
 						p.cmd = cmd;
 						err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-						if (err == (short)errType.NoneError)
+						if (err == (short)ErrorCode.NoError)
 						{
 							p.responseTime = wlen;
 							p.rec = rec;
 							if (rec[0] != '!')
-								err = (short)errType.DCON_CommunicationError;
+								err = (short)ErrorCode.ResultStrCheckError;
 						}
 						return err;
 					}
 					break;
-				case (int)protocolNow.RU87P:
-				case (int)protocolNow.COMMON:
-					err = (short)errType.NonSupportOperation;
+				case (int)Protocol.Modbus:
+				case (int)Protocol.ModbusASCII:
+					err = (short)ErrorCode.CmdError;
 					break;
 			}
 			return err;
@@ -637,38 +637,38 @@ namespace LANNOTRA
 		public static short Set87PContinous(CIO io, ref CmdDebug p, short flag)
 		{
 			short timeout = 0, wlen = 0;
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 
-			p.cmdType = (short)cmdTypeVal.ChecksumCmd;    //checkSum
+			p.cmdType = (short)CmdType.SET;    //checkSum
 			switch (io.useProtocol)
 			{
-				case (int)protocolNow.DCON:
-				case (int)protocolNow.D87P:
+				case (int)Protocol.DCON:
+				case (int)Protocol.Invalid:
 
-					if (io.module.moduleType == (int)moduleProp.RU87)
+					if (io.module.moduleType == (int)ModuleType.normalIO)
 					{
 						string cmd = string.Empty, rec = string.Empty;
 
-						if (io.module.moduleType == (int)moduleProp.RU87)
+						if (io.module.moduleType == (int)ModuleType.normalIO)
 						{
 							cmd = String.Format("${0:X2}E{1:X1}", io.netAddress, flag);
 						}
 
 						p.cmd = cmd;
 						err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-						if (err == (short)errType.NoneError)
+						if (err == (short)ErrorCode.NoError)
 						{
 							p.responseTime = wlen;
 							p.rec = rec;
 							if (rec[0] != '!')
-								err = (short)errType.DCON_CommunicationError;
+								err = (short)ErrorCode.ResultStrCheckError;
 						}
 						return err;
 					}
 					break;
-				case (int)protocolNow.RU87P:
-				case (int)protocolNow.COMMON:
-					err = (short)errType.NonSupportOperation;
+				case (int)Protocol.Modbus:
+				case (int)Protocol.ModbusASCII:
+					err = (short)ErrorCode.CmdError;
 					break;
 			}
 			return err;
@@ -685,19 +685,19 @@ namespace LANNOTRA
 		public static short SetHotSwapSlotCmdFlag(CIO io, ref CmdDebug p, short slotIndex, short flag)
 		{
 			short timeout = 0, wlen = 0;
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 
-			p.cmdType = (short)cmdTypeVal.ChecksumCmd;    //checkSum
+			p.cmdType = (short)CmdType.SET;    //checkSum
 			switch (io.useProtocol)
 			{
-				case (int)protocolNow.DCON:	
-				case (int)protocolNow.D87P:
+				case (int)Protocol.DCON:	
+				case (int)Protocol.Invalid:
 
-					if (io.module.moduleType == (int)moduleProp.RU87)
+					if (io.module.moduleType == (int)ModuleType.normalIO)
 					{
 						string cmd = string.Empty, rec = string.Empty;
 
-						if (io.module.moduleType == (int)moduleProp.RU87)
+						if (io.module.moduleType == (int)ModuleType.normalIO)
 						{
 							if (flag == 1)
 							{
@@ -711,13 +711,13 @@ namespace LANNOTRA
 
 						p.cmd = cmd ;
 						err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-						if (err == (short)errType.NoneError)
+						if (err == (short)ErrorCode.NoError)
 						{
 							p.responseTime = wlen;
 							p.rec = rec;
 							if (rec[0] == '!')
 							{
-								err = (short)errType.NoneError;
+								err = (short)ErrorCode.NoError;
 							}
 							else
 							{
@@ -732,9 +732,9 @@ namespace LANNOTRA
 						return err;
 					}
 					break;
-				case (int)protocolNow.RU87P:
-				case (int)protocolNow.COMMON:
-					err = (short)errType.NonSupportOperation;
+				case (int)Protocol.Modbus:
+				case (int)Protocol.ModbusASCII:
+					err = (short)ErrorCode.CmdError;
 					break;
 			}
 			return err;
@@ -751,35 +751,35 @@ namespace LANNOTRA
 		public static short GetHotSwapSlotCmdCnt(CIO io, ref CmdDebug p, short slotIndex, ref UInt16 cmdCnt)
 		{
 			short timeout = 0, wlen = 0;
-			short err = (short)errType.NoneError;
+			short err = (short)ErrorCode.NoError;
 
-			p.cmdType = (short)cmdTypeVal.WriteCmd;
-			if (io.useProtocol < (int)protocolType.RU87P)
+			p.cmdType = (short)CmdType.GET;
+			if (io.useProtocol < (int)Protocol.Modbus)
 			{
 				string cmd = string.Empty, rec = string.Empty;
 
-				if (io.module.moduleType == (int)moduleProp.RU87)
+				if (io.module.moduleType == (int)ModuleType.normalIO)
 				{
 					cmd = String.Format("~{0:X2}HT{1:X1}", io.netAddress, slotIndex);
 				}
 				p.cmd = cmd;
 				err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-				if (err == (short)errType.NoneError)
+				if (err == (short)ErrorCode.NoError)
 				{
 					p.responseTime = wlen;
 					p.rec = rec;
 					if (rec[0] == '!')
 					{
 						cmdCnt = Convert.ToUInt16(rec.Substring(3, 2), 16);
-						err = (short)errType.NoneError;
+						err = (short)ErrorCode.NoError;
 					}
 					else
-						err = (short)errType.DCON_CommunicationError;
+						err = (short)ErrorCode.ResultStrCheckError;
 				}
 			}
 			else
 			{
-				err = (short)errType.NonSupportOperation;
+				err = (short)ErrorCode.CmdError;
 			}
 			return err;
 		}
@@ -795,34 +795,34 @@ namespace LANNOTRA
         public static short SetHotSwapSlotCmdCnt(CIO io, ref CmdDebug p, short slotIndex, UInt16 cmdCnt)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
-            p.cmdType = (short)cmdTypeVal.ChecksumCmd;
+            short err = (short)ErrorCode.NoError;
+            p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (int)protocolNow.DCON:
-                case (int)protocolNow.D87P:
-                    if (io.module.moduleType == (int)moduleProp.RU87)
+                case (int)Protocol.DCON:
+                case (int)Protocol.Invalid:
+                    if (io.module.moduleType == (int)ModuleType.normalIO)
                     {
                         string cmd = string.Empty, rec = string.Empty;
-                        if (io.module.moduleType == (int)moduleProp.RU87)
+                        if (io.module.moduleType == (int)ModuleType.normalIO)
                         {
                             cmd = String.Format("~{0:X2}HT{1:X1}{2:X2}", io.netAddress, slotIndex, cmdCnt);
                         }
                         p.cmd = cmd ;
                         err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-                        if (err == (short)errType.NoneError)
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = wlen;
                             p.rec = rec;
                             if (rec[0] != '!')
-                                err = (short)errType.DCON_CommunicationError;
+                                err = (short)ErrorCode.ResultStrCheckError;
                         }
                         return err;
                     }
                     break;
-                case (int)protocolNow.RU87P:
-                case (int)protocolNow.COMMON:
-                    err = (short)errType.NonSupportOperation;
+                case (int)Protocol.Modbus:
+                case (int)Protocol.ModbusASCII:
+                    err = (short)ErrorCode.CmdError;
                     break;
             }
             return err;
@@ -835,37 +835,37 @@ namespace LANNOTRA
 		public static short GetRUDipSwitch(CIO io, ref CmdDebug p, ref byte dipVal, byte[] dipBit)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.ReadCmd;
-            if (io.useProtocol < (int)protocolType.RU87P)
+            p.cmdType = (short)CmdType.GET_QUIET;
+            if (io.useProtocol < (int)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (int)moduleProp.RU87)
+                if (io.module.moduleType == (int)ModuleType.normalIO)
                 {
                     cmd = String.Format("${0:X2}L", io.netAddress);
                 }
                 p.cmd = cmd;
 
                 err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-                if (err == (short)errType.NoneError)
+                if (err == (short)ErrorCode.NoError)
                 {
                     p.responseTime = wlen;
                     p.rec = rec;
                     if (rec[0] == '!')
                     {
                         dipVal = (byte)(~Convert.ToByte(rec.Substring(3, 2), 16));
-                        Protocol.toBinary(dipVal, 8, dipBit);
-                        err = (short)errType.NoneError;
+                        Utility.toBinary(dipVal, 8, dipBit);
+                        err = (short)ErrorCode.NoError;
                     }
                     else
-                        err = (short)errType.DCON_CommunicationError;
+                        err = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
             }
             return err;
          }

@@ -17,19 +17,19 @@ namespace LANNOTRA
         public static short SetVW_FreqIndex(CIO io, ref CmdDebug p, short freqIndex)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.ChecksumCmd;
-            if (io.useProtocol < (short)protocolType.RU87P)
+            p.cmdType = (short)CmdType.SET;
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (short)moduleProp.RU87)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     cmd = String.Format("${0:X2}VS{1:X1}", io.netAddress, freqIndex % 5);
                 }
                 else
-                    return (short)errType.NonSupportModule;
+                    return (short)ErrorCode.ModuleIdError;
                 p.cmd = cmd;
                 if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                 {
@@ -37,24 +37,24 @@ namespace LANNOTRA
                     string initCmd = cmd.Substring(3);
                     rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index,string.Format("{0:X2}", Convert.ToByte(cmd[0])), "VW_FREQUENCY_INDEX", initCmd);
                     if (index < 0)
-                        err = (short)errType.ModuleIsOffline;
+                        err = (short)ErrorCode.TimeOut;
                     else
-                        err = (short)errType.NoneError;
+                        err = (short)ErrorCode.NoError;
                 }
                 if (!io.isOffline)
                 {
                     err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref rec, ref wlen);
                 }
-                if (err == (short)errType.NoneError)
+                if (err == (short)ErrorCode.NoError)
                 {
                     p.responseTime = wlen;
                     p.rec = rec;
                     if (rec.Substring(0, 1) == "!")
                     {
-                        return (short)errType.NoneError;
+                        return (short)ErrorCode.NoError;
                     }
                     else
-                        return (short)errType.DCON_CommunicationError;
+                        return (short)ErrorCode.ResultStrCheckError;
 
                 }
                 else
@@ -62,7 +62,7 @@ namespace LANNOTRA
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
                 return err;
             }
         }
@@ -77,39 +77,39 @@ namespace LANNOTRA
         public static short GetVW_FreqIndex(CIO io, ref CmdDebug p, ref short freqIndex)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.WriteCmd;
-            if (io.useProtocol < (short)protocolType.RU87P)
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (short)moduleProp.RU87)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     cmd = String.Format("${0:X2}VS", io.netAddress);
                 }
                 else
-                    return (short)errType.NonSupportModule;
+                    return (short)ErrorCode.ModuleIdError;
                 p.cmd = cmd;
                 if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                 {
                     int index=-1;
                     string command=OffLineIO.GetCmd(io.slotLocate, "VW_FREQUENCY_INDEX", ref index);
                     if (command == string.Empty || index < 0)
-                        err = (short)errType.ModuleIsOffline;
+                        err = (short)ErrorCode.TimeOut;
                     else
                     {
                         string add = Convert.ToChar(Convert.ToByte(command.Substring(command.Length - 3, 2), 16)).ToString();
                         string str = command.Substring(4, 1);
                         rec = string.Format("{0}{1:X2}{2}", add, io.netAddress,str);
-                        err = (short)errType.NoneError;
+                        err = (short)ErrorCode.NoError;
                     }
                 }
                 if (!io.isOffline)
                 {
                     err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref rec, ref wlen);
                 }
-                if (err == (short)errType.NoneError)
+                if (err == (short)ErrorCode.NoError)
                 {
                     p.responseTime = wlen;
                     p.rec = rec;
@@ -125,17 +125,17 @@ namespace LANNOTRA
                             command="24VS"+ss+"21F";
                             string cmdff = OffLineIO.UpdateCmd(io,io.netAddress, io.slotLocate, ref index, "VW_FREQUENCY_INDEX", command);
                         }
-                        return (short)errType.NoneError;
+                        return (short)ErrorCode.NoError;
                     }
                     else
-                        return (short)errType.DCON_CommunicationError;
+                        return (short)ErrorCode.ResultStrCheckError;
                 }
                 else
                     return err;
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
                 return err;
             }
         }
@@ -150,19 +150,19 @@ namespace LANNOTRA
         public static short SetVW_TriggerTime(CIO io, ref CmdDebug p, short trigT)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.ChecksumCmd;
-            if (io.useProtocol < (short)protocolType.RU87P)
+            p.cmdType = (short)CmdType.SET;
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (short)moduleProp.RU87)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     cmd = String.Format("${0:X2}G{1:D2}", io.netAddress, trigT & 0x0F);
                 }
                 else
-                    return (short)errType.NonSupportModule;
+                    return (short)ErrorCode.ModuleIdError;
                 p.cmd = cmd;
 
                 if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
@@ -171,24 +171,24 @@ namespace LANNOTRA
                     string initCmd = cmd.Substring(3);
                     rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index,string.Format("{0:X2}", Convert.ToByte(cmd[0])), "VW_TRIGGER_TIME", initCmd);
                     if (index < 0)
-                        err = (short)errType.ModuleIsOffline;
+                        err = (short)ErrorCode.TimeOut;
                     else
-                        err = (short)errType.NoneError;
+                        err = (short)ErrorCode.NoError;
                 }
                 if (!io.isOffline)
                 {
                     err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref rec, ref wlen);
                 }
-                if (err == (short)errType.NoneError)
+                if (err == (short)ErrorCode.NoError)
                 {
                     p.responseTime = wlen;
                     p.rec = rec;
                     if (rec.Substring(0, 1) == "!")
                     {
-                        return (short)errType.NoneError;
+                        return (short)ErrorCode.NoError;
                     }
                     else
-                        return (short)errType.DCON_CommunicationError;
+                        return (short)ErrorCode.ResultStrCheckError;
 
                 }
                 else
@@ -196,7 +196,7 @@ namespace LANNOTRA
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
                 return err;
             }
         }
@@ -211,39 +211,39 @@ namespace LANNOTRA
         public static short GetVW_TriggerTime(CIO io, ref CmdDebug p, ref short trigT)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.WriteCmd;
-            if (io.useProtocol < (short)protocolType.RU87P)
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (short)moduleProp.RU87)
+                if (io.module.moduleType == (short)ModuleType.normalIO)
                 {
                     cmd = String.Format("${0:X2}G", io.netAddress);
                 }
                 else
-                    return (short)errType.NonSupportModule;
+                    return (short)ErrorCode.ModuleIdError;
                 p.cmd = cmd;
                 if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                 {
                     int index = -1;
                     string command = OffLineIO.GetCmd(io.slotLocate, "VW_TRIGGER_TIME", ref index);
                     if (command == string.Empty || index < 0)
-                        err = (short)errType.ModuleIsOffline;
+                        err = (short)ErrorCode.TimeOut;
                     else
                     {
                         string add = Convert.ToChar(Convert.ToByte(command.Substring(command.Length - 3, 2), 16)).ToString();
                         string str = command.Substring(3, 2);
                         rec = string.Format("{0}{1:X2}{2}", add, io.netAddress, str);
-                        err = (short)errType.NoneError;
+                        err = (short)ErrorCode.NoError;
                     }
                 }
                 if (!io.isOffline)
                 {
                     err = IOAPI.doDCONCmd(io, p, ref timeout, p.cmd, ref rec, ref wlen);
                 }
-                if (err == (short)errType.NoneError)
+                if (err == (short)ErrorCode.NoError)
                 {
                     p.responseTime = wlen;
                     p.rec = rec;
@@ -259,17 +259,17 @@ namespace LANNOTRA
                             command = "24G" + ss + "21F";
                             string cmdff = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref index, "VW_TRIGGER_TIME", command);
                         }
-                        return (short)errType.NoneError;
+                        return (short)ErrorCode.NoError;
                     }
                     else
-                        return (short)errType.DCON_CommunicationError;
+                        return (short)ErrorCode.ResultStrCheckError;
                 }
                 else
                     return err;
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
                 return err;
             }
         }
@@ -286,47 +286,47 @@ namespace LANNOTRA
         public static short GetVW_Board_Ch_Freq(CIO io, ref CmdDebug p, short bIndex, short chIndex, ref float freq)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.WriteCmd;
-            if (io.useProtocol < (short)protocolType.RU87P)
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (short)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (int)moduleProp.RU87)
+                if (io.module.moduleType == (int)ModuleType.normalIO)
                 {
                     cmd = String.Format("#{0:X2}F0{1:X1}{2:X1}", io.netAddress, bIndex, chIndex);
                 }
                 else
-                    return (short)errType.NonSupportModule;
+                    return (short)ErrorCode.ModuleIdError;
                 p.cmd = cmd;
                 if (io.isOffline)
                 {
-                    err = (short)errType.NoneError;
+                    err = (short)ErrorCode.NoError;
                     freq = (float)0;
                     return err;
                 }
                 else
                 {
                     err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-                    if (err == (short)errType.NoneError)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         p.responseTime = wlen;
                         p.rec = rec;
                         if (rec[0] == '!')
                         {
                             freq = Convert.ToSingle(rec.Substring(3, 8), Var.provider);
-                            err = (short)errType.NoneError;
+                            err = (short)ErrorCode.NoError;
                         }
                         else
-                            err = (short)errType.DCON_CommunicationError;
+                            err = (short)ErrorCode.ResultStrCheckError;
                     }                    
                 }
                 return err;
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
             }
             return err;
         }
@@ -343,48 +343,48 @@ namespace LANNOTRA
         public static short GetVW_Board_Ch_Thermistor(CIO io, ref CmdDebug p, short bIndex, short chIndex, ref float temper)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.WriteCmd;
-            if (io.useProtocol < (int)protocolType.RU87P)
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (int)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (int)moduleProp.RU87)
+                if (io.module.moduleType == (int)ModuleType.normalIO)
                 {
                     cmd = String.Format("#{0:X2}T0{1:X1}{2:X1}", io.netAddress, bIndex, chIndex);
                 }
                 else
-                    return (short)errType.NonSupportModule;
+                    return (short)ErrorCode.ModuleIdError;
                 p.cmd = cmd;
 
                 if (io.isOffline)
                 {
-                    err = (short)errType.NoneError;
+                    err = (short)ErrorCode.NoError;
                     temper = (float)0;
                     return err;
                 }
                 else
                 {
                     err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-                    if (err == (short)errType.NoneError)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         p.responseTime = wlen;
                         p.rec = rec;
                         if (rec[0] == '!')
                         {
                             temper = Convert.ToSingle(rec.Substring(3, 8), Var.provider);
-                            err = (short)errType.NoneError;
+                            err = (short)ErrorCode.NoError;
                         }
                         else
-                            err = (short)errType.DCON_CommunicationError;
+                            err = (short)ErrorCode.ResultStrCheckError;
                     }                    
                 }
                 return err;
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
             }
             return err;
         }
@@ -401,40 +401,40 @@ namespace LANNOTRA
         public static short GetVW_Board_Ch_RTD(CIO io, ref CmdDebug p, short bIndex, short chIndex, ref float temper)
         {
             short timeout = 0, wlen = 0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.WriteCmd;
-            if (io.useProtocol < (int)protocolType.RU87P)
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (int)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (int)moduleProp.RU87)
+                if (io.module.moduleType == (int)ModuleType.normalIO)
                 {
                     cmd = String.Format("#{0:X2}T1{1:X1}{2:X1}", io.netAddress, bIndex, chIndex);
                 }
                 else
-                    return (short)errType.NonSupportModule;
+                    return (short)ErrorCode.ModuleIdError;
                 p.cmd = cmd;
                 if (io.isOffline)
                 {
-                    err = (short)errType.NoneError;
+                    err = (short)ErrorCode.NoError;
                     temper = (float)0;
                     return err;
                 }
                 else
                 {
                     err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-                    if (err == (short)errType.NoneError)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         p.responseTime = wlen;
                         p.rec = rec;
                         if (rec[0] == '!')
                         {
                             temper = Convert.ToSingle(rec.Substring(3, 8), Var.provider);
-                            err = (short)errType.NoneError;
+                            err = (short)ErrorCode.NoError;
                         }
                         else
-                            err = (short)errType.DCON_CommunicationError;
+                            err = (short)ErrorCode.ResultStrCheckError;
                     }
                     
                 }
@@ -442,7 +442,7 @@ namespace LANNOTRA
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
             }
             return err;
         }
@@ -459,40 +459,40 @@ namespace LANNOTRA
         public static short GetVW_Board_Ch_Registor(CIO io, ref CmdDebug p, short bIndex, short chIndex, ref float ohm)
         {
             short timeout=0, wlen=0;
-            short err = (short)errType.NoneError;
+            short err = (short)ErrorCode.NoError;
 
-            p.cmdType = (short)cmdTypeVal.WriteCmd;
-            if (io.useProtocol < (int)protocolType.RU87P)
+            p.cmdType = (short)CmdType.GET;
+            if (io.useProtocol < (int)Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
-                if (io.module.moduleType == (int)moduleProp.RU87)
+                if (io.module.moduleType == (int)ModuleType.normalIO)
                 {
                     cmd = String.Format("#{0:X2}O0{1:X1}{2:X1}", io.netAddress, bIndex, chIndex);
                 }
                 else
-                    return (short)errType.NonSupportModule;
+                    return (short)ErrorCode.ModuleIdError;
                 p.cmd = cmd;
                 if (io.isOffline)
                 {
-                    err = (short)errType.NoneError;
+                    err = (short)ErrorCode.NoError;
                     ohm = (float)0;
                     return err;
                 }
                 else
                 {
                     err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);
-                    if (err == (short)errType.NoneError)
+                    if (err == (short)ErrorCode.NoError)
                     {
                         p.responseTime = wlen;
                         p.rec = rec;
                         if (rec[0] == '!')
                         {
                             ohm = Convert.ToSingle(rec.Substring(3, 9), Var.provider);
-                            err = (short)errType.NoneError;
+                            err = (short)ErrorCode.NoError;
                         }
                         else
-                            err = (short)errType.DCON_CommunicationError;
+                            err = (short)ErrorCode.ResultStrCheckError;
                     }
                     
                 }
@@ -500,7 +500,7 @@ namespace LANNOTRA
             }
             else
             {
-                err = (short)errType.NonSupportOperation;
+                err = (short)ErrorCode.CmdError;
             }
             return err;
         }

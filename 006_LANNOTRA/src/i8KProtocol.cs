@@ -3,8 +3,6 @@ using System.IO;        // for StreamReader Class.
 using System.Threading;   // for Thread.Sleep
 using System.Runtime.InteropServices;   // for GetModuleFileName.
 using System.Text;      // for encording.
-using RALVATIX.Utility;
-using RALVATIX.CommuIO;
 
 namespace LANNOTRA
 {
@@ -15,7 +13,7 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
             if (chIndex == -1)//for DIO status
             {
                 cmd = string.Format("${0:X2}S{1:X1}A{2:X2}{3:X2}", io.netAddress, io.slotLocate, tt & 0xff, ff & 0xff);
@@ -26,12 +24,12 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -40,7 +38,7 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
            
-            p.cmdType = (int)DefCmdType.iCTReadValue;
+            p.cmdType = (int)CmdType.GET;
             if (chIndex == -1)//for DIO status
             {
                 cmd = string.Format("${0:X2}S{1:X1}B", io.netAddress, io.slotLocate);
@@ -52,15 +50,15 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] != '!')
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
                 else
                 {
                     tt = Convert.ToInt16(cmdResponse.Substring(3, 2), 16);
                     ff = Convert.ToInt16(cmdResponse.Substring(5, 2), 16);
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
             }
             return ret;
@@ -70,18 +68,18 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
             cmd = string.Format("~{0:X2}E1{1:X2}{2:X2}", (byte)io.netAddress, add & 0xff, data & 0xFF);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -93,15 +91,15 @@ namespace LANNOTRA
             cmd = string.Format("~{0:X2}E0{1:X2}", (byte)io.netAddress, add & 0xff);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
                     data = Convert.ToInt16(cmdResponse.Substring(1, 2));
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -110,7 +108,7 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
             if (status == 0)
             {
                 cmd = string.Format("~{0:X2}E3", (byte)io.netAddress);
@@ -121,14 +119,14 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -143,15 +141,15 @@ namespace LANNOTRA
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
             System.Threading.Thread.Sleep(200);
 
-            if (ret != (short)DefErr.iErrNone)
+            if (ret != (short)ErrorCode.NoError)
                 return ret;
 
             if (cmdResponse[0] == '!')
             {
-                ret = (short)DefErr.iErrNone;
+                ret = (short)ErrorCode.NoError;
             }
             else
-                ret = (short)DefErr.iErrRxChkSum;
+                ret = (short)ErrorCode.ResultStrCheckError;
             return ret;
         }
         public static short Enable30Count(CIO io, ref CmdDebug p, int status)
@@ -172,15 +170,15 @@ namespace LANNOTRA
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
             System.Threading.Thread.Sleep(200);
 
-            if (ret != (short)DefErr.iErrNone)
+            if (ret != (short)ErrorCode.NoError)
                 return ret;
 
             if (cmdResponse[0] == '!')
             {
-                ret = (short)DefErr.iErrNone;
+                ret = (short)ErrorCode.NoError;
             }
             else
-                ret = (short)DefErr.iErrRxChkSum;
+                ret = (short)ErrorCode.ResultStrCheckError;
             return ret;
         }
         public static short WINChangeToSlot(CIO io, ref CmdDebug p)
@@ -193,15 +191,15 @@ namespace LANNOTRA
 
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
 
-            if (ret != (short)DefErr.iErrNone)
+            if (ret != (short)ErrorCode.NoError)
                 return ret;
 
             if (cmdResponse[0] == '!')
             {
-                ret = (short)DefErr.iErrNone;
+                ret = (short)ErrorCode.NoError;
             }
             else
-                ret = (short)DefErr.iErrRxChkSum;
+                ret = (short)ErrorCode.ResultStrCheckError;
             return ret;
         }
         public static short Get8KSystemKey(CIO io, ref CmdDebug p, short[] skey)
@@ -214,7 +212,7 @@ namespace LANNOTRA
             p.cmd = cmd;
 
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
@@ -223,10 +221,10 @@ namespace LANNOTRA
                     skey[2] = Convert.ToInt16(cmdResponse.Substring(5, 1));
                     skey[3] = Convert.ToInt16(cmdResponse.Substring(6, 1));
 
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -235,19 +233,19 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
             cmd = string.Format("~{0:X2}KC{1:X1}", io.netAddress, skey);
             p.cmd = cmd;
 
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -257,11 +255,11 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTReadValue;
+            p.cmdType = (int)CmdType.GET;
             cmd = string.Format("~{0:X2}LR", io.netAddress);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)
+            if (ret == (short)ErrorCode.NoError)
             {
                 if (cmdResponse[0] == '!')
                 {
@@ -269,11 +267,11 @@ namespace LANNOTRA
                     led[1] = Convert.ToInt16(cmdResponse.Substring(4, 1));
                     led[2] = Convert.ToInt16(cmdResponse.Substring(5, 1));
 
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
                 {
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             return ret;
@@ -283,20 +281,20 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
 
             cmd = string.Format("~{0:X2}L{1:X1}{2:X1}", io.netAddress, index, onoff);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)
+            if (ret == (short)ErrorCode.NoError)
             {
                 if (cmdResponse[0] == '!')
                 {
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
                 {
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             return ret;
@@ -306,11 +304,11 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTReadValue;
+            p.cmdType = (int)CmdType.GET;
             cmd = string.Format("~{0:X2}DR", io.netAddress);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)
+            if (ret == (short)ErrorCode.NoError)
             {
                 if (cmdResponse[0] == '!')
                 {
@@ -329,11 +327,11 @@ namespace LANNOTRA
                         }
                         iCount++;
                     }
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
                 {
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             return ret;
@@ -343,19 +341,19 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
             cmd = string.Format("~{0:X2}DV{1}", io.netAddress, led5);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)
+            if (ret == (short)ErrorCode.NoError)
             {
                 if (cmdResponse[0] == '!')
                 {
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
                 {
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             return ret;
@@ -365,20 +363,20 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTReadValue;
+            p.cmdType = (int)CmdType.GET;
 
             cmd = string.Format("${0:X2}B", io.netAddress);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
                     dateStr = cmdResponse.Substring(3);
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -387,19 +385,19 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTReadValue;
+            p.cmdType = (int)CmdType.GET;
             cmd = string.Format("${0:X2}O", io.netAddress);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
                     dateStr = cmdResponse.Substring(3);
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -408,18 +406,18 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
             cmd = string.Format("${0:X2}V{1:X1}{2:X1}", (byte)io.netAddress, comportIndex, status);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -428,19 +426,19 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTReadValue;
+            p.cmdType = (int)CmdType.GET;
             cmd = string.Format("${0:X2}V{1:X1}", (byte)io.netAddress, comportIndex);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
                     status = Convert.ToInt16(cmdResponse.Substring(3, 1));
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -452,14 +450,14 @@ namespace LANNOTRA
             cmd = string.Format("${0:X2}EV", (byte)io.netAddress);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -468,7 +466,7 @@ namespace LANNOTRA
             Int16 ret = -1, wlen = 0, statuslen = 0;
             string cmd = string.Empty, cmdResponse = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
 
             if (mode == 0)
             {
@@ -480,15 +478,15 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)
+            if (ret == (short)ErrorCode.NoError)
             {
                 if (cmdResponse[0] == '!')
                 {
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
                 {
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
                 }
             }
             return ret;
@@ -504,18 +502,18 @@ namespace LANNOTRA
             p.cmd = cmd;
 
             ret = IOAPI.doDCONCmd(io, p, ref wLen, cmd, ref cmdResponse, ref sLen);
-            if (ret != (short)DefErr.iErrNone)
+            if (ret != (short)ErrorCode.NoError)
                 return ret;
 
             if (cmdResponse[0] != '>')
-                ret = (short)DefErr.iErrRxChkSum;
+                ret = (short)ErrorCode.ResultStrCheckError;
             else
             {
                 for (i = 0; i < io.module.slotCount; i++)
                 {
                     s.type[i] = Convert.ToInt16(cmdResponse.Substring(i + 1, 1), 16);
                 }
-                ret = (short)DefErr.iErrNone;
+                ret = (short)ErrorCode.NoError;
             }
             return ret;
         }
@@ -533,11 +531,11 @@ namespace LANNOTRA
                     cmd = string.Format("${0:X2}T", (byte)io.netAddress);
                     p.cmd = cmd;
                     ret = IOAPI.doDCONCmd(io, p, ref wLen, cmd, ref cmdResponse, ref sLen);
-                    if (ret != (short)DefErr.iErrNone)
+                    if (ret != (short)ErrorCode.NoError)
                         return ret;
 
                     if (cmdResponse[0] != '!')
-                        ret = (short)DefErr.iErrRxChkSum;
+                        ret = (short)ErrorCode.ResultStrCheckError;
                     else
                     {
                         for (i = 0; i < 4; i++)
@@ -561,17 +559,17 @@ namespace LANNOTRA
                                 s.id[i] = 0;
                             }
                         }
-                        ret = (short)DefErr.iErrNone;
+                        ret = (short)ErrorCode.NoError;
                     }
                     break;
                 case 1:
                     cmd = string.Format("${0:X2}T1", (byte)io.netAddress);
                     p.cmd = cmd;
                     ret = IOAPI.doDCONCmd(io, p, ref wLen, cmd, ref cmdResponse, ref sLen);
-                    if (ret == (short)DefErr.iErrNone)
+                    if (ret == (short)ErrorCode.NoError)
                     {
                         if (cmdResponse[0] != '!')
-                            ret = (short)DefErr.iErrRxChkSum;
+                            ret = (short)ErrorCode.ResultStrCheckError;
                         else
                         {
                             for (i = 4; i < 8; i++)
@@ -595,7 +593,7 @@ namespace LANNOTRA
                                     s.id[i] = 0;
                                 }
                             }
-                            ret = (short)DefErr.iErrNone;
+                            ret = (short)ErrorCode.NoError;
                         }
                     }
                     break;
@@ -603,10 +601,10 @@ namespace LANNOTRA
                     cmd = string.Format("${0:X2}T3", (byte)io.netAddress);
                     p.cmd = cmd;
                     ret = IOAPI.doDCONCmd(io, p, ref wLen, cmd, ref cmdResponse, ref sLen);
-                    if (ret == (short)DefErr.iErrNone)
+                    if (ret == (short)ErrorCode.NoError)
                     {
                         if (cmdResponse[0] != '!')
-                            ret = (short)DefErr.iErrRxChkSum;
+                            ret = (short)ErrorCode.ResultStrCheckError;
                         else
                         {
                             for (i = 0; i < io.module.slotCount; i++)
@@ -623,7 +621,7 @@ namespace LANNOTRA
                                     s.id[i] = Convert.ToInt16(segStr, 16);
                                 }
                             }
-                            ret = (short)DefErr.iErrNone;
+                            ret = (short)ErrorCode.NoError;
                         }
                     }
                     break;
@@ -639,15 +637,15 @@ namespace LANNOTRA
             p.cmd = cmd;
             p.cmdType = 100;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
                     slotid = cmdResponse.Substring(3);
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -660,19 +658,19 @@ namespace LANNOTRA
             string hl = string.Empty;
             string[] ch = new string[3] { "D", "M", "L" };
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
 
             if (hilo == 1) hl = "H"; else hl = "L";
             cmd = string.Format("${0:X2}S{1}C{2:X1}A{3}{4}", (byte)io.netAddress, io.slotLocate, chIndex, hl, ch[(int)mode]);
 
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)
+            if (ret == (short)ErrorCode.NoError)
             {
                 if (cmdResponse[0] == '!')
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -682,23 +680,23 @@ namespace LANNOTRA
             string cmd = string.Empty, cmdResponse = string.Empty;
             string hl = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTReadValue;
+            p.cmdType = (int)CmdType.GET;
 
             if (hilo == 1) hl = "H"; else hl = "L";
             cmd = string.Format("${0:X2}S{1}C{2:X1}A{3}", (byte)io.netAddress, io.slotLocate, chIndex, hl);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
                     if (cmdResponse.Substring(3, 1) == "D") mode = 0;
                     else if (cmdResponse.Substring(3, 1) == "M") mode = 1;
                     else if (cmdResponse.Substring(3, 1) == "L") mode = 2;
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -708,7 +706,7 @@ namespace LANNOTRA
             string cmd = string.Empty, cmdResponse = string.Empty;
             string hl = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
 
             if (hilo == 1) hl = "H"; else hl = "L";
             switch (enStatus)
@@ -723,12 +721,12 @@ namespace LANNOTRA
 
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)
+            if (ret == (short)ErrorCode.NoError)
             {
                 if (cmdResponse[0] == '!')
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -738,22 +736,22 @@ namespace LANNOTRA
             string cmd = string.Empty, cmdResponse = string.Empty;
             string hl = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTReadValue;
+            p.cmdType = (int)CmdType.GET;
 
             if (hilo == 1) hl = "H"; else hl = "L";
             cmd = string.Format("${0:X2}S{1}C{2:X1}A{3}E", (byte)io.netAddress, io.slotLocate, chIndex, hl);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
                     if (cmdResponse.Substring(3, 1) == "D") enstatus = 0;
                     else if (cmdResponse.Substring(3, 1) == "E") enstatus = 1;
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -767,12 +765,12 @@ namespace LANNOTRA
             cmd = string.Format("${0:X2}S{1}C{2:X1}", (byte)io.netAddress, io.slotLocate, chIndex);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)
+            if (ret == (short)ErrorCode.NoError)
             {
                 if (cmdResponse[0] == '!')
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -782,7 +780,7 @@ namespace LANNOTRA
             string cmd = string.Empty, cmdResponse = string.Empty;
             string hl = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
 
             if (hilo == 1) hl = "H"; else hl = "L";
             if (DOSlot >= 0 && DOCh >= 0)
@@ -791,12 +789,12 @@ namespace LANNOTRA
                 cmd = string.Format("${0:X2}S{1}C{2:X1}A{3}CS*C*", (byte)io.netAddress, io.slotLocate, chIndex, hl);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)
+            if (ret == (short)ErrorCode.NoError)
             {
                 if (cmdResponse[0] == '!')
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -806,13 +804,13 @@ namespace LANNOTRA
             string cmd = string.Empty, cmdResponse = string.Empty;
             string hl = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTReadValue;
+            p.cmdType = (int)CmdType.GET;
 
             if (hilo == 1) hl = "H"; else hl = "L";
             cmd = string.Format("${0:X2}S{1}C{2:X1}R{3}C", (byte)io.netAddress, io.slotLocate, chIndex, hl);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
@@ -820,10 +818,10 @@ namespace LANNOTRA
                     else doslt = Convert.ToInt16(cmdResponse.Substring(4, 1));
                     if (cmdResponse.Substring(6, 1) == "*") doch = -1;
                     else doch = Convert.ToInt16(cmdResponse.Substring(6, 1));
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -833,21 +831,21 @@ namespace LANNOTRA
             string cmd = string.Empty, cmdResponse = string.Empty;
             string hl = string.Empty;
 
-            p.cmdType = (int)DefCmdType.iCTReadValue;
+            p.cmdType = (int)CmdType.GET;
 
             if (hilo == 1) hl = "H"; else hl = "L";
             cmd = string.Format("${0:X2}S{1:X1}C{2:X1}R{3}U", io.netAddress, io.slotLocate, chIndex, hl);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
                     limit = Convert.ToSingle(cmdResponse.Substring(3, 7), Var.provider);
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -862,17 +860,17 @@ namespace LANNOTRA
             p.cmd = cmd;
 
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
                     hialarm = Convert.ToInt16(cmdResponse.Substring(3, 1));
                     loalarm = Convert.ToInt16(cmdResponse.Substring(4, 1));
 
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -885,15 +883,15 @@ namespace LANNOTRA
             cmd = string.Format("${0:X2}S{1:X1}J", io.netAddress, io.slotLocate);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)//only right NG deal with error other wise no return error.
+            if (ret == (short)ErrorCode.NoError)//only right NG deal with error other wise no return error.
             {
                 if (cmdResponse[0] == '!')
                 {
                     jmp = Convert.ToInt16(cmdResponse.Substring(3, 1));
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 }
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }
@@ -913,7 +911,7 @@ namespace LANNOTRA
             int span = 0;
             short unit = 0;
 
-            p.cmdType = (int)DefCmdType.iCTSetValue;
+            p.cmdType = (int)CmdType.SET;
 
             if (hilo == 1) hl = "H"; else hl = "L";
 
@@ -953,12 +951,12 @@ namespace LANNOTRA
             cmd = string.Format("${0:X2}S{1:X1}C{2:X1}A{3}U{4}", io.netAddress, io.slotLocate, chIndex, hl, strLimit);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
-            if (ret == (short)DefErr.iErrNone)
+            if (ret == (short)ErrorCode.NoError)
             {
                 if (cmdResponse[0] == '!')
-                    ret = (short)DefErr.iErrNone;
+                    ret = (short)ErrorCode.NoError;
                 else
-                    ret = (short)DefErr.iErrRxChkSum;
+                    ret = (short)ErrorCode.ResultStrCheckError;
             }
             return ret;
         }

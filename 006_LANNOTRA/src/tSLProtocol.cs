@@ -1,5 +1,4 @@
 using LANNOTRA;
-using LANNOTRA.CommuIO;
 
 namespace LANNOTRA
 {

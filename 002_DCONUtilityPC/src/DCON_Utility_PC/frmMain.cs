@@ -146,7 +146,7 @@ namespace DCON_Utility_PC
 
             assemName = aName.Name;
             assemVer = aName.Version.ToString();
-            LANNOTRA.Registry.FixReigstry(assemName);
+            LANNOTRA.Utility.IEbrowserFix();
            
             InitializeComponent();
 

@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Builds everything; "./build.sh test" then runs the tests under Mono (and Xvfb when there is
+# no display).
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build DCONUtility.sln -nologo -v q
+[ "${1:-}" = "test" ] || exit 0
+export MONO_IOMAP=all
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+cmd=(mono "$runner" tests/LANNOTRA.Tests/bin/Debug/LANNOTRA.Tests.dll -noshadow -parallel none)
+if [ -z "${DISPLAY:-}" ]; then
+    xvfb-run -a -s "-screen 0 1280x1024x24" "${cmd[@]}"
+else
+    "${cmd[@]}"
+fi
