@@ -4,8 +4,9 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build DCONUtility.sln -nologo -v q
+gcc -shared -fPIC -O2 -o stubs/ptyshim/libptyshim.so stubs/ptyshim/ptyshim.c -ldl
 [ "${1:-}" = "test" ] || exit 0
-export MONO_IOMAP=all
+export MONO_IOMAP=all LD_PRELOAD=$PWD/stubs/ptyshim/libptyshim.so
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 cmd=(mono "$runner" tests/LANNOTRA.Tests/bin/Debug/LANNOTRA.Tests.dll -noshadow -parallel none)
 if [ -z "${DISPLAY:-}" ]; then
