@@ -8,7 +8,7 @@ namespace LANNOTRA
     /// <summary>
     /// Document Manager.
     /// </summary>
-    public static class Document
+    public static partial class Document
     {
         /// <summary>
         /// DCON ico
@@ -361,6 +361,8 @@ namespace LANNOTRA
             Utility.USB = Convert.ToBoolean(str);
             ini.ReadINI("SYSTEM", "editor", "False", ref str);
             Utility.Editor = Convert.ToBoolean(str);
+            ini.ReadINI("SYSTEM", "whatsnew", "True", ref str);
+            Utility.WhatsNew = Convert.ToBoolean(str);
             ini.ReadINI("SYSTEM", "language", "English", ref str);
             Utility.Language = str;
             ini.ReadINI("COM", "port", "1", ref str);

@@ -224,6 +224,22 @@ namespace LANNOTRA
             return offlineCmd;
         }
 
+        // The command names the terminal lists for the module; false when its ID has no table.
+        public static bool LoadSupportCmdName(CIO io, List<string> names)
+        {
+            return LoadAutoConfigInfo(io, names, new List<string>());
+        }
+
+        // Puts the named command, ready to send to io.netAddress, into p.cmd.
+        public static bool GetCmdByName(CIO io, ref CmdDebug p)
+        {
+            List<string> names = new List<string>();
+            if (!LoadSupportCmdName(io, names) || !names.Contains(p.cmdName))
+                return false;
+            p.cmd = SearchOfflineCmd(io, p.cmdName);
+            return true;
+        }
+
         /// <summary>執行離線組態命令</summary>
         public static short RemoteConfig(CIO io, byte useProtocol, ref short cmdCnt, ref short[] cmdStatus)
         {

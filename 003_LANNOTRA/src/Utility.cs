@@ -44,6 +44,7 @@ namespace LANNOTRA
         //
         public static bool Debug = true;
         public static bool Editor = false;
+        public static bool WhatsNew = true;     // config.ini [SYSTEM] whatsnew: show What's New at start
         public static bool USB = false;
         public static bool LogProtocol = false;
         public static bool RTS_TOGGLE = false;

@@ -24,6 +24,13 @@ namespace LANNOTRA
     public class CIO
     {
         public double oneLoopTime = 0.0;
+        public List<string> uiName = new List<string>();    // a form's caption keys, then its English captions
+        public List<string> uiValue = new List<string>();   // the captions, parallel to uiName
+        public bool LangSaved = false;      // the form's English caption table is saved
+        public bool doModel = false;
+        public bool quit = false;           // config events for this module are ignored
+        public bool stopUpdate = false;     // the poll loop stops and shuts the plug-in down
+        public int failedCnt = 0;           // failed updates; 10 stops the updates
         public bool updateFinished = false;
         /// <summary>
         /// Read only through GetTicks, which returns whatever this timer reports.

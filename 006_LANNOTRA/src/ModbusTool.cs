@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace LANNOTRA
 {
@@ -49,6 +50,38 @@ namespace LANNOTRA
                 return false;
             fn = reg.funCode;
             addr = (ushort)(reg.refAddr + ch * stride);
+            return true;
+        }
+
+        /// <summary>
+        /// The module's Modbus commands from the service-command CSV CIO.SaveServiceCmd writes
+        /// (log_report\&lt;ID&gt;.csv: name, type, command with its CRC, reply, …): the names, the
+        /// RTU commands without their CRC ("01 03 00 0A 00 01"), the same as ASCII frames without
+        /// their LRC (":0103000A0001"), and the replies. False, the lists empty, without the file.
+        /// </summary>
+        public static bool LoadRTUCmd(CIO io, List<string> titles, List<string> rtu, List<string> ascii, List<string> rec)
+        {
+            titles.Clear(); rtu.Clear(); ascii.Clear(); rec.Clear();
+            string file = Document.logPath + io.module.ID + ".csv";
+            if (!File.Exists(file))
+                return false;
+            string[] lines = File.ReadAllLines(file);
+            for (int i = 1; i < lines.Length; i++)
+            {
+                string[] col = lines[i].Split(',');
+                if (col.Length < 4)
+                    continue;
+                string[] bytes = col[2].Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (bytes.Length < 3)
+                    continue;
+                string[] frame = new string[bytes.Length - 2];
+                Array.Copy(bytes, frame, frame.Length);
+                titles.Add(col[0]);
+                rtu.Add(string.Join(" ", frame));
+                ascii.Add(":" + string.Join("", frame));
+                rec.Add(col[3]);
+            }
+            ModbusCmdList = new List<string>(titles);
             return true;
         }
     }

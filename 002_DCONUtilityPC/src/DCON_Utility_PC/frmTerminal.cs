@@ -227,7 +227,7 @@ namespace DCON_Utility_PC
                 List<string> source = new List<string>();
                 // Replaces the list with the module's command names only when CmdParser reports
                 // success; on failure the list stays empty because of the clear above.
-                if (CmdParser.LoadSupportCmdName(this.io, source))
+                if (OffLineIO.LoadSupportCmdName(this.io, source))
                 {
                     this.lstCmd.Items.Clear();
                     using (IEnumerator<string> enumerator = source.GetEnumerator())
@@ -248,7 +248,7 @@ namespace DCON_Utility_PC
                 }
                 // Refills all four parallel Modbus lists at once, and only titleList is shown.
                 // lstCmd_SelectedIndexChanged then uses the same index into rtuList or asciiList.
-                ModbusCmdList.LoadRTUCmd(this.io, this.titleList, this.rtuList, this.asciiList, this.modRecList);
+                ModbusTool.LoadRTUCmd(this.io, this.titleList, this.rtuList, this.asciiList, this.modRecList);
                 this.lstCmd.Items.Clear();
                 foreach (string str2 in this.titleList)
                 {
@@ -352,7 +352,7 @@ namespace DCON_Utility_PC
                 if (this.io.useProtocol < 1)
                 {
                     List<string> source = new List<string>();
-                    if (CmdParser.LoadSupportCmdName(this.io, source))
+                    if (OffLineIO.LoadSupportCmdName(this.io, source))
                     {
                         this.lstCmd.Items.Clear();
                         using (IEnumerator<string> enumerator = source.GetEnumerator())
@@ -367,7 +367,7 @@ namespace DCON_Utility_PC
                 }
                 else
                 {
-                    ModbusCmdList.LoadRTUCmd(this.io, this.titleList, this.rtuList, this.asciiList, this.modRecList);
+                    ModbusTool.LoadRTUCmd(this.io, this.titleList, this.rtuList, this.asciiList, this.modRecList);
                     this.lstCmd.Items.Clear();
                     using (List<string>.Enumerator enumerator2 = this.titleList.GetEnumerator())
                     {
@@ -1169,7 +1169,7 @@ namespace DCON_Utility_PC
                 {
                     string str = this.lstCmd.Items[this.lstCmd.SelectedIndex].ToString();
                     p.cmdName = str;
-                    CmdParser.GetCmdByName(this.io, ref p);
+                    OffLineIO.GetCmdByName(this.io, ref p);
                 }
                 this.txtCmd.Text = p.cmd;
             }
@@ -1360,7 +1360,7 @@ namespace DCON_Utility_PC
                                     text = text + str2.Substring(i * 2, 2) + " ";
                                 }
                             }
-                            sendData = Modbus.ModbusStrToByte(text);
+                            sendData = Protocol.ModbusStrToByte(text);
                             this.p.cmd = this.txtCmd.Text;
                         }
                         catch (Exception exception2)
