@@ -49,6 +49,7 @@ namespace DCON_Utility_PC
         private System.Windows.Forms.ToolBarButton tlStartSearch;
         private System.Windows.Forms.ToolBarButton tlStopSearch;
         private System.Windows.Forms.ToolBarButton tlTool;
+        private System.Windows.Forms.ToolBarButton tlDebug;
         private System.Windows.Forms.ToolBarButton tlRemoteIO;
         private System.Windows.Forms.ToolBarButton tlBackplaneConfig;
         private System.Windows.Forms.ToolBarButton tlLogger;
@@ -900,6 +901,12 @@ namespace DCON_Utility_PC
             else
             {
                 activated = false;
+                if (!timer1.Enabled)
+                {
+                    timer1.Interval = (int)LANNOTRA.Var.maxLooptime;
+                    timer1.Enabled = true;
+                    tickLoop = 0;
+                }
                 LANNOTRA.frm87Pn frm = new LANNOTRA.frm87Pn();
                 if (frm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
@@ -1849,6 +1856,7 @@ namespace DCON_Utility_PC
             {
                 foreach (LANNOTRA.IPlugin objPlugin in LANNOTRA.Utility.objList)
                 {
+                    objPlugin.OnExceptionMessage(exceptionSource, msg);
                 }
             }
         }
@@ -2178,6 +2186,7 @@ namespace DCON_Utility_PC
             this.tlStartSearch = new System.Windows.Forms.ToolBarButton();
             this.tlStopSearch = new System.Windows.Forms.ToolBarButton();
             this.tlTool = new System.Windows.Forms.ToolBarButton();
+            this.tlDebug = new System.Windows.Forms.ToolBarButton();
             this.tlAutoConfig = new System.Windows.Forms.ToolBarButton();
             this.tlBackplaneConfig = new System.Windows.Forms.ToolBarButton();
             this.tlRUOffline = new System.Windows.Forms.ToolBarButton();
@@ -2351,6 +2360,7 @@ namespace DCON_Utility_PC
             this.tlStartSearch,
             this.tlStopSearch,
             this.tlTool,
+            this.tlDebug,
             this.tlAutoConfig,
             this.tlBackplaneConfig,
             this.tlRUOffline,
@@ -2393,6 +2403,13 @@ namespace DCON_Utility_PC
             this.tlTool.Name = "tlTool";
             this.tlTool.Tag = "terminal";
             this.tlTool.ToolTipText = "Command Line";
+            // 
+            // tlDebug
+            // 
+            this.tlDebug.ImageIndex = 4;
+            this.tlDebug.Name = "tlDebug";
+            this.tlDebug.Tag = "debug";
+            this.tlDebug.ToolTipText = "Two-Step Communication Test";
             // 
             // tlAutoConfig
             // 
