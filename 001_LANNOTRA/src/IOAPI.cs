@@ -110,7 +110,7 @@ namespace LANNOTRA
                 }
                 else   // linux system
                 {
-                    s = portNames[i];
+                    s = "COM" + System.Text.RegularExpressions.Regex.Match(portNames[i], @"\d+$").Value;     // /dev/ttyUSB7 -> COM7
 
                     if (s.Substring(0, 3).ToUpper() == "COM")
                     {
@@ -437,7 +437,7 @@ namespace LANNOTRA
                 if (client != null)
                 {
                     // change data bit
-                    client._IOPort.ParityReplace = 0x46;                // 0x46='F', replace null in comport stream
+                    try { client._IOPort.ParityReplace = 0x46; } catch (NotImplementedException) { }   // 0x46='F', replace null in comport stream (Mono has no ParityReplace)
                     client._IOPort.DataBits = (int)databit;
 
                     // change stop bit

@@ -34,7 +34,8 @@ namespace LANNOTRA
         public static string PacName = String.Empty;
         public static short OSPlatform = 0;
         public static SearchComportOption sOption = new SearchComportOption();
-        public static bool SearchRun = false;
+        public static bool SearchRun { get { return searchRun && !Var.quitSearch; } set { searchRun = value; } }    // Stop Search sets Var.quitSearch
+        static bool searchRun = false;
         public static bool PortOpen = false;
         public static short ServicePort = 1;
         static private Assembly assem = Assembly.GetExecutingAssembly();
@@ -647,7 +648,7 @@ namespace LANNOTRA
                     for (short index = 0; index < sOption.baudrate.Count; index++)
                     {
                         if (!SearchRun) break;
-                        int baudRateSelIndex = (int)sOption.baudrate[index];
+                        int baudRateSelIndex = Convert.ToInt32(sOption.baudrate[index]);
                         int baudrateValue = Var.BaudRateSelection[baudRateSelIndex];
                         IOAPI.uart_ChangeBaudrate(port, baudrateValue);
 
@@ -1016,7 +1017,7 @@ namespace LANNOTRA
                         for (short index = 0; index < sOption.baudrate.Count; index++)
                         {
                             if (!SearchRun) break;
-                            int baudRateSelIndex = (int)sOption.baudrate[index];
+                            int baudRateSelIndex = Convert.ToInt32(sOption.baudrate[index]);
                             int baudrateValue = Var.BaudRateSelection[baudRateSelIndex];
                             IOAPI.uart_ChangeBaudrate(port, baudrateValue);
 
@@ -1541,7 +1542,7 @@ namespace LANNOTRA
                         }
                         string msg = string.Format("SearchRun {0}, aa {1}, cc{2}", SearchRun, NewMBAddr, index);
                         Document.TLog("StopSearch", msg);
-                        int baudRateSelIndex = (int)sOption.baudrate[index];
+                        int baudRateSelIndex = Convert.ToInt32(sOption.baudrate[index]);
                         int baudrateValue = Var.BaudRateSelection[baudRateSelIndex];
                         IOAPI.uart_ChangeBaudrate(port, baudrateValue);
                         if (sOption.useDCON)

@@ -80,7 +80,7 @@ namespace LANNOTRA
                 byte[] cmd = ModbusStrToByte(p.cmd);
                 ret = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref readCnt, recBuf, ref wT);
                 p.responseTime = wT;
-                int end = readCnt - (io.useProtocol == Protocol.Modbus ? 2 : 1);
+                int end = readCnt - (io.useProtocol == Protocol.Modbus ? 2 : 0);     // the CRC; doModbusCmd has dropped the ASCII LRC
                 if (ret == (short)ErrorCode.NoError)
                 {
                     if (end <= 3 || recBuf[1] != 0x46)

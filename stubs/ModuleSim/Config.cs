@@ -1,0 +1,68 @@
+/*
+ * STAND-IN for real I/O modules (see Simulator.cs): which modules the simulator holds, and the
+ * pty paths, read from text lines (a file beside the program, or its command line):
+ *   pty <simulator end> <program end>
+ *   <kind> <ID> <address> <baud> <format> [checksum] [fw=<firmware>] [dip=<hex>] [ch=<channels>]
+ *   slot <kind> <ID> <slot>             (a module in a slot of the unit above)
+ * Kinds: ai, dio (DCON analog input, digital I/O), rtu, ascii (Modbus RTU, Modbus ASCII), unit
+ * (expansion unit, slot count from the last digit of its ID). Format: N81, N82, E81 or O81.
+ * Addresses are decimal; blank lines and lines starting with '#' are skipped.
+ */
+using System;
+using System.Collections.Generic;
+
+namespace ModuleSim
+{
+    public class Config
+    {
+        public string SimulatorPath = "/tmp/modulesim";
+        public string PortPath = "/dev/ttyUSB7";
+        public readonly List<Module> Modules = new List<Module>();
+
+        /// <summary>The kinds of module a line can name; a new kind is one more entry.</summary>
+        public static readonly Dictionary<string, Func<string, int, int, Module>> Kinds =
+            new Dictionary<string, Func<string, int, int, Module>>
+        {
+            { "ai", (id, address, ch) => new AnalogInputModule(id, address, ch) },
+            { "dio", (id, address, ch) => new DigitalIOModule(id, address, ch) },
+            { "rtu", (id, address, ch) => new ModbusModule(id, address, ch) },
+            { "ascii", (id, address, ch) => new ModbusModule(id, address, ch) { Ascii = true } },
+            { "unit", (id, address, ch) => new ExpansionUnit(id, address, id[id.Length - 1] - '0') },
+        };
+
+        public void Add(string line)
+        {
+            string[] w = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0 || w[0].StartsWith("#"))
+                return;
+            if (w[0] == "pty")
+            {
+                SimulatorPath = w[1];
+                PortPath = w[2];
+                return;
+            }
+            if (w[0] == "slot")
+            {
+                ExpansionUnit unit = (ExpansionUnit)Modules[Modules.Count - 1];
+                unit.Slots[int.Parse(w[3])] = (DconModule)Kinds[w[1]](w[2], 0, 8);
+                return;
+            }
+            Dictionary<string, string> opts = new Dictionary<string, string>();
+            for (int i = 5; i < w.Length; i++)
+            {
+                int eq = w[i].IndexOf('=');
+                opts[eq < 0 ? w[i] : w[i].Substring(0, eq)] = eq < 0 ? "" : w[i].Substring(eq + 1);
+            }
+            Module m = Kinds[w[0]](w[1], int.Parse(w[2]), opts.ContainsKey("ch") ? int.Parse(opts["ch"]) : 8);
+            m.Line = LineSettings.Parse(int.Parse(w[3]), w[4]);
+            if (opts.ContainsKey("fw"))
+                m.Firmware = opts["fw"];
+            DconModule dcon = m as DconModule;
+            if (dcon != null)
+                dcon.Checksum = opts.ContainsKey("checksum");
+            if (m is ExpansionUnit && opts.ContainsKey("dip"))
+                ((ExpansionUnit)m).Dip = Convert.ToInt32(opts["dip"], 16);
+            Modules.Add(m);
+        }
+    }
+}

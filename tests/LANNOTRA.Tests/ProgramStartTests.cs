@@ -1,0 +1,54 @@
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using LANNOTRA;
+using Xunit;
+
+namespace LANNOTRA.Tests
+{
+    public class ProgramStartTests
+    {
+        static T Field<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        [Fact]
+        public void MainWindowShowsItsToolbarTheEmptyModuleListAndThePort()
+        {
+            DCON_Utility_PC.frmMain main = new DCON_Utility_PC.frmMain();
+            main.Show();
+            Application.DoEvents();
+
+            ListView lstV = Field<ListView>(main, "lstV");
+            Assert.Equal(new[] { "ID", "Address", "Baud Rate", "Checksum", "Format", "Status", "Description" },
+                System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<ColumnHeader>(lstV.Columns), c => c.Text)));
+            Assert.Empty(lstV.Items);
+            Assert.True(Field<ToolBar>(main, "searchBar").Buttons.Count >= 10);
+            Assert.Equal("COM:" + Utility.sOption.portNumber, Field<StatusBar>(main, "statusBar").Text);
+
+            main.Close();
+            foreach (Form f in new System.Collections.ArrayList(Application.OpenForms)) f.Close();
+        }
+
+        [Fact]
+        public void ASavedPortThatIsNotListedFallsBackToTheFirstListedPort()
+        {
+            IOAPI.pacPortList.Clear();
+            IOAPI.pacPortList.Add(new pacCOM { portName = "COM7", portNum = 7, comPath = "/dev/ttyUSB7" });
+            IOAPI.pacPortList.Add(new pacCOM { portName = "COM9", portNum = 9, comPath = "/dev/ttyUSB9" });
+            Directory.CreateDirectory(Path.Combine(Platform.GetAppPath(), "system"));
+            Utility.sOption.portNumber = 3;
+            Document.SaveSearchOption();
+
+            Document.LoadSearchOption();
+            Assert.Equal(7, Utility.sOption.portNumber);
+
+            Utility.sOption.portNumber = 9;
+            Document.SaveSearchOption();
+            Document.LoadSearchOption();
+            Assert.Equal(9, Utility.sOption.portNumber);
+            IOAPI.pacPortList.Clear();
+        }
+    }
+}
