@@ -32,6 +32,30 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void ADeviceChangeMessageReloadsThePortList()
+        {
+            DCON_Utility_PC.frmMain main = new DCON_Utility_PC.frmMain();
+            short port = (short)(100 + (System.Diagnostics.Process.GetCurrentProcess().Id + 450) % 900);
+            System.Diagnostics.Process socat = System.Diagnostics.Process.Start("socat",
+                string.Format("pty,link=/dev/ttyUSB{0},rawer pty,link=/tmp/devchange-{0},rawer", port));
+            for (int i = 0; i < 50 && !File.Exists("/dev/ttyUSB" + port); i++)
+                System.Threading.Thread.Sleep(20);
+            try
+            {
+                Assert.Null(IOAPI.GetPacCOM(port));
+                Message m = Message.Create(main.Handle, 537, System.IntPtr.Zero, System.IntPtr.Zero);
+                typeof(DCON_Utility_PC.frmMain).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(main, new object[] { m });
+                Assert.Equal("/dev/ttyUSB" + port, IOAPI.GetPacCOM(port).comPath);
+            }
+            finally
+            {
+                socat.Kill();
+                main.Dispose();
+            }
+        }
+
+        [Fact]
         public void ASavedPortThatIsNotListedFallsBackToTheFirstListedPort()
         {
             IOAPI.pacPortList.Clear();
