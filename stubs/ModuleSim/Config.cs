@@ -27,6 +27,8 @@ namespace ModuleSim
             { "dio", (id, address, ch) => new DigitalIOModule(id, address, ch) },
             { "rtu", (id, address, ch) => new ModbusModule(id, address, ch) },
             { "ascii", (id, address, ch) => new ModbusModule(id, address, ch) { Ascii = true } },
+            { "tc", (id, address, ch) => new AnalogInputModule(id, address, ch) { TypeCode = 0x0F } },
+            { "mtc", (id, address, ch) => new ModbusAnalogInputModule(id, address, ch) { TypeCode = 0x0F } },
             { "unit", (id, address, ch) => new ExpansionUnit(id, address, id[id.Length - 1] - '0') },
         };
 

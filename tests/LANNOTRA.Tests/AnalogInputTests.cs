@@ -1,0 +1,170 @@
+using System.IO;
+using System.Threading;
+using LANNOTRA;
+using ModuleSim;
+using Xunit;
+
+namespace LANNOTRA.Tests
+{
+    public class AnalogInputTests : IClassFixture<SimulatedLine>
+    {
+        const int B9600 = 6;
+        const short KThermocouple = 0x0F;
+        readonly SimulatedLine line;
+
+        public AnalogInputTests(SimulatedLine line)
+        {
+            this.line = line;
+        }
+
+        // The module as the search finds it at address 1, 9600 N81, DCON or Modbus RTU.
+        CIO Found(Module module, bool rtu)
+        {
+            line.Hold(module);
+            SearchComportOption o = line.Option(1, 1, B9600);
+            o.useDCON = !rtu;
+            o.useRTU = rtu;
+            return Assert.Single(line.Search(Utility.SearchNormal));
+        }
+
+        static AnalogInputModule Dcon7018()
+        {
+            return new AnalogInputModule("7018", 1, 8) { TypeCode = KThermocouple };
+        }
+
+        static ModbusAnalogInputModule Modbus7018()
+        {
+            return new ModbusAnalogInputModule("M-7018", 1, 8) { TypeCode = KThermocouple };
+        }
+
+        [Fact]
+        public void ReadAIGivesTheSimulatedChannelInEngineeringUnitsOverDcon()
+        {
+            AnalogInputModule module = Dcon7018();
+            module.Values[3] = 250.5;
+            CIO io = Found(module, false);
+            CmdDebug p = null;
+            float f = 0;
+            short h = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.ReadAI(io, ref p, 3, (short)ReadingFormat.EngDec, KThermocouple, ref f, ref h));
+            Assert.Equal("#013", p.cmd);
+            Assert.Equal(250.5f, f);
+        }
+
+        [Fact]
+        public void ReadAIGivesTheSimulatedChannelInEngineeringUnitsOverModbusRtu()
+        {
+            ModbusAnalogInputModule module = Modbus7018();
+            module.Values[3] = -100;
+            CIO io = Found(module, true);
+            CmdDebug p = null;
+            float f = 0;
+            short h = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.ReadAI(io, ref p, 3, (short)ReadingFormat.EngHex, KThermocouple, ref f, ref h));
+            Assert.Equal(-12136, h);
+            Assert.Equal(-100.0, f, 1);
+        }
+
+        [Theory]
+        [InlineData(2000, ErrorCode.ExceedInputRange)]
+        [InlineData(-300, ErrorCode.UnderInputRange)]
+        public void AnOutOfRangeDconReplyGivesTheRangeError(double reading, ErrorCode expected)
+        {
+            AnalogInputModule module = Dcon7018();
+            module.Values[0] = reading;
+            CIO io = Found(module, false);
+            CmdDebug p = null;
+            float f = 0;
+            short h = 0;
+
+            Assert.Equal((short)expected, AIProtocol.ReadAI(io, ref p, 0, (short)ReadingFormat.EngDec, KThermocouple, ref f, ref h));
+            Assert.Equal(reading > 0 ? ">+9999" : ">-0000", p.rec);
+        }
+
+        [Theory]
+        [InlineData(2000, ErrorCode.ExceedInputRange)]
+        [InlineData(-300, ErrorCode.UnderInputRange)]
+        public void AnOutOfRangeModbusRegisterGivesTheRangeErrorWhenTheModuleHasAModbusTable(double reading, ErrorCode expected)
+        {
+            ModbusAnalogInputModule module = Modbus7018();
+            module.Values[1] = reading;
+            CIO io = Found(module, true);
+            string dir = Platform.GetAppPath() + "/modbus";
+            string table = dir + "/M-7018_ModbusTable.ini";
+            bool madeDir = !Directory.Exists(dir);
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(table, "[READ_CH0_AI]\nfunCode=04\nsubCode=FFFF\nrefAddr=0000\n\n");
+            try
+            {
+                CmdDebug p = null;
+                float f = 0;
+                short h = 0;
+
+                Assert.Equal((short)expected, AIProtocol.ReadAI(io, ref p, 1, (short)ReadingFormat.EngHex, KThermocouple, ref f, ref h));
+                Assert.Equal(reading > 0 ? 0x7FFF : -32768, h);
+            }
+            finally
+            {
+                File.Delete(table);
+                if (madeDir)
+                    Directory.Delete(dir);
+            }
+        }
+
+        [Fact]
+        public void AQuestionMarkReplyGivesResultStrCheckError()
+        {
+            CIO io = Found(Dcon7018(), false);
+            CmdDebug p = null;
+            float f = 0;
+            short h = 0;
+
+            // the simulated module has no channel 8: it answers "?01"
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, AIProtocol.ReadAI(io, ref p, 8, (short)ReadingFormat.EngDec, KThermocouple, ref f, ref h));
+            Assert.Equal("#018", p.cmd);
+        }
+
+        [Fact]
+        public void AnOfflineModuleReadsZeroWithoutSending()
+        {
+            AnalogInputModule module = Dcon7018();
+            module.Values[0] = 100;
+            CIO io = Found(module, false);
+            io.isOffline = true;
+            StringWriter traffic = new StringWriter();
+            line.Sim.Log = traffic;
+            try
+            {
+                CmdDebug p = null;
+                float f = 1;
+                short h = 1;
+
+                Assert.Equal((short)ErrorCode.NoError, AIProtocol.ReadAI(io, ref p, 0, (short)ReadingFormat.EngDec, KThermocouple, ref f, ref h));
+                Thread.Sleep(100);
+                Assert.Equal(0f, f);
+                Assert.Equal(0, h);
+                Assert.Equal("", traffic.ToString());
+            }
+            finally
+            {
+                line.Sim.Log = null;
+            }
+        }
+
+        [Fact]
+        public void ThermocoupleOpenDetectionSetIsReadBack()
+        {
+            AnalogInputModule module = Dcon7018();
+            CIO io = Found(module, false);
+            CmdDebug p = new CmdDebug("");
+            short enabled = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.Set_Thermocouple_EnDetection(io, ref p, 1));
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.Get_Thermocouple_EnDetection(io, ref p, ref enabled));
+            Assert.Equal(1, enabled);
+            Assert.True(module.OpenWireDetection);
+        }
+    }
+}
