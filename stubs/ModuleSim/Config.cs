@@ -28,6 +28,12 @@ namespace ModuleSim
             { "rtu", (id, address, ch) => new ModbusModule(id, address, ch) },
             { "ascii", (id, address, ch) => new ModbusModule(id, address, ch) { Ascii = true } },
             { "unit", (id, address, ch) => new ExpansionUnit(id, address, id[id.Length - 1] - '0') },
+            { "vw", (id, address, ch) => new VibratingWireModule(id, address) },
+            { "dali", (id, address, ch) => new DaliMaster(id, address, ch) },
+            { "i752n", (id, address, ch) => new SerialConverter(id, address) },
+            { "wifi", (id, address, ch) => new ModbusModule(id, address, 1024) },
+            { "ble", (id, address, ch) => new ModbusModule(id, address, 1024) },
+            { "tsl", (id, address, ch) => new ModbusModule(id, address, 1024) },
         };
 
         public void Add(string line)
