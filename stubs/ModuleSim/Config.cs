@@ -30,6 +30,12 @@ namespace ModuleSim
             { "tc", (id, address, ch) => new AnalogInputModule(id, address, ch) { TypeCode = 0x0F } },
             { "mtc", (id, address, ch) => new ModbusAnalogInputModule(id, address, ch) { TypeCode = 0x0F } },
             { "unit", (id, address, ch) => new ExpansionUnit(id, address, id[id.Length - 1] - '0') },
+            { "vw", (id, address, ch) => new VibratingWireModule(id, address) },
+            { "dali", (id, address, ch) => new DaliMaster(id, address, ch) },
+            { "i752n", (id, address, ch) => new SerialConverter(id, address) },
+            { "wifi", (id, address, ch) => new ModbusModule(id, address, 1024) },
+            { "ble", (id, address, ch) => new ModbusModule(id, address, 1024) },
+            { "tsl", (id, address, ch) => new ModbusModule(id, address, 1024) },
         };
 
         public void Add(string line)
