@@ -4,6 +4,8 @@
  *   pty <simulator end> <program end>
  *   <kind> <ID> <address> <baud> <format> [checksum] [fw=<firmware>] [dip=<hex>] [ch=<channels>]
  *   slot <kind> <ID> <slot>             (a module in a slot of the unit above)
+ *   host <baud> <format> <interval ms> <command> ...     (a host polling them, see HostTraffic.cs)
+ *   net <ID> <IP> [alias=<alias>] [mbid=<id>] [mport=<port>] [mac=<mac>]   (see UdpResponder.cs)
  * Kinds: ai, dio (DCON analog input, digital I/O), rtu, ascii (Modbus RTU, Modbus ASCII), unit
  * (expansion unit, slot count from the last digit of its ID). Format: N81, N82, E81 or O81.
  * Addresses are decimal; blank lines and lines starting with '#' are skipped.
@@ -18,6 +20,8 @@ namespace ModuleSim
         public string SimulatorPath = "/tmp/modulesim";
         public string PortPath = "/dev/ttyUSB7";
         public readonly List<Module> Modules = new List<Module>();
+        public HostTraffic Host;
+        public readonly List<NetworkModule> NetworkModules = new List<NetworkModule>();
 
         /// <summary>The kinds of module a line can name; a new kind is one more entry.</summary>
         public static readonly Dictionary<string, Func<string, int, int, Module>> Kinds =
@@ -39,6 +43,16 @@ namespace ModuleSim
             {
                 SimulatorPath = w[1];
                 PortPath = w[2];
+                return;
+            }
+            if (w[0] == "host")
+            {
+                Host = HostTraffic.Parse(w);
+                return;
+            }
+            if (w[0] == "net")
+            {
+                NetworkModules.Add(NetworkModule.Parse(w));
                 return;
             }
             if (w[0] == "slot")

@@ -3,7 +3,8 @@
  *   mono ModuleSim.exe                  the modules of modulesim.conf beside the program
  *   mono ModuleSim.exe FILE             the modules of another file
  *   mono ModuleSim.exe "LINE" ...       config lines on the command line (see Config.cs)
- * It logs each request and reply, and ends when the pty pair goes away.
+ * It logs each request and reply, and ends when the pty pair goes away. A "host" line makes it
+ * also poll its modules itself; "net" lines make it answer the UDP search on 127.0.0.1.
  */
 using System;
 using System.IO;
@@ -36,6 +37,19 @@ namespace ModuleSim
                     Console.WriteLine("    " + member);
             }
             sim.Start();
+            if (config.Host != null)
+            {
+                config.Host.Log = Console.Out;
+                config.Host.Start(config.SimulatorPath, sim.Modules);
+            }
+            if (config.NetworkModules.Count > 0)
+            {
+                UdpResponder udp = new UdpResponder(config.NetworkModules);
+                udp.Log = Console.Out;
+                foreach (NetworkModule net in config.NetworkModules)
+                    Console.WriteLine("  " + net);
+                udp.Start();
+            }
             sim.Wait();
             return 0;
         }
