@@ -39,6 +39,7 @@ namespace LANNOTRA
         Label status;
         System.Windows.Forms.Timer poll;
         Thread worker;
+        volatile bool stopping;     // Stop closes the port: the read it breaks is no error to show
         short port;
         string[] tags = cycleTags;
         int written;
@@ -210,6 +211,7 @@ namespace LANNOTRA
             lines.Items.Clear();
             worker = new Thread(delegate() { Run(io, allCycles, timeout, between, all, limit); });
             worker.IsBackground = true;
+            stopping = false;
             worker.Start();
             listening = string.Format("Listening on COM{0} at {1} {2}", port, rate, format.SelectedItem);
             status.Text = listening;
@@ -235,6 +237,7 @@ namespace LANNOTRA
 
         void OnStop(object sender, EventArgs e)
         {
+            stopping = true;
             IOAPI.uart_Close(port);
             worker.Join();
             Stopped();
@@ -321,7 +324,11 @@ namespace LANNOTRA
 
         void OnException(string exceptionSource, string msg) { Report(exceptionSource + " " + msg); }
 
-        void OnIOException(CIO io, string exceptionSource, string msg) { Report(exceptionSource + " " + msg); }
+        void OnIOException(CIO io, string exceptionSource, string msg)
+        {
+            if (!stopping)
+                Report(exceptionSource + " " + msg);
+        }
 
         public void Update() { }
 
