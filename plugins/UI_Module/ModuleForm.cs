@@ -28,6 +28,8 @@ namespace LANNOTRA
         {
             this.io = io;
             io.isOffline = ifOffline;
+            io.failedCnt = 0;           // a row reopened after its updates were stopped starts afresh
+            io.stopUpdate = false;
             window = new Form();
             window.Text = io.module.ID + (ifOffline ? " (offline)" : "") + " - " + io.module.ioDescr;
             window.Size = new Size(520, 480);
@@ -162,6 +164,8 @@ namespace LANNOTRA
 
         void Log(string text)
         {
+            if (closed)
+                return;
             events.Items.Add(text);
             events.TopIndex = events.Items.Count - 1;
         }
@@ -175,7 +179,8 @@ namespace LANNOTRA
             if (!closed) window.Close();
         }
 
-        public void OnExceptionMessage(string exceptionSource, string msg) { Log(exceptionSource + ": " + msg); }
+        // Raise's callers pass the text first and the title second (frmTerminal shows them as a message box's text and caption).
+        public void OnExceptionMessage(string exceptionSource, string msg) { Log(msg + ": " + exceptionSource); }
 
         public void OnConfigEvent(int grade, string title, string message) { Log(title + " " + message); }
 
