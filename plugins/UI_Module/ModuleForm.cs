@@ -20,6 +20,7 @@ namespace LANNOTRA
         FlowLayoutPanel doPanel;
         bool closed;
         bool busy;
+        bool raised;                // offline: the window has been brought to the front once
         int doWrite = -1;           // DO value to write at the next Update, -1 for none
         uint doValue;
         HiPerfTimer timer = new HiPerfTimer();
@@ -38,7 +39,8 @@ namespace LANNOTRA
             info.Height = 40;
             info.Text = string.Format("Address {0} ({0:X2}h)   {1}   Baud Rate {2}   {3}   Checksum {4}",
                 io.netAddress, Var.protocolStr[Math.Max((int)io.useProtocol, 0)], Var.BaudRateSelection[io.useBaudrate],
-                Var.parityS[io.parityIndex], io.useChecksum == 1 ? "Enable" : "Disable");
+                Var.parityS[io.parityIndex], io.useChecksum == 1 ? "Enable" : "Disable")
+                + (io.module.slotCount > 0 ? "   Slots " + io.module.slotCount : "");
             values = new ListView();
             values.View = View.Details;
             values.Dock = DockStyle.Fill;
@@ -109,7 +111,13 @@ namespace LANNOTRA
         public void Update()
         {
             if (closed || io.isOffline)
+            {
+                // frm87Pn closes after Execute and the main window comes up over this one
+                if (!closed && !raised)
+                    window.Activate();
+                raised = true;
                 return;
+            }
             busy = true;
             double start = timer.GetTicks();
             CmdDebug p = new CmdDebug("");

@@ -113,14 +113,15 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
-        public void TenFailedExchangesStopTheUpdatesAndTheMainWindowsTimerShutsThePlugInDown()
+        public void TenFailedExchangesStopTheUpdatesTheMainWindowsTimerShutsThePlugInDownAndTheRowOpensAgain()
         {
             DCON_Utility_PC.frmMain main = new DCON_Utility_PC.frmMain();
             main.Show();
             double maxLooptime = Var.maxLooptime;
             try
             {
-                CIO io = Found(new DigitalIOModule("7050", 2, 7));
+                DigitalIOModule dio = new DigitalIOModule("7050", 2, 7);
+                CIO io = Found(dio);
                 Assert.True(Utility.LoadIO(PlugInPath(io), io, false));
                 IPlugin plugin = Assert.Single(Utility.objList);
                 line.Hold();
@@ -140,6 +141,15 @@ namespace LANNOTRA.Tests
                 Assert.Empty(Utility.objList);
                 Assert.True(plugin.CanShutDown());
                 Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Text.StartsWith("7050 "));
+
+                // the module answers again and its row is opened again: the same CIO is polled afresh
+                line.Hold(dio);
+                IOAPI.uart_Open(line.Port);
+                Assert.True(Utility.LoadIO(PlugInPath(io), io, false));
+                tick.Invoke(main, new object[] { null, EventArgs.Empty });
+                Assert.NotSame(plugin, Assert.Single(Utility.objList));
+                Assert.Equal(0, io.failedCnt);
+                Assert.False(io.stopUpdate);
             }
             finally
             {
