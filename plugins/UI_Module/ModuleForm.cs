@@ -20,6 +20,7 @@ namespace LANNOTRA
         FlowLayoutPanel doPanel;
         bool closed;
         bool busy;
+        bool raised;                // offline: the window has been brought to the front once
         int doWrite = -1;           // DO value to write at the next Update, -1 for none
         uint doValue;
         HiPerfTimer timer = new HiPerfTimer();
@@ -28,6 +29,8 @@ namespace LANNOTRA
         {
             this.io = io;
             io.isOffline = ifOffline;
+            io.failedCnt = 0;           // a row reopened after its updates were stopped starts afresh
+            io.stopUpdate = false;
             window = new Form();
             window.Text = io.module.ID + (ifOffline ? " (offline)" : "") + " - " + io.module.ioDescr;
             window.Size = new Size(520, 480);
@@ -36,7 +39,8 @@ namespace LANNOTRA
             info.Height = 40;
             info.Text = string.Format("Address {0} ({0:X2}h)   {1}   Baud Rate {2}   {3}   Checksum {4}",
                 io.netAddress, Var.protocolStr[Math.Max((int)io.useProtocol, 0)], Var.BaudRateSelection[io.useBaudrate],
-                Var.parityS[io.parityIndex], io.useChecksum == 1 ? "Enable" : "Disable");
+                Var.parityS[io.parityIndex], io.useChecksum == 1 ? "Enable" : "Disable")
+                + (io.module.slotCount > 0 ? "   Slots " + io.module.slotCount : "");
             values = new ListView();
             values.View = View.Details;
             values.Dock = DockStyle.Fill;
@@ -107,7 +111,13 @@ namespace LANNOTRA
         public void Update()
         {
             if (closed || io.isOffline)
+            {
+                // frm87Pn closes after Execute and the main window comes up over this one
+                if (!closed && !raised)
+                    window.Activate();
+                raised = true;
                 return;
+            }
             busy = true;
             double start = timer.GetTicks();
             CmdDebug p = new CmdDebug("");
@@ -162,6 +172,8 @@ namespace LANNOTRA
 
         void Log(string text)
         {
+            if (closed)
+                return;
             events.Items.Add(text);
             events.TopIndex = events.Items.Count - 1;
         }
@@ -175,7 +187,8 @@ namespace LANNOTRA
             if (!closed) window.Close();
         }
 
-        public void OnExceptionMessage(string exceptionSource, string msg) { Log(exceptionSource + ": " + msg); }
+        // Raise's callers pass the text first and the title second (frmTerminal shows them as a message box's text and caption).
+        public void OnExceptionMessage(string exceptionSource, string msg) { Log(msg + ": " + exceptionSource); }
 
         public void OnConfigEvent(int grade, string title, string message) { Log(title + " " + message); }
 
