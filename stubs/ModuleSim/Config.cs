@@ -2,10 +2,12 @@
  * STAND-IN for real I/O modules (see Simulator.cs): which modules the simulator holds, and the
  * pty paths, read from text lines (a file beside the program, or its command line):
  *   pty <simulator end> <program end>
- *   <kind> <ID> <address> <baud> <format> [checksum] [fw=<firmware>] [dip=<hex>] [ch=<channels>]
+ *   <kind> <ID> <address> <baud> <format> [checksum] [init] [fw=<firmware>] [dip=<hex>] [ch=<channels>]
  *   slot <kind> <ID> <slot>             (a module in a slot of the unit above)
  * Kinds: ai, dio (DCON analog input, digital I/O), rtu, ascii (Modbus RTU, Modbus ASCII), unit
  * (expansion unit, slot count from the last digit of its ID). Format: N81, N82, E81 or O81.
+ * init: a DCON module started with INIT* grounded (see DconModule.cs); the line gives the settings
+ * it keeps for normal mode.
  * Addresses are decimal; blank lines and lines starting with '#' are skipped.
  */
 using System;
@@ -59,7 +61,10 @@ namespace ModuleSim
                 m.Firmware = opts["fw"];
             DconModule dcon = m as DconModule;
             if (dcon != null)
+            {
                 dcon.Checksum = opts.ContainsKey("checksum");
+                dcon.InitPin = opts.ContainsKey("init");
+            }
             if (m is ExpansionUnit && opts.ContainsKey("dip"))
                 ((ExpansionUnit)m).Dip = Convert.ToInt32(opts["dip"], 16);
             Modules.Add(m);

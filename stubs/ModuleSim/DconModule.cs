@@ -2,8 +2,12 @@
  * STAND-IN for real I/O modules (see Simulator.cs): a module that speaks the ASCII (DCON)
  * protocol. Commands are "<lead><AA><body>[checksum]\r", replies "!AA...", ">..." or "?AA",
  * each ending with CR; with the checksum on, both carry the two hex digits of their byte sum.
+ * In INIT mode (INIT* grounded at power-up) it hears address 00 at 9600 (an 87K module: 115200)
+ * N81 without checksum, and keeps its own settings, which "$002" reports and "%" changes, for
+ * normal mode.
  */
 using System;
+using System.IO.Ports;
 using System.Text;
 
 namespace ModuleSim
@@ -15,10 +19,18 @@ namespace ModuleSim
         public int DataFormat;              // FF of "$AA2" without the checksum bit (0x40)
         public int SupportedProtocol;       // "$AAP" digits: protocols it can speak, and the one in use
         public int UsedProtocol;
-        public bool InitPin;                // INIT* grounded: "%" may change baud rate and checksum
+        public bool InitPin;                // INIT* grounded (INIT mode): "%" may change baud rate, format and checksum
 
         public DconModule(string name, int address) : base(name, address)
         {
+        }
+
+        // In INIT mode it hears the INIT settings instead of its own.
+        public override bool Hears(LineSettings port)
+        {
+            if (!InitPin)
+                return base.Hears(port);
+            return port.Baud == (Name.StartsWith("87") ? 115200 : 9600) && port.DataBits == 8 && port.Parity == Parity.None;
         }
 
         public override byte[] Answer(byte[] frame)
@@ -27,17 +39,18 @@ namespace ModuleSim
             if (!cmd.EndsWith("\r") || cmd.Length < 4 || "$#%@~".IndexOf(cmd[0]) < 0)
                 return null;
             cmd = cmd.Substring(0, cmd.Length - 1);
-            if (Checksum)
+            bool sum = Checksum && !InitPin;
+            if (sum)
             {
                 if (cmd.Length < 5 || Sum(cmd.Substring(0, cmd.Length - 2)) != cmd.Substring(cmd.Length - 2))
                     return null;
                 cmd = cmd.Substring(0, cmd.Length - 2);
             }
             int address;
-            if (!Hex(cmd.Substring(1, 2), out address) || address != Address)
+            if (!Hex(cmd.Substring(1, 2), out address) || address != (InitPin ? 0 : Address))
                 return null;
             string reply = Command(cmd[0], cmd.Substring(3)) ?? "?" + AA;
-            if (Checksum)
+            if (sum)
                 reply += Sum(reply);
             return Encoding.ASCII.GetBytes(reply + "\r");
         }
@@ -58,9 +71,15 @@ namespace ModuleSim
             if (lead == '$' && body == "F")
                 return "!" + AA + Firmware;
             if (lead == '$' && body == "2")
-                return string.Format("!{0}{1:X2}{2:X2}{3:X2}", AA, TypeCode, BaudCode(Line.Baud), Format);
+                return string.Format("!{0}{1:X2}{2:X2}{3:X2}", AA, TypeCode, CC, Format);
             if (lead == '$' && body == "P")
                 return string.Format("!{0}{1}{2}", AA, SupportedProtocol, UsedProtocol);
+            int n;
+            if (lead == '$' && body.Length == 2 && body[0] == 'P' && InitPin && Hex(body.Substring(1), out n))
+            {
+                UsedProtocol = n;       // "$AAPn": the protocol for normal mode, set in INIT mode
+                return "!" + AA;
+            }
             if (lead == '%' && body.Length == 8)
                 return SetConfiguration(body);
             return null;
@@ -71,19 +90,27 @@ namespace ModuleSim
             get { return DataFormat | (Checksum ? 0x40 : 0); }
         }
 
-        // "%AANNTTCCFF": new address, type code, baud rate code, data format (bit 6: checksum).
-        // Baud rate and checksum change only with INIT* grounded, as on a device.
+        static readonly string[] formats = { "N81", "N82", "E81", "O81" };
+
+        // CC: the baud rate code, and in bits 6-7 the character format (an index into formats)
+        int CC
+        {
+            get { return BaudCode(Line.Baud) | (Line.StopBits == 2 ? 1 : Line.Parity == Parity.Even ? 2 : Line.Parity == Parity.Odd ? 3 : 0) << 6; }
+        }
+
+        // "%AANNTTCCFF": new address, type code, baud rate code and format, data format (bit 6:
+        // checksum). Baud rate, format and checksum change only with INIT* grounded, as on a device.
         string SetConfiguration(string body)
         {
             int nn, tt, cc, ff;
             if (!Hex(body.Substring(0, 2), out nn) || !Hex(body.Substring(2, 2), out tt)
-                || !Hex(body.Substring(4, 2), out cc) || !Hex(body.Substring(6, 2), out ff) || BaudRate(cc) == 0)
+                || !Hex(body.Substring(4, 2), out cc) || !Hex(body.Substring(6, 2), out ff) || BaudRate(cc & 0x3F) == 0)
                 return null;
-            if (!InitPin && (cc != BaudCode(Line.Baud) || (ff & 0x40) != (Format & 0x40)))
+            if (!InitPin && (cc != CC || (ff & 0x40) != (Format & 0x40)))
                 return null;
             Address = nn;
             TypeCode = tt;
-            Line.Baud = BaudRate(cc);
+            Line = LineSettings.Parse(BaudRate(cc & 0x3F), formats[cc >> 6]);
             DataFormat = ff & ~0x40;
             Checksum = (ff & 0x40) != 0;
             return "!" + AA;
