@@ -55,6 +55,11 @@ namespace ModuleSim
             return Encoding.ASCII.GetBytes(reply + "\r");
         }
 
+        public override string ToString()
+        {
+            return base.ToString() + (InitPin ? ", INIT mode" : "");
+        }
+
         protected string AA
         {
             get { return Address.ToString("X2"); }
