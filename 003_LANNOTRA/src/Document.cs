@@ -113,6 +113,7 @@ namespace LANNOTRA
                 try
                 {
                     SaveSearchOption();
+                    LoadSearchOption();     // as at every later start: an unlisted port falls back to the first listed one
                 }
                 catch (Exception ex)
                 {

@@ -71,10 +71,16 @@ namespace LANNOTRA.Tests
         {
             form.Close();
             form.Dispose();
-            EventCenter.ExceptionEvent -= (EventCenter.ExceptionHandler)Delegate.CreateDelegate(
-                typeof(EventCenter.ExceptionHandler), form, form.GetType().GetMethod("OnExceptionMessage", Private));
-            EventCenter.doConfigEvent -= (EventCenter.ConfigEventHandler)Delegate.CreateDelegate(
-                typeof(EventCenter.ConfigEventHandler), form, form.GetType().GetMethod("OnConfigEvent", Private));
+            foreach (FieldInfo field in typeof(EventCenter).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            {
+                Delegate handlers = field.GetValue(null) as Delegate;
+                if (handlers == null)
+                    continue;
+                foreach (Delegate handler in handlers.GetInvocationList())
+                    if (handler.Target == form)
+                        handlers = Delegate.Remove(handlers, handler);
+                field.SetValue(null, handlers);
+            }
         }
     }
 }

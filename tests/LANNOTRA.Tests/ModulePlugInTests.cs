@@ -155,7 +155,7 @@ namespace LANNOTRA.Tests
             {
                 Close();
                 Var.maxLooptime = maxLooptime;
-                main.Close();
+                FormDriver.Close(main);
                 foreach (Form f in new System.Collections.ArrayList(Application.OpenForms)) f.Close();
             }
         }
@@ -178,7 +178,7 @@ namespace LANNOTRA.Tests
             finally
             {
                 Close();
-                main.Close();
+                FormDriver.Close(main);
                 foreach (Form f in new System.Collections.ArrayList(Application.OpenForms)) f.Close();
             }
         }

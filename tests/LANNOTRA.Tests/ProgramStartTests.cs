@@ -27,7 +27,7 @@ namespace LANNOTRA.Tests
             Assert.True(Field<ToolBar>(main, "searchBar").Buttons.Count >= 10);
             Assert.Equal("COM:" + Utility.sOption.portNumber, Field<StatusBar>(main, "statusBar").Text);
 
-            main.Close();
+            FormDriver.Close(main);
             foreach (Form f in new System.Collections.ArrayList(Application.OpenForms)) f.Close();
         }
 
@@ -51,7 +51,7 @@ namespace LANNOTRA.Tests
             finally
             {
                 socat.Kill();
-                main.Dispose();
+                FormDriver.Close(main);
             }
         }
 
