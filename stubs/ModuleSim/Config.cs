@@ -28,6 +28,11 @@ namespace ModuleSim
             { "rtu", (id, address, ch) => new ModbusModule(id, address, ch) },
             { "ascii", (id, address, ch) => new ModbusModule(id, address, ch) { Ascii = true } },
             { "unit", (id, address, ch) => new ExpansionUnit(id, address, id[id.Length - 1] - '0') },
+            { "ao", (id, address, ch) => new AnalogOutputModule(id, address, ch) },
+            { "aortu", (id, address, ch) => new ModbusAnalogOutputModule(id, address, ch) },
+            { "cf", (id, address, ch) => new CounterModule(id, address, ch) { Inputs = { Rate = 10 } } },
+            { "cfrtu", (id, address, ch) => new ModbusCounterModule(id, address, ch) { Inputs = { Rate = 10 } } },
+            { "diortu", (id, address, ch) => new ModbusDigitalIOModule(id, address, ch) },
         };
 
         public void Add(string line)

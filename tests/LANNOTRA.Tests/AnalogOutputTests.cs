@@ -1,0 +1,113 @@
+using System.Collections.Generic;
+using System.IO;
+using LANNOTRA;
+using ModuleSim;
+using Xunit;
+
+namespace LANNOTRA.Tests
+{
+    public class AnalogOutputTests : IClassFixture<SimulatedLine>
+    {
+        const int B9600 = 6;
+        readonly SimulatedLine line;
+
+        public AnalogOutputTests(SimulatedLine line)
+        {
+            this.line = line;
+        }
+
+        // The module as the program gets it: found by the search, its INI loaded.
+        CIO Find(Module module, bool rtu)
+        {
+            line.Hold(module);
+            SearchComportOption o = line.Option((short)module.Address, (short)module.Address, B9600);
+            o.useDCON = !rtu;
+            o.useRTU = rtu;
+            return Assert.Single(line.Search(Utility.SearchNormal));
+        }
+
+        [Fact]
+        public void WriteAOSetsTheOutputAndReadAOReadsItBack()
+        {
+            AnalogOutputModule module = new AnalogOutputModule("7024", 1, 4);
+            CIO io = Find(module, false);
+            CmdDebug p = new CmdDebug("AO");
+            float value = 0;
+            int raw = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, AOProtocol.Write_AO(io, ref p, 1, 0, 5.5f, 0));
+            Assert.Equal((short)ErrorCode.NoError, AOProtocol.Read_AO(io, ref p, 1, 0, ref value, ref raw));
+
+            Assert.Equal(5.5f, value);
+            Assert.Equal(new[] { 0, 5.5, 0, 0 }, module.Outputs);
+        }
+
+        [Fact]
+        public void OverModbusRTUTheRawValueWrittenIsReadBack()
+        {
+            ModbusAnalogOutputModule module = new ModbusAnalogOutputModule("7024", 1, 4);
+            CIO io = Find(module, true);
+            CmdDebug p = new CmdDebug("AO");
+            float value = 0;
+            int raw = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, AOProtocol.Write_AO(io, ref p, 2, 2, 0, 0x1234));
+            Assert.Equal((short)ErrorCode.NoError, AOProtocol.Read_AO(io, ref p, 2, 2, ref value, ref raw));
+
+            Assert.Equal(0x1234, raw);
+            Assert.Equal(0x1234, module.HoldingRegisters[2]);
+        }
+
+        [Fact]
+        public void AChannelTheModuleLacksIsAnsweredWithQuestionMarkWhichIsAResultStringError()
+        {
+            AnalogOutputModule module = new AnalogOutputModule("7024", 1, 4);
+            CIO io = Find(module, false);
+            CmdDebug p = new CmdDebug("AO");
+
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, AOProtocol.Write_AO(io, ref p, 5, 0, 5.5f, 0));
+            Assert.Equal("#015+05.500", p.cmd);
+        }
+
+        [Fact]
+        public void OfflineReadAOTakesThePowerOnValueFromTheOfflineTableWithoutSending()
+        {
+            const short slot = 1;
+            List<string> titles = OffLineIO.AutoConfigTitle[slot], cmds = OffLineIO.AutoConfigCmd[slot];
+            string id = OffLineIO.slotID[slot];
+            line.Hold();
+            StringWriter sent = new StringWriter();
+            line.Sim.Log = sent;
+            try
+            {
+                CIO io = new CIO();
+                io.isOffline = true;
+                io.slotLocate = slot;
+                io.netAddress = 2;
+                io.module.moduleType = (short)ModuleType.normalIO;
+                io.module.ID = "7024";
+                io.module.Firmware = "A0.00";
+                Assert.True(Document.LoadModuleINI(io.module.ID, ref io));
+                Assert.True(OffLineIO.GetOffLineIO(io));
+                int index = -1;
+                OffLineIO.SetCmd(io, io.netAddress, slot, ref index, "7E", "CH3_AO_POWER_ON_VALUE_EEP", "6P3-04.500");
+                CmdDebug p = new CmdDebug("AO");
+                float value = 0;
+                int raw = 0;
+
+                Assert.Equal((short)ErrorCode.NoError, AOProtocol.Read_AO(io, ref p, 3, 0, ref value, ref raw));
+
+                Assert.Equal(-4.5f, value);
+                Assert.Equal("!02-04.500", p.rec);
+                Assert.Equal("", sent.ToString());
+            }
+            finally
+            {
+                line.Sim.Log = null;
+                OffLineIO.AutoConfigTitle[slot] = titles;
+                OffLineIO.AutoConfigCmd[slot] = cmds;
+                OffLineIO.slotID[slot] = id;
+            }
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using LANNOTRA;
+using ModuleSim;
+using Xunit;
+
+namespace LANNOTRA.Tests
+{
+    public class DigitalIOTests : IClassFixture<SimulatedLine>
+    {
+        const int B9600 = 6;
+        readonly SimulatedLine line;
+
+        public DigitalIOTests(SimulatedLine line)
+        {
+            this.line = line;
+        }
+
+        // The module as the program gets it: found by the search, its INI loaded.
+        CIO Find(Module module, bool rtu)
+        {
+            line.Hold(module);
+            SearchComportOption o = line.Option((short)module.Address, (short)module.Address, B9600);
+            o.useDCON = !rtu;
+            o.useRTU = rtu;
+            return Assert.Single(line.Search(Utility.SearchNormal));
+        }
+
+        [Fact]
+        public void WriteDOSetsTheOutputsThatReadDOReadsBackAndReadDIReadsTheInputs()
+        {
+            DigitalIOModule module = new DigitalIOModule("7055", 1, 8) { Inputs = 0xA5 };
+            CIO io = Find(module, false);
+            CmdDebug p = new CmdDebug("DO");
+            uint outputs = 0, inputs = 0;
+            byte[] outputBits = new byte[8], inputBits = new byte[8];
+
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.WriteDO(io, ref p, 0x3C));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDO(io, ref p, ref outputs, outputBits));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDI(io, ref p, ref inputs, inputBits));
+
+            Assert.Equal(0x3Cu, outputs);
+            Assert.Equal(new byte[] { 0, 0, 1, 1, 1, 1, 0, 0 }, outputBits);
+            Assert.Equal(0xA5u, inputs);
+            Assert.Equal(new byte[] { 1, 0, 1, 0, 0, 1, 0, 1 }, inputBits);
+        }
+
+        [Fact]
+        public void WriteDOAnsweredWithExclamationInsteadOfGreaterThanIsAResultStringError()
+        {
+            DigitalIOModule module = new DigitalIOModule("7055", 1, 8) { Outputs = 0x01, HostWatchdogTimeout = true };
+            CIO io = Find(module, false);
+            CmdDebug p = new CmdDebug("DO");
+
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.WriteDO(io, ref p, 0x3C));
+            Assert.Equal("!01", p.rec);
+            Assert.Equal(0x01, module.Outputs);
+        }
+
+        [Fact]
+        public void DICounterAndLatchesFollowTheInputEdgesAndClear()
+        {
+            DigitalIOModule module = new DigitalIOModule("7055", 1, 8);
+            CIO io = Find(module, false);
+            module.SetInputs(0x01);
+            module.SetInputs(0x00);
+            module.SetInputs(0x03);
+            CmdDebug p = new CmdDebug("DI");
+            uint count = 0, high = 0, low = 0;
+            byte[] bits = new byte[8];
+
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDICnt(io, ref p, 0, ref count));
+            Assert.Equal(2u, count);
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ClearDICnt(io, ref p, 0));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDICnt(io, ref p, 0, ref count));
+            Assert.Equal(0u, count);
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDILatch(io, ref p, 1, ref high, bits));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDILatch(io, ref p, 0, ref low, bits));
+            Assert.Equal(new uint[] { 0x03, 0x01 }, new[] { high, low });
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ClearDILatch(io, ref p));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDILatch(io, ref p, 1, ref high, bits));
+            Assert.Equal(0u, high);
+        }
+
+        [Fact]
+        public void OverModbusRTUOutputsAreCoilsAndInputsDiscreteInputs()
+        {
+            ModbusDigitalIOModule module = new ModbusDigitalIOModule("7055", 1, 8);
+            CIO io = Find(module, true);
+            module.SetInputs(0xA5);
+            CmdDebug p = new CmdDebug("DO");
+            uint outputs = 0, inputs = 0;
+            byte[] bits = new byte[8];
+
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.WriteDO(io, ref p, 0x3C));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDO(io, ref p, ref outputs, bits));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDI(io, ref p, ref inputs, bits));
+
+            Assert.Equal(new uint[] { 0x3C, 0xA5 }, new[] { outputs, inputs });
+        }
+
+        [Fact]
+        public void OverModbusRTUTheDICounterIsAnInputRegisterAndTheLatchesCoils()
+        {
+            ModbusDigitalIOModule module = new ModbusDigitalIOModule("7055", 1, 8);
+            CIO io = Find(module, true);
+            module.SetInputs(0x04);
+            module.SetInputs(0x00);
+            module.SetInputs(0x04);
+            CmdDebug p = new CmdDebug("DI");
+            uint count = 0, high = 0, low = 0;
+            byte[] bits = new byte[8];
+
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDICnt(io, ref p, 2, ref count));
+            Assert.Equal(2u, count);
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ClearDICnt(io, ref p, 2));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDICnt(io, ref p, 2, ref count));
+            Assert.Equal(0u, count);
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDILatch(io, ref p, 1, ref high, bits));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDILatch(io, ref p, 0, ref low, bits));
+            Assert.Equal(new uint[] { 0x04, 0x04 }, new[] { high, low });
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ClearDILatch(io, ref p));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDILatch(io, ref p, 0, ref low, bits));
+            Assert.Equal(0u, low);
+        }
+    }
+}
