@@ -21,6 +21,7 @@ namespace LANNOTRA.Tests
             SearchComportOption o = line.Option((short)module.Address, (short)module.Address, B9600);
             o.useDCON = !rtu;
             o.useRTU = rtu;
+            o.useTimeout = 300;
             return Assert.Single(line.Search(Utility.SearchNormal));
         }
 
