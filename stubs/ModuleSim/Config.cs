@@ -42,6 +42,11 @@ namespace ModuleSim
             { "wifi", (id, address, ch) => new ModbusModule(id, address, 1024) },
             { "ble", (id, address, ch) => new ModbusModule(id, address, 1024) },
             { "tsl", (id, address, ch) => new ModbusModule(id, address, 1024) },
+            { "ao", (id, address, ch) => new AnalogOutputModule(id, address, ch) },
+            { "aortu", (id, address, ch) => new ModbusAnalogOutputModule(id, address, ch) },
+            { "cf", (id, address, ch) => new CounterModule(id, address, ch) { Inputs = { Rate = 10 } } },
+            { "cfrtu", (id, address, ch) => new ModbusCounterModule(id, address, ch) { Inputs = { Rate = 10 } } },
+            { "diortu", (id, address, ch) => new ModbusDigitalIOModule(id, address, ch) },
         };
 
         public void Add(string line)
