@@ -13,7 +13,7 @@ namespace LANNOTRA
 
         /// <summary>
         /// Looks the command (its log name, as doModbusCmd builds it) up in the module's Modbus
-        /// table file (cmd_Config\modbus\&lt;ID&gt;.ini, or the table CIO.LoadModbusTable reads).
+        /// table file (cmd_Config\modbus\&lt;ID&gt;.ini, read by Document.LoadModReg).
         /// On a hit gives its function code and register address; a channel command found only
         /// as its CH0_ entry gives CH0's address plus ch * stride. False, with fn and addr left as
         /// they are, when the module has no table or no such entry: callers then use their
@@ -24,10 +24,9 @@ namespace LANNOTRA
             if (!io.modPool.hasLoaded)
             {
                 io.modPool.hasLoaded = true;
-                if (!Document.LoadModReg(io))
-                    io.LoadModbusTable();
+                Document.LoadModReg(io);
             }
-            if (!io.modPool.hasFile && !io.hasModbusTable)
+            if (!io.modPool.hasFile)
                 return false;
             string name = p.cmdName;
             ModbusReg reg = io.modPool.GetModReg(p);

@@ -91,11 +91,11 @@ namespace LANNOTRA.Tests
             ModbusAnalogInputModule module = Modbus7018();
             module.Values[1] = reading;
             CIO io = Found(module, true);
-            string dir = Platform.GetAppPath() + "/modbus";
-            string table = dir + "/M-7018_ModbusTable.ini";
+            string dir = Platform.GetAppPath() + "/cmd_Config/modbus";
+            string table = dir + "/M-7018.ini";
             bool madeDir = !Directory.Exists(dir);
             Directory.CreateDirectory(dir);
-            File.WriteAllText(table, "[READ_CH0_AI]\nfunCode=04\nsubCode=FFFF\nrefAddr=0000\n\n");
+            File.WriteAllText(table, "[READ_CH0_AI]\nfunCode=4\nsubCode=65535\nrefAddr=0\n");
             try
             {
                 CmdDebug p = null;

@@ -34,8 +34,9 @@ namespace LANNOTRA.Tests
         [Fact]
         public void ADeviceChangeMessageReloadsThePortList()
         {
-            DCON_Utility_PC.frmMain main = new DCON_Utility_PC.frmMain();
             short port = (short)(100 + (System.Diagnostics.Process.GetCurrentProcess().Id + 450) % 900);
+            File.Delete("/dev/ttyUSB" + port);
+            DCON_Utility_PC.frmMain main = new DCON_Utility_PC.frmMain();
             System.Diagnostics.Process socat = System.Diagnostics.Process.Start("socat",
                 string.Format("pty,link=/dev/ttyUSB{0},rawer pty,link=/tmp/devchange-{0},rawer", port));
             for (int i = 0; i < 50 && !File.Exists("/dev/ttyUSB" + port); i++)
@@ -51,6 +52,8 @@ namespace LANNOTRA.Tests
             finally
             {
                 socat.Kill();
+                File.Delete("/dev/ttyUSB" + port);
+                File.Delete("/tmp/devchange-" + port);
                 FormDriver.Close(main);
             }
         }
