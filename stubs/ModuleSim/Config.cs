@@ -6,8 +6,11 @@
  *   slot <kind> <ID> <slot>             (a module in a slot of the unit above)
  *   host <baud> <format> <interval ms> <command> ...     (a host polling them, see HostTraffic.cs)
  *   net <ID> <IP> [alias=<alias>] [mbid=<id>] [mport=<port>] [mac=<mac>]   (see UdpResponder.cs)
- * Kinds: ai, dio (DCON analog input, digital I/O), rtu, ascii (Modbus RTU, Modbus ASCII), unit
- * (expansion unit, slot count from the last digit of its ID). Format: N81, N82, E81 or O81.
+ * Kinds: ai, tc, mtc (analog input; tc/mtc K thermocouple, DCON/Modbus), dio, diortu (digital
+ * I/O), ao, aortu (analog output), cf, cfrtu (counters), rtu, ascii (Modbus RTU, Modbus ASCII),
+ * unit (expansion unit, slot count from the last digit of its ID), vw, dali, i752n (vibrating
+ * wire, DALI master, serial converter), wifi, ble, tsl (Modbus register maps). Format: N81, N82,
+ * E81 or O81.
  * init: a DCON module started with INIT* grounded (see DconModule.cs); the line gives the settings
  * it keeps for normal mode.
  * Addresses are decimal; blank lines and lines starting with '#' are skipped.
