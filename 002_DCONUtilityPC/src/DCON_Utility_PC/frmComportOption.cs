@@ -570,7 +570,7 @@ namespace DCON_Utility_PC
             for (iCom = 0; iCom < Utility.sOption.baudrate.Count; iCom++)
             {
                 // Codes below 3 have no box (the array holds null there) and are skipped.
-                int bra = (int)Utility.sOption.baudrate[iCom]; if (bra < 3) continue;
+                int bra = Convert.ToInt32(Utility.sOption.baudrate[iCom]); if (bra < 3) continue;
                 baudrateCheck[bra].Checked = true;
             }
             check0.Checked = Utility.sOption.noChecksum;

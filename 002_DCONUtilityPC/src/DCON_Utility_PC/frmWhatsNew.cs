@@ -424,6 +424,7 @@ namespace DCON_Utility_PC
  
             System.Diagnostics.Process browser = new System.Diagnostics.Process();
             browser.StartInfo.FileName = fileName;
+            if (Environment.OSVersion.Platform == PlatformID.Unix) browser.StartInfo = new System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + fileName.Replace('\\', '/') + "\"");   // Mono would run the document itself
             browser.Start();
         }
 
