@@ -8,7 +8,6 @@ namespace LANNOTRA.Tests
 {
     public class AnalogInputTests : IClassFixture<SimulatedLine>
     {
-        const int B9600 = 6;
         const short KThermocouple = 0x0F;
         readonly SimulatedLine line;
 
@@ -17,15 +16,6 @@ namespace LANNOTRA.Tests
             this.line = line;
         }
 
-        // The module as the search finds it at address 1, 9600 N81, DCON or Modbus RTU.
-        CIO Found(Module module, bool rtu)
-        {
-            line.Hold(module);
-            SearchComportOption o = line.Option(1, 1, B9600);
-            o.useDCON = !rtu;
-            o.useRTU = rtu;
-            return Assert.Single(line.Search(Utility.SearchNormal));
-        }
 
         static AnalogInputModule Dcon7018()
         {
@@ -42,7 +32,7 @@ namespace LANNOTRA.Tests
         {
             AnalogInputModule module = Dcon7018();
             module.Values[3] = 250.5;
-            CIO io = Found(module, false);
+            CIO io = line.Find(module, false);
             CmdDebug p = null;
             float f = 0;
             short h = 0;
@@ -57,7 +47,7 @@ namespace LANNOTRA.Tests
         {
             ModbusAnalogInputModule module = Modbus7018();
             module.Values[3] = -100;
-            CIO io = Found(module, true);
+            CIO io = line.Find(module, true);
             CmdDebug p = null;
             float f = 0;
             short h = 0;
@@ -74,7 +64,7 @@ namespace LANNOTRA.Tests
         {
             AnalogInputModule module = Dcon7018();
             module.Values[0] = reading;
-            CIO io = Found(module, false);
+            CIO io = line.Find(module, false);
             CmdDebug p = null;
             float f = 0;
             short h = 0;
@@ -90,7 +80,7 @@ namespace LANNOTRA.Tests
         {
             ModbusAnalogInputModule module = Modbus7018();
             module.Values[1] = reading;
-            CIO io = Found(module, true);
+            CIO io = line.Find(module, true);
             string dir = Platform.GetAppPath() + "/cmd_Config/modbus";
             string table = dir + "/M-7018.ini";
             bool madeDir = !Directory.Exists(dir);
@@ -116,7 +106,7 @@ namespace LANNOTRA.Tests
         [Fact]
         public void AQuestionMarkReplyGivesResultStrCheckError()
         {
-            CIO io = Found(Dcon7018(), false);
+            CIO io = line.Find(Dcon7018(), false);
             CmdDebug p = null;
             float f = 0;
             short h = 0;
@@ -131,7 +121,7 @@ namespace LANNOTRA.Tests
         {
             AnalogInputModule module = Dcon7018();
             module.Values[0] = 100;
-            CIO io = Found(module, false);
+            CIO io = line.Find(module, false);
             io.isOffline = true;
             StringWriter traffic = new StringWriter();
             line.Sim.Log = traffic;
@@ -157,7 +147,7 @@ namespace LANNOTRA.Tests
         public void ThermocoupleOpenDetectionSetIsReadBack()
         {
             AnalogInputModule module = Dcon7018();
-            CIO io = Found(module, false);
+            CIO io = line.Find(module, false);
             CmdDebug p = new CmdDebug("");
             short enabled = 0;
 

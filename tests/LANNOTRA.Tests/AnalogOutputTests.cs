@@ -8,7 +8,6 @@ namespace LANNOTRA.Tests
 {
     public class AnalogOutputTests : IClassFixture<SimulatedLine>
     {
-        const int B9600 = 6;
         readonly SimulatedLine line;
 
         public AnalogOutputTests(SimulatedLine line)
@@ -16,22 +15,12 @@ namespace LANNOTRA.Tests
             this.line = line;
         }
 
-        // The module as the program gets it: found by the search, its INI loaded.
-        CIO Find(Module module, bool rtu)
-        {
-            line.Hold(module);
-            SearchComportOption o = line.Option((short)module.Address, (short)module.Address, B9600);
-            o.useDCON = !rtu;
-            o.useRTU = rtu;
-            o.useTimeout = 300;
-            return Assert.Single(line.Search(Utility.SearchNormal));
-        }
 
         [Fact]
         public void WriteAOSetsTheOutputAndReadAOReadsItBack()
         {
             AnalogOutputModule module = new AnalogOutputModule("7024", 1, 4);
-            CIO io = Find(module, false);
+            CIO io = line.Find(module, false);
             CmdDebug p = new CmdDebug("AO");
             float value = 0;
             int raw = 0;
@@ -47,7 +36,7 @@ namespace LANNOTRA.Tests
         public void OverModbusRTUTheRawValueWrittenIsReadBack()
         {
             ModbusAnalogOutputModule module = new ModbusAnalogOutputModule("7024", 1, 4);
-            CIO io = Find(module, true);
+            CIO io = line.Find(module, true);
             CmdDebug p = new CmdDebug("AO");
             float value = 0;
             int raw = 0;
@@ -63,7 +52,7 @@ namespace LANNOTRA.Tests
         public void AChannelTheModuleLacksIsAnsweredWithQuestionMarkWhichIsAResultStringError()
         {
             AnalogOutputModule module = new AnalogOutputModule("7024", 1, 4);
-            CIO io = Find(module, false);
+            CIO io = line.Find(module, false);
             CmdDebug p = new CmdDebug("AO");
 
             Assert.Equal((short)ErrorCode.ResultStrCheckError, AOProtocol.Write_AO(io, ref p, 5, 0, 5.5f, 0));

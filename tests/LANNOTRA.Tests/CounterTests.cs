@@ -6,7 +6,6 @@ namespace LANNOTRA.Tests
 {
     public class CounterTests : IClassFixture<SimulatedLine>
     {
-        const int B9600 = 6;
         readonly SimulatedLine line;
 
         public CounterTests(SimulatedLine line)
@@ -14,22 +13,12 @@ namespace LANNOTRA.Tests
             this.line = line;
         }
 
-        // The module as the program gets it: found by the search, its INI loaded.
-        CIO Find(Module module, bool rtu)
-        {
-            line.Hold(module);
-            SearchComportOption o = line.Option((short)module.Address, (short)module.Address, B9600);
-            o.useDCON = !rtu;
-            o.useRTU = rtu;
-            o.useTimeout = 300;
-            return Assert.Single(line.Search(Utility.SearchNormal));
-        }
 
         [Fact]
         public void GetCounterReadsThePulsesCountedAndClearCounterSetsItToZero()
         {
             CounterModule module = new CounterModule("7080", 1, 2);
-            CIO io = Find(module, false);
+            CIO io = line.Find(module, false);
             module.Inputs.Pulse(1, 300);
             CmdDebug p = new CmdDebug("CF");
             int count = -1;
@@ -45,7 +34,7 @@ namespace LANNOTRA.Tests
         public void OverModbusRTUTheCounterIsTwoRegistersLowWordFirstAndACoilClearsIt()
         {
             ModbusCounterModule module = new ModbusCounterModule("7080", 1, 2);
-            CIO io = Find(module, true);
+            CIO io = line.Find(module, true);
             module.Inputs.Pulse(1, 70000);
             CmdDebug p = new CmdDebug("CF");
             int count = -1;
@@ -61,7 +50,7 @@ namespace LANNOTRA.Tests
         public void ClearCounterWithAProtocolOutsideItsSwitchIsACommandErrorAndSendsNothing()
         {
             CounterModule module = new CounterModule("7080", 1, 2);
-            CIO io = Find(module, false);
+            CIO io = line.Find(module, false);
             module.Inputs.Pulse(0, 5);
             io.useProtocol = 4;
             CmdDebug p = new CmdDebug("CF");

@@ -6,7 +6,6 @@ namespace LANNOTRA.Tests
 {
     public class DigitalIOTests : IClassFixture<SimulatedLine>
     {
-        const int B9600 = 6;
         readonly SimulatedLine line;
 
         public DigitalIOTests(SimulatedLine line)
@@ -14,22 +13,12 @@ namespace LANNOTRA.Tests
             this.line = line;
         }
 
-        // The module as the program gets it: found by the search, its INI loaded.
-        CIO Find(Module module, bool rtu)
-        {
-            line.Hold(module);
-            SearchComportOption o = line.Option((short)module.Address, (short)module.Address, B9600);
-            o.useDCON = !rtu;
-            o.useRTU = rtu;
-            o.useTimeout = 300;
-            return Assert.Single(line.Search(Utility.SearchNormal));
-        }
 
         [Fact]
         public void WriteDOSetsTheOutputsThatReadDOReadsBackAndReadDIReadsTheInputs()
         {
             DigitalIOModule module = new DigitalIOModule("7055", 1, 8) { Inputs = 0xA5 };
-            CIO io = Find(module, false);
+            CIO io = line.Find(module, false);
             CmdDebug p = new CmdDebug("DO");
             uint outputs = 0, inputs = 0;
             byte[] outputBits = new byte[8], inputBits = new byte[8];
@@ -48,7 +37,7 @@ namespace LANNOTRA.Tests
         public void WriteDOAnsweredWithExclamationInsteadOfGreaterThanIsAResultStringError()
         {
             DigitalIOModule module = new DigitalIOModule("7055", 1, 8) { Outputs = 0x01, HostWatchdogTimeout = true };
-            CIO io = Find(module, false);
+            CIO io = line.Find(module, false);
             CmdDebug p = new CmdDebug("DO");
 
             Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.WriteDO(io, ref p, 0x3C));
@@ -60,7 +49,7 @@ namespace LANNOTRA.Tests
         public void DICounterAndLatchesFollowTheInputEdgesAndClear()
         {
             DigitalIOModule module = new DigitalIOModule("7055", 1, 8);
-            CIO io = Find(module, false);
+            CIO io = line.Find(module, false);
             module.SetInputs(0x01);
             module.SetInputs(0x00);
             module.SetInputs(0x03);
@@ -85,7 +74,7 @@ namespace LANNOTRA.Tests
         public void OverModbusRTUOutputsAreCoilsAndInputsDiscreteInputs()
         {
             ModbusDigitalIOModule module = new ModbusDigitalIOModule("7055", 1, 8);
-            CIO io = Find(module, true);
+            CIO io = line.Find(module, true);
             module.SetInputs(0xA5);
             CmdDebug p = new CmdDebug("DO");
             uint outputs = 0, inputs = 0;
@@ -102,7 +91,7 @@ namespace LANNOTRA.Tests
         public void OverModbusRTUTheDICounterIsAnInputRegisterAndTheLatchesCoils()
         {
             ModbusDigitalIOModule module = new ModbusDigitalIOModule("7055", 1, 8);
-            CIO io = Find(module, true);
+            CIO io = line.Find(module, true);
             module.SetInputs(0x04);
             module.SetInputs(0x00);
             module.SetInputs(0x04);

@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading;
 using LANNOTRA;
 using ModuleSim;
+using Xunit;
 
 namespace LANNOTRA.Tests
 {
@@ -69,6 +70,20 @@ namespace LANNOTRA.Tests
                 o.baudrate.Add(code);
             Utility.sOption = o;
             return o;
+        }
+
+        /// <summary>
+        /// The module as the program gets it: found by a search at its address, 9600, DCON or
+        /// Modbus RTU, its INI loaded.
+        /// </summary>
+        public CIO Find(Module module, bool rtu)
+        {
+            Hold(module);
+            SearchComportOption o = Option((short)module.Address, (short)module.Address, 6);
+            o.useDCON = !rtu;
+            o.useRTU = rtu;
+            o.useTimeout = 300;
+            return Assert.Single(Search(Utility.SearchNormal));
         }
 
         /// <summary>Runs one search as frmMain starts it; the modules reported through FindIOEvent.</summary>
