@@ -917,7 +917,7 @@ namespace LANNOTRA
                 {
                     ID = str;
                     ini.ReadINI("Slot" + slot.ToString(), "TOTAL", "0", ref str);
-                    ret = Convert.ToInt16(str);
+                    ret = Convert.ToInt16(str, 16);
                     for (int i = 0; i < ret; i++)
                     {
                         ini.ReadINI("Slot" + slot.ToString(), "C" + string.Format("{0:X2}", i), "0", ref str);
@@ -1037,7 +1037,7 @@ namespace LANNOTRA
                                         configStruct.ScanedID = io.module.ID;
                                         if (configStruct.ConfigID == moduleID)
                                         {
-                                            if (cnt > 0)
+                                            if (cnt > 0 && configStruct.SlotStatus != AutoConfig.SLOTCMDFORMATERR)
                                             {
                                                 bool debugFlag = false;
                                                 io.module.ID = moduleID;
@@ -1269,7 +1269,7 @@ namespace LANNOTRA
                         }
                     }
                 }
-                ini.Save(file);
+                ini.Save(autoConfigPath + file);
             }
             catch (Exception exc)
             {

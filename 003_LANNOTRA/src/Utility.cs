@@ -290,6 +290,7 @@ namespace LANNOTRA
                 CIO io = new CIO();
                 io.module.ID = "";
                 io.usePort = portID;
+                io.useTimeout = sOption.useTimeout;
                 io.useBaudrate = (short)Var.USE_BAUDRATE_115200;
                 io.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                 io.useDataBit = 8;
