@@ -29,6 +29,7 @@ namespace LANNOTRA.Tests
         public readonly StringWriter Traffic = new StringWriter();
         readonly string portPath = "/dev/ttyUSB1", simPath, table, oldMachineStore, oldAutoConfigPath;
         readonly Process socat;
+        readonly List<ClientInterface> oldPorts = new List<ClientInterface>(IOAPI.InterfaceContainer);
         readonly int oldOSID, oldSlotCount;
         readonly string oldHWID, oldCPUName, oldHardwareType, oldPacName;
         readonly short oldOSPlatform;
@@ -140,6 +141,7 @@ namespace LANNOTRA.Tests
         public void Dispose()
         {
             IOAPI.uart_Close(Port);
+            IOAPI.InterfaceContainer.RemoveAll(c => !oldPorts.Contains(c));
             Sim.Stop();
             socat.Kill();
             socat.WaitForExit();
