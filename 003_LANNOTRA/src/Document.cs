@@ -77,7 +77,7 @@ namespace LANNOTRA
             bool bDebug = false;
 
             string str = remoteConfigPath;
-            string app_par = Platform.GetAppPath() + "\\auto_Config\\";
+            string app_par = Platform.GetAppPath() + "\\auto_config\\";
             //key path
             string subKey = "SOFTWARE\\Apps\\Dcon_Utility";
 

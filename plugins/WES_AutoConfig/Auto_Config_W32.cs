@@ -17,6 +17,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace LANNOTRA
@@ -301,7 +302,7 @@ namespace LANNOTRA
             for (int k = 0; k < titles.Count && k + 3 < comments.Count; k++)
             {
                 // one line, without '=': the INI keeps a value to its end of line and first '='
-                string text = string.Join("; ", comments[k + 3].Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)).Replace("\t", "").Replace(" = ", ": ").Replace("=", ": ").Trim();
+                string text = Regex.Replace(string.Join("; ", comments[k + 3].Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)).Replace("\t", ""), @"\s*=\s*", ": ").Trim();
                 if (text.Length > 0)
                 {
                     s.ConfigDescrName.Add(titles[k]);
@@ -321,7 +322,6 @@ namespace LANNOTRA
             }
             if (Path.GetExtension(name) == string.Empty)
                 name += ".ini";
-            details.Items.Clear();
             Directory.CreateDirectory(Document.autoConfigPath);
             Utility.OpenBackPlaneCom(ref port);
             Document.configArr = new AutoConfigStruct[8];       // SaveSlotAutoConfigCmd walks slots 0 to 7
@@ -340,6 +340,8 @@ namespace LANNOTRA
             ini.WriteINI("COMMENTS", "Description", description.Text.Trim() == string.Empty ? "-" : description.Text.Trim());
             ini.Save(path);
             Document.SaveSlotAutoConfigCmd(name);
+            ListFiles();
+            files.SelectedItem = name;          // shows the file's comments
             for (short i = 0; i < slots.Items.Count; i++)
             {
                 if (Document.configArr[i] == null)
@@ -349,12 +351,11 @@ namespace LANNOTRA
                 short n = Document.GetSlotAutoConfigCmd(name, i, ref id, cmds);
                 Show(i, 2, string.Format("{0}: {1} command(s) saved", id, n));
                 foreach (string c in cmds)
-                    details.Items.Add(string.Format("Slot{0} {1}: {2}", i, id, c));
+                    details.Items.Add(string.Format("Slot{0} {1}: {2}00{3}  ({4})", i, id,
+                        (char)Convert.ToByte(c.Substring(0, 2), 16), c.Substring(2, c.Length - 5), c));
             }
             Utility.CloseBackPlaneCom();
             status.Text = string.Format("{0} slot(s) backed up to {1}", saved, path);
-            ListFiles();
-            files.SelectedItem = name;
         }
 
         void OnRestore(object sender, EventArgs e)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using LANNOTRA;
+using Microsoft.Win32;
 using ModuleSim;
 using Xunit;
 
@@ -119,6 +120,25 @@ namespace LANNOTRA.Tests
             Assert.Equal(new[] { AutoConfig.CMDNOEXECUTE, AutoConfig.CMDDIDNOTRUN }, reported[2].CmdExecuteStatus);
             Assert.DoesNotContain("%", backplane.Traffic.ToString().Substring(sent));
             Assert.Equal(0x08, ai.TypeCode);
+        }
+
+        [Fact]
+        public void BackupsAreKeptInTheSameFolderOnTheNextStart()
+        {
+            string kept = Document.autoConfigPath;
+            Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\Apps\Dcon_Utility", false);
+            try
+            {
+                Document.Init();            // the first start notes the folder in the registry
+                string first = Document.autoConfigPath;
+                Document.Init();            // a later start reads it from there
+
+                Assert.Equal(first, Document.autoConfigPath);
+            }
+            finally
+            {
+                Document.autoConfigPath = kept;
+            }
         }
 
         [Fact]
