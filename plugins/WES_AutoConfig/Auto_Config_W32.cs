@@ -3,7 +3,9 @@
  * LANNOTRA.Auto_Config_W32). On a controller (Platform.GetPlatForm() not 0) the program's toolbar
  * button "backplaneconfig" loads it through Utility.LoadDLL, which calls Execute(null, false): a
  * modal window that lists the backplane's slots (Platform.GetSlotCount, IsSlot, ChangeToSlot,
- * which names a parallel card; a serial slot module answers its name on the backplane port).
+ * which names a parallel card; a serial slot module answers its name on the backplane port):
+ * slots 0 to GetSlotCount() - 1, the ones LoadAutoConfigCmd walks (the search walks 1 to
+ * GetSlotCount()).
  * Back Up reads the configuration of each serial slot module: of the commands in the module's
  * offline table (OffLineIO.GetOffLineIO), those whose present value the module reports. It
  * writes them through Document.configArr and Document.SaveSlotAutoConfigCmd to a file in
