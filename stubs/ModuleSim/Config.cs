@@ -4,11 +4,11 @@
  *   pty <simulator end> <program end>
  *   <kind> <ID> <address> <baud> <format> [checksum] [fw=<firmware>] [dip=<hex>] [ch=<channels>]
  *   slot <kind> <ID> <slot>             (a module in a slot of the unit above)
- *   backplane <slot count> <selection file>   (a controller's backplane: see Backplane.cs;
- *                                        its "card" lines are stubs/PACNET's and are skipped)
  * Kinds: ai, dio (DCON analog input, digital I/O), rtu, ascii (Modbus RTU, Modbus ASCII), unit
  * (expansion unit, slot count from the last digit of its ID). Format: N81, N82, E81 or O81.
  * Addresses are decimal; blank lines and lines starting with '#' are skipped.
+ * backplane <slot count> <selection file>: a controller's backplane (see Backplane.cs); the slot
+ * lines after it put modules in its slots; its "card" lines are stubs/PACNET's and are skipped.
  */
 using System;
 using System.Collections.Generic;
@@ -45,6 +45,12 @@ namespace ModuleSim
                 PortPath = w[2];
                 return;
             }
+            if (w[0] == "slot")
+            {
+                ExpansionUnit unit = (ExpansionUnit)Modules[Modules.Count - 1];
+                unit.Slots[int.Parse(w[3])] = (DconModule)Kinds[w[1]](w[2], 0, 8);
+                return;
+            }
             if (w[0] == "backplane")
             {
                 Modules.Add(new Backplane(w[2]));
@@ -52,12 +58,6 @@ namespace ModuleSim
             }
             if (w[0] == "card")
                 return;
-            if (w[0] == "slot")
-            {
-                ExpansionUnit unit = (ExpansionUnit)Modules[Modules.Count - 1];
-                unit.Slots[int.Parse(w[3])] = (DconModule)Kinds[w[1]](w[2], 0, 8);
-                return;
-            }
             Dictionary<string, string> opts = new Dictionary<string, string>();
             for (int i = 5; i < w.Length; i++)
             {
