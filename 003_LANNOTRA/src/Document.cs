@@ -77,7 +77,7 @@ namespace LANNOTRA
             bool bDebug = false;
 
             string str = remoteConfigPath;
-            string app_par = Platform.GetAppPath() + "\\auto_Config\\";
+            string app_par = Platform.GetAppPath() + "\\auto_config\\";
             //key path
             string subKey = "SOFTWARE\\Apps\\Dcon_Utility";
 
@@ -918,7 +918,7 @@ namespace LANNOTRA
                 {
                     ID = str;
                     ini.ReadINI("Slot" + slot.ToString(), "TOTAL", "0", ref str);
-                    ret = Convert.ToInt16(str);
+                    ret = Convert.ToInt16(str, 16);
                     for (int i = 0; i < ret; i++)
                     {
                         ini.ReadINI("Slot" + slot.ToString(), "C" + string.Format("{0:X2}", i), "0", ref str);
@@ -1038,7 +1038,7 @@ namespace LANNOTRA
                                         configStruct.ScanedID = io.module.ID;
                                         if (configStruct.ConfigID == moduleID)
                                         {
-                                            if (cnt > 0)
+                                            if (cnt > 0 && configStruct.SlotStatus != AutoConfig.SLOTCMDFORMATERR)
                                             {
                                                 bool debugFlag = false;
                                                 io.module.ID = moduleID;
@@ -1270,7 +1270,7 @@ namespace LANNOTRA
                         }
                     }
                 }
-                ini.Save(file);
+                ini.Save(autoConfigPath + file);
             }
             catch (Exception exc)
             {

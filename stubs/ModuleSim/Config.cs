@@ -14,6 +14,8 @@
  * init: a DCON module started with INIT* grounded (see DconModule.cs); the line gives the settings
  * it keeps for normal mode.
  * Addresses are decimal; blank lines and lines starting with '#' are skipped.
+ * backplane <slot count> <selection file>: a controller's backplane (see Backplane.cs); the slot
+ * lines after it put modules in its slots; its "card" lines are stubs/PACNET's and are skipped.
  */
 using System;
 using System.Collections.Generic;
@@ -79,6 +81,13 @@ namespace ModuleSim
                 unit.Slots[int.Parse(w[3])] = (DconModule)Kinds[w[1]](w[2], 0, 8);
                 return;
             }
+            if (w[0] == "backplane")
+            {
+                Modules.Add(new Backplane(w[2]));
+                return;
+            }
+            if (w[0] == "card")
+                return;
             Dictionary<string, string> opts = new Dictionary<string, string>();
             for (int i = 5; i < w.Length; i++)
             {
