@@ -20,6 +20,7 @@ namespace ModuleSim
         public int SupportedProtocol;       // "$AAP" digits: protocols it can speak, and the one in use
         public int UsedProtocol;
         public bool InitPin;                // INIT* grounded (INIT mode): "%" may change baud rate, format and checksum
+        public int ChannelEnable = 0xFF;    // "$AA5VV": the analog input channels in use
 
         public DconModule(string name, int address) : base(name, address)
         {
@@ -83,6 +84,11 @@ namespace ModuleSim
             if (lead == '$' && body.Length == 2 && body[0] == 'P' && InitPin && Hex(body.Substring(1), out n))
             {
                 UsedProtocol = n;       // "$AAPn": the protocol for normal mode, set in INIT mode
+                return "!" + AA;
+            }
+            if (lead == '$' && body.Length == 3 && body[0] == '5' && Hex(body.Substring(1), out n))
+            {
+                ChannelEnable = n;
                 return "!" + AA;
             }
             if (lead == '%' && body.Length == 8)
