@@ -104,6 +104,7 @@ namespace LANNOTRA
             comment.ReadOnly = true;
             comment.ScrollBars = ScrollBars.Both;
             comment.WordWrap = false;
+            comment.Font = new Font(FontFamily.GenericMonospace, 9);
             comment.SetBounds(10, 150, 665, 175);
             top.Controls.Add(comment);
 
@@ -111,6 +112,7 @@ namespace LANNOTRA
             results.Name = "results";
             results.Dock = DockStyle.Fill;
             results.HorizontalScrollbar = true;
+            results.Font = comment.Font;
             status = new Label();
             status.Name = "status";
             status.Dock = DockStyle.Bottom;
@@ -118,12 +120,12 @@ namespace LANNOTRA
             window.Controls.Add(results);
             window.Controls.Add(top);
             window.Controls.Add(status);
-            ListFiles();
 
             EventCenter.ExceptionEvent += OnException;
             EventCenter.IOExceptionEvent += OnIOException;
             try
             {
+                ListFiles();
                 window.ShowDialog();
             }
             finally
@@ -156,6 +158,8 @@ namespace LANNOTRA
             names.Sort(StringComparer.OrdinalIgnoreCase);
             foreach (string name in names)
                 files.Items.Add(name);
+            if (files.Items.Count > 0)
+                files.SelectedIndex = 0;
         }
 
         void OnSearch(object sender, EventArgs e)
