@@ -17,31 +17,22 @@ using System.Windows.Forms;
 
 namespace LANNOTRA
 {
-    public class ModEditor : IPlugin
+    // The module plug-in's window and reads (ModuleForm.cs of plugins/UI_Module, built in here
+    // too), with the register pool listed under them and a Save button.
+    public class ModEditor : ModuleForm
     {
-        CIO io;
-        Form window;
         ListView pool;
-        ListBox events;
-        bool closed;
-        bool busy;
-        HiPerfTimer timer = new HiPerfTimer();
 
-        public void Execute(CIO io, bool ifOffline)
+        public override void Execute(CIO io, bool ifOffline)
         {
-            this.io = io;
-            io.isOffline = ifOffline;
-            window = new Form();
+            base.Execute(io, ifOffline);
             window.Text = "Modbus Table Editor - " + io.module.ID + (ifOffline ? " (offline)" : "");
-            window.Size = new Size(560, 520);
-            Label info = new Label();
-            info.Dock = DockStyle.Top;
-            info.Height = 30;
-            info.Text = string.Format("{0}   Address {1} ({1:X2}h)   {2}   Baud Rate {3}", io.module.ioDescr,
-                io.netAddress, Var.protocolStr[Math.Max((int)io.useProtocol, 0)], Var.BaudRateSelection[io.useBaudrate]);
+            window.Size = new Size(560, 640);
             pool = new ListView();
+            pool.Name = "pool";
             pool.View = View.Details;
-            pool.Dock = DockStyle.Fill;
+            pool.Dock = DockStyle.Bottom;
+            pool.Height = 200;
             pool.Columns.Add("Command", 220);
             pool.Columns.Add("Function Code", 110);
             pool.Columns.Add("Address", 110);
@@ -49,18 +40,10 @@ namespace LANNOTRA
             save.Text = "Save";
             save.Dock = DockStyle.Bottom;
             save.Click += delegate { Save(); };
-            events = new ListBox();
-            events.Dock = DockStyle.Bottom;
-            events.Height = 140;
             events.HorizontalScrollbar = true;
             window.Controls.Add(pool);
             window.Controls.Add(save);
-            window.Controls.Add(events);
-            window.Controls.Add(info);
-            window.FormClosed += delegate { closed = true; };
             ShowPool();
-            window.Show();
-            EventCenter.ActivatedEvent(io.module.ID, window.Handle);
         }
 
         // One row per command in the pool; 0x46 commands have a sub-function instead of an address.
@@ -74,63 +57,19 @@ namespace LANNOTRA
             pool.EndUpdate();
         }
 
-        // Counts a failed exchange (10 in a row stop the updates); an answered command is kept
-        // for SaveServiceCmd.
-        bool Check(short ret, CmdDebug p)
+        // An answered command is also kept for SaveServiceCmd.
+        protected override bool Check(short ret, CmdDebug p)
         {
-            if (ret == (short)ErrorCode.NoError)
-            {
-                io.failedCnt = 0;
-                io.AddServiceCmd(p);
-                return true;
-            }
-            io.failedCnt++;
-            Log(p.cmdName + " [" + p.cmd + "] error " + ret);
-            return false;
+            if (!base.Check(ret, p))
+                return false;
+            io.AddServiceCmd(p);
+            return true;
         }
 
-        public void Update()
+        public override void Update()
         {
-            if (closed || io.isOffline)
-                return;
-            busy = true;
-            double start = timer.GetTicks();
-            CmdDebug p;
-            if (io.module.diCh > 0)
-            {
-                uint di = 0;
-                p = new CmdDebug("DI");
-                Check(DIOProtocol.ReadDI(io, ref p, ref di, new byte[64]), p);
-            }
-            if (io.module.doCh > 0)
-            {
-                uint dout = 0;
-                p = new CmdDebug("DO");
-                Check(DIOProtocol.ReadDO(io, ref p, ref dout, new byte[64]), p);
-            }
-            for (short ch = 0; ch < io.module.aiCh; ch++)
-            {
-                float f = 0;
-                short h = 0;
-                p = new CmdDebug("");
-                Check(AIProtocol.ReadAI(io, ref p, ch, (short)ReadingFormat.EngDec, io.TT, ref f, ref h), p);
-            }
-            for (short ch = 0; ch < io.module.aoCh; ch++)
-            {
-                float f = 0;
-                int l = 0;
-                p = new CmdDebug("");
-                Check(AOProtocol.Read_AO(io, ref p, ch, 0, ref f, ref l), p);
-            }
-            for (short ch = 0; ch < io.module.cfCh; ch++)
-            {
-                int v = 0;
-                p = new CmdDebug("");
-                Check(CFProtocol.GetCounter_Freq_CF(io, ref p, ch, 0, ref v), p);
-            }
+            base.Update();
             ShowPool();
-            io.oneLoopTime = timer.GetTicks() - start;
-            busy = false;
         }
 
         // Writes the table files and lists those there are.
@@ -154,26 +93,5 @@ namespace LANNOTRA
                 if (File.Exists(file))
                     Log("Saved " + file + " " + File.GetLastWriteTime(file).ToLongTimeString());
         }
-
-        void Log(string text)
-        {
-            events.Items.Add(text);
-            events.TopIndex = events.Items.Count - 1;
-        }
-
-        public bool CanUpdate() { return !busy && !closed; }
-
-        public bool CanShutDown() { return closed; }
-
-        public void Shutdown()
-        {
-            if (!closed) window.Close();
-        }
-
-        public void OnExceptionMessage(string exceptionSource, string msg) { Log(exceptionSource + ": " + msg); }
-
-        public void OnConfigEvent(int grade, string title, string message) { Log(title + " " + message); }
-
-        public CIO GetIO() { return io; }
     }
 }

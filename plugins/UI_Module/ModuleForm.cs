@@ -13,10 +13,10 @@ namespace LANNOTRA
 {
     public class ModuleForm : IPlugin
     {
-        CIO io;
-        Form window;
+        protected CIO io;
+        protected Form window;
         ListView values;
-        ListBox events;
+        protected ListBox events;
         FlowLayoutPanel doPanel;
         bool closed;
         bool busy;
@@ -25,7 +25,7 @@ namespace LANNOTRA
         uint doValue;
         HiPerfTimer timer = new HiPerfTimer();
 
-        public void Execute(CIO io, bool ifOffline)
+        public virtual void Execute(CIO io, bool ifOffline)
         {
             this.io = io;
             io.isOffline = ifOffline;
@@ -96,7 +96,7 @@ namespace LANNOTRA
         }
 
         // Counts a failed exchange (10 in a row stop the updates) or clears the count.
-        bool Check(short ret, CmdDebug p)
+        protected virtual bool Check(short ret, CmdDebug p)
         {
             if (ret == (short)ErrorCode.NoError)
             {
@@ -108,7 +108,7 @@ namespace LANNOTRA
             return false;
         }
 
-        public void Update()
+        public virtual void Update()
         {
             if (closed || io.isOffline)
             {
@@ -170,7 +170,7 @@ namespace LANNOTRA
             busy = false;
         }
 
-        void Log(string text)
+        protected void Log(string text)
         {
             if (closed)
                 return;

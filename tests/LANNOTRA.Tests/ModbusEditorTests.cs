@@ -49,7 +49,7 @@ namespace LANNOTRA.Tests
                 plugin.Update();
                 window.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
 
-                ListView pool = window.Controls.OfType<ListView>().Single();
+                ListView pool = window.Controls.OfType<ListView>().Single(v => v.Name == "pool");
                 Assert.Contains("READ_CH3_AI 0x04 3", pool.Items.Cast<ListViewItem>().Select(i => i.Text + " " + i.SubItems[1].Text + " " + i.SubItems[2].Text));
                 INI table = new INI(written[0], false);
                 string value = string.Empty;
