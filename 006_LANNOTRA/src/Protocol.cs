@@ -56,11 +56,48 @@ namespace LANNOTRA
         }
 
         /// <summary>
+        /// Sends the Modbus request "AA 46 &lt;sub&gt;" (function 0x46) and gives the reply's data
+        /// after "AA 46 &lt;sub&gt;", up to the CRC (doModbusCmd has already dropped an ASCII LRC).
+        /// The code shows neither the sub-functions nor the reply layouts past the name request
+        /// (sub-function 0); the ones chosen here, which stubs/ModuleSim answers, are: 0x00 the
+        /// name, 0x03 the firmware (both as text, or hex digits when not printable), 0x05 the line
+        /// parameters (data bits, npe, protocol in use, supported protocol).
+        /// </summary>
+        static short Modbus46(CIO io, CmdDebug p, byte sub, ref byte[] data)
+        {
+            short readCnt = 0, wT = 0;
+            byte[] recBuf = new byte[256];
+            p.cmd = string.Format("{0:X2} 46 {1:X2}", io.netAddress, sub);
+            byte[] cmd = ModbusStrToByte(p.cmd);
+            short ret = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref readCnt, recBuf, ref wT);
+            p.responseTime = wT;
+            int end = readCnt - (io.useProtocol == Protocol.Modbus ? 2 : 0);
+            if (ret != (short)ErrorCode.NoError)
+                return ret;
+            if (end <= 3 || recBuf[1] != 0x46 || recBuf[2] != sub)
+                return (short)ErrorCode.ResultStrCheckError;
+            data = new byte[end - 3];
+            Array.Copy(recBuf, 3, data, 0, data.Length);
+            return ret;
+        }
+
+        // Printable bytes as text, otherwise as hex digits (BCD style, 0x70 0x17 -> "7017") with
+        // trailing zero padding trimmed.
+        static string ModbusText(byte[] data)
+        {
+            foreach (byte b in data)
+                if (b < 0x20 || b > 0x7E)
+                {
+                    string hex = BitConverter.ToString(data).Replace("-", "");
+                    while (hex.EndsWith("00")) hex = hex.Substring(0, hex.Length - 2);
+                    return hex;
+                }
+            return Encoding.ASCII.GetString(data);
+        }
+
+        /// <summary>
         /// Reads the module name: "$AAM" -> "!AA&lt;name&gt;" over DCON; over Modbus the request
-        /// "AA 46 00" (function 0x46, sub-function 0). The reply layout after "AA 46 00" is not
-        /// shown by the code; the one chosen here, which stubs/ModuleSim answers, is the name's
-        /// bytes up to the CRC/LRC: printable bytes are the name as text, otherwise the bytes are
-        /// read as hex digits (BCD style, 0x70 0x17 -> "7017") with trailing zero padding trimmed.
+        /// "AA 46 00" (function 0x46, sub-function 0; see Modbus46 for the reply).
         /// </summary>
         public static short CheckModuleName(CIO io, ref CmdDebug p, ref string name)
         {
@@ -74,28 +111,10 @@ namespace LANNOTRA
             }
             else
             {
-                short readCnt = 0, wT = 0;
-                byte[] recBuf = new byte[256];
-                p.cmd = string.Format("{0:X2} 46 00", io.netAddress);
-                byte[] cmd = ModbusStrToByte(p.cmd);
-                ret = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref readCnt, recBuf, ref wT);
-                p.responseTime = wT;
-                int end = readCnt - (io.useProtocol == Protocol.Modbus ? 2 : 0);     // the CRC; doModbusCmd has dropped the ASCII LRC
+                byte[] data = null;
+                ret = Modbus46(io, p, 0x00, ref data);
                 if (ret == (short)ErrorCode.NoError)
-                {
-                    if (end <= 3 || recBuf[1] != 0x46)
-                        return (short)ErrorCode.ResultStrCheckError;
-                    bool printable = true;
-                    for (int i = 3; i < end; i++)
-                        if (recBuf[i] < 0x20 || recBuf[i] > 0x7E) printable = false;
-                    if (printable)
-                        name = Encoding.ASCII.GetString(recBuf, 3, end - 3);
-                    else
-                    {
-                        name = BitConverter.ToString(recBuf, 3, end - 3).Replace("-", "");
-                        while (name.EndsWith("00")) name = name.Substring(0, name.Length - 2);
-                    }
-                }
+                    name = ModbusText(data);
             }
             if (ret == (short)ErrorCode.NoError)
                 io.module.ID = name;
@@ -119,13 +138,19 @@ namespace LANNOTRA
             return CheckModuleName(io, ref p, ref name);
         }
 
-        // "$AAF" -> "!AA<firmware>" (DCON only; Modbus has no firmware request here).
+        // "$AAF" -> "!AA<firmware>"; over Modbus "AA 46 03" (see Modbus46).
         public static short GetFirmware(CIO io, ref string fw)
         {
-            if (io.useProtocol > Protocol.DCON)
-                return (short)ErrorCode.CmdError;
             CmdDebug p = new CmdDebug("GetFirmware");
             p.cmdType = (short)CmdType.GET_QUIET;
+            if (io.useProtocol > Protocol.DCON)
+            {
+                byte[] data = null;
+                short r = Modbus46(io, p, 0x03, ref data);
+                if (r == (short)ErrorCode.NoError)
+                    fw = ModbusText(data);
+                return r;
+            }
             short ret = DCONQuery(io, p, "$", io.netAddress, "F");
             if (ret == (short)ErrorCode.NoError)
                 fw = p.rec.Substring(3);
@@ -146,11 +171,22 @@ namespace LANNOTRA
             return ret;
         }
 
-        // The Modbus register that holds the line parameters is not known to this code: the
-        // caller then takes the module as DCON-only.
+        // Over Modbus "AA 46 05" -> data bits, npe (0 N81, 1 O81, 2 E81, 3 N82, as the search
+        // codes it), the protocol in use and the supported protocol (see Modbus46).
         public static short GetCommunicationPara(CIO io, ref CmdDebug p, ref byte dataBits, ref byte npe, ref byte used, ref byte supported)
         {
-            return (short)ErrorCode.CmdError;
+            byte[] data = null;
+            p.cmdType = (short)CmdType.GET_QUIET;
+            short ret = Modbus46(io, p, 0x05, ref data);
+            if (ret != (short)ErrorCode.NoError)
+                return ret;
+            if (data.Length < 4)
+                return (short)ErrorCode.ResultStrCheckError;
+            dataBits = data[0];
+            npe = data[1];
+            used = data[2];
+            supported = data[3];
+            return ret;
         }
 
         // In INIT mode a module answers "$00M" at the default line settings.

@@ -5,14 +5,16 @@
  */
 using System;
 using System.Collections.Generic;
+using System.IO.Ports;
 using System.Text;
 
 namespace ModuleSim
 {
     /// <summary>
     /// Answers from its register table: coils (functions 1, 5, 15), discrete inputs (2), input
-    /// registers (4) and holding registers (3, 6, 16); and its name, function 0x46 sub-function 0,
-    /// as address, 0x46, 0x00, the name's ASCII bytes (the layout Protocol.CheckModuleName reads).
+    /// registers (4) and holding registers (3, 6, 16); and function 0x46 as Protocol.Modbus46 reads
+    /// it: sub-function 0 its name and 3 its firmware (address, 0x46, sub, the ASCII bytes), 5 its
+    /// line parameters (data bits, npe 0 N81/1 O81/2 E81/3 N82, protocol in use, supported 1).
     /// </summary>
     public class ModbusModule : Module
     {
@@ -44,11 +46,16 @@ namespace ModuleSim
         protected virtual byte[] Function(byte[] req)
         {
             byte fn = req[1];
-            if (fn == 0x46 && req.Length >= 3 && req[2] == 0)
+            if (fn == 0x46 && req.Length >= 3 && (req[2] == 0 || req[2] == 3))
             {
-                List<byte> name = new List<byte> { 0x46, 0x00 };
-                name.AddRange(Encoding.ASCII.GetBytes(Name));
-                return name.ToArray();
+                List<byte> text = new List<byte> { 0x46, req[2] };
+                text.AddRange(Encoding.ASCII.GetBytes(req[2] == 0 ? Name : Firmware));
+                return text.ToArray();
+            }
+            if (fn == 0x46 && req.Length >= 3 && req[2] == 5)
+            {
+                byte npe = (byte)(Line.Parity == Parity.Odd ? 1 : Line.Parity == Parity.Even ? 2 : Line.StopBits == 2 ? 3 : 0);
+                return new byte[] { 0x46, 5, (byte)Line.DataBits, npe, (byte)(Ascii ? 3 : 1), 1 };
             }
             if (req.Length < 6)
                 return Exception(fn, 3);

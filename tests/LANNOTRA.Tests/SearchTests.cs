@@ -50,6 +50,21 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void AFoundModbusModuleCarriesTheFirmwareAndProtocolsItReports()
+        {
+            line.Hold(At(new ModbusModule("7055", 3, 16) { Firmware = "B102", Ascii = true }, 9600, "N81"));
+            SearchComportOption o = line.Option(3, 3, B9600);
+            o.useDCON = false;
+            o.useASCII = true;
+
+            CIO io = Assert.Single(line.Search(Utility.SearchNormal));
+
+            Assert.Equal("B102", io.module.Firmware);
+            Assert.Equal(Protocol.ModbusASCII, io.eepSet_Protocol);
+            Assert.Equal(1, io.supportedProtocol);
+        }
+
+        [Fact]
         public void AHitOnN82IsReportedAsN81WhenTheModuleAlsoAnswersN81()
         {
             line.Hold(At(new AnalogInputModule("7017", 1, 8), 9600, "N81"), At(new AnalogInputModule("7017", 2, 8), 9600, "N82"));
