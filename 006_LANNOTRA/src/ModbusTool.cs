@@ -44,7 +44,6 @@ namespace LANNOTRA
             p.cmdName = "CH0" + name.Substring(cut);
             reg = io.modPool.GetModReg(p);
             p.cmdName = name;
-            io.modPool.GetModReg(p);
             if (!reg.hasRecorded || reg.refAddr == 0xFFFF)
                 return false;
             fn = reg.funCode;
