@@ -2614,7 +2614,7 @@ namespace LANNOTRA
 
         public static string AscArr2Str(byte[] b)
         {
-            return System.Text.Encoding.Unicode.GetString(System.Text.Encoding.Convert(new System.Text.ASCIIEncoding(), new System.Text.UnicodeEncoding(), b), 0, b.Length);
+            return System.Text.Encoding.Unicode.GetString(System.Text.Encoding.Convert(new System.Text.ASCIIEncoding(), new System.Text.UnicodeEncoding(), b));
         }
 
         public static short toByte(short bitCnt)

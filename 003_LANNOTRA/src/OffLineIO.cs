@@ -46,6 +46,10 @@ namespace LANNOTRA
                 io.useTimeout = 500;
                 io.retry = 1;
                 io.delayTime = 0;
+                io.usePort = port;
+                io.useBaudrate = (short)Var.USE_BAUDRATE_115200;
+                io.useDataBit = 8;
+                io.useStopBit = 1;
 
                 IOAPI.uart_Open(port, 115200, 8, 0, 1);
                 if (Platform.IsSlot(slot))

@@ -567,7 +567,7 @@ namespace LANNOTRA
                     baudrate = Convert.ToByte(response.Substring(5, 2), 16);
                     checksum = Convert.ToByte(response.Substring(7, 2), 16);
                     //
-                    if (baudrate < (byte)Var.Baudrate.BAUDRATE_9600) setBaudrate = (byte)Var.Baudrate.BAUDRATE_115200;
+                    if ((baudrate & 0x3F) < (byte)Var.Baudrate.BAUDRATE_9600) setBaudrate = (byte)((baudrate & 0xC0) | (byte)Var.Baudrate.BAUDRATE_115200);
                     else setBaudrate = (byte)(baudrate - 1);
                     cmdDebug = new CmdDebug("SetModuleConfig");
                     string dcmd = String.Format("%00{0:X2}{1:X2}{2:X2}{3:X2}", dataFormat, Addr, setBaudrate, checksum);

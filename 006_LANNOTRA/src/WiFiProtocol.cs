@@ -556,7 +556,7 @@ namespace LANNOTRA
 						pSSID[i]=pData[i + 1]; 
 						pSSID[i + 1]=pData[i]; 
 					}
-					ssid = IOAPI.AscArr2Str(pSSID);
+					ssid = IOAPI.AscArr2Str(pSSID).Split('\0')[0];
 				}
 			}
 			return ret;

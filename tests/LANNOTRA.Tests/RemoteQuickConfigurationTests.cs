@@ -149,6 +149,27 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void AModuleStoredAt1200WithEvenParityIsFoundInInitModeAndKeepsItsSettings()
+        {
+            AnalogInputModule module = new AnalogInputModule("7017", 1, 8) { InitPin = true, Line = LineSettings.Parse(1200, "E81") };
+            line.Hold(module);
+            CIO io = new CIO();
+            io.usePort = line.Port;
+            io.useBaudrate = (int)Var.Baudrate.BAUDRATE_9600;
+            io.useDataBit = 8;
+            io.useStopBit = 1;
+            io.useTimeout = 300;
+            io.retry = 1;
+            string id = string.Empty;
+            int err = 0;
+
+            Assert.True(Utility.SearchINITIO(io, ref id, ref err), Var.ErrorCodeStr[err]);
+
+            Assert.Equal("7017", id);
+            Assert.Equal("1200 E81", module.Line.ToString());
+        }
+
+        [Fact]
         public void AModuleThatLeftInitModeBeforeTheApplyIsRefusedAfterTheInitPinCheck()
         {
             AnalogInputModule module = new AnalogInputModule("7017", 1, 8) { InitPin = true, SupportedProtocol = 1 };

@@ -29,6 +29,21 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void TheSsidSetIsReadBackWholeAndAShorterOneWrittenAfterItEndsAtItsPadding()
+        {
+            CmdDebug p = new CmdDebug("WiFi");
+            string ssid = string.Empty;
+
+            Assert.Equal((short)ErrorCode.NoError, WiFiProtocol.SetWifi_SSID(io, ref p, "abcdefghijklmnopqrst"));
+            Assert.Equal((short)ErrorCode.NoError, WiFiProtocol.GetWifi_SSID(io, ref p, ref ssid));
+            Assert.Equal("abcdefghijklmnopqrst", ssid);
+
+            WiFiProtocol.SetWifi_SSID(io, ref p, "home1");
+            WiFiProtocol.GetWifi_SSID(io, ref p, ref ssid);
+            Assert.Equal("home1", ssid);
+        }
+
+        [Fact]
         public void AWpaPasswordIsWrittenAfterItsLengthTwoCharactersAWordAndReadBack()
         {
             CmdDebug p = new CmdDebug("WiFi");
