@@ -940,7 +940,7 @@ namespace LANNOTRA
         public static bool LoadAutoConfigCmd(string file)
         {
             short cnt = 0;
-            short ret = 0;
+            short ret = -1;
             string str = string.Empty;          
             if (file == string.Empty)
                 return false;
@@ -996,14 +996,22 @@ namespace LANNOTRA
                                     string temp1 = string.Empty;
                                     string temp2 = string.Empty;
                                     string temp3 = configStruct.ConfigCmd[j];
-                                    temp1 = Convert.ToChar(Convert.ToInt16(temp3.Substring(temp3.Length - 3, 2), 16)).ToString();
-                                    if (temp1 != "!" && temp1 != ">")
+                                    string str0 = temp3;
+                                    configStruct.CmdType.Add(temp3.Substring(Math.Max(temp3.Length - 1, 0)));
+                                    try
+                                    {
+                                        temp1 = Convert.ToChar(Convert.ToInt16(temp3.Substring(temp3.Length - 3, 2), 16)).ToString();
+                                        if (temp1 != "!" && temp1 != ">")
+                                            configStruct.SlotStatus = AutoConfig.SLOTCMDFORMATERR;
+                                        temp2 = Convert.ToChar(Convert.ToInt16(temp3.Substring(0, 2), 16)).ToString();
+                                        if (temp2 != "@" && temp2 != "#" && temp2 != "$" && temp2 != "~" && temp2 != "%")
+                                            configStruct.SlotStatus = AutoConfig.SLOTCMDFORMATERR;
+                                        str0 = Convert.ToChar(Convert.ToInt16(temp3.Substring(0, 2), 16)).ToString() + "00" + temp3.Substring(2, temp3.Length - 5);
+                                    }
+                                    catch (Exception)       // not hex, or too short for a lead character, a reply character and the type
+                                    {
                                         configStruct.SlotStatus = AutoConfig.SLOTCMDFORMATERR;
-                                    temp2 = Convert.ToChar(Convert.ToInt16(temp3.Substring(0, 2), 16)).ToString();
-                                    if (temp2 != "@" && temp2 != "#" && temp2 != "$" && temp2 != "~" && temp2 != "%")
-                                        configStruct.SlotStatus = AutoConfig.SLOTCMDFORMATERR;
-                                    configStruct.CmdType.Add(temp3.Substring(temp3.Length - 1, 1));
-                                    string str0 = Convert.ToChar(Convert.ToInt16(temp3.Substring(0, 2), 16)).ToString() + "00" + temp3.Substring(2, temp3.Length - 5);
+                                    }
                                     configStruct.DebugCmd.Add(str0);
                                     configStruct.DebugRec.Add("");
 
@@ -1187,11 +1195,12 @@ namespace LANNOTRA
 
                 catch (Exception exc)
                 {
+                    ret = -1;
                     EventCenter.Raise("Exception to load " + autoConfigPath + file + exc.Message, "Can not load auto configuration commands ");
                 }
                 IOAPI.uart_Close(portnum);
             }
-            return ret == 0 ? false : true;
+            return ret == 0;
         }
 
         /// <summary>

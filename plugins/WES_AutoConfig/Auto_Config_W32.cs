@@ -373,8 +373,10 @@ namespace LANNOTRA
             status.Text = "Restoring " + files.SelectedItem + " ...";
             Application.DoEvents();
             Document.configArr = null;          // LoadAutoConfigCmd does nothing while an earlier array is kept
-            Document.LoadAutoConfigCmd((string)files.SelectedItem);
-            status.Text = "Restored " + files.SelectedItem;
+            if (Document.LoadAutoConfigCmd((string)files.SelectedItem))
+                status.Text = "Restored " + files.SelectedItem;
+            else
+                status.Text = "Restore of " + files.SelectedItem + " failed";
         }
 
         static string SlotResult(AutoConfigStruct s)

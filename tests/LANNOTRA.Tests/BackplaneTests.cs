@@ -54,6 +54,7 @@ namespace LANNOTRA.Tests
                 slot, s.SlotStatus, string.Join(",", s.CmdExecuteStatus)));
             EventCenter.AutoConfigEvent += onSlot;
             string[] rows = null;
+            string status = null;
             Timer drive = new Timer();
             drive.Interval = 100;
             int ticks = 0;
@@ -68,6 +69,7 @@ namespace LANNOTRA.Tests
                 ((Button)tool.Controls.Find("backup", true)[0]).PerformClick();
                 ai.TypeCode = 0x07;         // the user changes the module's input range
                 ((Button)tool.Controls.Find("restore", true)[0]).PerformClick();
+                status = tool.Controls.Find("status", true)[0].Text;
                 rows = slots.Items.Cast<ListViewItem>().Select(i => string.Join(" | ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray();
                 tool.Close();
             };
@@ -88,6 +90,7 @@ namespace LANNOTRA.Tests
             Assert.Contains("%0000080A00\\r -> !00\\r", backplane.Traffic.ToString());
             Assert.Equal(0x08, ai.TypeCode);
             Assert.Equal(new[] { "Slot0 0 ", "Slot1 0 ", "Slot2 0 0", "Slot3 0 0" }, reported);
+            Assert.Equal("Restored backup.ini", status);
             Assert.Equal(new[] {
                 "Slot0 | (empty) | - | OK (nothing to restore)",
                 "Slot1 | 8055 | parallel card: no configuration to save | OK (nothing to restore)",
@@ -120,6 +123,50 @@ namespace LANNOTRA.Tests
             Assert.Equal(new[] { AutoConfig.CMDNOEXECUTE, AutoConfig.CMDDIDNOTRUN }, reported[2].CmdExecuteStatus);
             Assert.DoesNotContain("%", backplane.Traffic.ToString().Substring(sent));
             Assert.Equal(0x08, ai.TypeCode);
+        }
+
+        [Fact]
+        public void ALineThatIsNotHexIsAFormatErrorOfItsSlotAndTheSlotsAfterItAreStillRestored()
+        {
+            DigitalIOModule dio = new DigitalIOModule("87055", 0, 8);
+            backplane.Hold(4, "", null, null, new AnalogInputModule("87017", 0, 8), dio);
+            File.WriteAllText(backplane.Folder + "/auto_config/hello.ini",
+                "[Slot2]\nID=87017\nTOTAL=02\nC00=hello\nC01=2\n[Slot3]\nID=87055\nTOTAL=01\nC00=2500410A0021F\n");
+            List<AutoConfigStruct> reported = new List<AutoConfigStruct>();
+            EventCenter.AutoConfigEventHandler onSlot = (slot, s) => reported.Add(s);
+            EventCenter.AutoConfigEvent += onSlot;
+            bool restored;
+            try
+            {
+                Document.configArr = null;
+                restored = Document.LoadAutoConfigCmd("hello.ini");
+            }
+            finally
+            {
+                EventCenter.AutoConfigEvent -= onSlot;
+            }
+
+            Assert.Equal(4, reported.Count);
+            Assert.Equal(AutoConfig.SLOTCMDFORMATERR, reported[2].SlotStatus);
+            Assert.Equal(AutoConfig.SLOTOK, reported[3].SlotStatus);
+            Assert.Equal(new[] { AutoConfig.CMDOK }, reported[3].CmdExecuteStatus);
+            Assert.Equal(0x41, dio.TypeCode);
+            Assert.True(restored);
+        }
+
+        [Fact]
+        public void OffLineConfigSendsTheSlotsCommandsAndGivesEachOnesResult()
+        {
+            AnalogInputModule ai = new AnalogInputModule("87017", 0, 8);
+            backplane.Hold(3, "", null, null, ai);
+            File.WriteAllText(backplane.Folder + "/slot.ini", "[Slot2]\nID=87017\nTOTAL=01\nC00=2500070A0021F\n");
+            short cnt = 0;
+            short[] status = null;
+
+            Assert.Equal(OffLineIO.SLOTOK, OffLineIO.Config(SimulatedBackplane.Port, "87017", backplane.Folder, "slot.ini", 2, ref cnt, ref status));
+
+            Assert.Equal(new[] { OffLineIO.CMDOK }, status);
+            Assert.Equal(0x07, ai.TypeCode);
         }
 
         [Fact]
