@@ -12,7 +12,7 @@
  * wire, DALI master, serial converter), wifi, ble, tsl (Modbus register maps). Format: N81, N82,
  * E81 or O81.
  * init: a DCON module started with INIT* grounded (see DconModule.cs); the line gives the settings
- * it keeps for normal mode.
+ * it keeps for normal mode; the line "release" on the simulator's input leaves it (see Program.cs).
  * Addresses are decimal; blank lines and lines starting with '#' are skipped.
  * backplane <slot count> <selection file>: a controller's backplane (see Backplane.cs); the slot
  * lines after it put modules in its slots; its "card" lines are stubs/PACNET's and are skipped.

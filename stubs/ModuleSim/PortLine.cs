@@ -123,6 +123,10 @@ namespace ModuleSim
         public static extern uint cfgetospeed(byte[] termios);
         [DllImport("libc")]
         public static extern IntPtr ttyname(int fd);
+        [DllImport("libc")]
+        public static extern IntPtr signal(int signum, IntPtr handler);
+
+        public const int SIGTTIN = 21;
 
         public const short POLLIN = 1;
 

@@ -5,9 +5,15 @@
  *   mono ModuleSim.exe "LINE" ...       config lines on the command line (see Config.cs)
  * It logs each request and reply, and ends when the pty pair goes away. A "host" line makes it
  * also poll its modules itself; "net" lines make it answer the UDP search on 127.0.0.1.
+ * When a module starts in INIT mode ("init"), it reads its standard input: the line "release"
+ * releases INIT* of those modules, as a power reset with INIT* open would; each keeps its present
+ * address, baud rate, format, checksum, type and protocol. Started with "&", it reads the
+ * terminal once brought back with "fg".
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 
 namespace ModuleSim
 {
@@ -50,8 +56,45 @@ namespace ModuleSim
                     Console.WriteLine("  " + net);
                 udp.Start();
             }
+            List<DconModule> init = sim.Modules.FindAll(m => m is DconModule && ((DconModule)m).InitPin).ConvertAll(m => (DconModule)m);
+            if (init.Count > 0)
+            {
+                Console.WriteLine("Type \"release\" and Enter to release INIT* (a power reset at the present settings).");
+                Thread input = new Thread(() => ReadCommands(sim, init));
+                input.IsBackground = true;
+                input.Start();
+            }
             sim.Wait();
             return 0;
+        }
+
+        static void ReadCommands(Simulator sim, List<DconModule> init)
+        {
+            Native.signal(Native.SIGTTIN, (IntPtr)1);   // SIG_IGN: a job in the background is not stopped when it reads
+            TextReader stdin = new StreamReader(Console.OpenStandardInput());
+            while (true)
+            {
+                string command;
+                try
+                {
+                    command = stdin.ReadLine();
+                }
+                catch (IOException)
+                {
+                    Thread.Sleep(500);          // a job in the background: the terminal is its own again after "fg"
+                    continue;
+                }
+                if (command == null)
+                    return;
+                if (command.Trim() != "release")
+                    continue;
+                lock (sim.Modules)
+                    foreach (DconModule m in init)
+                    {
+                        m.InitPin = false;
+                        Console.WriteLine("  INIT* released: " + m);
+                    }
+            }
         }
     }
 }

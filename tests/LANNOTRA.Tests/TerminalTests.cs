@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using DCON_Utility_PC;
 using LANNOTRA;
@@ -86,6 +87,19 @@ namespace LANNOTRA.Tests
             Pick(2, "7053", 4, "READ_DI");
             Assert.Equal(":040200000010", Text("txtCmd").Text);
             Assert.Equal(":0402020200F6", Send(null));
+        }
+
+        [Fact]
+        public void EachCommandSentListsItsLineInTheEventList()
+        {
+            line.Hold(At(new AnalogInputModule("7017", 1, 8), 9600, "N81"));
+            ListBox events = FormDriver.Field<ListBox>(terminal, "lstEvent");
+
+            Send("$01M");
+
+            string listed = Assert.Single(events.Items.Cast<string>());
+            Assert.Contains("[ $01M ]; [ !017017 ]", listed);
+            Assert.EndsWith("==>OK", listed);
         }
 
         [Fact]

@@ -107,9 +107,10 @@ namespace DCON_Utility_PC
             this.gIO.module.ID = "Terminal";
             Document.LoadToolINI(ref this.gIO);
             this.InitializeComponent();
-            // Subscribes to static EventCenter events; both handlers do nothing until the form has
-            // been activated.
+            // Subscribes to static EventCenter events; the handlers do nothing until the form has
+            // been activated. IOAPI reports each exchange of this window's io on doIOConfigEvent.
             EventCenter.doConfigEvent += new EventCenter.ConfigEventHandler(this.OnConfigEvent);
+            EventCenter.doIOConfigEvent += (sent, grade, title, message) => { if (sent == this.io) this.OnConfigEvent(grade, title, message); };
             EventCenter.ExceptionEvent += new EventCenter.ExceptionHandler(this.OnExceptionMessage);
         }
 
