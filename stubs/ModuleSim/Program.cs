@@ -13,6 +13,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace ModuleSim
@@ -56,7 +57,7 @@ namespace ModuleSim
                     Console.WriteLine("  " + net);
                 udp.Start();
             }
-            List<DconModule> init = sim.Modules.FindAll(m => m is DconModule && ((DconModule)m).InitPin).ConvertAll(m => (DconModule)m);
+            List<DconModule> init = sim.Modules.OfType<DconModule>().Where(m => m.InitPin).ToList();
             if (init.Count > 0)
             {
                 Console.WriteLine("Type \"release\" and Enter to release INIT* (a power reset at the present settings).");

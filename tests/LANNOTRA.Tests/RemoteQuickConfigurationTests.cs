@@ -153,13 +153,7 @@ namespace LANNOTRA.Tests
         {
             AnalogInputModule module = new AnalogInputModule("7017", 1, 8) { InitPin = true, Line = LineSettings.Parse(1200, "E81") };
             line.Hold(module);
-            CIO io = new CIO();
-            io.usePort = line.Port;
-            io.useBaudrate = (int)Var.Baudrate.BAUDRATE_9600;
-            io.useDataBit = 8;
-            io.useStopBit = 1;
-            io.useTimeout = 300;
-            io.retry = 1;
+            CIO io = SimulatedModuleIO.At(line, 0, Protocol.DCON);
             string id = string.Empty;
             int err = 0;
 
