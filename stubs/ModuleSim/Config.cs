@@ -44,7 +44,7 @@ namespace ModuleSim
             { "vw", (id, address, ch) => new VibratingWireModule(id, address) },
             { "dali", (id, address, ch) => new DaliMaster(id, address, ch) },
             { "i752n", (id, address, ch) => new SerialConverter(id, address) },
-            { "wifi", (id, address, ch) => new ModbusModule(id, address, 1024) },
+            { "wifi", (id, address, ch) => new ModbusModule(id, address, 1024) { SsidRegister = 693 } },
             { "ble", (id, address, ch) => new ModbusModule(id, address, 1024) },
             { "tsl", (id, address, ch) => new ModbusModule(id, address, 1024) },
             { "ao", (id, address, ch) => new AnalogOutputModule(id, address, ch) },

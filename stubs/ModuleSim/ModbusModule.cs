@@ -19,6 +19,7 @@ namespace ModuleSim
     public class ModbusModule : Module
     {
         public bool Ascii;                  // Modbus ASCII framing instead of RTU
+        public int SsidRegister = -1;       // a write (16) starting here replaces the whole SSID, 16 registers
         public bool[] Coils;
         public bool[] DiscreteInputs;
         public ushort[] InputRegisters;
@@ -108,6 +109,8 @@ namespace ModuleSim
                 case 16:
                     if (count < 1 || start + count > HoldingRegisters.Length || req.Length < 7 + 2 * count)
                         return Exception(fn, 2);
+                    if (start == SsidRegister)
+                        Array.Clear(HoldingRegisters, start, 16);
                     for (int i = 0; i < count; i++)
                         HoldingRegisters[start + i] = (ushort)(req[7 + 2 * i] << 8 | req[8 + 2 * i]);
                     return Echo(req);

@@ -6,7 +6,7 @@ namespace LANNOTRA.Tests
 {
     public class WiFiProtocolTests : IClassFixture<SimulatedLine>
     {
-        readonly ModbusModule wifi = new ModbusModule("WIFI", 1, 1024);
+        readonly ModbusModule wifi = (ModbusModule)Config.Kinds["wifi"]("WIFI", 1, 0);
         readonly CIO io;
 
         public WiFiProtocolTests(SimulatedLine line)
@@ -29,7 +29,7 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
-        public void TheSsidSetIsReadBackWholeAndAShorterOneWrittenAfterItEndsAtItsPadding()
+        public void TheSsidSetIsReadBackWholeAndAShorterOneWrittenAfterItReplacesIt()
         {
             CmdDebug p = new CmdDebug("WiFi");
             string ssid = string.Empty;
@@ -38,9 +38,9 @@ namespace LANNOTRA.Tests
             Assert.Equal((short)ErrorCode.NoError, WiFiProtocol.GetWifi_SSID(io, ref p, ref ssid));
             Assert.Equal("abcdefghijklmnopqrst", ssid);
 
-            WiFiProtocol.SetWifi_SSID(io, ref p, "home1");
+            WiFiProtocol.SetWifi_SSID(io, ref p, "home");
             WiFiProtocol.GetWifi_SSID(io, ref p, ref ssid);
-            Assert.Equal("home1", ssid);
+            Assert.Equal("home", ssid);
         }
 
         [Fact]
