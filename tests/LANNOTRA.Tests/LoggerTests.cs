@@ -165,7 +165,8 @@ namespace LANNOTRA.Tests
             foreach (string l in logged)
             {
                 Match m = cycle.Match(l);
-                Assert.InRange(double.Parse(m.Groups[2].Value), 1, double.Parse(m.Groups[3].Value));
+                // a command and its reply read in one piece (a busy machine) give a dT0 near 0
+                Assert.InRange(double.Parse(m.Groups[2].Value), 0, double.Parse(m.Groups[3].Value));
             }
             Assert.Equal(logged.Select(l => "DCON: " + l), shown.Select(s => s.Substring(0, 6) + s.Substring(s.IndexOf("-> ") + 3)));
         }
