@@ -883,6 +883,13 @@ namespace DCON_Utility_PC
                 baud9,
                 baud10
             };
+            short timeout;
+            if (!short.TryParse(txtTimeout.Text, out timeout))
+            {
+                txtTimeout.Focus();
+                txtTimeout.SelectAll();
+                return;
+            }
             if (cboComport.Items.Count > 0)
             {
                 // The port number is cut from the list text after the three-letter prefix: "COM12"
@@ -914,9 +921,9 @@ namespace DCON_Utility_PC
             Utility.sOption.useEven = e81.Checked;
             Utility.sOption.useOdd = o81.Checked;
             Utility.sOption.needRTSToggle = rts0.Checked;
-            // Convert.ToInt16 throws on text that is not a number or is outside the short range;
-            // by then the other option fields have already been written.
-            Utility.sOption.useTimeout = System.Convert.ToInt16(txtTimeout.Text);
+            // The timeout was parsed before any option field was written; text that is not a
+            // number or is outside the short range keeps the dialog open with the box selected.
+            Utility.sOption.useTimeout = timeout;
             // A return of 0 from uart_Open is taken as success and is the only case in which the
             // options are saved; otherwise a message shows the port and the last Windows error
             // code.
