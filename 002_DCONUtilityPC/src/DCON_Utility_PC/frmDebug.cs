@@ -95,6 +95,12 @@ namespace DCON_Utility_PC
             LANNOTRA.EventCenter.doConfigEvent += new LANNOTRA.EventCenter.ConfigEventHandler(OnConfigEvent);
             LANNOTRA.EventCenter.ExceptionEvent += new LANNOTRA.EventCenter.ExceptionHandler(OnExceptionMessage);
         }
+
+        private void UnsubscribeEvents()
+        {
+            LANNOTRA.EventCenter.doConfigEvent -= new LANNOTRA.EventCenter.ConfigEventHandler(OnConfigEvent);
+            LANNOTRA.EventCenter.ExceptionEvent -= new LANNOTRA.EventCenter.ExceptionHandler(OnExceptionMessage);
+        }
         /// <summary>
         /// Fills the port list, selects the current port, then builds and applies the UI text
         /// tables. GetUIText has to run before LoadUIText, because it captures the untranslated
@@ -136,6 +142,7 @@ namespace DCON_Utility_PC
                 {
                     cboComport.SelectedIndex = 0;
                     currComPort = LANNOTRA.IOAPI.pacPortList[0].portName;
+                    currCom = LANNOTRA.IOAPI.pacPortList[0];
                 }
             }
 
@@ -501,6 +508,8 @@ namespace DCON_Utility_PC
 
             // uart_Open gets the baud value looked up by index, not the index itself. A non-zero
             // return skips all commands and goes straight to the close below.
+            try
+            {
             ret = LANNOTRA.IOAPI.uart_Open((short)io.usePort, LANNOTRA.Var.BaudRateSelection[io.useBaudrate], (byte)io.useDataBit, (byte)io.useParity, (byte)io.useStopBit);
             if (ret == 0)
             {
@@ -518,7 +527,18 @@ namespace DCON_Utility_PC
                 {
                     this.lstEvent1.Items.Add("INIT* to GND test $00M OK! rec length = " + RecLen.ToString()
                         + " rec = " + m + " time = " + timeSpan.ToString() + "ms");
-                    this.normalIO = io;
+                    this.normalIO = new LANNOTRA.CIO();
+                    this.normalIO.useInterface = io.useInterface;
+                    this.normalIO.doModel = io.doModel;
+                    this.normalIO.useTimeout = io.useTimeout;
+                    this.normalIO.usePort = io.usePort;
+                    this.normalIO.netAddress = io.netAddress;
+                    this.normalIO.useProtocol = io.useProtocol;
+                    this.normalIO.useBaudrate = io.useBaudrate;
+                    this.normalIO.useChecksum = io.useChecksum;
+                    this.normalIO.useParity = io.useParity;
+                    this.normalIO.useDataBit = io.useDataBit;
+                    this.normalIO.useStopBit = io.useStopBit;
                     // The module ID is the reply with its first three characters removed. For
                     // example, a reply "!00ABC" gives "ABC".
                     this.normalIO.module.ID = m.Substring(3);
@@ -661,6 +681,11 @@ namespace DCON_Utility_PC
 
                     MessageBox.Show(msg, "INIT* to GND test failed!");
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                LANNOTRA.EventCenter.Raise(ex.Message, "Exception at INIT* to GND test");
             }
 
             // The port is closed even when the open failed or the chain stopped early.
@@ -879,6 +904,8 @@ namespace DCON_Utility_PC
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                UnsubscribeEvents();
             if (disposing && (components != null))
             {
                 components.Dispose();
