@@ -48,6 +48,10 @@ namespace DCON_Utility_PC
         /// longer show the English names.
         /// </summary>
         List<string> preUIText = new List<string>();
+        /// <summary>
+        /// Position in uiName of the match behind each preUIText entry, kept in the same order.
+        /// </summary>
+        List<int> preUIIndex = new List<int>();
         public frmLanguage()
         {
             // Assigned before LoadToolINI so the ID is already set when gIO is passed in.
@@ -118,6 +122,7 @@ namespace DCON_Utility_PC
                                 {
                                     tab.TabPages[k].Text = gIO.uiValue[i];
                                     preUIText.Add(gIO.uiValue[i]);
+                                    preUIIndex.Add(i);
                                     break;
                                 }
                                 ++i;
@@ -146,6 +151,7 @@ namespace DCON_Utility_PC
                                             {
                                                 tab_1.TabPages[l].Text = gIO.uiValue[i];
                                                 preUIText.Add(gIO.uiValue[i]);
+                                                preUIIndex.Add(i);
                                                 break;
                                             }
                                             ++i;
@@ -169,6 +175,7 @@ namespace DCON_Utility_PC
                                                     {
                                                         c_2.Text = gIO.uiValue[i];
                                                         preUIText.Add(gIO.uiValue[i]);
+                                                        preUIIndex.Add(i);
                                                         break;
                                                     }
                                                     ++i;
@@ -187,6 +194,7 @@ namespace DCON_Utility_PC
                                         {
                                             c_1.Text = gIO.uiValue[i];
                                             preUIText.Add(gIO.uiValue[i]);
+                                            preUIIndex.Add(i);
                                             break;
                                         }
                                         ++i;
@@ -209,6 +217,7 @@ namespace DCON_Utility_PC
                             {
                                 c.Text = gIO.uiValue[i];
                                 preUIText.Add(gIO.uiValue[i]);
+                                preUIIndex.Add(i);
                                 break;
                             }
                             ++i;
@@ -370,7 +379,7 @@ namespace DCON_Utility_PC
         /// <summary>
         /// Like LoadUIText, but the search keys are the captions from preUIText instead of uiName,
         /// since the controls already show translated text. A caption found at position i takes
-        /// uiValue[i] from the reloaded tables.
+        /// uiValue[preUIIndex[i]] from the reloaded tables.
         /// </summary>
         private void RefreshUIText()        // 讀取語系
         {
@@ -396,10 +405,10 @@ namespace DCON_Utility_PC
                                 string name = s;
                                 if (tab.TabPages[k].Text.Trim() == name)
                                 {
-                                    tab.TabPages[k].Text = gIO.uiValue[i];
+                                    tab.TabPages[k].Text = gIO.uiValue[preUIIndex[i]];
                                     // preUIText[i] is updated in place, so a later refresh matches
                                     // the caption now on screen.
-                                    preUIText[i] = gIO.uiValue[i];
+                                    preUIText[i] = gIO.uiValue[preUIIndex[i]];
                                     break;
                                 }
                                 ++i;
@@ -423,8 +432,8 @@ namespace DCON_Utility_PC
                                             string name = s;
                                             if (tab_1.TabPages[l].Text.Trim() == name)
                                             {
-                                                tab_1.TabPages[l].Text = gIO.uiValue[i];
-                                                preUIText[i] = gIO.uiValue[i];
+                                                tab_1.TabPages[l].Text = gIO.uiValue[preUIIndex[i]];
+                                                preUIText[i] = gIO.uiValue[preUIIndex[i]];
                                                 break;
                                             }
                                             ++i;
@@ -444,8 +453,8 @@ namespace DCON_Utility_PC
                                                     string name = s;
                                                     if (c_2.Text.Trim() == name)
                                                     {
-                                                        c_2.Text = gIO.uiValue[i];
-                                                        preUIText[i] = gIO.uiValue[i];
+                                                        c_2.Text = gIO.uiValue[preUIIndex[i]];
+                                                        preUIText[i] = gIO.uiValue[preUIIndex[i]];
                                                         break;
                                                     }
                                                     ++i;
@@ -462,8 +471,8 @@ namespace DCON_Utility_PC
                                         string name = s;
                                         if (c_1.Text.Trim() == name)
                                         {
-                                            c_1.Text = gIO.uiValue[i];
-                                            preUIText[i] = gIO.uiValue[i];
+                                            c_1.Text = gIO.uiValue[preUIIndex[i]];
+                                            preUIText[i] = gIO.uiValue[preUIIndex[i]];
                                             break;
                                         }
                                         ++i;
@@ -483,8 +492,8 @@ namespace DCON_Utility_PC
                             string name = s;
                             if (c.Text.Trim() == name)
                             {
-                                c.Text = gIO.uiValue[i];
-                                preUIText[i] = gIO.uiValue[i];
+                                c.Text = gIO.uiValue[preUIIndex[i]];
+                                preUIText[i] = gIO.uiValue[preUIIndex[i]];
                                 break;
                             }
                             ++i;
