@@ -80,10 +80,13 @@ namespace DCON_Utility_PC
         /// <summary>
         /// Text currently shown on each translated caption, in the order LoadUIText met the
         /// captions. RefreshUIText finds a caption by this text and replaces entry i with
-        /// uiValue[i], so position i must stay paired with uiValue[i] for a switch to pick the
-        /// right string.
+        /// uiValue[preUIIndex[i]].
         /// </summary>
         private System.Collections.Generic.List<string> preUIText = new System.Collections.Generic.List<string>();
+        /// <summary>
+        /// Position in uiName of the match behind each preUIText entry, kept in the same order.
+        /// </summary>
+        private System.Collections.Generic.List<int> preUIIndex = new System.Collections.Generic.List<int>();
         /// <summary>
         /// Position in Utility.objList of the plug-in that timer1_Tick polls next. It is reset to 0
         /// by StartSearch, by StopSearch and when a polling round wraps.
@@ -602,9 +605,10 @@ namespace DCON_Utility_PC
         /// <summary>
         /// Handles language switches after the first load. It reloads uiName and uiValue and walks
         /// the same controls, in the same order, as LoadUIText. Each caption's current text is
-        /// looked up in preUIText; on a match at position i, the caption shows uiValue[i] and
-        /// preUIText[i] becomes that text. For example, if preUIText[2] is "Stop Search", the Stop
-        /// button's tooltip becomes uiValue[2]. A caption with no match keeps its text.
+        /// looked up in preUIText; on a match at position i, the caption shows uiValue[preUIIndex[i]]
+        /// and preUIText[i] becomes that text. For example, if preUIText[2] is "Stop Search" and
+        /// preUIIndex[2] is 3, the Stop button's tooltip becomes uiValue[3]. A caption with no match
+        /// keeps its text.
         /// </summary>
         private void RefreshUIText()
         {
@@ -638,8 +642,8 @@ namespace DCON_Utility_PC
 
                                 if (bt.Buttons[i].ToolTipText.Trim() == s)
                                 {
-                                    bt.Buttons[i].ToolTipText = gIO.uiValue[uiTextIndex];
-                                    preUIText[uiTextIndex] = gIO.uiValue[uiTextIndex];
+                                    bt.Buttons[i].ToolTipText = gIO.uiValue[preUIIndex[uiTextIndex]];
+                                    preUIText[uiTextIndex] = gIO.uiValue[preUIIndex[uiTextIndex]];
                                     break;
                                 }
                                 uiTextIndex++;
@@ -661,8 +665,8 @@ namespace DCON_Utility_PC
 
                                 if (lv.Columns[j].Text.Trim() == s)
                                 {
-                                    lv.Columns[j].Text = gIO.uiValue[uiTextIndex];
-                                    preUIText[uiTextIndex] = gIO.uiValue[uiTextIndex];
+                                    lv.Columns[j].Text = gIO.uiValue[preUIIndex[uiTextIndex]];
+                                    preUIText[uiTextIndex] = gIO.uiValue[preUIIndex[uiTextIndex]];
                                     break;
                                 }
                                 uiTextIndex++;
@@ -688,8 +692,8 @@ namespace DCON_Utility_PC
                                 if (tabControl.TabPages[i].Text.Trim() == s)
                                 {
 
-                                    tabControl.TabPages[i].Text = gIO.uiValue[uiTextIndex];
-                                    preUIText[uiTextIndex] = gIO.uiValue[uiTextIndex];
+                                    tabControl.TabPages[i].Text = gIO.uiValue[preUIIndex[uiTextIndex]];
+                                    preUIText[uiTextIndex] = gIO.uiValue[preUIIndex[uiTextIndex]];
                                     break;
                                 }
                                 uiTextIndex++;
@@ -718,8 +722,8 @@ namespace DCON_Utility_PC
                                             if (lv.Columns[j].Text.Trim() == s)
                                             {
 
-                                                lv.Columns[j].Text = gIO.uiValue[uiTextIndex];
-                                                preUIText[uiTextIndex] = gIO.uiValue[uiTextIndex];
+                                                lv.Columns[j].Text = gIO.uiValue[preUIIndex[uiTextIndex]];
+                                                preUIText[uiTextIndex] = gIO.uiValue[preUIIndex[uiTextIndex]];
                                                 break;
                                             }
                                             uiTextIndex++;
@@ -740,8 +744,8 @@ namespace DCON_Utility_PC
                                             if (subTable.TabPages[j].Text.Trim() == s)
                                             {
 
-                                                subTable.TabPages[j].Text = gIO.uiValue[uiTextIndex];
-                                                preUIText[uiTextIndex] = gIO.uiValue[uiTextIndex];
+                                                subTable.TabPages[j].Text = gIO.uiValue[preUIIndex[uiTextIndex]];
+                                                preUIText[uiTextIndex] = gIO.uiValue[preUIIndex[uiTextIndex]];
                                                 break;
                                             }
                                             uiTextIndex++;
@@ -769,8 +773,8 @@ namespace DCON_Utility_PC
                                                         if (lv.Columns[k].Text.Trim() == s)
                                                         {
 
-                                                            lv.Columns[k].Text = gIO.uiValue[uiTextIndex];
-                                                            preUIText[uiTextIndex] = gIO.uiValue[uiTextIndex];
+                                                            lv.Columns[k].Text = gIO.uiValue[preUIIndex[uiTextIndex]];
+                                                            preUIText[uiTextIndex] = gIO.uiValue[preUIIndex[uiTextIndex]];
                                                             break;
                                                         }
                                                         uiTextIndex++;
@@ -787,8 +791,8 @@ namespace DCON_Utility_PC
                                                     if (sc.Text.Trim() == s)
                                                     {
 
-                                                        sc.Text = gIO.uiValue[uiTextIndex];
-                                                        preUIText[uiTextIndex] = gIO.uiValue[uiTextIndex];
+                                                        sc.Text = gIO.uiValue[preUIIndex[uiTextIndex]];
+                                                        preUIText[uiTextIndex] = gIO.uiValue[preUIIndex[uiTextIndex]];
                                                         break;
                                                     }
                                                     uiTextIndex++;
@@ -807,8 +811,8 @@ namespace DCON_Utility_PC
                                         if (c.Text.Trim() == s)
                                         {
 
-                                            c.Text = gIO.uiValue[uiTextIndex];
-                                            preUIText[uiTextIndex] = gIO.uiValue[uiTextIndex];
+                                            c.Text = gIO.uiValue[preUIIndex[uiTextIndex]];
+                                            preUIText[uiTextIndex] = gIO.uiValue[preUIIndex[uiTextIndex]];
                                             break;
                                         }
                                         uiTextIndex++;
@@ -831,8 +835,8 @@ namespace DCON_Utility_PC
                         if (wControl.Text.Trim() == s)
                         {
 
-                            wControl.Text = gIO.uiValue[uiTextIndex];
-                            preUIText[uiTextIndex] = gIO.uiValue[uiTextIndex];
+                            wControl.Text = gIO.uiValue[preUIIndex[uiTextIndex]];
+                            preUIText[uiTextIndex] = gIO.uiValue[preUIIndex[uiTextIndex]];
                             break;
                         }
                         uiTextIndex++;
@@ -1144,7 +1148,7 @@ namespace DCON_Utility_PC
                                 }
                                 else
                                 {
-                                    this.Text = LANNOTRA.Platform.GetAppPath() + @"\system\ioLib\" + io.module.moduleDLL + ".dll";
+                                    this.Text = VerStr;
                                     LANNOTRA.Utility.LoadIO(LANNOTRA.Platform.GetAppPath() + @"\system\ioLib\" + io.module.moduleDLL + ".dll", io, false);
                                 }
                                 return;
@@ -1347,6 +1351,7 @@ namespace DCON_Utility_PC
 
                                     bt.Buttons[i].ToolTipText = gIO.uiValue[uiTextIndex];
                                     preUIText.Add(gIO.uiValue[uiTextIndex]);
+                                    preUIIndex.Add(uiTextIndex);
                                     break;
                                 }
                                 uiTextIndex++;
@@ -1370,6 +1375,7 @@ namespace DCON_Utility_PC
                                 {
                                     lv.Columns[j].Text = gIO.uiValue[uiTextIndex];
                                     preUIText.Add(gIO.uiValue[uiTextIndex]);
+                                    preUIIndex.Add(uiTextIndex);
                                     break;
                                 }
                                 uiTextIndex++;
@@ -1394,6 +1400,7 @@ namespace DCON_Utility_PC
 
                                     tabControl.TabPages[i].Text = gIO.uiValue[uiTextIndex];
                                     preUIText.Add(gIO.uiValue[uiTextIndex]);
+                                    preUIIndex.Add(uiTextIndex);
                                     break;
                                 }
                                 uiTextIndex++;
@@ -1424,6 +1431,7 @@ namespace DCON_Utility_PC
 
                                                 lv.Columns[j].Text = gIO.uiValue[uiTextIndex];
                                                 preUIText.Add(gIO.uiValue[uiTextIndex]);
+                                                preUIIndex.Add(uiTextIndex);
                                                 break;
                                             }
                                             uiTextIndex++;
@@ -1446,6 +1454,7 @@ namespace DCON_Utility_PC
 
                                                 subTable.TabPages[j].Text = gIO.uiValue[uiTextIndex];
                                                 preUIText.Add(gIO.uiValue[uiTextIndex]);
+                                                preUIIndex.Add(uiTextIndex);
                                                 break;
                                             }
                                             uiTextIndex++;
@@ -1475,6 +1484,7 @@ namespace DCON_Utility_PC
 
                                                             lv.Columns[k].Text = gIO.uiValue[uiTextIndex];
                                                             preUIText.Add(gIO.uiValue[uiTextIndex]);
+                                                            preUIIndex.Add(uiTextIndex);
                                                             break;
                                                         }
                                                         uiTextIndex++;
@@ -1493,6 +1503,7 @@ namespace DCON_Utility_PC
 
                                                         sc.Text = gIO.uiValue[uiTextIndex];
                                                         preUIText.Add(gIO.uiValue[uiTextIndex]);
+                                                        preUIIndex.Add(uiTextIndex);
                                                         break;
                                                     }
                                                     uiTextIndex++;
@@ -1513,6 +1524,7 @@ namespace DCON_Utility_PC
 
                                             c.Text = gIO.uiValue[uiTextIndex];
                                             preUIText.Add(gIO.uiValue[uiTextIndex]);
+                                            preUIIndex.Add(uiTextIndex);
                                             break;
                                         }
                                         uiTextIndex++;
@@ -1534,6 +1546,7 @@ namespace DCON_Utility_PC
 
                             wControl.Text = gIO.uiValue[uiTextIndex];
                             preUIText.Add(gIO.uiValue[uiTextIndex]);
+                            preUIIndex.Add(uiTextIndex);
                             break;
                         }
                         uiTextIndex++;
@@ -1897,6 +1910,7 @@ namespace DCON_Utility_PC
                 MessageBox.Show("Please close all activated form");
         	else
             {
+                lstV.SelectedIndices.Clear();
                 // uart_Open returning 0 is treated as success. On any other value, the port number
                 // and GetLastError are shown and PortOpen is cleared. The setup below runs in both
                 // cases.
