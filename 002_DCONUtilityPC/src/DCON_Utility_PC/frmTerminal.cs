@@ -83,7 +83,8 @@ namespace DCON_Utility_PC
         private short wT = 0;
         private string recStr = string.Empty;
         /// <summary>
-        /// Copied from Utility.sOption on load; SendCmd takes its timeout from cboTimeout instead.
+        /// Copied from Utility.sOption on load; SendCmd takes its timeout from cboTimeout instead,
+        /// and uses this one only when the cboTimeout text is not a number.
         /// </summary>
         private short useTimeout = 200;
         /// <summary>
@@ -99,6 +100,7 @@ namespace DCON_Utility_PC
         private Label lbSelIO;
         private ComboBox cboModel;
         private IContainer components = null;
+        private EventCenter.ForIOConfigEventHandler ioConfigHandler;
 
         public frmTerminal()
         {
@@ -110,7 +112,8 @@ namespace DCON_Utility_PC
             // Subscribes to static EventCenter events; the handlers do nothing until the form has
             // been activated. IOAPI reports each exchange of this window's io on doIOConfigEvent.
             EventCenter.doConfigEvent += new EventCenter.ConfigEventHandler(this.OnConfigEvent);
-            EventCenter.doIOConfigEvent += (sent, grade, title, message) => { if (sent == this.io) this.OnConfigEvent(grade, title, message); };
+            this.ioConfigHandler = (sent, grade, title, message) => { if (sent == this.io) this.OnConfigEvent(grade, title, message); };
+            EventCenter.doIOConfigEvent += this.ioConfigHandler;
             EventCenter.ExceptionEvent += new EventCenter.ExceptionHandler(this.OnExceptionMessage);
         }
 
@@ -259,9 +262,9 @@ namespace DCON_Utility_PC
         }
 
         /// <summary>
-        /// Picks an ID list by combo position only: index 0 is the 87K list, 1 the 7K list, 2 tM, 3
-        /// ZT, 4 BA and 5 others. The entries ChangePortOption adds decide which positions can be
-        /// selected.
+        /// Picks an ID list by combo position: index 0 is the 87K list, 1 the 7K list, 2 tM, 3
+        /// ZT, 4 BA and 5 others, and an entry named "Others" always picks the others list. The
+        /// entries ChangePortOption adds decide which positions can be selected.
         /// </summary>
         private void cboModel_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -279,7 +282,7 @@ namespace DCON_Utility_PC
             {
                 str = IOList.LoadtMList();
             }
-            else if (this.cboModel.SelectedIndex == 3)
+            else if ((this.cboModel.SelectedIndex == 3) && !"Others".Equals(this.cboModel.SelectedItem))
             {
                 str = IOList.LoadZTList();
             }
@@ -287,7 +290,7 @@ namespace DCON_Utility_PC
             {
                 str = IOList.LoadBAList();
             }
-            else if (this.cboModel.SelectedIndex == 5)
+            else if ((this.cboModel.SelectedIndex == 5) || "Others".Equals(this.cboModel.SelectedItem))
             {
                 str = IOList.LoadOthers();
             }
@@ -476,13 +479,20 @@ namespace DCON_Utility_PC
         }
 
         /// <summary>
-        /// Standard designer disposal of the component container before base disposal.
+        /// Standard designer disposal of the component container, then the form's handlers are
+        /// taken off the static EventCenter events, before base disposal.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
             if (disposing && (this.components != null))
             {
                 this.components.Dispose();
+            }
+            if (disposing)
+            {
+                EventCenter.doConfigEvent -= new EventCenter.ConfigEventHandler(this.OnConfigEvent);
+                EventCenter.doIOConfigEvent -= this.ioConfigHandler;
+                EventCenter.ExceptionEvent -= new EventCenter.ExceptionHandler(this.OnExceptionMessage);
             }
             base.Dispose(disposing);
         }
@@ -505,13 +515,15 @@ namespace DCON_Utility_PC
 
         /// <summary>
         /// KeyPreview is set, so Enter (code 13) from any focused control reaches this handler and
-        /// sends the command without the shape check in btnSendCmd_Click.
+        /// sends the command without the shape check in btnSendCmd_Click. The key is then marked
+        /// handled, so txtCmd_KeyPress does not send it a second time.
         /// </summary>
         private void frmTerminal_KeyPress(object sender, KeyPressEventArgs e)
         {
             if (Convert.ToInt16(e.KeyChar) == 13)
             {
                 this.SendCmd();
+                e.Handled = true;
             }
         }
 
@@ -1235,8 +1247,10 @@ namespace DCON_Utility_PC
                 short num = -1;
                 this.io.useInterface = 0;
                 this.io.doModel = true;
-                // The combo text is read as milliseconds, so "1000" gives a 1000 ms timeout.
-                this.io.useTimeout = Convert.ToInt16(this.cboTimeout.Text);
+                // The combo text is read as milliseconds, so "1000" gives a 1000 ms timeout; text
+                // that is not a short number gives the timeout copied from Utility.sOption.
+                short timeout;
+                this.io.useTimeout = short.TryParse(this.cboTimeout.Text, out timeout) ? timeout : this.useTimeout;
                 this.io.useProtocol = 0;
                 if (this.cboProtocol.SelectedIndex == 0)
                 {
@@ -1395,8 +1409,9 @@ namespace DCON_Utility_PC
         }
 
         /// <summary>
-        /// Enter sends the command. Lowercase 'a' to 'z' (0x61 to 0x7A) is shifted down by 0x20 to
-        /// uppercase, so 'm' (0x6D) becomes 'M' (0x4D) as it is typed.
+        /// Enter sends the command, unless frmTerminal_KeyPress has already handled it. Lowercase
+        /// 'a' to 'z' (0x61 to 0x7A) is shifted down by 0x20 to uppercase, so 'm' (0x6D) becomes
+        /// 'M' (0x4D) as it is typed.
         /// </summary>
         private void txtCmd_KeyPress(object sender, KeyPressEventArgs e)
         {
