@@ -392,7 +392,8 @@ namespace DCON_Utility_PC
             FileName = LANNOTRA.Platform.GetAppPath() + "\\system\\" + filePath;
 
             // 建立StreamReader物件
-            StreamReader sr = new StreamReader(FileName, Encoding.Default);
+            using (StreamReader sr = new StreamReader(FileName, Encoding.Default))
+            {
 
             // 檢查是否已達檔尾
             while (!sr.EndOfStream)
@@ -407,6 +408,7 @@ namespace DCON_Utility_PC
                     str = sr.ReadLine();
                     lstItem_tc.Items.Add(str);
                 }                
+            }
             }
 
         }
