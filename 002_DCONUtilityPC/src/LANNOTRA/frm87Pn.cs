@@ -339,9 +339,11 @@ namespace LANNOTRA
       string str = pIO.module.ID;
       // Takes the fourth character after the hyphen as the slot count: "RU-87P4" splits to "87P4",
       // and Substring(3, 1) gives "4". A typed ID with no hyphen, a shorter part or a non-digit
-      // there throws.
+      // there is not accepted, and the form stays open.
       string[] str_arry = str.Split('-');
-      Int16 slotCount = Convert.ToInt16(str_arry[1].Substring(3, 1));
+      Int16 slotCount;
+      if (str_arry.Length < 2 || str_arry[1].Length < 4 || !Int16.TryParse(str_arry[1].Substring(3, 1), out slotCount))
+        return;
       pIO.module.slotCount = slotCount;
       pIO.useDataBit = 8;
       pIO.useParity = 0;
