@@ -247,10 +247,14 @@ namespace LANNOTRA
                         for (int i = 0; i < fileName.Length; i++)
                             if (fileName[i].IndexOf('-') > 0)
                             {
+                                DateTime parsed;
                                 if (fileName[i].IndexOf('.') > 0)
-                                    dl.Add(Convert.ToDateTime((fileName[i]).Substring(0, fileName[i].IndexOf('.'))));
-                                else
-                                    dl.Add(Convert.ToDateTime((fileName[i])));
+                                {
+                                    if (DateTime.TryParse((fileName[i]).Substring(0, fileName[i].IndexOf('.')), out parsed))
+                                        dl.Add(parsed);
+                                }
+                                else if (DateTime.TryParse((fileName[i]), out parsed))
+                                    dl.Add(parsed);
                             }
                     }
                 }
