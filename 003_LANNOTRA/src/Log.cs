@@ -54,7 +54,8 @@ namespace LANNOTRA
             }
             catch (IOException eError)
             {
-                ALog.Close();
+                if (ALog != null)
+                    ALog.Close();
                 Console.WriteLine("OpenAppend " + filePathWithName + " Failed " + eError.Message);
                 return isNew;
             }
@@ -124,7 +125,8 @@ namespace LANNOTRA
             }
             catch (IOException eError)
             {
-                OLog.Close();
+                if (OLog != null)
+                    OLog.Close();
                 Console.WriteLine("OpenOverwrite " + filePathWithName + " Failed " + eError.Message);
                 return false;
             }
@@ -269,6 +271,7 @@ namespace LANNOTRA
         public int Read(char delmilter, int searchIndex, string searchString, ref string data)
         {
             bool bExist = false;
+            bool found = false;
             int ii = 0;
             string tmpStr = string.Empty;
             if (RLogOpened)
@@ -286,20 +289,23 @@ namespace LANNOTRA
                 {
                     tmpStr = RLog.ReadLine().Trim();
                     string[] strArrayTmp = tmpStr.Split(delmilter);
-                    if (strArrayTmp[searchIndex] == searchString)
+                    if (searchIndex < strArrayTmp.Length && strArrayTmp[searchIndex] == searchString)
                     {
+                        found = true;
                         break;
                     }
                     ii++;
                 }
                 RLog.Close();
 
-                data = tmpStr;
+                if (found)
+                    data = tmpStr;
                 return ii;
             }
             catch (IOException eError)
             {
-                RLog.Close();
+                if (RLog != null)
+                    RLog.Close();
                 Console.WriteLine("OpenReader " + filePathWithName + " Failed " + eError.Message);
                 return ii;
             }
@@ -351,7 +357,8 @@ namespace LANNOTRA
             }
             catch (IOException eError)
             {
-                RLog.Close();
+                if (RLog != null)
+                    RLog.Close();
                 Console.WriteLine("ReadKey " + filePathWithName + " Failed " + eError.Message);
                 return ii;
             }
@@ -366,6 +373,11 @@ namespace LANNOTRA
             System.IO.FileStream fileFS = new System.IO.FileStream(filePath, System.IO.FileMode.Open);
             System.IO.StreamReader fileReader = new System.IO.StreamReader(fileFS, Encoding.Default);
             strData = fileReader.ReadLine();
+            if (strData == null)
+            {
+                fileReader.Close();
+                return dataSet;
+            }
 
             strArray = strData.Split(charArry);
             for (int ii = 0; ii <= strArray.GetUpperBound(0); ii++)
@@ -378,7 +390,7 @@ namespace LANNOTRA
             {
                 strArray = strData.Split(charArry);
                 System.Data.DataRow dataRow = dataTable.NewRow();
-                for (int jj = 0; jj <= strArray.GetUpperBound(0); jj++)
+                for (int jj = 0; jj <= strArray.GetUpperBound(0) && jj < dataTable.Columns.Count; jj++)
                 {
                     dataRow[jj] = strArray[jj].Trim();
                 }
@@ -422,7 +434,8 @@ namespace LANNOTRA
                         strArray = oneData.Split(',');
                         if (strArray[0] == key)
                         {
-                            saveStr = oneData.Replace(strArray[1], value);
+                            strArray[1] = value;
+                            saveStr = string.Join(",", strArray);
                             saveList.Add(saveStr);
                             found = true;
                         }
@@ -439,7 +452,8 @@ namespace LANNOTRA
 
                     RLog.Close();
                     OpenOverwrite("");
-                    Overwrite(saveList);
+                    if (OLogOpened)
+                        Overwrite(saveList);
                 }
                 catch (IOException eError)
                 {
@@ -452,6 +466,7 @@ namespace LANNOTRA
         public int ReadLine(int startLineNum, ref string data)
         {
             bool bExist = false;
+            bool found = false;
             int ii = 0;
             string tmpStr = string.Empty;
             if (RLogOpened)
@@ -470,18 +485,21 @@ namespace LANNOTRA
                     tmpStr = RLog.ReadLine().Trim();
                     if (startLineNum == ii)
                     {
+                        found = true;
                         break;
                     }
                     ii++;
                 }
                 RLog.Close();
 
-                data = tmpStr;
+                if (found)
+                    data = tmpStr;
                 return ii + 1;
             }
             catch (IOException eError)
             {
-                RLog.Close();
+                if (RLog != null)
+                    RLog.Close();
                 Console.WriteLine("OpenReader " + filePathWithName + " Failed " + eError.Message);
                 return ii;
             }
@@ -517,9 +535,10 @@ namespace LANNOTRA
                 }
                 RLog.Close();
 
-                FileUtil.DeleteFile(filePathWithName);
                 SortData(sortDirection, delmilter, sortIndex, ReadList);
-                ReadList.Insert(0, tmpHeadStr);
+                FileUtil.DeleteFile(filePathWithName);
+                if (hasFileHead)
+                    ReadList.Insert(0, tmpHeadStr);
 
                 OLog = new StreamWriter(filePathWithName, false, Encoding.Default);
                 foreach (string data in ReadList)
@@ -532,7 +551,8 @@ namespace LANNOTRA
             }
             catch (IOException eError)
             {
-                RLog.Close();
+                if (RLog != null)
+                    RLog.Close();
                 Console.WriteLine("OpenReader " + filePathWithName + " Failed " + eError.Message);
                 return ReadList;
             }
