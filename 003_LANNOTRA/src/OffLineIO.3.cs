@@ -605,8 +605,8 @@ namespace LANNOTRA
                     ConfigTitle.Add("CH5_TEMPERATURE_OFFSET"); ConfigCmd.Add("40A2C5T0021F");
                     ConfigTitle.Add("CH6_TEMPERATURE_OFFSET"); ConfigCmd.Add("40A2C6T0021F");
                     ConfigTitle.Add("CH7_TEMPERATURE_OFFSET"); ConfigCmd.Add("40A2C7T0021F");
-                    ConfigTitle.Add("CH8_TEMPERATURE_OFFSET"); ConfigCmd.Add("40A2C7T0021F");
-                    ConfigTitle.Add("CH9_TEMPERATURE_OFFSET"); ConfigCmd.Add("40A2C7T0021F");
+                    ConfigTitle.Add("CH8_TEMPERATURE_OFFSET"); ConfigCmd.Add("40A2C8T0021F");
+                    ConfigTitle.Add("CH9_TEMPERATURE_OFFSET"); ConfigCmd.Add("40A2C9T0021F");
                     ConfigTitle.Add("RESPONSE_DELAY_TIME"); ConfigCmd.Add("7ERD0021W");
                     break;
 
@@ -1361,7 +1361,7 @@ namespace LANNOTRA
                     ConfigTitle.Add("CH2_AO_FOR_POWER"); ConfigCmd.Add("232+00.0003EF");
                     ConfigTitle.Add("CH2_SET_AO_POWER"); ConfigCmd.Add("244221F");
                     ConfigTitle.Add("CH3_SET_RANGE_SLEW"); ConfigCmd.Add("24930021F");
-                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S2+00.00021P");
+                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S3+00.00021P");
                     ConfigTitle.Add("CH3_READ_AO_POWER_VALUE"); ConfigCmd.Add("7E7321R");
                     ConfigTitle.Add("CH3_COMPARE_AO_POWER_VALUE"); ConfigCmd.Add("23+00.0003EF");
                     ConfigTitle.Add("CH3_AO_POWER_ON_VALUE_EEP"); ConfigCmd.Add("7E6P3+00.00021P");
@@ -1425,7 +1425,7 @@ namespace LANNOTRA
                     ConfigTitle.Add("CH2_AO_FOR_POWER"); ConfigCmd.Add("232+00.0003EF");
                     ConfigTitle.Add("CH2_SET_AO_POWER"); ConfigCmd.Add("244221F");
                     ConfigTitle.Add("CH3_SET_RANGE_SLEW"); ConfigCmd.Add("24932021F");
-                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S2+00.00021P");
+                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S3+00.00021P");
                     ConfigTitle.Add("CH3_READ_AO_POWER_VALUE"); ConfigCmd.Add("7E7321R");
                     ConfigTitle.Add("CH3_COMPARE_AO_POWER_VALUE"); ConfigCmd.Add("23+00.0003EF");
                     ConfigTitle.Add("CH3_AO_POWER_ON_VALUE_EEP"); ConfigCmd.Add("7E6P3+00.00021P");
@@ -1489,7 +1489,7 @@ namespace LANNOTRA
                     ConfigTitle.Add("CH2_AO_FOR_POWER"); ConfigCmd.Add("232+00.0003EF");
                     ConfigTitle.Add("CH2_SET_AO_POWER"); ConfigCmd.Add("244221F");
                     ConfigTitle.Add("CH3_SET_RANGE_SLEW"); ConfigCmd.Add("24936021F");
-                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S2+00.00021P");
+                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S3+00.00021P");
                     ConfigTitle.Add("CH3_READ_AO_POWER_VALUE"); ConfigCmd.Add("7E7321R");
                     ConfigTitle.Add("CH3_COMPARE_AO_POWER_VALUE"); ConfigCmd.Add("23+00.0003EF");
                     ConfigTitle.Add("CH3_AO_POWER_ON_VALUE_EEP"); ConfigCmd.Add("7E6P3+00.00021P");
@@ -1555,7 +1555,7 @@ namespace LANNOTRA
                     ConfigTitle.Add("CH2_AO_FOR_POWER"); ConfigCmd.Add("232+00.0003EF");
                     ConfigTitle.Add("CH2_SET_AO_POWER"); ConfigCmd.Add("244221F");
                     ConfigTitle.Add("CH3_SET_RANGE_SLEW"); ConfigCmd.Add("24933021F");
-                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S2+00.00021P");
+                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S3+00.00021P");
                     ConfigTitle.Add("CH3_READ_AO_POWER_VALUE"); ConfigCmd.Add("247321R");
                     ConfigTitle.Add("CH3_COMPARE_AO_POWER_VALUE"); ConfigCmd.Add("23+00.0003EF");
                     ConfigTitle.Add("CH3_AO_POWER_ON_VALUE_EEP"); ConfigCmd.Add("7E6P3+00.00021P");
@@ -1624,7 +1624,7 @@ namespace LANNOTRA
                     ConfigTitle.Add("CH2_AO_FOR_POWER"); ConfigCmd.Add("232+00.0003EF");
                     ConfigTitle.Add("CH2_SET_AO_POWER"); ConfigCmd.Add("244221F");
                     ConfigTitle.Add("CH3_SET_RANGE_SLEW"); ConfigCmd.Add("24933021F");
-                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S2+00.00021P");
+                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S3+00.00021P");
                     ConfigTitle.Add("CH3_READ_AO_POWER_VALUE"); ConfigCmd.Add("247321R");
                     ConfigTitle.Add("CH3_COMPARE_AO_POWER_VALUE"); ConfigCmd.Add("23+00.0003EF");
                     ConfigTitle.Add("CH3_AO_POWER_ON_VALUE_EEP"); ConfigCmd.Add("7E6P3+00.00021P");
@@ -1733,7 +1733,7 @@ namespace LANNOTRA
                     ConfigTitle.Add("CH2_AO_FOR_POWER"); ConfigCmd.Add("232+00.0003EF");
                     ConfigTitle.Add("CH2_SET_AO_POWER"); ConfigCmd.Add("244221F");
                     ConfigTitle.Add("CH3_SET_RANGE_SLEW"); ConfigCmd.Add("24930021F");
-                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S2+00.00021P");
+                    ConfigTitle.Add("CH3_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S3+00.00021P");
                     ConfigTitle.Add("CH3_READ_AO_POWER_VALUE"); ConfigCmd.Add("7E7321R");
                     ConfigTitle.Add("CH3_COMPARE_AO_POWER_VALUE"); ConfigCmd.Add("23+00.0003EF");
                     ConfigTitle.Add("CH3_AO_POWER_ON_VALUE_EEP"); ConfigCmd.Add("7E6P3+00.00021P");
@@ -1876,7 +1876,7 @@ namespace LANNOTRA
                     ConfigTitle.Add("CH1_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S1+00.00021P");
                     ConfigTitle.Add("CH1_READ_AO_POWER_VALUE"); ConfigCmd.Add("7E4121R");
                     ConfigTitle.Add("CH1_COMPARE_AO_POWER_VALUE"); ConfigCmd.Add("23+00.0003EF");
-                    ConfigTitle.Add("CH1_AO_POWER_ON_VALUE_EEP"); ConfigCmd.Add("7E6P2+00.00021P");
+                    ConfigTitle.Add("CH1_AO_POWER_ON_VALUE_EEP"); ConfigCmd.Add("7E6P1+00.00021P");
                     ConfigTitle.Add("CH1_AO_FOR_POWER"); ConfigCmd.Add("231+00.0003EF");
                     ConfigTitle.Add("CH1_SET_AO_POWER"); ConfigCmd.Add("244121F");
                     ConfigTitle.Add("CHANNEL_ENABLE_STATUS"); ConfigCmd.Add("2453F21F");
@@ -1949,7 +1949,7 @@ namespace LANNOTRA
                     ConfigTitle.Add("CH1_AO_SAFE_VALUE_EEP"); ConfigCmd.Add("7E6S1+00.00021P");
                     ConfigTitle.Add("CH1_READ_AO_POWER_VALUE"); ConfigCmd.Add("7E4121R");
                     ConfigTitle.Add("CH1_COMPARE_AO_POWER_VALUE"); ConfigCmd.Add("23+00.0003EF");
-                    ConfigTitle.Add("CH1_AO_POWER_ON_VALUE_EEP"); ConfigCmd.Add("7E6P2+00.00021P");
+                    ConfigTitle.Add("CH1_AO_POWER_ON_VALUE_EEP"); ConfigCmd.Add("7E6P1+00.00021P");
                     ConfigTitle.Add("CH1_AO_FOR_POWER"); ConfigCmd.Add("231+00.0003EF");
                     ConfigTitle.Add("CH1_SET_AO_POWER"); ConfigCmd.Add("244121F");
                     ConfigTitle.Add("CHANNEL_ENABLE_STATUS"); ConfigCmd.Add("2453F21F");
