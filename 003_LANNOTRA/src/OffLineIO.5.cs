@@ -4,11 +4,13 @@ namespace LANNOTRA
 {
     public static partial class OffLineIO
     {
+        private static Int16 lastCfAlarmMode = 0;
+
         private static string GetOffLineCmdComments(LANNOTRA.CIO io, string cmdTitle, string cmd)
         {
             Int16 SYSTEM_SPEED;
             Int16 SYSTEM_PARA1;
-            Int16 CF_ALARM_MODE = 0;
+            Int16 CF_ALARM_MODE = lastCfAlarmMode;
 
             string comments = string.Empty;
             byte[] bts =new byte [8];
@@ -477,6 +479,7 @@ namespace LANNOTRA
                 case "CF_ALARM_MODE":
                     comments += "\tAlarm Mode = " + cmd.Substring(3, 1);
                     CF_ALARM_MODE = Convert.ToInt16(cmd.Substring(3, 1));
+                    lastCfAlarmMode = CF_ALARM_MODE;
                     break;
                 case "CF_DO_OUTPUT":
                     switch (cmd.Substring(5, 1))
@@ -499,7 +502,7 @@ namespace LANNOTRA
                 case "CH1_CF_ALARM_VALUE":
                     if (CF_ALARM_MODE != 0)
                     {
-                        if (cmdTitle.Substring(0, 3) == "0")
+                        if (cmdTitle.Substring(0, 3) == "CH0")
                         {
                             comments += "\tHigh Alarm Value = &" + cmd.Substring(4, 8) + "h";
                         }
@@ -750,7 +753,7 @@ namespace LANNOTRA
                         "[3] 0011->0111->1111","[4] 0011->0101->1001","[5] 0010->0110->1110",
                         "[6] 0010->0100->1000","[7] 0001"};
                     if (io.module.ID == "LC101")
-                        comments += "\t" + Var.checksumStr[bts[sData1]] + "DI Connection";
+                        comments += "\t" + Var.checksumStr[sData1] + "DI Connection";
                     else if ((io.module.ID == "LC104") || (io.module.ID == "SC4104") || (io.module.ID == "SC6104"))
                     {
                         comments += "\tDI Pair Connection Mode " + DI_CONNETION[sData1];
