@@ -99,7 +99,7 @@ namespace LANNOTRA
                                         string checkbyte = string.Empty;
                                         string cmd = reference[1];
 
-                                        if (index == 0)
+                                        if (index == 3)
                                         {
                                             if (id.Substring(0, 4) == "7080" || id == "87082")
                                                 //若是第一行命令代表是7080的led，需做調整
@@ -178,6 +178,10 @@ namespace LANNOTRA
                                         catch (Exception ex)
                                         {
                                             IOAPI.uart_Close(port);
+                                            for (int k = index - 2; k < cmdCnt; k++)
+                                                cmdStatus[k] = CMDNOEXECUTE;
+                                            errorStatus = SLOTCMDFAIL;
+                                            return errorStatus;
                                         }
                                     }//命令執行完畢，命令數若為2，index應該是5
                                 }// id correct
@@ -221,7 +225,7 @@ namespace LANNOTRA
                 index++;
             }
 
-            if (cmdTitle.Count > 0)
+            if (line.Length > 0)
             {
                 offlineCmd = Convert.ToChar(Convert.ToInt16(line.Substring(0, 2), 16)) + string.Format("{0:X2}", io.netAddress) + line.Substring(2, line.Length - 5);
             }
@@ -404,6 +408,10 @@ namespace LANNOTRA
                                 IOAPI.uart_Close(port);
                                 io.isOffline = true;
                                 Console.WriteLine("SendCmd Exception "+ex.Message);
+                                for (int k = i + 1; k < cmdCnt; k++)
+                                    cmdStatus[k] = CMDNOEXECUTE;
+                                errorStatus = SLOTCMDFAIL;
+                                return errorStatus;
                             }
                         }//命令執行完畢
                     }// cmdTotal == 空
@@ -489,7 +497,7 @@ namespace LANNOTRA
         /// <summary> 載入模組的離線組態命令 </summary>
         public static Boolean GetOffLineIO(CIO io)
         {
-            bool canuse = false;
+            bool canuse = true;
             short index = io.slotLocate;
             if (io.isRemote)
             {
