@@ -16,8 +16,8 @@ namespace LANNOTRA
                 {
                     if (data.IndexOf("[") >= 0)
                         break;
-                    string[] tmpArray = data.Split('=');
-                    if (tmpArray[0] == key)
+                    string[] tmpArray = data.Split(new char[] { '=' }, 2);
+                    if (tmpArray[0] == key && tmpArray.Length > 1)
                         return tmpArray[1];
                 }
                 else
