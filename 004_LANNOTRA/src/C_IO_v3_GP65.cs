@@ -562,6 +562,8 @@ namespace LANNOTRA
                 try
                 {
                     // A new client is made on every call and replaces the field.
+                    if (this.tcpClient != null)
+                        this.tcpClient.Close();
                     this.tcpClient = new TcpClient();
                     // Blocks until the connection succeeds or fails; IP may be an address or a
                     // host name.
@@ -573,6 +575,7 @@ namespace LANNOTRA
                 }
                 catch (IOException)
                 {
+                    this.tcpClient.Close();
                     // Connection failures that raise SocketException or IOException both map to
                     // false; other exception types, such as for a null IP or an out-of-range port,
                     // still reach the caller.
@@ -580,6 +583,7 @@ namespace LANNOTRA
                 }
                 catch (SocketException)
                 {
+                    this.tcpClient.Close();
                     return false;
                 }
             }
@@ -669,6 +673,8 @@ namespace LANNOTRA
 
             // Only protocol 1 writes content; with 0 or any other value both files are closed
             // empty.
+            try
+            {
             switch (this.useProtocol)
             {
                 case 0:
@@ -749,13 +755,17 @@ namespace LANNOTRA
 
                     break;
             }
-            // Reached for every protocol value on a normal return, so both files are closed either
+            }
+            finally
+            {
+            // Reached for every protocol value and on an exception, so both files are closed either
             // way.
             swCode.Flush();
             swCode.Close();
 
             swFile.Flush();
             swFile.Close(); 
+            }
         }
     }
 
