@@ -26,7 +26,7 @@ namespace LANNOTRA
 
 		public short  RemoveAt(short index)
 		{
-		  if (index > this.List.Count) 
+		  if (index >= this.List.Count) 
 			 return -1;
 		  else
 		  {
@@ -126,6 +126,8 @@ namespace LANNOTRA
             valStr = string.Empty;
 
             StreamReader iniReader_internal = new StreamReader(iniFile, Encoding.Default);
+            try
+            {
 
             while (!iniReader_internal.EndOfStream)
             {
@@ -135,7 +137,7 @@ namespace LANNOTRA
                 iniLine = System.Text.RegularExpressions.Regex.Replace(iniLine, "^[ \t]+|[ \t]+$", "");
 
                 //To comment is not supported in .net2.0 ini config, to Start comment with "/" instead.
-                if ((iniLine.Length > 3)
+                if ((iniLine.Length > 0)
                     && (iniLine.Substring(0, 1) != "/")
                     && iniLine.Substring(0, 1) != ";"
                     && iniLine.Substring(0, 1) != "*")
@@ -158,7 +160,7 @@ namespace LANNOTRA
 
 
                             //Split by "="
-                            arrPair = iniLine.Split(separator);
+                            arrPair = iniLine.Split(separator, 2);
 
                             //containers
                             keyStr = System.Text.RegularExpressions.Regex.Replace(arrPair[0], "^[ \t]+|[ \t]+$", "");
@@ -183,13 +185,19 @@ namespace LANNOTRA
                             pair.key = keyStr;
                             pair.val = valStr;
 
+                            if (this.Count == 0)
+                                Add(new SectionGroup(string.Empty));
                             Property pairList = this[(short)(this.Count - 1)].pairList;
                             pairList.Add(pair);
                         }
                     }
                 }
             }
-            iniReader_internal.Close();
+            }
+            finally
+            {
+                iniReader_internal.Close();
+            }
 
             return GetIni;
         }
@@ -311,6 +319,7 @@ namespace LANNOTRA
                 if (sec.Section() == secStr)
                 {
                     RemoveAt(i);
+                    i--;
                     SecDel = true;
                 }
             }
@@ -325,7 +334,7 @@ namespace LANNOTRA
 
         public short RemoveAt(short index)
         {
-            if (index > this.List.Count)
+            if (index >= this.List.Count)
                 return -1;
             else
             {
@@ -347,12 +356,15 @@ namespace LANNOTRA
                 file = iniFile;
 
             StreamWriter writer = new StreamWriter(file, false, Encoding.Default);
+            try
+            {
 
             for (short i = 0; i < this.Count; i++)
             {
                 SectionGroup pSecGroup = (SectionGroup)this[i];
 
-                writer.WriteLine("[" + pSecGroup.Section() + "]");
+                if (pSecGroup.Section().Length > 0)
+                    writer.WriteLine("[" + pSecGroup.Section() + "]");
 
                 for (short j = 0; j < pSecGroup.pairList.Count; j++)
                 {
@@ -361,7 +373,11 @@ namespace LANNOTRA
                 }
             }
 
-            writer.Close();
+            }
+            finally
+            {
+                writer.Close();
+            }
             return true;
         }
     }

@@ -35,7 +35,7 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
-        public void IniSkipsCommentsAndShortLinesAndGivesTheDefaultForAMissingKey()
+        public void IniSkipsCommentsAndReadsShortLinesAndGivesTheDefaultForAMissingKey()
         {
             string file = Path.Combine(App, "rule_test.ini");
             File.WriteAllLines(file, new[] {
@@ -45,8 +45,8 @@ namespace LANNOTRA.Tests
 
             Assert.True(ini.ReadINI("SEC", "key", "none", ref val));
             Assert.Equal("one", val);
-            Assert.False(ini.ReadINI("SEC", "k", "none", ref val));
-            Assert.Equal("none", val);
+            Assert.True(ini.ReadINI("SEC", "k", "none", ref val));
+            Assert.Equal("5", val);
             Assert.False(ini.ReadINI("B", "other", "dflt", ref val));
             Assert.Equal("dflt", val);
         }
