@@ -82,7 +82,7 @@ namespace LANNOTRA
 
         public int RemoveAt(int index)
         {
-            if (index > this.List.Count)
+            if (index >= this.List.Count)
                 return -1;
             else
             {
@@ -245,7 +245,7 @@ namespace LANNOTRA
 
         public int RemoveAt(int index)
         {
-            if (index > this.List.Count)
+            if (index >= this.List.Count)
                 return -1;
             else
             {
@@ -298,7 +298,7 @@ namespace LANNOTRA
 
         public int RemoveAt(int index)
         {
-            if (index > this.List.Count)
+            if (index >= this.List.Count)
                 return -1;
             else
             {
