@@ -121,6 +121,14 @@ namespace LANNOTRA
                 case 0x4b0:
                     baudIndex = 3;
                     break;
+
+                case 600:
+                    baudIndex = 2;
+                    break;
+
+                case 300:
+                    baudIndex = 1;
+                    break;
             }
             return baudIndex;
         }
@@ -181,7 +189,7 @@ namespace LANNOTRA
             ErrorCodeStr[11] = "ReadComStatusError";
             ErrorCodeStr[12] = "ResultStrCheckError";
             ErrorCodeStr[13] = "Wrong Command";
-            ErrorCodeStr[13] = "Wrong Protocol";
+            ErrorCodeStr[14] = "Wrong Protocol";
             ErrorCodeStr[15] = "TimeOut";
 
             ErrorCodeStr[17] = "ModuleIdError";
@@ -584,7 +592,7 @@ namespace LANNOTRA
             Var.gCaliZero[0x1d] = "0 mA";
             Var.gCaliSpan[0x1d] = "+ 20 mA";
             Var.gTypeMax[0x1d] = 20f;
-            Var.gTypeMin[0x1d] = 0f;
+            Var.gTypeMin[0x1d] = 4f;
             Var.gsRangeCode[30] = "+/- 10 V";
             Var.gTypeMax[30] = 10f;
             Var.gTypeMin[30] = -10f;
