@@ -114,8 +114,7 @@ namespace LANNOTRA
 			}
 			else if (os == "CE7")
 			{
-				// When CE7 runs on a CPU whose name lacks AM33, neither OSID nor Diff is assigned,
-				// so both keep their earlier values (0 and 1 on a first call).
+				// When CE7 runs on a CPU whose name lacks AM33, it is treated as CE7_X86 with Diff 1.
 				SlotCount = GetSlotCount();
 				//ARM CPU have other register , EX (AM33)
 				if (CPUName.IndexOf("AM33") >= 0)
@@ -123,6 +122,12 @@ namespace LANNOTRA
 					OSID = 5 ;
 					Append("CE7_ARM");
 					Diff = 2;
+				}
+				else
+				{
+					OSID = (int)OSType.CE7_X86;
+					Append("CE7_X86");
+					Diff = 1;
 				}
 
 			}
