@@ -560,16 +560,14 @@ namespace LANNOTRA
                         if (mode == 0)
                         {
                             fPara[0] = (float)(short)lPara[3];
-                            ret = 0;
                         }
                         else
                         {
                             fPara[0] = Protocol.ScaleHexToFloat(io, 1, rangeCode, (short)lPara[3]);
-                            ret = 0;
                         }
                         p.responseTime = recLen;
                         p.rec = Protocol.ModbusByteToStr(recDataArr, sendLen);
-                        return 0;
+                        return ret;
                     }
                     else
                     {
