@@ -5,8 +5,8 @@
  * handled by ModFun.modReadInt or modWriteInt. Every method first stamps p with a command type and
  * name. The Modbus branch then takes its address from ModbusTool.GetModbusCmd, from the module ID
  * or from a fixed value. Getters assign their ref output only when err is 0, and every method
- * returns 0, 12 for a reply without '!', 13 for an unknown protocol, or the transport's own
- * nonzero code.
+ * returns 0, 12 for a reply without '!' (also the empty reply of an offline module, which sends
+ * nothing), 13 for an unknown protocol, or the transport's own nonzero code.
  */
 using System;
 using LANNOTRA;
@@ -92,9 +92,9 @@ namespace LANNOTRA
                             p.rec = res0;
 
                             // An accepted reply starts with '!' followed by the two address
-                            // digits, so the payload begins at index 3. Reading res0[0] requires a
-                            // non-empty reply here.
-                            if (res0[0] != '!')
+                            // digits, so the payload begins at index 3. An offline module has sent
+                            // nothing, so its reply is empty and also gives 12.
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -215,7 +215,7 @@ namespace LANNOTRA
 
                             // A reply that does not start with '!' turns a transport success into
                             // 12, even though the command was delivered.
-                            if (res0[0] != '!')
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -313,7 +313,7 @@ namespace LANNOTRA
                             p.responseTime = recTime;
                             p.rec = res0;
 
-                            if (res0[0] != '!')
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -417,7 +417,7 @@ namespace LANNOTRA
                             p.responseTime = recTime;
                             p.rec = res0;
 
-                            if (res0[0] != '!')
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -538,7 +538,7 @@ namespace LANNOTRA
 
                             // A reply without '!' returns 12, and an accepted one returns 0.
                             // Nothing is read back to confirm the stored offset.
-                            if (res0[0] != '!')
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -580,7 +580,7 @@ namespace LANNOTRA
                     // offset is multiplied by 100 and cast to short, which drops anything past the
                     // hundredths toward zero. For example, 1.5 is written as 150, 1.257 as 125 and
                     // -1.257 as -125, and GetDL30xHumidityOffset divides by 100 to undo it.
-                    err = ModFun.modWriteInt(io, ref p, cntAddr, (short)(100 * offset));
+                    err = ModFun.modWriteInt(io, ref p, cntAddr, (short)(double)(100 * (decimal)offset));
                     if (err == 0)
                     {
                         err = 0;
@@ -654,7 +654,7 @@ namespace LANNOTRA
                             p.responseTime = recTime;
                             p.rec = res0;
 
-                            if (res0[0] != '!')
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -679,14 +679,12 @@ namespace LANNOTRA
                     {
                         cntAddr = 451;
                     }
-
-
-                    if (io.module.ID == "DL10")
+                    else if (io.module.ID == "DL10")
                     {
-                        // The if/else chain fixes the address: an ID exactly "DL10" uses 448, IDs
-                        // containing "DL110" or "iSN301" use 449, and every other ID uses 450. The
-                        // exact DL10 test does not match "DL110", so DL110 modules reach the
-                        // substring test.
+                        // The if/else chain fixes the address: an ID exactly "CL212" uses 451, an
+                        // ID exactly "DL10" uses 448, IDs containing "DL110" or "iSN301" use 449,
+                        // and every other ID uses 450. The exact DL10 test does not match "DL110",
+                        // so DL110 modules reach the substring test.
                         cntAddr = 448;
                     }
                     else if (io.module.ID.IndexOf("DL110") >= 0 ||
@@ -778,7 +776,7 @@ namespace LANNOTRA
                             p.responseTime = recTime;
                             p.rec = res0;
 
-                            if (res0[0] != '!')
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -801,13 +799,11 @@ namespace LANNOTRA
                     {
                         cntAddr = 451;
                     }
-
-
-                    if (io.module.ID == "DL10")
+                    else if (io.module.ID == "DL10")
                     {
-                        // This mirrors the getter's chain: exact DL10 uses 448, DL110 or iSN301
-                        // anywhere in the ID uses 449, and everything else uses 450, so each
-                        // family writes the address it reads.
+                        // This mirrors the getter's chain: exact CL212 uses 451, exact DL10 uses
+                        // 448, DL110 or iSN301 anywhere in the ID uses 449, and everything else
+                        // uses 450, so each family writes the address it reads.
                         cntAddr = 448;
                     }
                     else if (io.module.ID.IndexOf("DL110") >= 0 ||
@@ -821,7 +817,7 @@ namespace LANNOTRA
                     }
 
                     //發送與接收
-                    err = ModFun.modWriteInt(io, ref p, cntAddr, (short)(offset * 100));
+                    err = ModFun.modWriteInt(io, ref p, cntAddr, (short)(double)((decimal)offset * 100));
                     if (err == 0)
                     {
                         err = 0;
@@ -894,7 +890,7 @@ namespace LANNOTRA
                             p.responseTime = recTime;
                             p.rec = res0;
 
-                            if (res0[0] != '!')
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -1001,7 +997,7 @@ namespace LANNOTRA
                             p.responseTime = recTime;
                             p.rec = res0;
 
-                            if (res0[0] != '!')
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -1030,7 +1026,7 @@ namespace LANNOTRA
 
                     // The value is written in hundredths truncated toward zero, so 12.34 becomes
                     // 1234 and -0.456 becomes -45. GetPM25Offset divides by 100 to undo this.
-                    err = ModFun.modWriteInt(io, ref p, cntAddr, (Int16)(offset * 100));
+                    err = ModFun.modWriteInt(io, ref p, cntAddr, (Int16)(double)((decimal)offset * 100));
                     if (err == 0)
                     {
                         err = 0;
@@ -1103,7 +1099,7 @@ namespace LANNOTRA
                             p.responseTime = recTime;
                             p.rec = res0;
 
-                            if (res0[0] != '!')
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -1204,7 +1200,7 @@ namespace LANNOTRA
                             p.responseTime = recTime;
                             p.rec = res0;
 
-                            if (res0[0] != '!')
+                            if (res0.Length == 0 || res0[0] != '!')
                             {
                                 err = 12;
                             }
@@ -1232,7 +1228,7 @@ namespace LANNOTRA
 
                     // The value is written in hundredths truncated toward zero, so 4.5 becomes 450
                     // and -50 becomes -5000.
-                    err = ModFun.modWriteInt(io, ref p, cntAddr, (Int16)(offset * 100));
+                    err = ModFun.modWriteInt(io, ref p, cntAddr, (Int16)(double)((decimal)offset * 100));
                     if (err == 0)
                     {
                         err = 0;
@@ -1305,7 +1301,7 @@ namespace LANNOTRA
 							p.responseTime = recTime;
 							p.rec = res0;
 
-							if (res0[0] != '!')
+							if (res0.Length == 0 || res0[0] != '!')
 							{
 								err = 12;
 							}
@@ -1408,7 +1404,7 @@ namespace LANNOTRA
 							p.responseTime = recTime;
 							p.rec = res0;
 
-							if (res0[0] != '!')
+							if (res0.Length == 0 || res0[0] != '!')
 							{
 								err = 12;
 							}
@@ -1435,7 +1431,7 @@ namespace LANNOTRA
 					}
 
 					// Hundredths are truncated toward zero: 7.2 is written as 720.
-					err = ModFun.modWriteInt(io, ref p, cntAddr, (Int16)(offset * 100));
+					err = ModFun.modWriteInt(io, ref p, cntAddr, (Int16)(double)((decimal)offset * 100));
 					if (err == 0)
 					{
 						err = 0;
@@ -1509,7 +1505,7 @@ namespace LANNOTRA
 							p.responseTime = recTime;
 							p.rec = res0;
 
-							if (res0[0] != '!')
+							if (res0.Length == 0 || res0[0] != '!')
 							{
 								err = 12;
 							}
@@ -1618,7 +1614,7 @@ namespace LANNOTRA
 							p.responseTime = recTime;
 							p.rec = res0;
 
-							if (res0[0] != '!')
+							if (res0.Length == 0 || res0[0] != '!')
 							{
 								err = 12;
 							}
@@ -1727,7 +1723,7 @@ namespace LANNOTRA
 							p.responseTime = recTime;
 							p.rec = res0;
 
-							if (res0[0] != '!')
+							if (res0.Length == 0 || res0[0] != '!')
 							{
 								err = 12;
 							}
@@ -1827,7 +1823,7 @@ namespace LANNOTRA
 							p.responseTime = recTime;
 							p.rec = res0;
 
-							if (res0[0] != '!')
+							if (res0.Length == 0 || res0[0] != '!')
 							{
 								err = 12;
 							}
@@ -1850,7 +1846,7 @@ namespace LANNOTRA
 					cntAddr = 448;
 
 					// Hundredths are truncated toward zero: 3.4 becomes 340.
-					err = ModFun.modWriteInt(io, ref p, cntAddr, (Int16)(offset * 100));
+					err = ModFun.modWriteInt(io, ref p, cntAddr, (Int16)(double)((decimal)offset * 100));
 					if (err == 0)
 					{
 						err = 0;
@@ -1923,7 +1919,7 @@ namespace LANNOTRA
 							p.responseTime = recTime;
 							p.rec = res0;
 
-							if (res0[0] != '!')
+							if (res0.Length == 0 || res0[0] != '!')
 							{
 								err = 12;
 							}
@@ -2021,7 +2017,7 @@ namespace LANNOTRA
 							p.responseTime = recTime;
 							p.rec = res0;
 
-							if (res0[0] != '!')
+							if (res0.Length == 0 || res0[0] != '!')
 							{
 								err = 12;
 							}
@@ -2046,7 +2042,7 @@ namespace LANNOTRA
 
 					// Hundredths are truncated toward zero, so -2.6 becomes -260 here while the
 					// ASCII path rounds it to -3.
-					err = ModFun.modWriteInt(io, ref p, cntAddr, (Int16)(offset * 100));
+					err = ModFun.modWriteInt(io, ref p, cntAddr, (Int16)(double)((decimal)offset * 100));
 					if (err == 0)
 					{
 						err = 0;
