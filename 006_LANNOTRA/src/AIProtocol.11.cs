@@ -48,7 +48,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = str;
-			        if(str[0] == '!')
+			        if(str.Length > 0 && str[0] == '!')
 			        {
 				        sensorCnt = Convert.ToUInt16( str.Substring(3, 2), 16 );
 
@@ -119,7 +119,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = str;
-			        if(str[0] == '!')
+			        if(str.Length > 0 && str[0] == '!')
 			        {
 				        if(io.slotLocate >= 0 && !io.module.remote8K)
 				        {
@@ -182,7 +182,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = str;
-			        if (str[0] == '!')
+			        if (str.Length > 0 && str[0] == '!')
 			        {
 				        serialNo = str.Substring(3, 16);
 
@@ -257,7 +257,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = str;
-			        if(str[0] == '>')
+			        if(str.Length > 0 && str[0] == '>')
 			        {
                         ai = Convert.ToSingle(str.Substring(1), Var.provider);
 
@@ -280,7 +280,7 @@ namespace LANNOTRA
 
 		        if(ret == 0)
 		        {
-                    ai = ax / 100f;
+                    ai = (short)ax / 100f;
 		        }
 	        }
 
@@ -330,7 +330,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = str;
-			        if(str[0] == '!')
+			        if(str.Length > 0 && str[0] == '!')
 			        {
 				        cnt = Convert.ToUInt16( str.Substring(3, 2), 16 );
 
@@ -404,7 +404,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = str;
-			        if(str[0] == '!')
+			        if(str.Length > 0 && str[0] == '!')
 			        {
 				        serialNo = str.Substring(3, 16);
 
@@ -478,7 +478,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = str;
-			        if(str[0] == '!')
+			        if(str.Length > 0 && str[0] == '!')
 			        {
 				        if(io.slotLocate >= 0 && !io.module.remote8K)
 				        {
@@ -541,7 +541,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = str;
-			        if(str[0] == '!')
+			        if(str.Length > 0 && str[0] == '!')
 			        {
 				        cnt = Convert.ToUInt16( str.Substring(3, 2), 16 );
 
@@ -613,7 +613,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = str;
-			        if(str[0] == '!')
+			        if(str.Length > 0 && str[0] == '!')
 			        {
 				        serialNo = str.Substring(3, 16);
 
@@ -685,7 +685,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = str;
-			        if(str[0] == '!')
+			        if(str.Length > 0 && str[0] == '!')
 			        {
 				        if(io.slotLocate >= 0 && !io.module.remote8K)
 				        {
@@ -769,7 +769,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = rec;
-			        if( rec[0] != '!' )
+			        if( rec.Length == 0 || rec[0] != '!' )
 			        {
                         ret = 12;			//  data Format error
 			        }
@@ -786,6 +786,7 @@ namespace LANNOTRA
 		        if(!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref cno, ref add))
 		        {
 			        Document.TLog( io.module.ID, p.cmdName + " not supported" );
+                    ret = 13;			//  function not supported
 		        }
 		        else
 		        {
@@ -846,7 +847,7 @@ namespace LANNOTRA
 			        else   // Error Check  end
 			        {
 				        sAddr = Convert.ToChar(Convert.ToByte(cmdBuf.Substring(cmdBuf.Length-3, 2), 16)).ToString();
-				        buf = cmdBuf.Substring(4, 7);
+				        buf = cmdBuf.Substring(4, cmdBuf.Length - 7);
 				        str = string.Format("{0}{1:X2}{2}", sAddr, io.netAddress, buf);
 
                         ret = 0;
@@ -865,7 +866,7 @@ namespace LANNOTRA
 			        p.responseTime	= nTime;
 			        p.rec = str;
 
-			        if (str[0] == '!')
+			        if (str.Length > 0 && str[0] == '!')
 			        {
                         time = Convert.ToInt16(str.Substring(3), 16);
 
@@ -993,7 +994,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = rec;
-			        if( rec[0] != '!' )
+			        if( rec.Length == 0 || rec[0] != '!' )
 			        {
                         ret = 12;			//  data Format error
 			        }
@@ -1128,7 +1129,7 @@ namespace LANNOTRA
 			        p.responseTime	= nTime;
 			        p.rec = str;
 
-			        if (str[0] == '!') {
+			        if (str.Length > 0 && str[0] == '!') {
 				        limit = Convert.ToSingle(str.Substring(3), Var.provider);
                     		        
 				        if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
@@ -1257,7 +1258,7 @@ namespace LANNOTRA
 		        {
 			        p.responseTime	= nTime;
 			        p.rec = rec;
-			        if( rec[0] != '!' )
+			        if( rec.Length == 0 || rec[0] != '!' )
 			        {
                         ret = 12;			//  data Format error
 			        }
@@ -1274,6 +1275,7 @@ namespace LANNOTRA
 		        if(!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref cno, ref add))
 		        {
 			        Document.TLog( io.module.ID, p.cmdName + " not supported" );
+                    ret = 13;			//  function not supported
 		        }
 		        else
 		        {
@@ -1353,7 +1355,7 @@ namespace LANNOTRA
 			        p.responseTime	= nTime;
 			        p.rec = str;
 
-                    if(str[0] == '!')
+                    if(str.Length > 0 && str[0] == '!')
 			        {
                         range = Convert.ToSingle(str.Substring(3), Var.provider);
         			        
