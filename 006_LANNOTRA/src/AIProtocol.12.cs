@@ -47,7 +47,7 @@ namespace LANNOTRA
 					{
 						p.responseTime=rTime;
 						p.rec=rec;
-						if(rec[0] != '!')
+						if(rec.Length==0 || rec[0] != '!')
 							errCode = 12;
 						else
 						{
@@ -135,7 +135,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!')
+							if(rec.Length==0 || rec[0] != '!')
 								errCode = 12;
 						}
 						return errCode;
@@ -204,7 +204,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!')
+							if(rec.Length==0 || rec[0] != '!')
 								errCode = 12;
 							else
 							{
@@ -286,7 +286,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!' || rec.Length !=4)
+							if(rec.Length==0 || rec[0] != '!' || rec.Length !=4)
 								errCode = 12;
 							else
 							{
@@ -350,7 +350,7 @@ namespace LANNOTRA
 						string cmd = string.Empty;	//Local string.
 						string rec=string.Empty;
 						if (io.module.moduleType == -1)	//-1K
-							cmd =string.Format("@{0:00}DLC{1}" ,io.netAddress,mode);
+							cmd =string.Format("@{0:X2}DLC{1}" ,io.netAddress,mode);
 						p.cmd=cmd;
 						if(io.slotLocate>=0 || io.isOffline)
 						{
@@ -377,7 +377,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!')
+							if(rec.Length==0 || rec[0] != '!')
 								errCode = 12;
 							else
 							{
@@ -459,7 +459,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!')
+							if(rec.Length==0 || rec[0] != '!')
 								errCode = 12;
 							else
 							{
@@ -522,7 +522,7 @@ namespace LANNOTRA
 						string cmd = string.Empty;	//Local string.
 						string rec=string.Empty;
 						if (io.module.moduleType == -1)	//-1K
-							cmd =string.Format("@{0:00}DLO{1}" ,io.netAddress,overwrite);
+							cmd =string.Format("@{0:X2}DLO{1}" ,io.netAddress,overwrite);
 						p.cmd=cmd;
 						if(io.slotLocate>=0 || io.isOffline)
 						{
@@ -549,7 +549,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!')
+							if(rec.Length==0 || rec[0] != '!')
 								errCode = 12;
 							else
 							{
@@ -625,7 +625,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!')
+							if(rec.Length==0 || rec[0] != '!')
 								errCode = 12;
 							else
 							{
@@ -693,7 +693,7 @@ namespace LANNOTRA
 						string cmd = string.Empty;	//Local string.
 						string rec=string.Empty;
 						if (io.module.moduleType == -1)	//-1K
-							cmd =string.Format("@{0:00}DLP{1:00}{2:00}{3:00}" ,io.netAddress,hour,minute,second);
+							cmd =string.Format("@{0:X2}DLP{1:00}{2:00}{3:00}" ,io.netAddress,hour,minute,second);
 						p.cmd=cmd;
 						if(io.slotLocate>=0 || io.isOffline)
 						{
@@ -720,7 +720,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!')
+							if(rec.Length==0 || rec[0] != '!')
 								errCode = 12;
 							else
 							{
@@ -799,7 +799,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!' || rec.Length !=17)
+							if(rec.Length==0 || rec[0] != '!' || rec.Length !=17)
 								errCode = 12;
 							else
 							{
@@ -872,7 +872,7 @@ namespace LANNOTRA
 						string cmd = string.Empty;	//Local string.
 						string rec=string.Empty;
 						if (io.module.moduleType == -1)	//-1K
-							cmd =string.Format("@{0:00}DLB{1:0000}{2:00}{3:00}{4:00}{5:00}{6:00}" ,io.netAddress,year,month,day,hour,minute,second);
+							cmd =string.Format("@{0:X2}DLB{1:0000}{2:00}{3:00}{4:00}{5:00}{6:00}" ,io.netAddress,year,month,day,hour,minute,second);
 						p.cmd=cmd;
 						if(io.slotLocate>=0 || io.isOffline)
 						{
@@ -899,7 +899,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!')
+							if(rec.Length==0 || rec[0] != '!')
 								errCode = 12;
 							else
 							{
@@ -980,7 +980,7 @@ namespace LANNOTRA
 						{
 							p.responseTime=rTime;
 							p.rec=rec;
-							if(rec[0] != '!' || rec.Length !=17)
+							if(rec.Length==0 || rec[0] != '!' || rec.Length !=17)
 								errCode = 12;
 							else
 							{
