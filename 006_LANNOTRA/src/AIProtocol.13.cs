@@ -37,7 +37,7 @@ namespace LANNOTRA
                         string cmd = string.Empty;
                         string recTmp = string.Empty;
                         if (io.module.moduleType == Var.MinusOne)
-                            cmd = string.Format("@{0:00}DLE{1:0000}{2:00}{3:00}{4:00}{5:00}{6:00}", io.netAddress, year, month, day, hour, minute, second);
+                            cmd = string.Format("@{0:X2}DLE{1:0000}{2:00}{3:00}{4:00}{5:00}{6:00}", io.netAddress, year, month, day, hour, minute, second);
                         p.cmd = cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
@@ -66,7 +66,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
-                            if (recTmp[0] != '!')
+                            if (recTmp.Length == 0 || recTmp[0] != '!')
                             {
                                 err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
@@ -174,17 +174,9 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
-                            if (recTmp[0] != '!')
+                            if (recTmp.Length == 0 || recTmp[0] != '!')
                             {
-                                if (io.module.ID.IndexOf("DL3") >= Var.Zero && recTmp.Length != 15)  //5 byte header and 10 byte RTC data
-                                {
-                                    err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
-                                }
-                                else if (recTmp.Length != 17)  //5 byte header and 12 byte RTC data
-                                {
-                                    err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
-                                }
-
+                                err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
                             else
                             {
@@ -286,9 +278,9 @@ namespace LANNOTRA
                         string recTmp = string.Empty;
                         if (io.module.moduleType == Var.MinusOne)
                             if (io.module.ID.IndexOf("DL30") >= 0 || io.module.ID.IndexOf("CL203") >= 0)
-                                cmd = string.Format("@{0:00}RT{1:00}{2:00}{3:00}{4:00}{5:00}{6:00}", io.netAddress, year, month, day, hour, minute, second);
+                                cmd = string.Format("@{0:X2}RT{1:00}{2:00}{3:00}{4:00}{5:00}{6:00}", io.netAddress, year, month, day, hour, minute, second);
                             else
-                                cmd = string.Format("@{0:00}RT{1:0000}{2:00}{3:00}{4:00}{5:00}{6:00}", io.netAddress, year, month, day, hour, minute, second);
+                                cmd = string.Format("@{0:X2}RT{1:0000}{2:00}{3:00}{4:00}{5:00}{6:00}", io.netAddress, year, month, day, hour, minute, second);
                         p.cmd = cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
@@ -316,7 +308,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
-                            if (recTmp[0] != '!')
+                            if (recTmp.Length == 0 || recTmp[0] != '!')
                             {
                                 err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
@@ -425,7 +417,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
-                            if (recTmp[0] != '!')
+                            if (recTmp.Length == 0 || recTmp[0] != '!')
                             {
                                 err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
@@ -509,7 +501,7 @@ namespace LANNOTRA
                         string cmd = string.Empty;
                         string recTmp = string.Empty;
                         if (io.module.moduleType == Var.MinusOne)
-                            cmd = string.Format("@{0:00}LT{1:X2}", io.netAddress, lIndex);
+                            cmd = string.Format("@{0:X2}LT{1:X2}", io.netAddress, lIndex);
                         p.cmd = cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
@@ -537,7 +529,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
-                            if (recTmp[0] != '!')
+                            if (recTmp.Length == 0 || recTmp[0] != '!')
                             {
                                 err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
@@ -632,7 +624,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
-                            if (recTmp[0] != '!')
+                            if (recTmp.Length == 0 || recTmp[0] != '!')
                             {
                                 err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
@@ -706,7 +698,7 @@ namespace LANNOTRA
                         string cmd = string.Empty;
                         string recTmp = string.Empty;
                         if (io.module.moduleType == Var.MinusOne)
-                            cmd = string.Format("@{0:00}BA{1:X2}", io.netAddress, time);
+                            cmd = string.Format("@{0:X2}BA{1:X2}", io.netAddress, time);
                         p.cmd = cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
@@ -734,7 +726,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp;
-                            if (recTmp[0] != '!')
+                            if (recTmp.Length == 0 || recTmp[0] != '!')
                             {
                                 err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
@@ -912,7 +904,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = responseTime;
                             p.rec = recTmp2;
-                            if (recTmp2[0] != '!')
+                            if (recTmp2.Length == 0 || recTmp2[0] != '!')
                             {
                                 err = (Int16)ErrorCode.ResultStrCheckError; //等於寫入資料和回傳值不同
                             }
