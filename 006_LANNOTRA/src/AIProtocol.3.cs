@@ -60,7 +60,7 @@ namespace LANNOTRA
                         p.responseTime = respTimeout;
                         p.rec = rec;
 
-                        if (rec[0] != '!')
+                        if (rec.Length == 0 || rec[0] != '!')
                             status = 12;
                     }
 
@@ -387,10 +387,11 @@ namespace LANNOTRA
                             p.responseTime = respTimeout;
                             p.rec = rec;
 
-                            if (rec[0] != '!')
+                            if (rec.Length == 0 || rec[0] != '!')
                                 status = 12;
                         }
 
+                        short srcStatus = status;
                         System.Threading.Thread.Sleep(100);
                         if (io.module.moduleType == -1)
                         {
@@ -458,13 +459,6 @@ namespace LANNOTRA
                                     else
                                         status = 0;
                                 }
-
-                                rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index, string.Format("{0:X2}", Convert.ToByte(text[0])), name, irec);
-
-                                if (index < 0)
-                                    status = 15;
-                                else
-                                    status = 0;
                             }
                         }
                         if (!io.isOffline)
@@ -475,9 +469,11 @@ namespace LANNOTRA
                             p.responseTime = respTimeout;
                             p.rec = rec;
 
-                            if (rec[0] != '!')
+                            if (rec.Length == 0 || rec[0] != '!')
                                 status = 12;
                         }
+                        if (status == 0)
+                            status = srcStatus;
                     }
                     break;
                 case 1:
@@ -634,7 +630,7 @@ namespace LANNOTRA
                             p.responseTime = respTimeout;
                             p.rec = rec;
 
-                            if (rec[0] == '!')
+                            if (rec.Length > 0 && rec[0] == '!')
                             {
                                 fSourceLow = Convert.ToSingle(rec.Substring(3, 7), Var.provider);
                                 fSourceHigh = Convert.ToSingle(rec.Substring(10, 7), Var.provider);
@@ -691,6 +687,7 @@ namespace LANNOTRA
                                 status = 12;
                         }
 
+                        short srcStatus = status;
                         if (io.module.moduleType == -1)
                         {
                             if (io.module.ID.Substring(0, 4) == "7014")
@@ -788,7 +785,7 @@ namespace LANNOTRA
                             p.responseTime = respTimeout;
                             p.rec = rec;
 
-                            if (rec[0] == '!')
+                            if (rec.Length > 0 && rec[0] == '!')
                             {
                                 fTargetLow = Convert.ToSingle(rec.Substring(3, 7), Var.provider);
                                 fTargetHigh = Convert.ToSingle(rec.Substring(10, 7), Var.provider);
@@ -845,6 +842,8 @@ namespace LANNOTRA
                             else
                                 status = 12;
                         }
+                        if (status == 0)
+                            status = srcStatus;
                     }
                     else
                     {
