@@ -60,7 +60,7 @@ namespace LANNOTRA {
 					p.responseTime = s;
 					p.rec = rec;
 
-					if (rec[0]=='!') {  // good return
+					if (rec.Length > 0 && rec[0]=='!') {  // good return
 						limit = Convert.ToSingle(rec.Substring(3), Var.provider);
 						short AISF = 2;
 						if (rec.IndexOf(".") >= 0) {
@@ -194,7 +194,9 @@ namespace LANNOTRA {
 						}
 					}
 					p.cmd = cmd;
-					if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K) {
+					if (cmd == string.Empty && (io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K) {
+						result = 15;
+					} else if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K) {
 						int err = -1;
 						string setCmdPara = cmd.Substring(3);
 						string key = string.Empty;
@@ -211,7 +213,7 @@ namespace LANNOTRA {
 						p.responseTime = s;
 						p.rec = rc;
 						
-						if (rc[0]=='!') {  // good return
+						if (rc.Length > 0 && rc[0]=='!') {  // good return
 							result = 0;
 						} else {
 							result = 12;
@@ -321,10 +323,10 @@ namespace LANNOTRA {
 						result = IOAPI.doDCONCmd(io, p, ref b, cmd, ref rec, ref s);
 
 						if (result == 0) {
-							EnStatus = Convert.ToInt16(rec.Substring(3, 2));
 							p.responseTime = s;
 							p.rec = rec;
 							if (rec[0]=='!') {  // good return
+								EnStatus = Convert.ToInt16(rec.Substring(3, 2));
 								result = 0;
 							} else {
 								result = 12;
@@ -420,7 +422,7 @@ namespace LANNOTRA {
 					if (result == 0) {
 						p.responseTime = s;
 						p.rec = rec;
-						if (rec[0]=='!') {  // good return
+						if (rec.Length > 0 && rec[0]=='!') {  // good return
 							limit = Convert.ToSingle(rec.Substring(3, 7), Var.provider);
 							alarmMode = Convert.ToInt16(rec.Substring(10, 1));
 							alarmDOCh = Convert.ToInt16(rec.Substring(12, 1));
@@ -496,6 +498,7 @@ namespace LANNOTRA {
 							result = 0;
 						}
 					}
+					if (result != 0) break;
 					if (enabled == 0) {
 						alarmMode = 0;
  					} else {
@@ -534,6 +537,7 @@ namespace LANNOTRA {
 							}
 						}
 					}
+					if (result != 0) break;
 
 					p = new CmdDebug("");
 					p.cmdType = 10;
@@ -568,6 +572,7 @@ namespace LANNOTRA {
 							limit = (short) ralarmLimit;
 						}
 					}
+					if (result != 0) break;
 
 					p = new CmdDebug("");
 					p.cmdType = 10;
