@@ -101,6 +101,7 @@ namespace LANNOTRA
             //生成Buffer。
             for (int i = 0; i < pwd.Length; i++)
             {
+                if (pwd[i] > 0xFF) return 0x04;
                 if (i % 2 == 0) wpwdBuffer[i / 2] = (ushort)(Convert.ToByte(pwd[i]) << 8);
                 else wpwdBuffer[i / 2] |= Convert.ToByte(pwd[i]);
             }
