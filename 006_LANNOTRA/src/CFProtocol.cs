@@ -2821,12 +2821,12 @@ namespace LANNOTRA
 						    if (hilo == 0) {
 							    str = "LOW_LEVEL_MIN_WIDTH";
 							    str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-							    str1 = "241L" + str4 + "21F";
+							    str1 = "240L" + str4 + "21F";
 							    str5 = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref slotNum, str, str1);
 						    } else {
 							    str = "HIGH_LEVEL_MAX_WIDTH";
 							    str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
-							    str1 = "241H" + str4 + "21F";
+							    str1 = "240H" + str4 + "21F";
 							    str5 = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref slotNum, str, str1);
 						    }
                         }
@@ -4661,7 +4661,7 @@ namespace LANNOTRA
 						            str = String.Format("CH{0}_LOWPASS_FILTERTIME",chIndex);
 						            str1 = OffLineIO.GetCmd(io.slotLocate, str, ref slotNum);
 						            string str4 = stRet.Substring(3);
-						            str1 = "240" + str4 + "21F";
+						            str1 = "240" + chIndex.ToString() + str4 + "21F";
 						            string str5 = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref slotNum, str, str1);
                                 }
                             }
@@ -5002,7 +5002,6 @@ namespace LANNOTRA
 							    stRet = "!0100";
 							    retCode = (short)0;
 						    }
-                            retCode = 0;
                         }
                         if (!io.isOffline)
                         {
@@ -5177,7 +5176,7 @@ namespace LANNOTRA
                 }
                 Utility.toBinary(diXOR, io.module.cfCh,diXORBit);
                 Utility.toBinary(diLPF, io.module.cfCh,diLPFBit);
-                return 13;
+                return retCode;
             }
 	    }
 	    //*********************************
@@ -5371,6 +5370,7 @@ namespace LANNOTRA
                         p.cmd = stCmd;
                         if (io.module.ID.Substring(0,2) == "87")
                         {
+                            retCode = (short)ErrorCode.CmdError;
                         }
                         else
                         {
