@@ -32,7 +32,7 @@ namespace LANNOTRA
             short status = -1;
             string statusDesc = string.Empty;
 
-            if (seceneIndex > 16 || seceneIndex < 0) cmd = 0x10;
+            if (seceneIndex > 15 || seceneIndex < 0) cmd = 0x10;
             p.cmdType = 11;
             ret = DALI_SendRec(io, ref p, addr, cmd, ref resp, ref status, ref waitTime, ref statusDesc);
             return ret;  
@@ -48,7 +48,7 @@ namespace LANNOTRA
             short status = -1;
             string statusDesc = string.Empty;
 
-            if (seceneIndex > 16 || seceneIndex < 0) cmd = 0x10;
+            if (seceneIndex > 16 || seceneIndex < 0) cmd = 0x20;
             p.cmdType = 11;
             ret = DALI_SendRec(io, ref p, addr, cmd, ref resp, ref status, ref waitTime, ref statusDesc);
             Delay100();
@@ -416,6 +416,7 @@ namespace LANNOTRA
 
             p.cmdType = 11;
             ret = DALI_SendRec(io, ref p, addr, cmd, ref resp, ref status, ref waitTime, ref statusDesc);//GetLow7Byte
+            if (ret != 0) return ret;
             low7byte = resp;
 
             cmd = 0xC1;
@@ -446,6 +447,7 @@ namespace LANNOTRA
 
         public static short DALI_SendRec(LANNOTRA.CIO io, ref CmdDebug p, short daliAddr, short daliCmd, ref short daliResp, ref short respStatus, ref long wT, ref string respStatusDesc)
         {
+            bool isQuery = p.cmdType == 10;
             string[] daliStatusString = { "no command", "command to be executed", "executing command", "command finished and answer not available", "command finished and no answer received", "command finished and answer got data", "command finished and invalid data in answer", "command finished and answer too early" };
             CmdDebug q = new CmdDebug("DALISendRec");
             LANNOTRA.HiPerfTimer hp = new LANNOTRA.HiPerfTimer();
@@ -473,6 +475,7 @@ namespace LANNOTRA
                     }
                 }
             }
+            if (ret == 0 && (respStatus < 3 || (isQuery && respStatus == 4))) ret = -1;
             return (short)((i << 8) | ret);
         }
 
@@ -505,6 +508,7 @@ namespace LANNOTRA
                     }
                 }
             }
+            if (ret == 0 && respStatus < 3) ret = -1;
             return (short)((i << 8) | ret);
         }
 
