@@ -222,7 +222,7 @@ namespace LANNOTRA
                                     string[] fVer = firmware.Split(new char[] { '.' });
                                     dicVer = 0;
                                     if (fVer.Length == 2)
-                                        dicVer = Convert.ToUInt32(fVer[0], 16) + Convert.ToUInt32(fVer[1], 16);
+                                        dicVer = (Convert.ToUInt32(fVer[0], 16) << 8) + Convert.ToUInt32(fVer[1], 16);
                                     else if (fVer.Length == 1)
                                         dicVer = Convert.ToUInt32(firmware);
                                 }
@@ -680,7 +680,7 @@ namespace LANNOTRA
                 edge = edge / 256;
             }
 
-            short coilsAmt = io.module.doCh;
+            short coilsAmt = io.module.diCh;
             ret = ModFun.modWriteCoils(io, ref p, adr, coilsAmt, diBytes, coils);
             if (ret == 0)
             {
