@@ -687,7 +687,7 @@ namespace LANNOTRA
                     }
                     else
                     {
-                        byte[] modRes = new byte[1];
+                        byte[] modRes = new byte[doChs];
                         ec = ModFun.modReadCoils(io, ref p, a, b, io.module.doCh, doChs, modRes);
                         if (ec == (int)ErrorCode.NoError)
                         {

@@ -670,7 +670,7 @@ namespace LANNOTRA
 
             if (bitCnt % 8 != 0)
             {
-                return (short)((bitCnt + 4) / 8);
+                return (short)((bitCnt + 7) / 8);
             }
             else
             {
@@ -746,7 +746,7 @@ namespace LANNOTRA
                         funCode = (ushort)ModFun.writeSingleAO;
 
                         p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} {3:X2} {4:X2}",
-                                     io.netAddress, funCode, 0x0C + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
+                                     io.netAddress, funCode, 0xC0 + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
                         byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                         byte[] buf = new byte[1024];
 
