@@ -392,7 +392,7 @@ namespace LANNOTRA
                     iRet = ModFun.modReadInt(io, ref p, function, reg, ref pulseCount);
                     if (iRet == (short)ErrorCode.NoError)
                     {
-                        cnt = (short)pulseCount;
+                        cnt = pulseCount;
                     }
                 }
             }
@@ -485,7 +485,7 @@ namespace LANNOTRA
                     p.cmdType = (short)CmdType.SET;
                     p.cmdName = Var.CHStr(chIndex) + "DI_TRIGGER_STATE";
 
-                    if (config > 0)
+                    if (config > 0 && iRet == (short)ErrorCode.NoError)
                     {
                         if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))
                         {
@@ -633,10 +633,13 @@ namespace LANNOTRA
                             p.cmdType = (short)CmdType.GET;
                             p.cmdName = Var.CHStr(chIndex) + "DI_TRIGGER_STATE";
                             ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg);
-                            ModFun.modReadCoils(io, ref p, function, reg, length, 1, d);
+                            iRet = ModFun.modReadCoils(io, ref p, function, reg, length, 1, d);
                             state = d[0];
-                            if (state == 1) config = 1;
-                            else config = 2;
+                            if (iRet == (short)ErrorCode.NoError)
+                            {
+                                if (state == 1) config = 1;
+                                else config = 2;
+                            }
                         }
                         else config = 0;
                     }
@@ -680,7 +683,7 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            if (rec[0] == '?')
+                            if (rec.Length > 0 && rec[0] == '?')
                             {
                                 if (io.wdtTimeout)
                                 {
