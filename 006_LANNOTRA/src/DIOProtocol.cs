@@ -677,7 +677,7 @@ namespace LANNOTRA
                                     string[] tmp = fw.Split('.');
                                     currentfw = 0;
                                     if (tmp.Length == 2)
-                                        currentfw = Convert.ToUInt32(tmp[0], 16) + Convert.ToUInt32(tmp[1], 16);
+                                        currentfw = (Convert.ToUInt32(tmp[0], 16) << 8) + Convert.ToUInt32(tmp[1], 16);
                                     else if (tmp.Length == 1)
                                         currentfw = Convert.ToUInt32(fw);
                                 }
