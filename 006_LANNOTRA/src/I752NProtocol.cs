@@ -25,7 +25,7 @@ namespace LANNOTRA
             {
                 funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
             }
-            if (funcResult == 0)
+            if (funcResult == 0 && !io.isOffline)
             {
                 p.responseTime = responseTime;
                 p.rec = rec;
@@ -62,7 +62,7 @@ namespace LANNOTRA
             {
                 funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
             }
-            if (funcResult == 0)
+            if (funcResult == 0 && !io.isOffline)
             {
                 p.responseTime = responseTime;
                 p.rec = rec;
@@ -87,7 +87,7 @@ namespace LANNOTRA
             p.cmdName = "CHECKSUM";
             if (io.module.moduleType == -1)
             {
-                cmd = string.Format("${0:X2}K{1:X2}", io.netAddress, checksum);
+                cmd = string.Format("${0:X2}K", io.netAddress);
             }
 
             p.cmd = cmd;
@@ -95,7 +95,7 @@ namespace LANNOTRA
             {
                 funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
             }
-            if (funcResult == 0)
+            if (funcResult == 0 && !io.isOffline)
             {
                 p.responseTime = responseTime;
                 p.rec = rec;
@@ -149,7 +149,7 @@ namespace LANNOTRA
             {
                 funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
             }
-            if (funcResult == 0)
+            if (funcResult == 0 && !io.isOffline)
             {
                 p.responseTime = responseTime;
                 p.rec = rec;
@@ -204,7 +204,7 @@ namespace LANNOTRA
             {
                 funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
             }
-            if (funcResult == 0)
+            if (funcResult == 0 && !io.isOffline)
             {
                 p.responseTime = responseTime;
                 p.rec = rec;
@@ -254,7 +254,7 @@ namespace LANNOTRA
             {
                 funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
             }
-            if (funcResult == 0)
+            if (funcResult == 0 && !io.isOffline)
             {
                 p.responseTime = responseTime;
                 p.rec = rec;
@@ -308,7 +308,7 @@ namespace LANNOTRA
             {
                 funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
             }
-            if (funcResult == 0)
+            if (funcResult == 0 && !io.isOffline)
             {
                 p.responseTime = responseTime;
                 p.rec = rec;
@@ -358,7 +358,7 @@ namespace LANNOTRA
            {
                funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
            }
-           if (funcResult == 0)
+           if (funcResult == 0 && !io.isOffline)
            {
                p.responseTime = responseTime;
                p.rec = rec;
@@ -412,7 +412,7 @@ namespace LANNOTRA
            {
                funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
            }
-           if (funcResult == 0)
+           if (funcResult == 0 && !io.isOffline)
            {
                p.responseTime = responseTime;
                p.rec = rec;
@@ -462,7 +462,7 @@ namespace LANNOTRA
            {
                funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
            }
-           if (funcResult == 0)
+           if (funcResult == 0 && !io.isOffline)
            {
                p.responseTime = responseTime;
                p.rec = rec;
@@ -516,7 +516,7 @@ namespace LANNOTRA
            {
                funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
            }
-           if (funcResult == 0)
+           if (funcResult == 0 && !io.isOffline)
            {
                p.responseTime = responseTime;
                p.rec = rec;
@@ -567,7 +567,7 @@ namespace LANNOTRA
            {
                funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
            }
-           if (funcResult == 0)
+           if (funcResult == 0 && !io.isOffline)
            {
                p.responseTime = responseTime;
                p.rec = rec;
@@ -622,7 +622,7 @@ namespace LANNOTRA
            {
                funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
            }
-           if (funcResult == 0)
+           if (funcResult == 0 && !io.isOffline)
            {
                p.responseTime = responseTime;
                p.rec = rec;
@@ -664,7 +664,7 @@ namespace LANNOTRA
            {
                funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
            }
-           if (funcResult == 0)
+           if (funcResult == 0 && !io.isOffline)
            {
                p.responseTime = responseTime;
                p.rec = rec;
@@ -708,7 +708,7 @@ namespace LANNOTRA
            {
                funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
            }
-           if (funcResult == 0)
+           if (funcResult == 0 && !io.isOffline)
            {
                p.responseTime = responseTime;
                p.rec = rec;
@@ -750,7 +750,7 @@ namespace LANNOTRA
            {
                funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
            }
-           if (funcResult == 0)
+           if (funcResult == 0 && !io.isOffline)
            {
                p.responseTime = responseTime;
                p.rec = rec;
@@ -794,7 +794,7 @@ namespace LANNOTRA
            {
                funcResult = IOAPI.doDCONCmd(io, p, ref icpCode, p.cmd, ref rec, ref responseTime);
            }
-           if (funcResult == 0)
+           if (funcResult == 0 && !io.isOffline)
            {
                p.responseTime = responseTime;
                p.rec = rec;
