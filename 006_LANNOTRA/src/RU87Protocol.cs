@@ -727,6 +727,7 @@ namespace LANNOTRA
 									p.cmd = cmd ;
 									err = IOAPI.doDCONCmd(io, p, ref timeout, cmd, ref rec, ref wlen);					
 								}
+								err = (short)ErrorCode.ResultStrCheckError;
 							}							
 						}
 						return err;
