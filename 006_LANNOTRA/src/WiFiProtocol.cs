@@ -182,9 +182,15 @@ namespace LANNOTRA
 				return 4;
 			}
 			#endregion
+			if(pwdLen==0)
+				return 4;
 			Byte[] pData = new Byte[pwdLen];
 			for(int i=0;i<pwdLen;i++)
+			{
+				if(pwd[i]>255)
+					return 4;
 				pData[i] = Convert.ToByte(pwd[i]);
+			}
 			data[0] = (UInt16)((pwdLen << 8) | pData[0]);
 			Int16 count = 1;
 			if(pwdLen%2==0)
@@ -578,9 +584,15 @@ namespace LANNOTRA
 			Int32 ssidLen=0;
 			UInt16[] pData =new UInt16[16];
 			ssidLen=ssid.Length;
+			if(ssidLen>32)
+				return 4;
 			Byte[] pSSD=new Byte[ssidLen];
 			for(int i=0;i<ssidLen;i++)
+			{
+				if(ssid[i]>255)
+					return 4;
 				pSSD[i]=Convert.ToByte(ssid[i]);
+			}
 			Int16 count=0;
 			if(ssidLen % 2 == 0)
 			{
