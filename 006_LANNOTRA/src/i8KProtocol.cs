@@ -95,7 +95,7 @@ namespace LANNOTRA
             {
                 if (cmdResponse[0] == '!')
                 {
-                    data = Convert.ToInt16(cmdResponse.Substring(1, 2));
+                    data = Convert.ToInt16(cmdResponse.Substring(3, 2), 16);
                     ret = (short)ErrorCode.NoError;
                 }
                 else
@@ -762,7 +762,7 @@ namespace LANNOTRA
             string hl = string.Empty;
 
             if (hilo == 1) hl = "H"; else hl = "L";
-            cmd = string.Format("${0:X2}S{1}C{2:X1}", (byte)io.netAddress, io.slotLocate, chIndex);
+            cmd = string.Format("${0:X2}S{1}C{2:X1}C{3}", (byte)io.netAddress, io.slotLocate, chIndex, hl);
             p.cmd = cmd;
             ret = IOAPI.doDCONCmd(io, p, ref wlen, cmd, ref cmdResponse, ref statuslen);
             if (ret == (short)ErrorCode.NoError)
