@@ -51,5 +51,26 @@ namespace LANNOTRA.Tests
             Assert.Equal(100, level);
             Assert.Equal("!016405", p.rec);      // answer 0x64, status 5: answer got data
         }
+
+        [Fact]
+        public void SceneIndex16IsSentAsGoToScene0AndNotAsReset()
+        {
+            CmdDebug p = new CmdDebug("DALI");
+
+            DALIProtocol.DALI_GoToSecene(io, ref p, Gear3, 16);
+
+            Assert.Equal("@01DC00710", p.cmd);
+        }
+
+        [Fact]
+        public void AQueryThatGetsNoAnswerFailsAndLeavesTheLevelAlone()
+        {
+            CmdDebug p = new CmdDebug("DALI");
+            short level = 42;
+
+            Assert.NotEqual((short)ErrorCode.NoError, DALIProtocol.DALI_GetLampLevel(io, ref p, 2 * 5 + 1, ref level));
+
+            Assert.Equal(42, level);
+        }
     }
 }
