@@ -44,6 +44,17 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void AnSsidLongerThan32CharactersOrWithChineseTextIsRefusedUnsent()
+        {
+            CmdDebug p = new CmdDebug("WiFi");
+
+            Assert.Equal((short)ErrorCode.DataError, WiFiProtocol.SetWifi_SSID(io, ref p, new string('a', 33)));
+            Assert.Equal((short)ErrorCode.DataError, WiFiProtocol.SetWifi_SSID(io, ref p, "家里"));
+
+            Assert.Equal(0, wifi.HoldingRegisters[693]);
+        }
+
+        [Fact]
         public void AWpaPasswordIsWrittenAfterItsLengthTwoCharactersAWordAndReadBack()
         {
             CmdDebug p = new CmdDebug("WiFi");
