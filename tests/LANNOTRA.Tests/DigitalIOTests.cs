@@ -111,5 +111,28 @@ namespace LANNOTRA.Tests
             Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDILatch(io, ref p, 0, ref low, bits));
             Assert.Equal(0u, low);
         }
+
+        [Fact]
+        public void OverModbusRTUTheDICounterEdgesSetAreReadBackForEveryDIChannel()
+        {
+            ModbusDigitalIOModule module = new ModbusDigitalIOModule("7050", 1, 8);      // 8 DI, 7 DO
+            CIO io = line.Find(module, true);
+            CmdDebug p = new CmdDebug("DI");
+            uint edge = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.Set_DICnt_Edge(io, ref p, 0x81));
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.Get_DICnt_Edge(io, ref p, ref edge));
+            Assert.Equal(0x81u, edge);
+        }
+
+        [Fact]
+        public void APWMStartNoModuleAnswersIsATimeoutAndThrowsNothing()
+        {
+            line.Hold();
+            CIO io = SimulatedModuleIO.At(line, 1, Protocol.DCON);
+            CmdDebug p = new CmdDebug("PWM");
+
+            Assert.Equal((short)ErrorCode.TimeOut, DIOProtocol.SetPWMStart(io, ref p, 1));
+        }
     }
 }
