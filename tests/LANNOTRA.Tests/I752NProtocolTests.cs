@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using LANNOTRA;
 using ModuleSim;
 using Xunit;
@@ -56,6 +57,39 @@ namespace LANNOTRA.Tests
 
             Assert.Equal((short)ErrorCode.ResultStrCheckError, ret);      // "?01"
             Assert.Empty(raised);
+        }
+
+        [Fact]
+        public void ReadingTheChecksumSendsTheReadCommandWithoutAValue()
+        {
+            line.Hold(new SerialConverter("I752N", 1));
+            CIO io = SimulatedModuleIO.At(line, 1, Protocol.DCON);
+            CmdDebug p = new CmdDebug("I752N");
+            byte checksum = 1;
+            StringWriter sent = new StringWriter();
+            line.Sim.Log = sent;
+            try
+            {
+                I752NProtocol.GetChecksum(io, ref p, ref checksum);
+            }
+            finally
+            {
+                line.Sim.Log = null;
+            }
+
+            Assert.Contains(" $01K\\r -> ", sent.ToString());      // a read: no value that would set it
+        }
+
+        [Fact]
+        public void ACommandOnAnOfflineConverterSendsNothingAndThrowsNothing()
+        {
+            CIO io = SimulatedModuleIO.At(line, 1, Protocol.DCON);
+            io.isOffline = true;
+            CmdDebug p = new CmdDebug("I752N");
+            int baud = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, I752NProtocol.GetCOMBaud(io, ref p, 2, ref baud));
+            Assert.Equal(0, baud);
         }
     }
 }
