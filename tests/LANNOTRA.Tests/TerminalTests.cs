@@ -90,6 +90,17 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void APickedChannelCommandAddressesItsOwnChannel()
+        {
+            Pick(0, "7019Z", 5, "CH9_TEMPERATURE_OFFSET");
+            Assert.Equal("@05A2C9T00", Text("txtCmd").Text);
+            Pick(0, "7024U", 5, "CH3_AO_SAFE_VALUE_EEP");
+            Assert.Equal("~056S3+00.000", Text("txtCmd").Text);
+            Pick(0, "7026", 5, "CH1_AO_POWER_ON_VALUE_EEP");
+            Assert.Equal("~056P1+00.000", Text("txtCmd").Text);
+        }
+
+        [Fact]
         public void EachCommandSentListsItsLineInTheEventList()
         {
             line.Hold(At(new AnalogInputModule("7017", 1, 8), 9600, "N81"));
