@@ -50,5 +50,21 @@ namespace LANNOTRA.Tests
             Assert.False(ini.ReadINI("B", "other", "dflt", ref val));
             Assert.Equal("dflt", val);
         }
+
+        [Fact]
+        public void IniKeepsAKeyBeforeAnySectionAndAValueWithAnEqualsSignAndSavesThemAsTheyWere()
+        {
+            string file = Path.Combine(App, "value_test.ini");
+            File.WriteAllLines(file, new[] { "top=1", "[SEC]", "cmd=a=b", "after=2" });
+            INI ini = new INI(file, true);
+            string val = string.Empty;
+
+            Assert.True(ini.ReadINI("SEC", "cmd", "none", ref val));
+            Assert.Equal("a=b", val);
+            Assert.True(ini.ReadINI("SEC", "after", "none", ref val));
+            Assert.Equal("2", val);
+            ini.WriteINI("SEC", "after", "3");
+            Assert.Equal(new[] { "top=1", "[SEC]", "cmd=a=b", "after=3" }, File.ReadAllLines(file));
+        }
     }
 }
