@@ -45,6 +45,25 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void ACE7ControllerWhoseCPUIsNotAM33SeesItsCards()
+        {
+            backplane.Hold(3, Card8055);
+            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"LANNOTRA\OS"))
+                k.SetValue("OSType", "CE7");
+            Platform.OSID = 0;
+            try
+            {
+                Assert.Equal((int)OSType.CE7_X86, Platform.GetPlatForm());
+                Assert.True(Platform.IsSlot(1));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree("LANNOTRA");
+                Platform.GetPlatForm();
+            }
+        }
+
+        [Fact]
         public void BackUpThenRestoreInTheToolResendsTheSavedCommandsAndShowsEachSlotsResult()
         {
             AnalogInputModule ai = new AnalogInputModule("87017", 0, 8);
