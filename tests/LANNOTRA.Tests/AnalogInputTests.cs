@@ -156,5 +156,53 @@ namespace LANNOTRA.Tests
             Assert.Equal(1, enabled);
             Assert.True(module.OpenWireDetection);
         }
+
+        [Fact]
+        public void AnOfflineDataLoggerGivesAReplyErrorWithoutSending()
+        {
+            CIO io = new CIO();
+            io.isOffline = true;
+            io.slotLocate = -1;
+            io.netAddress = 0x1A;
+            io.module.moduleType = -1;
+            io.module.remote8K = true;
+            CmdDebug p = new CmdDebug("");
+            short light = 7;
+
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, AIProtocol.GetDL30xBackLight(io, ref p, ref light));
+            Assert.Equal(7, light);
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, AIProtocol.SetDLSampleMode(io, ref p, 1));
+            Assert.Equal("@1ADLC1", p.cmd);
+        }
+
+        [Fact]
+        public void AClimateModuleOffsetIsWrittenInHundredthsToItsOwnRegisterOverModbusRtu()
+        {
+            ModbusAnalogInputModule module = new ModbusAnalogInputModule("M-7018", 1, 460) { TypeCode = KThermocouple };
+            module.HoldingRegisters[450] = 1234;    // the CL212's humidity offset
+            CIO io = line.Find(module, true);
+            io.module.ID = "CL212";
+            CmdDebug p = new CmdDebug("");
+            double offset = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.SetDL30xTemperatureOffset(io, ref p, 0.29));
+            Assert.Equal(29, module.HoldingRegisters[451]);
+            Assert.Equal(1234, module.HoldingRegisters[450]);
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.GetDL30xTemperatureOffset(io, ref p, ref offset));
+            Assert.Equal(0.29, offset, 2);
+        }
+
+        [Fact]
+        public void ANegativeSensorReadingOverModbusRtuStaysNegative()
+        {
+            ModbusAnalogInputModule module = Modbus7018();
+            module.Values[3] = -100;    // input register 3 holds -12136
+            CIO io = line.Find(module, true);
+            CmdDebug p = new CmdDebug("");
+            float ai = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.GetCH_SensorAI(io, ref p, 0, 3, ref ai));
+            Assert.Equal(-121.36f, ai, 2);
+        }
     }
 }
