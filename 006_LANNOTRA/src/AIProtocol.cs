@@ -372,7 +372,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = m_aa;
                             p.rec = rec;
-                            if (rec[0] != '!')
+                            if (rec.Length == 0 || rec[0] != '!')
                             {
                                 m_cc = (short)ErrorCode.ResultStrCheckError;
                             }
@@ -477,7 +477,7 @@ namespace LANNOTRA
                 {
                     p.responseTime = m_aa;
                     p.rec = rec;
-                    if (rec[0] == '!')
+                    if (rec.Length > 0 && rec[0] == '!')
                     {
                         ifSingleEnded = Convert.ToByte(rec.Substring(3, 1), 16);
                         if (io.slotLocate >= 0 && !io.module.remote8K)
@@ -573,7 +573,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = m_aa;
                         p.rec = rec;
-                        if (rec[0] != '!')
+                        if (rec.Length == 0 || rec[0] != '!')
                         {
                             m_cc = (short)ErrorCode.ResultStrCheckError;
                         }
@@ -651,7 +651,7 @@ namespace LANNOTRA
                 {
                     p.responseTime = m_aa;
                     p.rec = rec;
-                    if (rec[0] == '!')
+                    if (rec.Length > 0 && rec[0] == '!')
                     {
                         CJCStatus = Convert.ToInt16(rec.Substring(3, 1));
                         if((io.slotLocate >= 0 || io.isOffline )&& !io.module.remote8K)
@@ -795,7 +795,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = m_aa;
                         p.rec = rec;
-                        if (rec[0] != '!')
+                        if (rec.Length == 0 || rec[0] != '!')
                         {
                             m_cc = (short)ErrorCode.ResultStrCheckError;
                         }
