@@ -89,7 +89,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = dTime;
                         p.rec = reStr;
-                        if (reStr[0] == '!')
+                        if (reStr.Length > 0 && reStr[0] == '!')
                         {
                             ushort rCJC = Convert.ToUInt16(reStr.Substring(4, 4), 16);
                             if (reStr.Substring(3, 1) == "+")
@@ -319,7 +319,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = dTime;
                         p.rec = reStr;
-                        if (reStr[0] == '!')
+                        if (reStr.Length > 0 && reStr[0] == '!')
                         {
                         }
                         else
@@ -435,7 +435,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = dTime;
                         p.rec = reStr;
-                        if (reStr[0] == '!')
+                        if (reStr.Length > 0 && reStr[0] == '!')
                         {
                             Offset = (Convert.ToSByte(reStr.Substring(3, 2), 16)) / 10f;
                             #region offline IO
@@ -685,7 +685,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = dTime;
                             p.rec = reStr;
-                            if (reStr[0] == '!')
+                            if (reStr.Length > 0 && reStr[0] == '!')
                             {
                             }
                             else
@@ -800,7 +800,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = dTime;
                         p.rec = reStr;
-                        if (reStr[0] == '!')
+                        if (reStr.Length > 0 && reStr[0] == '!')
                         {
                             SelCh = Convert.ToInt16(reStr.Substring(3, 1), 16);
                             ret = (short)ErrorCode.NoError;
@@ -896,7 +896,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = dTime;
                             p.rec = reStr;
-                            if (reStr[0] == '!')
+                            if (reStr.Length > 0 && reStr[0] == '!')
                             {
                             }
                             else
@@ -1001,7 +1001,7 @@ namespace LANNOTRA
                     {
                         p.responseTime = dTime;
                         p.rec = reStr;
-                        if (reStr[0] == '!')
+                        if (reStr.Length > 0 && reStr[0] == '!')
                         {
                             BridgeVal = Convert.ToInt16(reStr.Substring(3, 2), 16);
                             #region offline IO
@@ -1080,7 +1080,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = dTime;
                             p.rec = reStr;
-                            if (reStr[0] == '!')
+                            if (reStr.Length > 0 && reStr[0] == '!')
                             {
                             }
                             else
