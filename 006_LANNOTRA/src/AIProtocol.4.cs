@@ -70,7 +70,7 @@ namespace LANNOTRA
                             {
                                 p.responseTime = responseTime;
                                 p.rec = response;
-                                if (response[0] == '!')
+                                if (response.Length > 0 && response[0] == '!')
                                 {
                                 }
                                 else
@@ -180,7 +180,7 @@ namespace LANNOTRA
                 {
                     p.responseTime = responseTime;
                     p.rec = response;
-                    if (response[0] == '!')
+                    if (response.Length > 0 && response[0] == '!')
                     {
                         LinearMode = Convert.ToInt16(response.Substring(3, 1), 16);
                         if ((io.slotLocate >= 0 || io.isOffline)
@@ -397,7 +397,7 @@ namespace LANNOTRA
                             {
                                 p.responseTime = responseTime;
                                 p.rec = response;
-                                if (response[0] == '!')
+                                if (response.Length > 0 && response[0] == '!')
                                 {
                                 }
                                 else
@@ -521,7 +521,7 @@ namespace LANNOTRA
                 {
                     p.responseTime = responseTime;
                     p.rec = response;
-                    if (response[0] == '!')
+                    if (response.Length > 0 && response[0] == '!')
                     {
                         ledMode = Convert.ToInt16(response.Substring(3, 1), 16);
                         if ((io.slotLocate >= 0 || io.isOffline)
@@ -663,7 +663,7 @@ namespace LANNOTRA
                             {
                                 p.responseTime = responseTime;
                                 p.rec = response;
-                                if (response[0] == '!')
+                                if (response.Length > 0 && response[0] == '!')
                                 {
                                 }
                                 else
@@ -749,7 +749,7 @@ namespace LANNOTRA
                 {
                     p.responseTime = responseTime;
                     p.rec = response;
-                    if (response[0] == '!')
+                    if (response.Length > 0 && response[0] == '!')
                     {
                         CF = Convert.ToInt16(response.Substring(3, 1), 16);
                         if ((io.slotLocate >= 0 || io.isOffline)
@@ -859,7 +859,7 @@ namespace LANNOTRA
             {
                 p.responseTime = responseTime;
                 p.rec = response;
-                if (response.Substring(0, 1) == "!")
+                if (response.Length > 0 && response.Substring(0, 1) == "!")
                 {
                     if (Convert.ToByte(response.Substring(3, 2), 16) == 0x10) hz = 1;
                     else hz = 0;
@@ -929,7 +929,7 @@ namespace LANNOTRA
             {
                 p.responseTime = responseTime;
                 p.rec = response;
-                if (response.Substring(0, 1) == "!")
+                if (response.Length > 0 && response.Substring(0, 1) == "!")
                 {
                 }
                 else
