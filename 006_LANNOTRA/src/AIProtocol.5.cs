@@ -47,7 +47,7 @@ namespace LANNOTRA
                         p.responseTime = responseTime;
                         p.rec = rec;
 
-                        if (p.rec[0] != '!')
+                        if (p.rec.Length == 0 || p.rec[0] != '!')
                             ec = (int)ErrorCode.ResultStrCheckError;
                     }
 
@@ -78,7 +78,7 @@ namespace LANNOTRA
                             p.responseTime = responseTime;
                             p.rec = rec;
 
-                            if (p.rec[0] != '!')
+                            if (p.rec.Length == 0 || p.rec[0] != '!')
                                 ec = (int)ErrorCode.ResultStrCheckError;
                         }
                     }
@@ -110,7 +110,7 @@ namespace LANNOTRA
                             p.responseTime = responseTime;
                             p.rec = rec;
 
-                            if (p.rec[0] != '!')
+                            if (p.rec.Length == 0 || p.rec[0] != '!')
                                 ec = (int)ErrorCode.ResultStrCheckError;
                         }
                     }
@@ -341,7 +341,7 @@ namespace LANNOTRA
                         p.responseTime = responseTime;
                         p.rec = rec;
 
-                        if (p.rec[0] != '!')
+                        if (p.rec.Length == 0 || p.rec[0] != '!')
                             ec = (int)ErrorCode.ResultStrCheckError;
                         else
                         {
@@ -391,7 +391,7 @@ namespace LANNOTRA
                             p.responseTime = responseTime;
                             p.rec = rec;
 
-                            if (p.rec[0] != '!')
+                            if (p.rec.Length == 0 || p.rec[0] != '!')
                                 ec = (int)ErrorCode.ResultStrCheckError;
                             else
                             {
@@ -442,7 +442,7 @@ namespace LANNOTRA
                             p.responseTime = responseTime;
                             p.rec = rec;
 
-                            if (p.rec[0] != '!')
+                            if (p.rec.Length == 0 || p.rec[0] != '!')
                                 ec = (int)ErrorCode.ResultStrCheckError;
                             else
                             {
