@@ -384,7 +384,7 @@ namespace LANNOTRA
                             p.responseTime = sResponseTime;
                             p.rec = sResponse;
 
-                            if (sResponse[0] == '!')
+                            if (sResponse.Length > 0 && sResponse[0] == '!')
                             {
                                 AlarmStatus = Convert.ToInt16(sResponse.Substring(3, 1), 16);
                                 doVal = Convert.ToInt16(sResponse.Substring(4, 2), 16);
@@ -670,7 +670,7 @@ namespace LANNOTRA
                             p.responseTime = sResponseTime;
                             p.rec = sResponse;
 
-                            if (sResponse[0] == '!')
+                            if (sResponse.Length > 0 && sResponse[0] == '!')
                             {
                                 alarmON = Convert.ToInt16(sResponse.Substring(3, 2), 16);
                                 Status = 0;
@@ -781,7 +781,7 @@ namespace LANNOTRA
                             p.responseTime = sResponseTime;
                             p.rec = sResponse;
 
-                            if (sResponse[0] == '!')
+                            if (sResponse.Length > 0 && sResponse[0] == '!')
                             {
                                 AlarmMode = Convert.ToInt16(sResponse.Substring(3, 1), 16);
 
@@ -956,7 +956,7 @@ namespace LANNOTRA
                             p.responseTime = sResponseTime;
                             p.rec = sResponse;
 
-                            if (sResponse[0] == '!')
+                            if (sResponse.Length > 0 && sResponse[0] == '!')
                             {
                                 HiCh = Convert.ToInt16(sResponse.Substring(3, 2), 16);
                                 Utility.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
