@@ -178,7 +178,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = s;
                             p.rec = newCmd;
-                            if (newCmd[0] != '!')
+                            if (newCmd.Length == 0 || newCmd[0] != '!')
                             {
                                 aa = (short)ErrorCode.ResultStrCheckError;
                                 return aa;
@@ -336,7 +336,7 @@ namespace LANNOTRA
                 {
                     p.responseTime = s;
                     p.rec = newCmd;
-                    if (newCmd[0] == '!')
+                    if (newCmd.Length > 0 && newCmd[0] == '!')
                     {
                         PO = Convert.ToUInt16(newCmd.Substring(3, 2), 16);
                         SA = Convert.ToUInt16(newCmd.Substring(5, 2), 16);
@@ -607,7 +607,7 @@ namespace LANNOTRA
                         {
                             p.responseTime = s;
                             p.rec = newCmd;
-                            if (newCmd[0] != '!')
+                            if (newCmd.Length == 0 || newCmd[0] != '!')
                             {
                                 aa = (short)ErrorCode.ResultStrCheckError;
                                 return aa;
@@ -700,7 +700,7 @@ namespace LANNOTRA
                             p.responseTime = s;
                             p.rec = newCmd;
 
-                            if (newCmd[0] != '!')
+                            if (newCmd.Length == 0 || newCmd[0] != '!')
                             {
                                 aa = (short)ErrorCode.ResultStrCheckError;
                                 return aa;
@@ -778,7 +778,7 @@ namespace LANNOTRA
                             p.responseTime = s;
                             p.rec = newCmd;
 
-                            if (newCmd[0] != '!')
+                            if (newCmd.Length == 0 || newCmd[0] != '!')
                             {
                                 aa = (short)ErrorCode.ResultStrCheckError;
                                 return aa;
@@ -876,7 +876,7 @@ p, ref b, sCmd, ref newCmd, ref s);
                             p.responseTime = s;
                             p.rec = newCmd;
 
-                            if (newCmd[0] != '!')
+                            if (newCmd.Length == 0 || newCmd[0] != '!')
                             {
                                 aa = (short)ErrorCode.ResultStrCheckError;
                                 return aa;
