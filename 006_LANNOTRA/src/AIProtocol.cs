@@ -190,18 +190,16 @@ namespace LANNOTRA
                         if (format == (short)ReadingFormat.EngDec)
                         {
                             fValue = hValue;
-                            m_errCode = 0;
                         }
                         else
                         {
                             fValue = Protocol.ScaleHexToFloat(io, 1, typeCode, hValue);
-                            m_errCode = (short)ErrorCode.NoError;
                         }
 
                         p.responseTime = m_cc;
                         p.rec = Protocol.ModbusByteToStr(m_cCmd, m_bb);
 
-                        return (short)ErrorCode.NoError;
+                        return m_errCode;
                     }
                     p.responseTime = m_cc;
                     p.rec = Protocol.ModbusByteToStr(m_cCmd, m_bb);
