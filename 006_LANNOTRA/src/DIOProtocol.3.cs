@@ -261,7 +261,7 @@ namespace LANNOTRA
                 p.rec = Response;
                 if (Response[0] == '!')
                 {
-                    data = Convert.ToInt16(Response.Substring(1, 2), 16);
+                    data = Convert.ToInt16(Response.Substring(3, 2), 16);
                     TimeCost = 0;
                 }
                 else
