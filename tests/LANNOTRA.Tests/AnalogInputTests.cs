@@ -74,9 +74,10 @@ namespace LANNOTRA.Tests
         }
 
         [Theory]
-        [InlineData(2000, ErrorCode.ExceedInputRange)]
-        [InlineData(-300, ErrorCode.UnderInputRange)]
-        public void AnOutOfRangeModbusRegisterGivesTheRangeErrorWhenTheModuleHasAModbusTable(double reading, ErrorCode expected)
+        [InlineData(2000, ErrorCode.ExceedInputRange, true)]
+        [InlineData(-300, ErrorCode.UnderInputRange, true)]
+        [InlineData(2000, ErrorCode.ExceedInputRange, false)]
+        public void AnOutOfRangeModbusRegisterGivesTheRangeErrorWithOrWithoutAModbusTable(double reading, ErrorCode expected, bool withTable)
         {
             ModbusAnalogInputModule module = Modbus7018();
             module.Values[1] = reading;
@@ -85,7 +86,9 @@ namespace LANNOTRA.Tests
             string table = dir + "/M-7018.ini";
             bool madeDir = !Directory.Exists(dir);
             Directory.CreateDirectory(dir);
-            File.WriteAllText(table, "[READ_CH0_AI]\nfunCode=4\nsubCode=65535\nrefAddr=0\n");
+            // without a table the channel is read from input register <channel>
+            if (withTable)
+                File.WriteAllText(table, "[READ_CH0_AI]\nfunCode=4\nsubCode=65535\nrefAddr=0\n");
             try
             {
                 CmdDebug p = null;
