@@ -60,6 +60,42 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void PickingAnotherPortAfterTest1LeavesTest2TheDecodedSettings()
+        {
+            AnalogInputModule module = new AnalogInputModule("7017", 0x12, 8) { InitPin = true };
+            module.Line = LineSettings.Parse(19200, "E81");
+            line.Hold(module);
+            Assert.Equal("INIT* to GND test OK!", Assert.Single(FormDriver.Click(debug, "btnINITTest_Click")).Caption);
+
+            ComboBox ports = FormDriver.Field<ComboBox>(debug, "cboComport");
+            ports.SelectedIndex = ports.SelectedIndex == 0 ? 1 : 0;
+            module.InitPin = false;
+            FormDriver.Box box = Assert.Single(FormDriver.Click(debug, "btnNormalTest_Click"));
+
+            Assert.Contains("ret error count = 0\n", box.Text);
+        }
+
+        // a module whose $AA2 reply comes back cut short, as line noise leaves it
+        class ShortConfigReply : AnalogInputModule
+        {
+            public ShortConfigReply() : base("7017", 1, 8) { InitPin = true; }
+            protected override string Command(char lead, string body)
+            {
+                return lead == '$' && body == "2" ? "!0040" : base.Command(lead, body);
+            }
+        }
+
+        [Fact]
+        public void AShortConfigReplyInTest1IsReportedAndTheNextTest1CanOpenThePort()
+        {
+            line.Hold(new ShortConfigReply());
+            Assert.Equal("Exception at INIT* to GND test", Assert.Single(FormDriver.Click(debug, "btnINITTest_Click")).Caption);
+
+            line.Hold(new AnalogInputModule("7017", 1, 8) { InitPin = true });
+            Assert.Equal("INIT* to GND test OK!", Assert.Single(FormDriver.Click(debug, "btnINITTest_Click")).Caption);
+        }
+
+        [Fact]
         public void AModuleNotInInitModeFailsTest1AndTest2StaysDisabled()
         {
             line.Hold(new AnalogInputModule("7017", 1, 8));
