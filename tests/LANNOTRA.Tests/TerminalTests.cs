@@ -142,6 +142,23 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void TheOthersModelListsTheOtherModules()
+        {
+            Combo("cboModel").SelectedItem = "Others";
+
+            Assert.Contains("DDC6026", Combo("cboIOList").Items.Cast<string>());
+        }
+
+        [Fact]
+        public void ATimeoutThatIsNotANumberSendsWithTheOptionsTimeout()
+        {
+            line.Hold(At(new AnalogInputModule("7017", 1, 8), 9600, "N81"));
+            Combo("cboTimeout").Text = "abc";
+
+            Assert.Equal("!017017", Send("$01M"));
+        }
+
+        [Fact]
         public void ACommandNoModuleAnswersShowsTheTimeoutText()
         {
             line.Hold(At(new AnalogInputModule("7017", 1, 8), 9600, "N81"));
