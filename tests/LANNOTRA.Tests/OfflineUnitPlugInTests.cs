@@ -59,6 +59,26 @@ namespace LANNOTRA.Tests
             }
         }
 
+        [Fact]
+        public void OKWithTheModelTextClearedLoadsNothingAndLeavesTheFormOpen()
+        {
+            frm87Pn frm = new frm87Pn();
+            try
+            {
+                frm.Show();
+                ((ComboBox)frm.Controls["cboID"]).Text = "";
+                typeof(frm87Pn).GetMethod("btnOK_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { null, EventArgs.Empty });
+
+                Assert.Empty(Utility.objList);
+                Assert.True(frm.Visible);
+            }
+            finally
+            {
+                Close();
+                frm.Dispose();
+            }
+        }
+
         static CIO Unit(short address)
         {
             CIO io = new CIO();
