@@ -47,8 +47,8 @@ namespace LANNOTRA
             }
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
@@ -115,9 +115,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     
                     // MODBUS DISABLE_AI_ALARM command                     
                     ushort FunCode = 0x05;
@@ -200,8 +200,8 @@ namespace LANNOTRA
             p.cmdName = "CH" + AIChIndex.ToString() + "_MULTI_AI_" + Var.HiLoStr[HiLo] + "ALARM_CONFIG";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
@@ -333,9 +333,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     // MODBUS ENABLE_MULTI_AI_HI/LO_ALARM command                     
                     ushort FunCode = 0x05;
                     ushort Offset = 0;
@@ -615,8 +615,8 @@ namespace LANNOTRA
             p.cmdName = "DL30X_BUZZER";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
@@ -646,9 +646,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort Offset = 0;
                     ushort FunCode = 0x03;
                     string tmp = string.Empty; 
@@ -681,8 +681,8 @@ namespace LANNOTRA
             p.cmdName = "DL30X_BUZZER";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
@@ -716,9 +716,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort Offset = 0;
                     ushort FunCode = 0x04;
                     string tmp = string.Empty; 
@@ -753,8 +753,8 @@ namespace LANNOTRA
             p.cmdName = "DL_BUZZER_STATUS";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
@@ -783,9 +783,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort Offset = 0;
                     ushort FunCode = 0x0f;
                     byte[] value = new byte[1];
@@ -822,8 +822,8 @@ namespace LANNOTRA
             p.cmdName = "DL_BUZZER_ENSTATUS";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
@@ -857,9 +857,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort Offset = 0;
                     byte[] value = new byte[7];
                     ushort FunCode = 0x01;
@@ -896,8 +896,8 @@ namespace LANNOTRA
             p.cmdName = "DL30X_AUTO_BASELINE";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string Cmd = string.Empty;
@@ -927,9 +927,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort Offset = 0;
                     ushort FunCode = 0x06;
                     string tmp = string.Empty;

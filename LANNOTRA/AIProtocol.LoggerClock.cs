@@ -29,8 +29,8 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (Int16)Protocol.Invalid:
-                case (Int16)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -78,9 +78,9 @@ namespace LANNOTRA
                     }
                     #endregion
                     break;
-                case (Int16)Protocol.Modbus:
-                case (Int16)Protocol.ModbusTCP:
-                case (Int16)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort address = 0x376; ushort noPointers = 16;
                         ushort[] values = new ushort[6];
@@ -129,8 +129,8 @@ namespace LANNOTRA
             p.cmdName = "LOG_RTC";
             switch (io.useProtocol)
             {
-                case (Int16)Protocol.Invalid:
-                case (Int16)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -219,9 +219,9 @@ namespace LANNOTRA
                     }
                     #endregion
                     break;
-                case (Int16)Protocol.Modbus:
-                case (Int16)Protocol.ModbusTCP:
-                case (Int16)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort address = 0x360; ushort noPointers = 3;
                         ushort[] values = new ushort[6];
@@ -269,8 +269,8 @@ namespace LANNOTRA
             p.cmdName = "LOG_RTC";
             switch (io.useProtocol)
             {
-                case (Int16)Protocol.Invalid:
-                case (Int16)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -320,9 +320,9 @@ namespace LANNOTRA
                     }
                     #endregion
                     break;
-                case (Int16)Protocol.Modbus:
-                case (Int16)Protocol.ModbusTCP:
-                case (Int16)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort address = 0x360; ushort noPointers = 16;
                         ushort[] values = new ushort[6];
@@ -367,8 +367,8 @@ namespace LANNOTRA
             p.cmdName = "LEAKAGE_INDEX";
             switch (io.useProtocol)
             {
-                case (Int16)Protocol.Invalid:
-                case (Int16)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -445,9 +445,9 @@ namespace LANNOTRA
                     #endregion
 
                     break;
-                case (Int16)Protocol.Modbus:
-                case (Int16)Protocol.ModbusTCP:
-                case (Int16)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort address = 0x1F0; ushort noPointers = 3;
                         ushort[] values = new ushort[6];
@@ -493,8 +493,8 @@ namespace LANNOTRA
             p.cmdName = "LEAKAGE_INDEX";
             switch (io.useProtocol)
             {
-                case (Int16)Protocol.Invalid:
-                case (Int16)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -542,9 +542,9 @@ namespace LANNOTRA
                     #endregion
 
                     break;
-                case (Int16)Protocol.Modbus:
-                case (Int16)Protocol.ModbusTCP:
-                case (Int16)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort address = 0x1EF; ushort noPointers = 16;
                         ushort[] values = new ushort[6];
@@ -583,8 +583,8 @@ namespace LANNOTRA
             p.cmdName = "BEEP_CONFIG";
             switch (io.useProtocol)
             {
-                case (Int16)Protocol.Invalid:
-                case (Int16)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -651,9 +651,9 @@ namespace LANNOTRA
                     }
                     #endregion
                     break;
-                case (Int16)Protocol.Modbus:
-                case (Int16)Protocol.ModbusTCP:
-                case (Int16)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort address = 0x1F0; ushort noPointers = 3;
                         ushort[] values = new ushort[6];
@@ -690,8 +690,8 @@ namespace LANNOTRA
             p.cmdName = "BEEP_CONFIG";
             switch (io.useProtocol)
             {
-                case (Int16)Protocol.Invalid:
-                case (Int16)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -738,9 +738,9 @@ namespace LANNOTRA
                     }
                     #endregion
                     break;
-                case (Int16)Protocol.Modbus:
-                case (Int16)Protocol.ModbusTCP:
-                case (Int16)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort address = 0x1F0; ushort noPointers = 16;
                         ushort[] values = new ushort[6];
@@ -782,8 +782,8 @@ namespace LANNOTRA
             p.cmdName = "DL30X_AI_" + Var.HiLoStr[HiLo] + "ALARM_LIMIT";
             switch (io.useProtocol)
             {
-                case (Int16)Protocol.Invalid:
-                case (Int16)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     #region 3.0版 Module
                     if (io.module.moduleType == Var.MinusOne)
                     {
@@ -912,9 +912,9 @@ namespace LANNOTRA
                     }
                     #endregion
                     break;
-                case (Int16)Protocol.Modbus:
-                case (Int16)Protocol.ModbusTCP:
-                case (Int16)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort address = 0; ushort noPointers = 0;
 

@@ -14,7 +14,7 @@ namespace LANNOTRA
             p = new CmdDebug("");
             p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "AI";
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string m_uCmd = string.Empty;
                 string m_rec = string.Empty;
@@ -273,7 +273,7 @@ namespace LANNOTRA
             p = new CmdDebug("");
             p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "AI";
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string m_uCmd = string.Empty;
                 string m_rec = string.Empty;
@@ -333,8 +333,8 @@ namespace LANNOTRA
             p.cmdName = "17Z_SINGLE_ENDED";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string uCmd = string.Empty;
@@ -381,9 +381,9 @@ namespace LANNOTRA
                     }
                     break;
 
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
-                case (short)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort ww = (ushort)ModFun.writeSingleDO;
                     ushort cMode = 0x114;
                     if(!ModbusTool.GetModbusCmd(io,ref p,-1,1,ref ww,ref cMode))
@@ -416,7 +416,7 @@ namespace LANNOTRA
 
             string originalCmd = string.Empty;
 
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string uCmd = string.Empty;
                 string rec = string.Empty;
@@ -540,8 +540,8 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string uCmd = string.Empty;
                     string rec = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
@@ -579,9 +579,9 @@ namespace LANNOTRA
                     }
                     break;
                     
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
-                case (short)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     short regAdd = 0x46;
                     p.cmd = string.Format("{0:X2} {1:X2} 2E 00 {2:X2}", io.netAddress, regAdd, CJCStatus);
                     byte[] cCmd = Protocol.ModbusStrToByte(p.cmd);
@@ -613,7 +613,7 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.GET;
             p.cmdName = "CJC_ENABLE_STATUS";
 
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string uCmd = string.Empty;
                 string rec = string.Empty;
@@ -711,8 +711,8 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     
                     string uCmd = string.Empty;
                     string rec = string.Empty;
@@ -801,9 +801,9 @@ namespace LANNOTRA
                     }
                     break;
                     
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
-                case (short)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     short val2 = 0;
                     ushort regAdd = 0x46;
                     ushort cMode = 0;

@@ -15,16 +15,16 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -51,16 +51,16 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -113,16 +113,16 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -168,16 +168,16 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -204,16 +204,16 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -238,16 +238,16 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -275,16 +275,16 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -309,16 +309,16 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         err = (short)ErrorCode.CmdError;
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -467,14 +467,14 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     { return (short)ErrorCode.CmdError; }
                     break; 
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     p.cmdType = (short)CmdType.SET;
                     ushort funCode = 0;
                     ushort add = 0;
@@ -545,17 +545,17 @@ namespace LANNOTRA
             
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         p.cmdType = (short)CmdType.SET_INIT;
                         err = SetDIOConfig(io, ref p);
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     p.cmdType = (short)CmdType.SET;
                     ushort funCode = 0;
                     ushort add = 0;
@@ -693,8 +693,8 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty;
                     string ret = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
@@ -733,9 +733,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;
@@ -897,8 +897,8 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty;
                     string ret = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
@@ -937,9 +937,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort funCode = 0;
                     ushort add = 0;
                     string functionType = string.Empty;

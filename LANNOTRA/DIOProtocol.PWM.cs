@@ -16,8 +16,8 @@ namespace LANNOTRA
             p.cmdName = Var.CHStr(chIndex) + "PWM_PULSE_MODE";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
@@ -57,9 +57,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort function = 0, reg = 0;
                     string stx = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))
@@ -104,7 +104,7 @@ namespace LANNOTRA
             short iRet = 0;
             p.cmdType = (short)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "PWM_PULSE_MODE";
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
                 if (io.module.moduleType == (short)ModuleType.normalIO)
@@ -212,8 +212,8 @@ namespace LANNOTRA
             p.cmdName = Var.CHStr(chIndex) + "PULSE_COUNT";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
@@ -252,9 +252,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort function = 0, reg = 0;
                     string stx = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))
@@ -299,7 +299,7 @@ namespace LANNOTRA
             short iRet = 0;
             p.cmdType = (short)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "PULSE_COUNT";
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
                 if (io.module.moduleType == (short)ModuleType.normalIO)
@@ -407,8 +407,8 @@ namespace LANNOTRA
             p.cmdName = Var.CHStr(chIndex) + "DI_TRIGGER_CONFIG";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
@@ -447,9 +447,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort function = 0, reg = 0;
                     string stx = string.Empty;
                     p = new CmdDebug("");
@@ -527,7 +527,7 @@ namespace LANNOTRA
             short iRet = 0;
             p.cmdType = (short)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "DI_TRIGGER_CONFIG";
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
                 if (io.module.moduleType == (short)ModuleType.normalIO)
@@ -656,8 +656,8 @@ namespace LANNOTRA
             p.cmdName = "PWM";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
@@ -694,9 +694,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort function = 0, reg = 0;
                     string stx = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref function, ref reg))
@@ -765,8 +765,8 @@ namespace LANNOTRA
             p.cmdName = Var.CHStr(chIndex) + "SYNC_PWM";
             switch (io.useProtocol)
             {
-                case (short)Protocol.Invalid:
-                case (short)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, rec = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
@@ -805,9 +805,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusASCII:
-                case (short)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort function = 0, reg = 0;
                     string stx = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref function, ref reg))

@@ -21,7 +21,7 @@ namespace LANNOTRA
             #region DCON Format
             p.cmdType = (short)CmdType.CLEAR;
             p.cmdName = "DI_LATCH";
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty;
                 string Response = string.Empty;
@@ -275,7 +275,7 @@ namespace LANNOTRA
             short TimeCost = 0;
             short Errstate = 0;
             p.cmdType = (short)CmdType.SET;
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 p.cmdName = "WDT_TIMER_ENABLE";
 
@@ -334,7 +334,7 @@ namespace LANNOTRA
                 ushort RegAddr = 0;
                 string datastr = string.Empty;
                 //寫入WDT值
-                if (io.useProtocol == (short)Protocol.ModbusTCP)
+                if (io.useProtocol == Protocol.ModbusTCP)
                 {
                     RegAddr = 557;
                     Errstate = ModFun.modWriteInt(io, ref p, RegAddr, wdtTime);
@@ -413,7 +413,7 @@ namespace LANNOTRA
             short TimeCost = 0;
             short Errstate = 0;
             p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 #region Dcon Format
                 string cmd = string.Empty;
@@ -479,7 +479,7 @@ namespace LANNOTRA
                 ushort RegAddr = 0;
                 string datastr = string.Empty;
                 //讀取WDT值
-                if (io.useProtocol == (short)Protocol.ModbusTCP)
+                if (io.useProtocol == Protocol.ModbusTCP)
                 {
                     ushort tval = 0;
                     RegAddr = 557;
@@ -576,7 +576,7 @@ namespace LANNOTRA
             ushort slot = 3;
             ushort RegAddr = 558;
             string datastr = string.Empty;
-            if (io.useProtocol == (short)Protocol.ModbusTCP)
+            if (io.useProtocol == Protocol.ModbusTCP)
             {
                 ushort noWdtCount = 0;
                 RegAddr = 558;
@@ -595,7 +595,7 @@ namespace LANNOTRA
             short TimeCost = 0;
             short Errstate = 0;
             p.cmdType = (short)CmdType.SET;
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 Errstate = 13;
                 return Errstate;
@@ -630,7 +630,7 @@ namespace LANNOTRA
             short TimeCost = 0;
             short Errstate = 0;
             p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 return 13;
             }
@@ -668,7 +668,7 @@ namespace LANNOTRA
             short Errstate = 0;
             p.cmdType = (short)CmdType.READ;
             p.cmdName = "WDT_STATUS";
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty;
                 string Response = string.Empty;
@@ -752,7 +752,7 @@ namespace LANNOTRA
             short Errstate = 0;
             p.cmdType = (short)CmdType.GET_QUIET;
             p.cmdName = "WDT_ALARM";
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty;
                 string Response = string.Empty;
@@ -883,8 +883,8 @@ namespace LANNOTRA
             #endregion
             switch (io.useProtocol)
             {
-                case (short)Protocol.DCON:
-                case (short)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         p.cmdType = (short)CmdType.SET_INIT;
@@ -893,9 +893,9 @@ namespace LANNOTRA
                     }
                     break;
 
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
-                case (short)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     p.cmdType = (short)CmdType.SET;
 
                     ushort slot = 0;
@@ -1008,7 +1008,7 @@ namespace LANNOTRA
             short TimeCost = 0;
             short Errstate = 0;
             p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty;
                 string Response = string.Empty;
@@ -1074,17 +1074,17 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (short)Protocol.DCON:
-                case (short)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         ToGet = 13;
                     }
                     break;
 
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
-                case (short)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort slot = 0;
                     ushort RegAddr = 0;
                     string datastr = string.Empty;
@@ -1118,17 +1118,17 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (short)Protocol.DCON:
-                case (short)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         ToGet = 13;
                     }
                     break;
 
-                case (short)Protocol.Modbus:
-                case (short)Protocol.ModbusTCP:
-                case (short)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort slot = 0;
                     ushort RegAddr = 0;
                     string datastr = string.Empty;

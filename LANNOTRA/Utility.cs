@@ -408,7 +408,7 @@ namespace LANNOTRA
                                                 {
                                                     searchUDPIO.netAddress = 1;
                                                     searchUDPIO.tcpPort = 502;
-                                                    searchUDPIO.useProtocol = (short)Protocol.ModbusTCP;
+                                                    searchUDPIO.useProtocol = Protocol.ModbusTCP;
                                                     searchUDPIO.module.ID = item[1];
                                                     gotIt = true;
                                                 }
@@ -436,7 +436,7 @@ namespace LANNOTRA
                                                 break;
                                             case "MPORT":
                                                 searchUDPIO.tcpPort = Convert.ToInt16(item[1]);
-                                                searchUDPIO.useProtocol = (short)Protocol.ModbusTCP;
+                                                searchUDPIO.useProtocol = Protocol.ModbusTCP;
                                                 break;
                                             case "MBID":
                                                 searchUDPIO.netAddress = Convert.ToInt16(item[1]);
@@ -550,7 +550,7 @@ namespace LANNOTRA
                 cmdDebug = new CmdDebug("GetModuleProtocol");
                 Protocol.GetModuleProtocol(tempIO, ref cmdDebug, ref usedAddrCnt, ref totalAddrCnt);
                 tempIO.supportedProtocol = totalAddrCnt;
-                tempIO.useProtocol = (short)Protocol.DCON;
+                tempIO.useProtocol = Protocol.DCON;
                 //
                 Int16 errorCode = 0, len = 0;
                 string response = string.Empty;
@@ -665,7 +665,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -682,7 +682,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -699,7 +699,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -716,7 +716,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -736,7 +736,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_NONE;
@@ -753,7 +753,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_NONE;
@@ -770,7 +770,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_EVEN;
@@ -787,7 +787,7 @@ namespace LANNOTRA
                                     tempIO.usePort = port;
                                     tempIO.netAddress = addr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_ODD;
@@ -808,7 +808,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.Modbus;
+                                tempIO.useProtocol = Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.PARITY_NONE;
@@ -830,7 +830,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.Modbus;
+                                tempIO.useProtocol = Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.PARITY_NONE;
@@ -853,7 +853,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.Modbus;
+                                tempIO.useProtocol = Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -875,7 +875,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.Modbus;
+                                tempIO.useProtocol = Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -900,7 +900,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
+                                tempIO.useProtocol = Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.NONE_PARITY;
@@ -922,7 +922,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
+                                tempIO.useProtocol = Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.NONE_PARITY;
@@ -944,7 +944,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
+                                tempIO.useProtocol = Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.EVEN_PARITY;
@@ -966,7 +966,7 @@ namespace LANNOTRA
                                 tempIO.usePort = port;
                                 tempIO.netAddress = addr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
+                                tempIO.useProtocol = Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.ODD_PARITY;
@@ -1037,7 +1037,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Protocol.DCON;
+                                        tempIO.useProtocol = Protocol.DCON;
                                         tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
@@ -1074,7 +1074,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Protocol.DCON;
+                                        tempIO.useProtocol = Protocol.DCON;
                                         tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
@@ -1101,7 +1101,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Protocol.DCON;
+                                        tempIO.useProtocol = Protocol.DCON;
                                         tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
@@ -1131,7 +1131,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Protocol.DCON;
+                                        tempIO.useProtocol = Protocol.DCON;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
                                         tempIO.useParity = (short)Var.PARITY_NONE;
@@ -1167,7 +1167,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Protocol.DCON;
+                                        tempIO.useProtocol = Protocol.DCON;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
                                         tempIO.useParity = (short)Var.PARITY_EVEN;
@@ -1194,7 +1194,7 @@ namespace LANNOTRA
                                         else
                                             tempIO.netAddress = NewMBAddr;
                                         tempIO.useTimeout = sOption.useTimeout;
-                                        tempIO.useProtocol = (short)Protocol.DCON;
+                                        tempIO.useProtocol = Protocol.DCON;
                                         tempIO.useBaudrate = baudRateSelIndex;
                                         tempIO.useDataBit = 8;
                                         tempIO.useParity = (short)Var.PARITY_ODD;
@@ -1225,7 +1225,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.Modbus;
+                                    tempIO.useProtocol = Protocol.Modbus;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_NONE;
@@ -1282,7 +1282,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.Modbus;
+                                    tempIO.useProtocol = Protocol.Modbus;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -1310,7 +1310,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.Modbus;
+                                    tempIO.useProtocol = Protocol.Modbus;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -1341,7 +1341,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.ModbusASCII;
+                                    tempIO.useProtocol = Protocol.ModbusASCII;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.Parity.NONE_PARITY;
@@ -1398,7 +1398,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.ModbusASCII;
+                                    tempIO.useProtocol = Protocol.ModbusASCII;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.Parity.EVEN_PARITY;
@@ -1426,7 +1426,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.ModbusASCII;
+                                    tempIO.useProtocol = Protocol.ModbusASCII;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.Parity.ODD_PARITY;
@@ -1565,7 +1565,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -1610,7 +1610,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -1646,7 +1646,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
@@ -1685,7 +1685,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_NONE;
@@ -1730,7 +1730,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_EVEN;
@@ -1766,7 +1766,7 @@ namespace LANNOTRA
                                     else
                                         tempIO.netAddress = NewMBAddr;
                                     tempIO.useTimeout = sOption.useTimeout;
-                                    tempIO.useProtocol = (short)Protocol.DCON;
+                                    tempIO.useProtocol = Protocol.DCON;
                                     tempIO.useBaudrate = baudRateSelIndex;
                                     tempIO.useDataBit = 8;
                                     tempIO.useParity = (short)Var.PARITY_ODD;
@@ -1806,7 +1806,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.Modbus;
+                                tempIO.useProtocol = Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.PARITY_NONE;
@@ -1876,7 +1876,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.Modbus;
+                                tempIO.useProtocol = Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -1913,7 +1913,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.Modbus;
+                                tempIO.useProtocol = Protocol.Modbus;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useChecksum = (short)Var.USE_CHECKSUM_DISABLED;
@@ -1953,7 +1953,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
+                                tempIO.useProtocol = Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.NONE_PARITY;
@@ -2028,7 +2028,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
+                                tempIO.useProtocol = Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.EVEN_PARITY;
@@ -2065,7 +2065,7 @@ namespace LANNOTRA
                                 else
                                     tempIO.netAddress = NewMBAddr;
                                 tempIO.useTimeout = sOption.useTimeout;
-                                tempIO.useProtocol = (short)Protocol.ModbusASCII;
+                                tempIO.useProtocol = Protocol.ModbusASCII;
                                 tempIO.useBaudrate = baudRateSelIndex;
                                 tempIO.useDataBit = 8;
                                 tempIO.useParity = (short)Var.Parity.ODD_PARITY;
@@ -2814,7 +2814,7 @@ namespace LANNOTRA
                 io.supportedProtocol = (byte)Protocol.Modbus;
             else
             {
-                if (io.useProtocol == (short)Protocol.DCON)
+                if (io.useProtocol == Protocol.DCON)
                 {
                     CmdDebug cmdDebug;
                     cmdDebug = new CmdDebug("GetModuleProtocol");

@@ -20,7 +20,7 @@ namespace LANNOTRA
             short err = (short)ErrorCode.NoError;
 
             p.cmdType = (short)CmdType.SET;
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
@@ -80,7 +80,7 @@ namespace LANNOTRA
             short err = (short)ErrorCode.NoError;
 
             p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
@@ -153,7 +153,7 @@ namespace LANNOTRA
             short err = (short)ErrorCode.NoError;
 
             p.cmdType = (short)CmdType.SET;
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
@@ -214,7 +214,7 @@ namespace LANNOTRA
             short err = (short)ErrorCode.NoError;
 
             p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
@@ -289,7 +289,7 @@ namespace LANNOTRA
             short err = (short)ErrorCode.NoError;
 
             p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (short)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
