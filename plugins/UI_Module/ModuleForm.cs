@@ -39,7 +39,7 @@ namespace LANNOTRA
             info.Height = 40;
             info.Text = string.Format("Address {0} ({0:X2}h)   {1}   Baud Rate {2}   {3}   Checksum {4}",
                 io.netAddress, Var.protocolStr[Math.Max((int)io.useProtocol, 0)], Var.BaudRateSelection[io.useBaudrate],
-                Var.parityS[io.parityIndex], io.useChecksum == 1 ? "Enable" : "Disable")
+                Var.parityS[io.parityIndex], io.useChecksum == Var.USE_CHECKSUM_ENABLED ? "Enable" : "Disable")
                 + (io.module.slotCount > 0 ? "   Slots " + io.module.slotCount : "");
             values = new ListView();
             values.View = View.Details;

@@ -177,9 +177,9 @@ namespace LANNOTRA
             io.usePort = pc.portNum;
             io.useBaudrate = baud.SelectedIndex == 0 ? (int)Var.Baudrate.BAUDRATE_9600 : (int)Var.Baudrate.BAUDRATE_115200;
             io.useDataBit = 8;
-            io.useParity = 0;
-            io.useStopBit = 1;
-            io.useChecksum = 0;
+            io.useParity = Var.PARITY_NONE;
+            io.useStopBit = Var.STOP_BIT_1;
+            io.useChecksum = Var.USE_CHECKSUM_DISABLED;
             io.useInterface = 0;
             io.useTimeout = 300;
             io.retry = 1;
@@ -288,7 +288,7 @@ namespace LANNOTRA
 
         static string Format(CIO io)
         {
-            return io.useStopBit == 2 ? "N,8,2" : io.useParity == 2 ? "E,8,1" : io.useParity == 1 ? "O,8,1" : "N,8,1";
+            return io.useStopBit == 2 ? "N,8,2" : io.useParity == Var.PARITY_EVEN ? "E,8,1" : io.useParity == Var.PARITY_ODD ? "O,8,1" : "N,8,1";
         }
 
         void OnApply(object sender, EventArgs e)

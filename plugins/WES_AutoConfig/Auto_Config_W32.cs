@@ -149,10 +149,10 @@ namespace LANNOTRA
         {
             CIO io = new CIO();
             io.usePort = port;
-            io.useBaudrate = 10;
+            io.useBaudrate = Var.USE_BAUDRATE_115200;
             io.useDataBit = 8;
-            io.useParity = 0;
-            io.useStopBit = 1;
+            io.useParity = Var.PARITY_NONE;
+            io.useStopBit = Var.STOP_BIT_1;
             io.netAddress = 0;
             io.retry = 1;
             io.useTimeout = 200;

@@ -199,7 +199,7 @@ namespace LANNOTRA
             CIO io = new CIO();
             io.usePort = port;
             io.useInterface = 0;
-            io.useProtocol = 0;     // DCON
+            io.useProtocol = Protocol.DCON;
             bool allCycles = cycles.Checked;
             int timeout = (int)cmdTimeout.Value;
             int between = (int)betweenCmds.Value;

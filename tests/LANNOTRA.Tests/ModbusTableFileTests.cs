@@ -111,9 +111,9 @@ namespace LANNOTRA.Tests
             try
             {
                 CIO io = Pool();
-                io.useProtocol = 1;
-                io.AddServiceCmd(new CmdDebug("") { logName = "READ_AI", cmdType = -1, cmd = "01 03 00 0A 00 01 A4 08", rec = "01 03 02 00 07 F9 86" });
-                io.AddServiceCmd(new CmdDebug("") { logName = "GET_NAME", cmdType = 10, cmd = "01 46 00 32 40", rec = "01 46 00 41 A0" });
+                io.useProtocol = Protocol.Modbus;
+                io.AddServiceCmd(new CmdDebug("") { logName = "READ_AI", cmdType = (short)CmdType.READ, cmd = "01 03 00 0A 00 01 A4 08", rec = "01 03 02 00 07 F9 86" });
+                io.AddServiceCmd(new CmdDebug("") { logName = "GET_NAME", cmdType = (short)CmdType.GET, cmd = "01 46 00 32 40", rec = "01 46 00 41 A0" });
 
                 io.SaveServiceCmd(dir, Id + ".csv", Id);
 

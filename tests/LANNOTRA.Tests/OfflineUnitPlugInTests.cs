@@ -8,7 +8,7 @@ using Xunit;
 namespace LANNOTRA.Tests
 {
     /// <summary>
-    /// The module plug-in loaded offline for an 87PN unit from frm87Pn (job J11), and the check in
+    /// The module plug-in loaded offline for an 87PN unit from frm87Pn, and the check in
     /// Utility.LoadIO that keeps one plug-in per module.
     /// </summary>
     public class OfflineUnitPlugInTests
@@ -85,7 +85,7 @@ namespace LANNOTRA.Tests
             io.module.ID = "RU-87P4";
             io.module.moduleType = -1;
             io.netAddress = address;
-            io.useBaudrate = 10;
+            io.useBaudrate = Var.USE_BAUDRATE_115200;
             io.useDataBit = 8;
             io.useStopBit = 1;
             Document.LoadModuleINI(io.module.ID, ref io);

@@ -14,7 +14,7 @@ namespace LANNOTRA.Tests
             io.usePort = line.Port;
             io.netAddress = address;
             io.useProtocol = protocol;
-            io.useBaudrate = 6;         // 9600 in Var.BaudRateSelection
+            io.useBaudrate = (int)Var.Baudrate.BAUDRATE_9600;
             io.useDataBit = 8;
             io.useStopBit = 1;
             io.useTimeout = 300;
