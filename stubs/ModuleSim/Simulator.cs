@@ -1,6 +1,6 @@
 /*
  * STAND-IN for real I/O modules. Nothing here is device code: it plays a set of modules on one
- * end of a socat pty pair so that the program's search and its module issues can run without
+ * end of a socat pty pair so that the program's search and its module commands can run without
  * hardware. Start the pair first:
  *   socat pty,link=/dev/ttyUSB7,rawer pty,link=/tmp/modulesim,rawer
  * The program opens /dev/ttyUSB7 (with stubs/ptyshim preloaded); the simulator opens

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace LANNOTRA.Tests
 {
-    // Jobs J13, J15, J16: the language switch, the caption tables and What's New.
+    // The language switch, the caption tables and What's New.
     public class LanguageTests
     {
         const string Chinese = "Traditional Chinese";

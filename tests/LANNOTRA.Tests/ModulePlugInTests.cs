@@ -10,7 +10,7 @@ namespace LANNOTRA.Tests
 {
     /// <summary>
     /// The module plug-in (system\ioLib\UI_Module.dll) opened for a found module the way frmMain's
-    /// row handlers open it, polled and closed (jobs J5, J6).
+    /// row handlers open it, polled and closed.
     /// </summary>
     public class ModulePlugInTests : IClassFixture<SimulatedLine>
     {
