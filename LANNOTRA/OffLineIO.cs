@@ -47,7 +47,7 @@ namespace LANNOTRA
                 io.retry = 1;
                 io.delayTime = 0;
                 io.usePort = port;
-                io.useBaudrate = (short)Var.USE_BAUDRATE_115200;
+                io.useBaudrate = Var.USE_BAUDRATE_115200;
                 io.useDataBit = 8;
                 io.useStopBit = 1;
 
