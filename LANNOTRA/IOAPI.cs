@@ -1168,9 +1168,9 @@ namespace LANNOTRA
         public static short doModbusCmd(CIO io, CmdDebug p, short sendCnt, byte[] cmdByte, ref short readCnt, byte[] recBuf, ref short wT)
         {
             short err = -1;
-            byte[] cull = new byte[1024];
+            byte[] crcInput = new byte[1024];
             byte[] receive = new byte[1024];
-            byte[] cURO = new byte[sendCnt + 2];
+            byte[] sendFrame = new byte[sendCnt + 2];
             byte[] cRCBuf;
             string tb;
             int i;
@@ -1277,61 +1277,61 @@ namespace LANNOTRA
                         --io.retry;
                         if (io.useProtocol == 1)
                         {
-                            cull = new byte[sendCnt];
+                            crcInput = new byte[sendCnt];
                             cRCBuf = new byte[2];
 
                             for (i = 0; i < sendCnt; i++)
                             {
-                                cURO[i] = cmdByte[i];
-                                cull[i] = cmdByte[i];
-                                p.cmd += cURO[i].ToString("X2") + " ";
+                                sendFrame[i] = cmdByte[i];
+                                crcInput[i] = cmdByte[i];
+                                p.cmd += sendFrame[i].ToString("X2") + " ";
                             }
 
-                            cRCBuf = Modbus.CalculateCrc(cull, sendCnt);
+                            cRCBuf = Modbus.CalculateCrc(crcInput, sendCnt);
                             p.cmd += string.Format("{0:X2} {1:X2}", cRCBuf[0], cRCBuf[1]);
 
-                            cURO[sendCnt] = cRCBuf[0];
-                            cURO[sendCnt + 1] = cRCBuf[1];
+                            sendFrame[sendCnt] = cRCBuf[0];
+                            sendFrame[sendCnt + 1] = cRCBuf[1];
 
 
                             if (client._IOPort.IsOpen)
                             {
                                 client._IOPort.DiscardOutBuffer();         // clear port transmit buffer before send modbus command
                                 client._IOPort.DiscardInBuffer();           // clear port receive buffer before send modbus command
-                                client._IOPort.Write(cURO, 0, sendCnt + 2); // send modbus cmd
+                                client._IOPort.Write(sendFrame, 0, sendCnt + 2); // send modbus cmd
                             }
                         }
                         else if (io.useProtocol == 3)
                         {
                             tb = ":";
-                            cull = new byte[sendCnt];
+                            crcInput = new byte[sendCnt];
 
                             for (i = 0; i < sendCnt; i++)
                             {
                                 tb = tb + string.Format("{0:X2}", cmdByte[i]);
-                                cull[i] = cmdByte[i];
+                                crcInput[i] = cmdByte[i];
                             }
 
-                            string s = tb + string.Format("{0:X2}", Modbus.CalculateLrc(cull));
+                            string s = tb + string.Format("{0:X2}", Modbus.CalculateLrc(crcInput));
                             p.cmd = s;
                             s = s + "\r\n";
-                            cURO = Str2AscArr(s);
+                            sendFrame = Str2AscArr(s);
 
                             if (client._IOPort.IsOpen)
                             {
                                 client._IOPort.DiscardOutBuffer();         // clear port transmit buffer before send modbus command
                                 client._IOPort.DiscardInBuffer();           // clear port receive buffer before send modbus command
-                                client._IOPort.Write(cURO, 0, s.Length);  // write modbus cmd
+                                client._IOPort.Write(sendFrame, 0, s.Length);  // write modbus cmd
                             }
                         }
 
                         // Response                
                         Thread.Sleep(2); // Normally,modbus RTU protocol will return response after 1~2 ms.
                         if (io.useProtocol == 1)
-                            err = ReadModus(client, io, cURO, ref readCnt, receive, ref wT);
+                            err = ReadModus(client, io, sendFrame, ref readCnt, receive, ref wT);
                         else if (io.useProtocol == 3)
                         {
-                            err = ReadASCII(client, io, cURO, ref readCnt, receive, ref wT);
+                            err = ReadASCII(client, io, sendFrame, ref readCnt, receive, ref wT);
                         }
 
                         #region response error process
@@ -1448,30 +1448,30 @@ namespace LANNOTRA
                     {
                         --io.retry;
 
-                        cURO = new byte[sendCnt + 6];
+                        sendFrame = new byte[sendCnt + 6];
                         //MBAP head
-                        cURO[0] = 0x01;
-                        cURO[1] = 0x02;
-                        cURO[2] = 0;
-                        cURO[3] = 0;
-                        cURO[4] = (byte)(sendCnt / 256);
-                        cURO[5] = (byte)(sendCnt % 256);
+                        sendFrame[0] = 0x01;
+                        sendFrame[1] = 0x02;
+                        sendFrame[2] = 0;
+                        sendFrame[3] = 0;
+                        sendFrame[4] = (byte)(sendCnt / 256);
+                        sendFrame[5] = (byte)(sendCnt % 256);
 
                         //Modbus Function Code
                         p.cmd = string.Empty;
                         for (i = 0; i < sendCnt; i++)
                         {
-                            cURO[i + 6] = cmdByte[i];
+                            sendFrame[i + 6] = cmdByte[i];
                         }
 
                         for (i = 0; i < 6 + sendCnt; i++)
                         {
-                            p.cmd += cURO[i].ToString("X2") + " ";
+                            p.cmd += sendFrame[i].ToString("X2") + " ";
                         }
 
                         if (io.netStream.CanWrite)
                         {
-                            io.netStream.Write(cURO, 0, sendCnt + 6);
+                            io.netStream.Write(sendFrame, 0, sendCnt + 6);
                         }
                         else
                         {
@@ -1484,7 +1484,7 @@ namespace LANNOTRA
                         // Response
 
                         if (io.useProtocol == 2)
-                            err = ReadMTCP(io, cURO, ref readCnt, receive, ref wT);
+                            err = ReadMTCP(io, sendFrame, ref readCnt, receive, ref wT);
 
                         if (readCnt == 0)
                         {
@@ -1562,7 +1562,7 @@ namespace LANNOTRA
             double bt = 0;
             double wt = 0;
             double ctime = 0;
-            short dwARO = 0;
+            short bytesRead = 0;
             short err = 15;
             UInt32 mintime = 0;
             int received_count = 0;
@@ -1586,7 +1586,7 @@ namespace LANNOTRA
                     break;
             }
 
-            dwARO = 0;
+            bytesRead = 0;
             recBuf[0] = 0;
             bt = t.GetTicks();
             ctime = t.GetTicks();
@@ -1604,7 +1604,7 @@ namespace LANNOTRA
                         {
                             ctime = t.GetTicks();
                             string tt = string.Empty;
-                            byte[] crccrr = new byte[2];
+                            byte[] recvCrc = new byte[2];
 
                             sendfun = sendBuf[0];
                             sendsubfun = sendBuf[1];
@@ -1624,11 +1624,11 @@ namespace LANNOTRA
 
                                 for (int i = 0; i < readCount; i++)
                                 {
-                                    if (dwARO >= recBuf.Length)
+                                    if (bytesRead >= recBuf.Length)
                                         break;
-                                    recBuf[dwARO] = byt[i];
-                                    tt += string.Format("{0}:{1:X2}_", dwARO, byt[i]);
-                                    dwARO++;
+                                    recBuf[bytesRead] = byt[i];
+                                    tt += string.Format("{0}:{1:X2}_", bytesRead, byt[i]);
+                                    bytesRead++;
                                     wt = t.GetTicks();
                                     responseReceived = 1;
                                 }
@@ -1637,7 +1637,7 @@ namespace LANNOTRA
                             {
                                 if (t.GetTicks() - wt > mintime)
                                 {
-                                    if (dwARO >= 4 )  // Min Response = Addr+RegNo+RegCnt+CRC
+                                    if (bytesRead >= 4 )  // Min Response = Addr+RegNo+RegCnt+CRC
                                     {
                                         if(received_count == 0)
                                         {
@@ -1659,7 +1659,7 @@ namespace LANNOTRA
                                                     {
                                                         case 0x01:        //Read Coils
                                                         case 0x02:        //ReadInput
-                                                            if (dwARO >= 6)
+                                                            if (bytesRead >= 6)
                                                             {
                                                                 iter = (short)(sendBuf[4] * 256 + sendBuf[5]);
                                                                 exlength = (short)(3 + toByte(iter) + 2);
@@ -1667,7 +1667,7 @@ namespace LANNOTRA
                                                             break;
                                                         case 0x03:        //Read Holding Registers
                                                         case 0x04:        //Read input Registers
-                                                            if (dwARO >= 6)
+                                                            if (bytesRead >= 6)
                                                             {
                                                                 iter = (short)(2 * (sendBuf[4] * 256 + sendBuf[5]));
                                                                 exlength = (short)(3 + iter + 2);
@@ -1703,15 +1703,15 @@ namespace LANNOTRA
                                         {
                                             if (exlength > 0)
                                             {
-                                                if (dwARO == exlength)
+                                                if (bytesRead == exlength)
                                                 {
-                                                    byte[] b = new byte[dwARO - 2];
-                                                    for (int i = 0; i < dwARO - 2; i++)
+                                                    byte[] b = new byte[bytesRead - 2];
+                                                    for (int i = 0; i < bytesRead - 2; i++)
                                                     {
                                                         b[i] = recBuf[i];
                                                     }
-                                                    crccrr = Modbus.CalculateCrc(b, dwARO - 2);
-                                                    if (recBuf[dwARO - 2] != crccrr[0] || recBuf[dwARO - 1] != crccrr[1])
+                                                    recvCrc = Modbus.CalculateCrc(b, bytesRead - 2);
+                                                    if (recBuf[bytesRead - 2] != recvCrc[0] || recBuf[bytesRead - 1] != recvCrc[1])
                                                     {
                                                         err = 7;
                                                         wt = t.GetTicks();
@@ -1728,13 +1728,13 @@ namespace LANNOTRA
                                                 }
                                                 else
                                                 {
-                                                    byte[] b = new byte[dwARO - 2];
-                                                    for (int i = 0; i < dwARO - 2; i++)
+                                                    byte[] b = new byte[bytesRead - 2];
+                                                    for (int i = 0; i < bytesRead - 2; i++)
                                                     {
                                                         b[i] = recBuf[i];
                                                     }
-                                                    crccrr = Modbus.CalculateCrc(b, dwARO - 2);
-                                                    if (recBuf[dwARO - 2] != crccrr[0] || recBuf[dwARO - 1] != crccrr[1])
+                                                    recvCrc = Modbus.CalculateCrc(b, bytesRead - 2);
+                                                    if (recBuf[bytesRead - 2] != recvCrc[0] || recBuf[bytesRead - 1] != recvCrc[1])
                                                     {
                                                         err = 7;
                                                         wt = t.GetTicks();
@@ -1748,13 +1748,13 @@ namespace LANNOTRA
                                             }
                                             else
                                             {
-                                                byte[] b = new byte[dwARO - 2];
-                                                for (int i = 0; i < dwARO - 2; i++)
+                                                byte[] b = new byte[bytesRead - 2];
+                                                for (int i = 0; i < bytesRead - 2; i++)
                                                 {
                                                     b[i] = recBuf[i];
                                                 }
-                                                crccrr = Modbus.CalculateCrc(b, dwARO - 2);
-                                                if (recBuf[dwARO - 2] != crccrr[0] || recBuf[dwARO - 1] != crccrr[1])
+                                                recvCrc = Modbus.CalculateCrc(b, bytesRead - 2);
+                                                if (recBuf[bytesRead - 2] != recvCrc[0] || recBuf[bytesRead - 1] != recvCrc[1])
                                                 {
                                                     wt = t.GetTicks();
                                                     err = 7;
@@ -1790,8 +1790,8 @@ namespace LANNOTRA
                 } // End of while(ctime-bt) <= io.useTimeout (Timeout wait )
 
                 wT = (short)(t.GetTicks() - bt);
-                recCnt = dwARO;
-                dwARO = 0;
+                recCnt = bytesRead;
+                bytesRead = 0;
 
                 return err;
 
@@ -1806,13 +1806,13 @@ namespace LANNOTRA
         {
             HiPerfTimer t = new HiPerfTimer();
             double bt = 0, wt = 0;
-            short dwARO = 0; short err = 15;
+            short bytesRead = 0; short err = 15;
             byte sendfun;
 			byte sendsubfun;
 			short exlength = 0;
 			short headlength = 0;
 
-            dwARO = 0;
+            bytesRead = 0;
             recBuf[0] = 0;
             bt = t.GetTicks();
             wt = t.GetTicks();
@@ -1843,11 +1843,11 @@ namespace LANNOTRA
 
                             for (int i = 0; i < readCount; i++)
                             {
-                                if (dwARO >= recBuf.Length)
+                                if (bytesRead >= recBuf.Length)
                                     break;
-                                recBuf[dwARO] = byt[i];
-                                str += string.Format("{0}:{1:X2}_", dwARO, byt[i]);
-                                dwARO++;
+                                recBuf[bytesRead] = byt[i];
+                                str += string.Format("{0}:{1:X2}_", bytesRead, byt[i]);
+                                bytesRead++;
                             }
 
                             if (recBuf[1 + headlength] != sendsubfun)
@@ -1885,7 +1885,7 @@ namespace LANNOTRA
                                     break;
                             }
 
-                            recCnt = dwARO;
+                            recCnt = bytesRead;
 
                             if (exlength + headlength == readCount)
                                 return 0;  // received all data of response now
@@ -1912,7 +1912,7 @@ namespace LANNOTRA
             } // End of while((wt-bt) <= io.useTimeout) 
 
             wT = (short)(t.GetTicks() - bt);
-            recCnt = dwARO;
+            recCnt = bytesRead;
 
             return err;
         }
@@ -1923,10 +1923,10 @@ namespace LANNOTRA
             HiPerfTimer t = new HiPerfTimer();
             double bt = 0;
             double wt = 0;
-            short dwARO = 0;
+            short bytesRead = 0;
             short err = 15;
 
-            dwARO = 0;
+            bytesRead = 0;
             recBuf[0] = 0;
             bt = t.GetTicks();
             wt = t.GetTicks();
@@ -1964,20 +1964,20 @@ namespace LANNOTRA
                                     {
                                         if (byt[i] != 0x00)
                                         {
-                                            if (dwARO >= readBuff.Length)
+                                            if (bytesRead >= readBuff.Length)
                                             {
                                                 readBuff[0] = 0;
-                                                dwARO = 0;
+                                                bytesRead = 0;
                                                 wT = (short)(t.GetTicks() - bt);
                                                 return 12;  // cmd format error
                                             }
-                                            readBuff[dwARO] = byt[i];
+                                            readBuff[bytesRead] = byt[i];
                                             if (byt[i] == 0x0a)  // '\n'
                                             {
-                                                recCnt = (short)(dwARO - 1);
+                                                recCnt = (short)(bytesRead - 1);
                                                 for (int j = 0; j < recCnt; j++)
                                                     recBuf[j] = readBuff[j];
-                                                dwARO = 0;
+                                                bytesRead = 0;
                                                 wT = (short)(t.GetTicks() - bt);
                                                 if (recBuf[0] != 0x3a)
                                                     return 12;  // cmd format error
@@ -1987,13 +1987,13 @@ namespace LANNOTRA
                                             else if (readBuff[0] != 0x3a)
                                             {
                                                 readBuff[0] = 0;
-                                                dwARO = 0;
+                                                bytesRead = 0;
                                                 wT = (short)(t.GetTicks() - bt);
                                                 return 12;  // cmd format error
                                             }
                                             else
                                             {
-                                                dwARO++;
+                                                bytesRead++;
                                             }
                                         }  // if (byt[i] != 0x00)  
                                     } // for...
@@ -2033,12 +2033,12 @@ namespace LANNOTRA
             double bt = 0;
             double wt = 0;
             double ctime = 0;
-            short dwARO = 0;
+            short bytesRead = 0;
             short err = 15;
             UInt32 mintime = 0;
             short responseReceived = 0;
 
-            dwARO = 0;
+            bytesRead = 0;
             recBuf[0] = 0;
             bt = t.GetTicks();
             ctime = t.GetTicks();
@@ -2080,18 +2080,18 @@ namespace LANNOTRA
                                         {
                                             if (byt[i] != 0x00)
                                             {
-                                                if (dwARO >= recBuf.Length)
+                                                if (bytesRead >= recBuf.Length)
                                                 {
                                                     recBuf[0] = 0;
-                                                    dwARO = 0;
+                                                    bytesRead = 0;
                                                     wT = (short)(t.GetTicks() - bt);
                                                     return 4; //invalid response
                                                 }
-                                                recBuf[dwARO] = byt[i];
+                                                recBuf[bytesRead] = byt[i];
                                                 if (byt[i] == 0x0D)  //receive EOS = '\r'
                                                 {
-                                                    recCnt = dwARO;
-                                                    recBuf[dwARO] = 0x00;
+                                                    recCnt = bytesRead;
+                                                    recBuf[bytesRead] = 0x00;
                                                     for (int j = 0; j < recCnt; j++)
                                                     {
                                                         // identify dcon cmd response which is invalid
@@ -2104,7 +2104,7 @@ namespace LANNOTRA
                                                             return 4; //invalid response
                                                         }
                                                     }//for
-                                                    dwARO = 0;
+                                                    bytesRead = 0;
                                                     wT = (short)(t.GetTicks() - bt);
                                                     if (recBuf[0] == 0x3f)// equal to '?'
                                                         return 12; // command failed
@@ -2115,20 +2115,20 @@ namespace LANNOTRA
                                                 {
                                                     if (io.useTerminal || io.ifDebug != 0)
                                                     {
-                                                        dwARO++;
+                                                        bytesRead++;
                                                     }
                                                     else
                                                     {
                                                         if (recBuf[0] != 0x21 && recBuf[0] != 0x3E && recBuf[0] != 0x3F)  // first symbol of response must be '!' or '>' or '?'
                                                         {
                                                             recBuf[0] = (byte)0;
-                                                            dwARO = 0;
+                                                            bytesRead = 0;
                                                             wT = (short)(t.GetTicks() - bt);
                                                             return 12;
                                                         }
                                                         else
                                                         {
-                                                            dwARO++;
+                                                            bytesRead++;
                                                         }
                                                     }
 
@@ -2138,11 +2138,11 @@ namespace LANNOTRA
                                         //modbus
                                         else if (io.useProtocol == 1)
                                         {
-                                            if (dwARO >= recBuf.Length)
+                                            if (bytesRead >= recBuf.Length)
                                                 break;
-                                            recBuf[dwARO] = byt[i];
-                                            tt += string.Format("{0}:{1:X2}_", dwARO, byt[i]);
-                                            dwARO++;
+                                            recBuf[bytesRead] = byt[i];
+                                            tt += string.Format("{0}:{1:X2}_", bytesRead, byt[i]);
+                                            bytesRead++;
                                             wt = t.GetTicks();
                                             responseReceived = 1;
                                         }
@@ -2150,19 +2150,19 @@ namespace LANNOTRA
                                         {
                                             if (byt[i] != 0x00)
                                             {
-                                                if (dwARO >= recBuf.Length)
+                                                if (bytesRead >= recBuf.Length)
                                                 {
                                                     recBuf[0] = 0;
-                                                    dwARO = 0;
+                                                    bytesRead = 0;
                                                     wT = (short)(t.GetTicks() - bt);
                                                     return 12;
                                                 }
-                                                recBuf[dwARO] = byt[i];
+                                                recBuf[bytesRead] = byt[i];
                                                 if (byt[i] == 0x0a)  // '\n'
                                                 {
-                                                    recCnt = (short)(dwARO - 1);  // modbus ascii returns dwARO-1, dropping the '\r'
-                                                    recBuf[dwARO - 1] = 0x00;
-                                                    dwARO = 0;
+                                                    recCnt = (short)(bytesRead - 1);  // modbus ascii returns bytesRead-1, dropping the '\r'
+                                                    recBuf[bytesRead - 1] = 0x00;
+                                                    bytesRead = 0;
                                                     wT = (short)(t.GetTicks() - bt);
                                                     if (recBuf[0] != 0x3a)
                                                         return 12;
@@ -2172,13 +2172,13 @@ namespace LANNOTRA
                                                 else if (recBuf[0] != 0x3a)
                                                 {
                                                     recBuf[0] = 0;
-                                                    dwARO = 0;
+                                                    bytesRead = 0;
                                                     wT = (short)(t.GetTicks() - bt);
                                                     return 12;
                                                 }
                                                 else
                                                 {
-                                                    dwARO++;
+                                                    bytesRead++;
                                                 }
                                             }
                                         }  // end of if modbus
@@ -2194,8 +2194,8 @@ namespace LANNOTRA
                                             if ((t.GetTicks() - wt) > mintime)
                                             {
                                                 wT = (short)(t.GetTicks() - bt);
-                                                recCnt = dwARO;
-                                                dwARO = 0;
+                                                recCnt = bytesRead;
+                                                bytesRead = 0;
                                                 return 0;
                                             }
                                             else
@@ -2242,7 +2242,7 @@ namespace LANNOTRA
             DateTime timeStamp;
             int errorCnt = 0;
             string logStr = string.Empty;
-            short dwARO = 0;
+            short bytesRead = 0;
             byte[] byt;
             byte[] reqBuf = new byte[1024];
             bool cmdStarted = false;
@@ -2254,7 +2254,7 @@ namespace LANNOTRA
 			bool repeat = false;
 
             ClientInterface client = IOAPI.GetClient(io);
-            dwARO = 0;
+            bytesRead = 0;
             reqBuf[0] = 0;
             bt = t.GetTicks();
 
@@ -2282,10 +2282,10 @@ namespace LANNOTRA
                                     {
                                         if (byt[i] != 0x00)
                                         {
-                                            if (dwARO >= reqBuf.Length - 1)
+                                            if (bytesRead >= reqBuf.Length - 1)
                                             {
                                                 reqBuf = new byte[reqBuf.Length];
-                                                dwARO = 0;
+                                                bytesRead = 0;
                                             }
 
                                             if ((byt[i] == 0x23 || byt[i] == 0x24 || byt[i] == 0x25 || byt[i] == 0x40) || byt[i] == 0x7e)
@@ -2307,18 +2307,18 @@ namespace LANNOTRA
                                                 pendingCmd = 0;
                                                 recording = true;//start to record the runtime of response                                               
                                                 bt = t.GetTicks();
-                                                reqBuf[dwARO] = byt[i];
-                                                dwARO++;
+                                                reqBuf[bytesRead] = byt[i];
+                                                bytesRead++;
                                                 cmdStarted = true;//first char of the CMD, include '#' '$' '%' '@' or '~'.
                                             }
                                             else if (byt[i] == 0x3F || byt[i] == 0x21)//== '?' ||'!'
                                             {
-                                                reqBuf[dwARO] = byt[i];
-                                                dwARO++;								
+                                                reqBuf[bytesRead] = byt[i];
+                                                bytesRead++;								
                                             }
                                             else if (byt[i] == 0x0D)  //receive EOS = '\r'
                                             {
-                                                reqBuf[dwARO] = 0x00;
+                                                reqBuf[bytesRead] = 0x00;
                                                 string tb = AscArr2Str(reqBuf);			//ascii -> string
                                                 string ts = tb.TrimEnd('\0');
                                                 reqBuf = new byte[1024];
@@ -2387,19 +2387,19 @@ namespace LANNOTRA
                                                     timeInfo = string.Empty;
                                                     pendingCmd = 0;
                                                 }       // end of record echo infomation
-                                                dwARO = 0;
+                                                bytesRead = 0;
                                             }// end of if receive EOS = '\r'
                                             else
                                             {
                                                 if (!recording)
                                                 {
-                                                    dwARO = 0;
+                                                    bytesRead = 0;
                                                     reqBuf[0] = 0x00;
                                                 }
                                                 else
                                                 {
-                                                    reqBuf[dwARO] = byt[i];
-                                                    dwARO++;
+                                                    reqBuf[bytesRead] = byt[i];
+                                                    bytesRead++;
                                                 }
                                             }
                                         }  // end of if (byt[i] != 0x00)
@@ -2452,7 +2452,7 @@ namespace LANNOTRA
             double respTime = 0;
             double respDelay = 0;
             double lastCmdTime = 0;
-            short dwARO = 0;
+            short bytesRead = 0;
             byte[] byt;
             byte[] reqBuf = new byte[1024];
             bool cmdPending = false;     // a command was sent and no response has started yet
@@ -2462,7 +2462,7 @@ namespace LANNOTRA
             string info = string.Empty;
 
             ClientInterface client = IOAPI.GetClient(io);
-            dwARO = 0;
+            bytesRead = 0;
             reqBuf[0] = 0;
             bt = t.GetTicks();
             respTime = t.GetTicks();
@@ -2488,10 +2488,10 @@ namespace LANNOTRA
                                 {
                                     if (byt[i] != 0x00)
                                     {
-                                        if (dwARO >= reqBuf.Length - 1)
+                                        if (bytesRead >= reqBuf.Length - 1)
                                         {
                                             reqBuf = new byte[reqBuf.Length];
-                                            dwARO = 0;
+                                            bytesRead = 0;
                                         }
 
                                         if ((byt[i] == 0x23 || byt[i] == 0x24 || byt[i] == 0x25 || byt[i] == 0x40) || byt[i] == 0x7e)
@@ -2504,9 +2504,9 @@ namespace LANNOTRA
                                             lastCmdTime = bt;
                                             bt = t.GetTicks();
                                             respDelay = respTime - lastCmdTime;
-                                            dwARO = 0;
+                                            bytesRead = 0;
                                             reqBuf[0] = byt[i];
-                                            dwARO++;
+                                            bytesRead++;
                                             responding = false;
                                             cmdPending = true;
 
@@ -2547,21 +2547,21 @@ namespace LANNOTRA
                                         }
                                         else if (byt[i] == 0x21 || byt[i] == 0x3E)//== '!' ||'>'
                                         {
-                                            reqBuf[dwARO] = byt[i];
-                                            dwARO++;
+                                            reqBuf[bytesRead] = byt[i];
+                                            bytesRead++;
                                             cmdPending = false;
                                             responding = true;
                                         }
                                         else if (byt[i] == 0x0D)  //receive EOS = '\r'
                                         {
-                                            reqBuf[dwARO] = 0x00;
+                                            reqBuf[bytesRead] = 0x00;
                                             string tb = AscArr2Str(reqBuf);			//ascii -> string
                                             string ts = tb.TrimEnd('\0');
                                             reqBuf = new byte[1024];
 
                                             calInfo = calInfo + ts + "  ";
 
-                                            dwARO = 0;
+                                            bytesRead = 0;
                                             if (responding)
                                             {
                                                 respTime = t.GetTicks();
@@ -2570,8 +2570,8 @@ namespace LANNOTRA
                                         }
                                         else
                                         {
-                                            reqBuf[dwARO] = byt[i];
-                                            dwARO++;
+                                            reqBuf[bytesRead] = byt[i];
+                                            bytesRead++;
                                         }
 
                                     }  // end of if (byt[i] != 0x00)
