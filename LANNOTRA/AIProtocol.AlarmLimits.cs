@@ -74,33 +74,33 @@ namespace LANNOTRA {
 							string key = string.Empty;
 							string offLineCmd = string.Empty;
 							string ncmd = string.Empty;
-							string aisr = string.Empty;
+							string recData = string.Empty;
 							if (chIndex == -1) {
 								if (HiLo == 0) {
 									key = "SET_LOW_ALARM_LIMIT";
 									offLineCmd = OffLineIO.GetCmd(io.slotLocate, key, ref err);
-									aisr = rec.Substring(3);
-									offLineCmd = "40LO" + aisr + "21F";
+									recData = rec.Substring(3);
+									offLineCmd = "40LO" + recData + "21F";
 									ncmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref err, key, offLineCmd);
 								} else {
 									key = "SET_HIGH_ALARM_LIMIT";
 									offLineCmd = OffLineIO.GetCmd(io.slotLocate, key, ref err);
-									aisr = rec.Substring(3);
-									offLineCmd = "40HI" + aisr + "21F";
+									recData = rec.Substring(3);
+									offLineCmd = "40HI" + recData + "21F";
 									ncmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref err, key, offLineCmd);
 								}
 							} else {
 								if (HiLo == 0) {
 									key = "CH" + chIndex.ToString() + "_LOW_ALARM_LIMIT";
 									offLineCmd = OffLineIO.GetCmd(io.slotLocate, key, ref err);
-									aisr = rec.Substring(3);
-									offLineCmd = "40LO" + aisr + "C" + chIndex.ToString() + "21F";
+									recData = rec.Substring(3);
+									offLineCmd = "40LO" + recData + "C" + chIndex.ToString() + "21F";
 									ncmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref err, key, offLineCmd);
 								} else {
 									key = "CH" + chIndex.ToString() + "_HIGH_ALARM_LIMIT";
 									offLineCmd = OffLineIO.GetCmd(io.slotLocate, key, ref err);
-									aisr = rec.Substring(3);
-									offLineCmd = "40HI" + aisr + "C" + chIndex.ToString() + "21F";
+									recData = rec.Substring(3);
+									offLineCmd = "40HI" + recData + "C" + chIndex.ToString() + "21F";
 									ncmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref err, key, offLineCmd);
 								}
 							}

@@ -301,9 +301,9 @@ namespace LANNOTRA
                     {
                         int index = -1;
                         string cdStr = cmd.Substring(3);
-                        string cdxml = string.Format("CH{0}_TEMPERATURE_OFFSET", chIndex);
+                        string cmdName = string.Format("CH{0}_TEMPERATURE_OFFSET", chIndex);
                         reStr = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate,
-                            ref index, string.Format("{0:X2}", Convert.ToByte(cmd[0])), cdxml, cdStr);
+                            ref index, string.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, cdStr);
                         if (index < 0)
                             ret = (short)ErrorCode.TimeOut;
                         else

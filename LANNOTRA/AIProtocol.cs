@@ -658,7 +658,7 @@ namespace LANNOTRA
                             string originalCmd = OffLineIO.GetCmd(io.slotLocate, "CJC_ENABLE_STATUS", ref rH);
                             string val = rec.Substring(3);
                             originalCmd = "7EC" + val + "21F";
-                            string uohCmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref rH, "CJC_ENABLE_STATUS", originalCmd);
+                            string offCmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref rH, "CJC_ENABLE_STATUS", originalCmd);
                         }
                         
                         errCode = (short)ErrorCode.NoError;

@@ -1386,17 +1386,17 @@ namespace LANNOTRA
                                 else
                                 {
                                     ret = -1;
-                                    string pextName = string.Empty, pextValue = string.Empty;
-                                    pextName = string.Format("CH{0}_COMPARE_AO_SAFE_VALUE", chIndex);
+                                    string offCmdName = string.Empty, offCmdValue = string.Empty;
+                                    offCmdName = string.Format("CH{0}_COMPARE_AO_SAFE_VALUE", chIndex);
                                     str2 = strRec.Substring(3);
-                                    pextValue = OffLineIO.GetCmd(io.slotLocate, pextName, ref ret);
-                                    pextValue = "23" + str2 + "3EF";
-                                    strTemp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref ret, pextName, pextValue);
+                                    offCmdValue = OffLineIO.GetCmd(io.slotLocate, offCmdName, ref ret);
+                                    offCmdValue = "23" + str2 + "3EF";
+                                    strTemp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref ret, offCmdName, offCmdValue);
                                     ret = -1;
-                                    pextName = string.Format("CH{0}_AO_FOR_SAFE", chIndex);
-                                    pextValue = OffLineIO.GetCmd(io.slotLocate, pextName, ref ret);
-                                    pextValue = "23" + chIndex.ToString() + str2 + "3EF";
-                                    strTemp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref ret, pextName, pextValue);
+                                    offCmdName = string.Format("CH{0}_AO_FOR_SAFE", chIndex);
+                                    offCmdValue = OffLineIO.GetCmd(io.slotLocate, offCmdName, ref ret);
+                                    offCmdValue = "23" + chIndex.ToString() + str2 + "3EF";
+                                    strTemp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref ret, offCmdName, offCmdValue);
                                 }
 
                             }
@@ -1483,13 +1483,13 @@ namespace LANNOTRA
                 if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                 {
                     int ret = -1;
-                    string pextValue = string.Empty;
-                    string pextName = string.Empty;
-                    pextValue = strSend.Substring(3);
+                    string offCmdValue = string.Empty;
+                    string offCmdName = string.Empty;
+                    offCmdValue = strSend.Substring(3);
                     strRec = string.Empty;
-                    pextName = string.Empty;
-                    pextName = string.Format("CH{0}_SET_RANGE_SLEW",chIndex);
-                    strRec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref ret, string.Format("{0:X2}", Convert.ToByte(strSend[0])), pextName, pextValue);
+                    offCmdName = string.Empty;
+                    offCmdName = string.Format("CH{0}_SET_RANGE_SLEW",chIndex);
+                    strRec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref ret, string.Format("{0:X2}", Convert.ToByte(strSend[0])), offCmdName, offCmdValue);
                     if (ret < 0) rCode = (short)ErrorCode.TimeOut;
                     else rCode = (short)ErrorCode.NoError;
                 }
@@ -1664,7 +1664,7 @@ namespace LANNOTRA
             short rCode = 0;
             string strSend = string.Empty;
             string strRec = string.Empty;
-            string pextValue = string.Empty;
+            string offCmdValue = string.Empty;
             p.cmdType = (int)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "AO_RANGE_SLEW";
             if (io.useProtocol < 1)
@@ -1682,17 +1682,17 @@ namespace LANNOTRA
                 if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                 {
                     int ret = -1;
-                    string pextName = string.Empty;
-                    pextName = string.Format("CH{0}_SET_RANGE_SLEW",chIndex);
-                    pextValue = string.Empty;
-                    pextValue = OffLineIO.GetCmd(io.slotLocate, pextName, ref ret);
-                    if (pextValue == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;
+                    string offCmdName = string.Empty;
+                    offCmdName = string.Format("CH{0}_SET_RANGE_SLEW",chIndex);
+                    offCmdValue = string.Empty;
+                    offCmdValue = OffLineIO.GetCmd(io.slotLocate, offCmdName, ref ret);
+                    if (offCmdValue == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;
                     else
                     {
-                        string str1 = Convert.ToChar(Convert.ToByte(pextValue.Substring(pextValue.Length - 3, 2), 16)).ToString();
+                        string str1 = Convert.ToChar(Convert.ToByte(offCmdValue.Substring(offCmdValue.Length - 3, 2), 16)).ToString();
                         string str2 = string.Empty;
-                        if(io.module.ID == "87026P") str2 = pextValue.Substring(4, 3);
-                        else str2 = pextValue.Substring(4, 2);
+                        if(io.module.ID == "87026P") str2 = offCmdValue.Substring(4, 3);
+                        else str2 = offCmdValue.Substring(4, 2);
                         
                         strRec = string.Format("{0}{1:X2}{2}", str1, io.netAddress, str2);
                         rCode = (short)ErrorCode.NoError;
@@ -1723,15 +1723,15 @@ namespace LANNOTRA
                         if (io.slotLocate >= 0 && !io.module.remote8K)
                         {
                             int ret = -1;
-                            string pextName = string.Empty;
-                            pextName = string.Format("CH{0}_SET_RANGE_SLEW",chIndex);
-                            pextValue = string.Empty;
-                            pextValue = OffLineIO.GetCmd(io.slotLocate, pextName, ref ret);
+                            string offCmdName = string.Empty;
+                            offCmdName = string.Format("CH{0}_SET_RANGE_SLEW",chIndex);
+                            offCmdValue = string.Empty;
+                            offCmdValue = OffLineIO.GetCmd(io.slotLocate, offCmdName, ref ret);
                             string strValue = strRec.Substring(3);
-                            pextValue = "249" + chIndex.ToString() + strValue + "21F";
+                            offCmdValue = "249" + chIndex.ToString() + strValue + "21F";
 
-                            pextValue = OffLineIO.UpdateCmd(io, io.netAddress, 
-                                io.slotLocate, ref ret, pextName, pextValue);
+                            offCmdValue = OffLineIO.UpdateCmd(io, io.netAddress, 
+                                io.slotLocate, ref ret, offCmdName, offCmdValue);
                         }
 
                         rCode = (short)ErrorCode.NoError;

@@ -600,11 +600,11 @@ namespace LANNOTRA
 		    case 3:
                 ushort AI = 0x03;
                 ushort Start = 0x100;
-                ushort _dacgc = 0;
-                tryTime = ModFun.modReadInt(io, ref p, AI, Start, ref _dacgc);
+                ushort statusReg = 0;
+                tryTime = ModFun.modReadInt(io, ref p, AI, Start, ref statusReg);
                 if (tryTime == 0)
                 {
-                    status = (short)_dacgc;
+                    status = (short)statusReg;
                     Utility.toBinary((uint)status, 8, bitArry);
                     tryTime = 0;
                 }
@@ -647,13 +647,13 @@ namespace LANNOTRA
 		case 3:
 			ushort AI = 0x03;
             ushort Start = (ushort)cmdIndex;
-            ushort _dacgc = 0;
+            ushort statusReg = 0;
             
-            tryTime = ModFun.modReadInt(io, ref p, AI, Start, ref _dacgc);
+            tryTime = ModFun.modReadInt(io, ref p, AI, Start, ref statusReg);
             if (tryTime == 0)
             {
-                resp = (short)((_dacgc >> 8) & 0xFF);
-                status = (short)(_dacgc & 0xFF);
+                resp = (short)((statusReg >> 8) & 0xFF);
+                status = (short)(statusReg & 0xFF);
                 
 			}
 			break;
@@ -776,12 +776,12 @@ namespace LANNOTRA
 		    case 3:
 			    ushort AI = 0x03;
 			    ushort Start = 0x141;
-                ushort _daccal = 0;
-                tryTime = ModFun.modReadInt(io, ref p, AI, Start, ref _daccal);
+                ushort allocReg = 0;
+                tryTime = ModFun.modReadInt(io, ref p, AI, Start, ref allocReg);
                 if (tryTime == 0)
                 {
-                    allocateNum = (short)((_daccal >> 8) & 0xFF);
-                    status = (short)(_daccal & 0xFF);
+                    allocateNum = (short)((allocReg >> 8) & 0xFF);
+                    status = (short)(allocReg & 0xFF);
                    
 			    }
                 break;
@@ -868,15 +868,15 @@ namespace LANNOTRA
 		    case 3:
 			    ushort AI = 0x03;
 			    ushort Start = 0x120;
-			    ushort[] _idmb = new ushort[4];
-                tryTime = ModFun.modReadRegisters(io, ref p, AI, Start, 4, _idmb);
+			    ushort[] statusRegs = new ushort[4];
+                tryTime = ModFun.modReadRegisters(io, ref p, AI, Start, 4, statusRegs);
                 if (tryTime == 0)
                 {
-                    status1 = (uint)_idmb[0] + ((uint)_idmb[1] << 16);
+                    status1 = (uint)statusRegs[0] + ((uint)statusRegs[1] << 16);
                     Utility.toBinary(status1, 32, bitArryTemp);
                     for (int i = 0; i < 32; i++)
                         bitArray[i] = bitArryTemp[i];
-                    status2 = (uint)_idmb[2] + ((uint)_idmb[3] << 16);
+                    status2 = (uint)statusRegs[2] + ((uint)statusRegs[3] << 16);
                     Utility.toBinary(status2, 32, bitArryTemp);
                     for (int i = 0; i < 32; i++)
                         bitArray[i + 32] = bitArryTemp[i];
@@ -921,12 +921,12 @@ namespace LANNOTRA
 		    case 3:
 			    ushort AI = 0x03;
 			    ushort Start = 0x140;
-                ushort _daccal = 0;
+                ushort allocReg = 0;
 
-                tryTime = ModFun.modReadInt(io, ref p, AI, Start, ref _daccal);
+                tryTime = ModFun.modReadInt(io, ref p, AI, Start, ref allocReg);
                 if (tryTime == 0)
                 {
-                    status = (short)(_daccal & 0xFF);
+                    status = (short)(allocReg & 0xFF);
                     tryTime = 0;
                 }
 			    break;

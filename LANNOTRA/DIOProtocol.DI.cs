@@ -278,23 +278,23 @@ namespace LANNOTRA
 
                     p.cmd = string.Format("{0:X2}", io.netAddress) + " 01 00 80 00 " + string.Format("{0:X2}", io.module.doCh);
 
-                    byte[] robuSend = Protocol.ModbusStrToByte(p.cmd);
-                    byte[] robuRec = new byte[1024];
-                    ret = LANNOTRA.IOAPI.doModbusCmd(io, p, (short)robuSend.Length, robuSend, ref timeout, robuRec, ref rspTime);
+                    byte[] sendBytes = Protocol.ModbusStrToByte(p.cmd);
+                    byte[] recBytes = new byte[1024];
+                    ret = LANNOTRA.IOAPI.doModbusCmd(io, p, (short)sendBytes.Length, sendBytes, ref timeout, recBytes, ref rspTime);
 
 
                     if (ret == 0)
                     {
                         for (int i = 0; i < doBytes; i++)
-                            safeValue += (uint)(robuRec[3 + i] << (i * 8));
+                            safeValue += (uint)(recBytes[3 + i] << (i * 8));
                         Utility.toBinary(safeValue, io.module.doCh, bitArr);
                         p.responseTime = rspTime;
-                        p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
+                        p.rec = Protocol.ModbusByteToStr(recBytes, timeout);
                     }
                     else
                     {
                         p.responseTime = rspTime;
-                        p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
+                        p.rec = Protocol.ModbusByteToStr(recBytes, timeout);
                     }
                     return ret;
                 }
@@ -425,22 +425,22 @@ namespace LANNOTRA
                         p.cmd = string.Format("{0:X2}", io.netAddress) + " 02 00 20 00 " + string.Format("{0:X2}", io.module.diCh);
                     else p.cmd = string.Format("{0:X2}", io.netAddress) + " 02 00 00 00 " + string.Format("{0:X2}", io.module.diCh);
 
-                    byte[] robuSend = Protocol.ModbusStrToByte(p.cmd);
-                    byte[] robuRec = new byte[1024];
-                    ret = LANNOTRA.IOAPI.doModbusCmd(io, p, (short)robuSend.Length, robuSend, ref timeout, robuRec, ref rspTime);
+                    byte[] sendBytes = Protocol.ModbusStrToByte(p.cmd);
+                    byte[] recBytes = new byte[1024];
+                    ret = LANNOTRA.IOAPI.doModbusCmd(io, p, (short)sendBytes.Length, sendBytes, ref timeout, recBytes, ref rspTime);
 
                     if (ret == 0)
                     {
                         for (short i = 0; i < diBytes; i++)
-                            diValue += (uint)(robuRec[3 + i] << (i * 8));
+                            diValue += (uint)(recBytes[3 + i] << (i * 8));
                         Utility.toBinary(diValue, io.module.diCh, diBitArr);
                         p.responseTime = rspTime;
-                        p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
+                        p.rec = Protocol.ModbusByteToStr(recBytes, timeout);
                     }
                     else
                     {
                         p.responseTime = rspTime;
-                        p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
+                        p.rec = Protocol.ModbusByteToStr(recBytes, timeout);
                     }
                     return ret;
                 }
@@ -584,27 +584,27 @@ namespace LANNOTRA
                             p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, iFun, chIndex);
                     }
 
-                    byte[] robuSend = Protocol.ModbusStrToByte(p.cmd);
-                    byte[] robuRec = new byte[1024];
-                    ret = LANNOTRA.IOAPI.doModbusCmd(io, p, (short)robuSend.Length, robuSend, ref timeout, robuRec, ref rspTime);
+                    byte[] sendBytes = Protocol.ModbusStrToByte(p.cmd);
+                    byte[] recBytes = new byte[1024];
+                    ret = LANNOTRA.IOAPI.doModbusCmd(io, p, (short)sendBytes.Length, sendBytes, ref timeout, recBytes, ref rspTime);
 
                     if (ret == 0)
                     {
                         if (io.module.ID.Substring(0, 2) == "XV")
                         {
 
-                            diCnt = (uint)robuRec[3] * 256 + (uint)robuRec[4] + (uint)((uint)robuRec[5] << 24) + (uint)((uint)robuRec[6] << 16);
+                            diCnt = (uint)recBytes[3] * 256 + (uint)recBytes[4] + (uint)((uint)recBytes[5] << 24) + (uint)((uint)recBytes[6] << 16);
                         }
                         else
-                            diCnt = (uint)robuRec[4] + (uint)robuRec[3] * 256;
+                            diCnt = (uint)recBytes[4] + (uint)recBytes[3] * 256;
                         p.responseTime = rspTime;
-                        p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
+                        p.rec = Protocol.ModbusByteToStr(recBytes, timeout);
                         return 0;
                     }
                     else
                     {
                         p.responseTime = rspTime;
-                        p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
+                        p.rec = Protocol.ModbusByteToStr(recBytes, timeout);
                     }
 
                 }
@@ -795,18 +795,18 @@ namespace LANNOTRA
                         p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, iFun, chIndex);
                     }
 
-                    byte[] robuSend = Protocol.ModbusStrToByte(p.cmd);
-                    byte[] robuRec = new byte[1024];
-                    ret = LANNOTRA.IOAPI.doModbusCmd(io, p, (short)robuSend.Length, robuSend, ref timeout, robuRec, ref rspTime);
+                    byte[] sendBytes = Protocol.ModbusStrToByte(p.cmd);
+                    byte[] recBytes = new byte[1024];
+                    ret = LANNOTRA.IOAPI.doModbusCmd(io, p, (short)sendBytes.Length, sendBytes, ref timeout, recBytes, ref rspTime);
                     if (ret == 0)
                     {
                         p.responseTime = rspTime;
-                        p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
+                        p.rec = Protocol.ModbusByteToStr(recBytes, timeout);
                     }
                     else
                     {
                         p.responseTime = rspTime;
-                        p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
+                        p.rec = Protocol.ModbusByteToStr(recBytes, timeout);
                     }
 
                 }
@@ -877,22 +877,22 @@ namespace LANNOTRA
                         p.cmd = string.Format("{0:X2}", io.netAddress) + " 01 00 60 00 " + string.Format("{0:X2}", io.module.diCh);
                     else p.cmd = string.Format("{0:X2}", io.netAddress) + " 01 00 40 00 " + string.Format("{0:X2}", io.module.diCh);
 
-                    byte[] robuSend = Protocol.ModbusStrToByte(p.cmd);
-                    byte[] robuRec = new byte[1024];
-                    ret = LANNOTRA.IOAPI.doModbusCmd(io, p, (short)robuSend.Length, robuSend, ref timeout, robuRec, ref rspTime);
+                    byte[] sendBytes = Protocol.ModbusStrToByte(p.cmd);
+                    byte[] recBytes = new byte[1024];
+                    ret = LANNOTRA.IOAPI.doModbusCmd(io, p, (short)sendBytes.Length, sendBytes, ref timeout, recBytes, ref rspTime);
 
                     if (ret == 0)
                     {
                         for (short i = 0; i < diBytes; i++)
-                            latchValue += (uint)(robuRec[3 + i] << (i * 8));
+                            latchValue += (uint)(recBytes[3 + i] << (i * 8));
                         Utility.toBinary(latchValue, io.module.diCh, latchBitArr);
                         p.responseTime = rspTime;
-                        p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
+                        p.rec = Protocol.ModbusByteToStr(recBytes, timeout);
                     }
                     else
                     {
                         p.responseTime = rspTime;
-                        p.rec = Protocol.ModbusByteToStr(robuRec, timeout);
+                        p.rec = Protocol.ModbusByteToStr(recBytes, timeout);
                     }
                 }
                 else

@@ -71,8 +71,8 @@ namespace LANNOTRA
 
                             string readback = OffLineIO.GetCmd(io.slotLocate, cmdPart, ref  index);
 
-                            string getPaylord = result.Substring(3);
-                            readback = "24C" + chIndex + "N" + getPaylord + "21F";
+                            string payload = result.Substring(3);
+                            readback = "24C" + chIndex + "N" + payload + "21F";
                           
                             string response = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref  index, cmdPart, readback);
                         }
@@ -721,8 +721,8 @@ namespace LANNOTRA
                                 cmdName = "ENABLE_DI_CONNECTION";
                                 string readBack = OffLineIO.GetCmd(io.slotLocate, cmdName, ref  index);
 
-                                string getPaylord = result.Substring(3);
-                                readBack = "24LC0" + getPaylord + "21F";
+                                string payload = result.Substring(3);
+                                readBack = "24LC0" + payload + "21F";
 
                                 string response = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref  index, cmdName, readBack);
                             }
@@ -966,8 +966,8 @@ namespace LANNOTRA
                                 cmdName = "SET_POWERON_DELAY";
                                 string readBack = OffLineIO.GetCmd(io.slotLocate, cmdName, ref  index);
 
-                                string getPaylord = result.Substring(3);
-                                readBack = "24LC2" + getPaylord + "21F";
+                                string payload = result.Substring(3);
+                                readBack = "24LC2" + payload + "21F";
 
                                 string response = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref  index, cmdName, readBack);
                             }
@@ -1150,8 +1150,8 @@ namespace LANNOTRA
                                 cmdName = "SET_PIR_LUMINANCE";
                                 string readBack = OffLineIO.GetCmd(io.slotLocate, cmdName, ref  index);
 
-                                string getPaylord = result.Substring(3);
-                                readBack = "24LC5C0" + getPaylord + "21F";
+                                string payload = result.Substring(3);
+                                readBack = "24LC5C0" + payload + "21F";
 
                                 string response = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref  index, cmdName, readBack);
                             }

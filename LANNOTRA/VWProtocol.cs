@@ -123,7 +123,7 @@ namespace LANNOTRA
                             string command = OffLineIO.GetCmd(io.slotLocate, "VW_FREQUENCY_INDEX", ref index);
                             string ss = rec.Substring(3);
                             command="24VS"+ss+"21F";
-                            string cmdff = OffLineIO.UpdateCmd(io,io.netAddress, io.slotLocate, ref index, "VW_FREQUENCY_INDEX", command);
+                            string offCmd = OffLineIO.UpdateCmd(io,io.netAddress, io.slotLocate, ref index, "VW_FREQUENCY_INDEX", command);
                         }
                         return (short)ErrorCode.NoError;
                     }
@@ -257,7 +257,7 @@ namespace LANNOTRA
                             string command = OffLineIO.GetCmd(io.slotLocate, "VW_TRIGGER_TIME", ref index);
                             string ss = rec.Substring(3);
                             command = "24G" + ss + "21F";
-                            string cmdff = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref index, "VW_TRIGGER_TIME", command);
+                            string offCmd = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref index, "VW_TRIGGER_TIME", command);
                         }
                         return (short)ErrorCode.NoError;
                     }
