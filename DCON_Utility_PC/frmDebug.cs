@@ -501,7 +501,7 @@ namespace DCON_Utility_PC
             short timeSpan = 0;
             byte addr = 0;
             byte proto = 0;
-            byte brDf = 0;
+            byte formatByte = 0;
             byte ckS = 0;
             byte dfS = 0;
             string m = string.Empty;
@@ -569,12 +569,12 @@ namespace DCON_Utility_PC
                             // hex.
                             addr = Convert.ToByte(m.Substring(1, 2), 16);
                             proto = Convert.ToByte(m.Substring(3, 2), 16);
-                            brDf = Convert.ToByte(m.Substring(5, 2), 16);
+                            formatByte = Convert.ToByte(m.Substring(5, 2), 16);
                             // The top two bits of the baud/format byte give the data-format code.
                             // For example, 0x86 >> 6 = 2, which selects even/odd parity case 2
                             // below. A byte shifted right by 6 is always 0 to 3, so the switch
                             // covers every value.
-                            dfS = (byte)(brDf >> 6);
+                            dfS = (byte)(formatByte >> 6);
                             ckS = Convert.ToByte(m.Substring(7, 2), 16);
                             this.lstEvent1.Items.Add("INIT* to GND test $002 OK! rec length = " + RecLen.ToString()
                         + " rec = " + m + " time = " + timeSpan.ToString() + "ms");
@@ -602,7 +602,7 @@ namespace DCON_Utility_PC
 
                             this.normalIO.netAddress = addr;
                             // The low four bits give the baud index. For example, 0x86 & 0x0F = 6.
-                            this.normalIO.useBaudrate = brDf & 0x0F;
+                            this.normalIO.useBaudrate = formatByte & 0x0F;
                             // The data bit count is not decoded from the reply and is always 8.
                             this.normalIO.useDataBit = 8;
 

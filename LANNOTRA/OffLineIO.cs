@@ -58,8 +58,8 @@ namespace LANNOTRA
                     Platform.ChangeToSlot(slot);
 
                     #region 確認模組3X3寫入成功
-                    CmdDebug ccdebug = new CmdDebug("GetModuleName");
-                    short sta = IOAPI.doDCONCmd(io, ccdebug, ref size, "$00M", ref recChkSum, ref cmdType);
+                    CmdDebug cmdDebug = new CmdDebug("GetModuleName");
+                    short sta = IOAPI.doDCONCmd(io, cmdDebug, ref size, "$00M", ref recChkSum, ref cmdType);
                     // 若有回應就會有recChkSum，sta=0確認有接收到
                     if (sta != 0)
                     {
@@ -111,15 +111,15 @@ namespace LANNOTRA
                                         checkbyte = cmd.Substring(cmd.Length - 1, 1);//Stand cmdCnt
                                         //取得命令字串
                                         string cmdTemp = Convert.ToChar(Convert.ToInt16(cmd.Substring(0, 2), 16)).ToString() + "00" + cmd.Substring(2, cmd.Length - 5);
-                                        ccdebug = new CmdDebug("Slot_" + slot + "_Cmd_" + (index - 3) + "_" + cmdTemp);
+                                        cmdDebug = new CmdDebug("Slot_" + slot + "_Cmd_" + (index - 3) + "_" + cmdTemp);
                                         try
                                         {
                                             cmdStatus[index - 3] = CMDNOEXECUTE;
                                             if (checkbyte == "P")
-                                                ccdebug.cmdType = -1;
+                                                cmdDebug.cmdType = -1;
 
                                             //1.找到模組，發送SetConfig;刷新速度128ms 經4次命令44ms
-                                            sta = IOAPI.doDCONCmd(io, ccdebug, ref size, cmdTemp, ref recChkSum, ref cmdType);
+                                            sta = IOAPI.doDCONCmd(io, cmdDebug, ref size, cmdTemp, ref recChkSum, ref cmdType);
                                             if (sta == 0)
                                             {
                                                 if (recChkSum.Substring(0, 1) == "?")
@@ -289,8 +289,8 @@ namespace LANNOTRA
             if (isInitState)
             {
                 #region 確認模組3X3寫入成功
-                CmdDebug ccdebug = new CmdDebug("GetModuleName");
-                sta = IOAPI.doDCONCmd(io, ccdebug, ref size, "$00M", ref recChkSum, ref cmdType);
+                CmdDebug cmdDebug = new CmdDebug("GetModuleName");
+                sta = IOAPI.doDCONCmd(io, cmdDebug, ref size, "$00M", ref recChkSum, ref cmdType);
                 // 若有回應就會有recChkSum，sta=0確認有接收到
                 if (sta != 0)
                 {
@@ -317,8 +317,8 @@ namespace LANNOTRA
                         {
                             if (io.supportedProtocol > 0)
                             {
-                                ccdebug = new CmdDebug("Set Module Protocol");
-                                sta = IOAPI.doDCONCmd(io, ccdebug, ref size, string.Format("$00P{0}", io.wantSetProtocol), ref recChkSum, ref cmdType);
+                                cmdDebug = new CmdDebug("Set Module Protocol");
+                                sta = IOAPI.doDCONCmd(io, cmdDebug, ref size, string.Format("$00P{0}", io.wantSetProtocol), ref recChkSum, ref cmdType);
                                 if (sta != 0)
                                 {
                                     io.isOffline = true;
@@ -328,8 +328,8 @@ namespace LANNOTRA
                             }
                         }
                         #endregion
-                        ccdebug = new CmdDebug("Remote Config ResetWDT");
-                        DIOProtocol.ResetWDT(io, ref ccdebug);
+                        cmdDebug = new CmdDebug("Remote Config ResetWDT");
+                        DIOProtocol.ResetWDT(io, ref cmdDebug);
                         cmdCnt = (short)AutoConfigCmd[0].Count;
                         cmdStatus = new short[cmdCnt];
 
@@ -346,14 +346,14 @@ namespace LANNOTRA
                             excuteCmd = Convert.ToChar(Convert.ToInt16(cmd.Substring(cmd.Length - 3, 2), 16)).ToString();
                             stdCmdCnt = cmd.Substring(cmd.Length - 1, 1);
                             string cmdTemp = Convert.ToChar(Convert.ToInt16(cmd.Substring(0, 2), 16)).ToString() + "00" + cmd.Substring(2, cmd.Length - 5);
-                            ccdebug = new CmdDebug("R_" + io.module.ID + "_" + AutoConfigTitle[0][i] + "_" + cmdTemp);
+                            cmdDebug = new CmdDebug("R_" + io.module.ID + "_" + AutoConfigTitle[0][i] + "_" + cmdTemp);
                             try
                             {
                                 cmdStatus[i] = CMDNOEXECUTE;
                                 if (stdCmdCnt == "P")
-                                    ccdebug.cmdType = -1;
+                                    cmdDebug.cmdType = -1;
                                 //1.找到模組，發送SetConfig;刷新速度128ms 經4次命令44ms
-                                sta = IOAPI.doDCONCmd(io, ccdebug, ref size, cmdTemp, ref recChkSum, ref cmdType);
+                                sta = IOAPI.doDCONCmd(io, cmdDebug, ref size, cmdTemp, ref recChkSum, ref cmdType);
                                 if (sta == 0)
                                 {
                                     if (recChkSum.Substring(0, 1) == "?")
@@ -649,8 +649,8 @@ namespace LANNOTRA
                 //Databit;	0:8		1:7		2:6		3:5
                 //Parity;	0:None		1:Even		2:Odd		3:Mark		4:Space
                 //Stopbit;	0:1		1:1.5		2:2
-                short ttah = Convert.ToInt16(strTT.Substring(6, 2), 16);
-                switch ((short)((ttah >> 6) & 0xFF))
+                short baudFormat = Convert.ToInt16(strTT.Substring(6, 2), 16);
+                switch ((short)((baudFormat >> 6) & 0xFF))
                 {
                     case 0://0 None
                         io.useParity = 0; // byte 0 None  1 Even  2 Odd  3 Mark  4 Space
@@ -673,7 +673,7 @@ namespace LANNOTRA
                         io.useStopBit = 1;
                         break;
                 }
-                io.useBaudrate = ttah & 0x3F;
+                io.useBaudrate = baudFormat & 0x3F;
 
                 //==1 no Hex filter, ==0 Enable Check sum, ==2 ;ODD; ==3 EVEN
                 io.FF = Convert.ToInt16(strTT.Substring(8, 2), 16);
