@@ -224,8 +224,6 @@ namespace LANNOTRA
                     byte[] response = new byte[1024];
                     err = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref cmdLen, response, ref responseLen);
 
-                    string Wdolog = string.Empty;
-                    Wdolog = string.Format("WDO cmd {0} , rec {1}", p.cmd, p.rec);
                     if (err == 0)
                     {
                         if (io.wdtTimeout)
