@@ -28,8 +28,8 @@ namespace LANNOTRA
                 p.cmdName = Var.CHStr((int)chIndex) + "CJC_OFFSET";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, reStr = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {//非底座
@@ -209,8 +209,8 @@ namespace LANNOTRA
             p.cmdName = "CJC_TEMPERATURE";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, reStr = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
@@ -281,8 +281,8 @@ namespace LANNOTRA
             p.cmdName = Var.CHStr((int)chIndex) + "TEMPERATURE_OFFSET";
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     string cmd = string.Empty, reStr = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {//非底座
@@ -327,9 +327,9 @@ namespace LANNOTRA
                     }
                     #endregion
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort modLoc;
                     ushort modReg; string TagName = string.Empty;
                     modLoc = 6; modReg = 0;
@@ -393,8 +393,8 @@ namespace LANNOTRA
             p.cmdName = Var.CHStr((int)chIndex) + "TEMPERATURE_OFFSET";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, reStr = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {//非底座
@@ -521,8 +521,8 @@ namespace LANNOTRA
             p.cmdName = Var.CHStr((int)chIndex) + "MFDO";
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {//非底座
                         string cmd = string.Empty, reStr = string.Empty;
@@ -567,9 +567,9 @@ namespace LANNOTRA
                         #endregion
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort code;
                     ushort addr;
                     string TagName = string.Empty;
@@ -652,8 +652,8 @@ namespace LANNOTRA
             p.cmdName = "7016_CHANNEL_SELECT";
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string cmd = string.Empty, reStr = string.Empty;
@@ -695,9 +695,9 @@ namespace LANNOTRA
                         #endregion
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort modLoc;
                     ushort modReg; string TagName = string.Empty;
                     modLoc = 6; modReg = 489;
@@ -752,8 +752,8 @@ namespace LANNOTRA
             p.cmdName = "7016_CHANNEL_SELECT";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     string cmd = string.Empty, reStr = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
@@ -863,8 +863,8 @@ namespace LANNOTRA
             p.cmdName = "7016_DUAL_CHANNEL";
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
                         string cmd = string.Empty, reStr = string.Empty;
@@ -905,9 +905,9 @@ namespace LANNOTRA
                         #endregion
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort modLoc;
                     ushort modReg; string TagName = string.Empty;
                     modLoc = 6; modReg = 489;
@@ -961,8 +961,8 @@ namespace LANNOTRA
             p.cmdType = (int)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     string cmd = string.Empty, reStr = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
@@ -1042,8 +1042,8 @@ namespace LANNOTRA
             p.cmdType = (int)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     string cmd = string.Empty, reStr = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {

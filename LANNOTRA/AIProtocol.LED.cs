@@ -14,8 +14,8 @@ namespace LANNOTRA
             p.cmdName = "LINEAR_MODE_ENABLE_STATUS";
             switch (io.useProtocol)//20121003
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                         {
@@ -81,9 +81,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort Add = 0x05;
                         ushort Address = 0x20;
@@ -129,7 +129,7 @@ namespace LANNOTRA
             short ret = 0;
             p.cmdType = (short)CmdType.GET;
             p.cmdName = "LINEAR_MODE_ENABLE_STATUS";
-            if (io.useProtocol < (int)Protocol.Modbus)//20121003
+            if (io.useProtocol < Protocol.Modbus)//20121003
             {
                 string cmd = string.Empty, response = string.Empty;
                 if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
@@ -265,8 +265,8 @@ namespace LANNOTRA
             p.cmdName = "LED_DATA";
             switch (io.useProtocol)//20121003
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                         {
@@ -310,9 +310,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort Add = 0x06;
                         ushort Address = 0x1EF;
@@ -366,8 +366,8 @@ namespace LANNOTRA
             p.cmdName = "LED_MODE";
             switch (io.useProtocol)//20121003
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                         {
@@ -408,9 +408,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort Add = 0x06;
                         ushort Address = 0x1EE;
@@ -485,7 +485,7 @@ namespace LANNOTRA
             short ret = 0;
             p.cmdType = (short)CmdType.GET;
             p.cmdName = "LED_MODE";
-            if (io.useProtocol < (int)Protocol.Modbus)//20121003
+            if (io.useProtocol < Protocol.Modbus)//20121003
             {
                 string cmd = string.Empty, response = string.Empty;
                 if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
@@ -624,8 +624,8 @@ namespace LANNOTRA
             p.cmdName = "TEMPERATURE_DISPLAY_FORMAT";
             switch (io.useProtocol)//20121003
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD
                         {
@@ -674,9 +674,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     {
                         ushort Add = 0x05;
                         ushort Address = 0x10A;
@@ -708,7 +708,7 @@ namespace LANNOTRA
             short ret = 0;
             p.cmdType = (short)CmdType.GET;
             p.cmdName = "TEMPERATURE_DISPLAY_FORMAT";
-            if (io.useProtocol < (int)Protocol.Modbus)//20121003
+            if (io.useProtocol < Protocol.Modbus)//20121003
             {
                 string cmd = string.Empty, response = string.Empty;
                 if (io.module.moduleType == (int)ModuleType.normalIO)//21120308 + SPD

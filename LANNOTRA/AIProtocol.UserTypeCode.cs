@@ -16,8 +16,8 @@ namespace LANNOTRA
             p.cmdType = 11; // User Define Type Code Settings
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     string cmdX = "";
                     string rec = "";
 
@@ -116,9 +116,9 @@ namespace LANNOTRA
                     }
 
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     
                     uint hexValue = 0;
                     ushort tempWord = 0;
@@ -306,8 +306,8 @@ namespace LANNOTRA
             p.cmdType = 10; // User Define Type Code Readings
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     string cmdX = "";
                     string rec = "";
 
@@ -462,9 +462,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     p = new CmdDebug("");
                     p.cmdType = 10; // User Define Type Code Readings
                     p.cmdName = "USER_DEFINED_TYPE_A";
@@ -626,8 +626,8 @@ namespace LANNOTRA
             doChs = DIOProtocol.toByte(io.module.doCh);
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
 
                     string cmdX = "";
                     string rec = "";
@@ -653,9 +653,9 @@ namespace LANNOTRA
                             ec = (int)ErrorCode.ResultStrCheckError;
                     }                    
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
                     ushort a = (int)ModFun.readDOCoils;
                     ushort b = 32;
                     string resStr = string.Empty;

@@ -510,8 +510,8 @@ namespace LANNOTRA
             p.cmdName = "WIRING_STATUS";
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     string strSend = string.Empty;
                     string strRec = string.Empty;
                     if (io.module.moduleType == -1)
@@ -538,9 +538,9 @@ namespace LANNOTRA
                             rCode = (short)ErrorCode.ResultStrCheckError;
                     }
                     break;
-                case (int)Protocol.ModbusTCP:
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
                     ushort addr = 0, qty = 0;
                     string strTemp = string.Empty;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref addr, ref qty))

@@ -18,7 +18,7 @@ namespace LANNOTRA
             p = new CmdDebug("");
             p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "COUNTER_FREQ";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -100,7 +100,7 @@ namespace LANNOTRA
             p = new CmdDebug("");
             p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "SYNC_ENCODER";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -177,7 +177,7 @@ namespace LANNOTRA
             p = new CmdDebug("");
             p.cmdType = (short)CmdType.READ;
             p.cmdName = Var.CHStr(chIndex) + "FLOAT_FREQ";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -265,7 +265,7 @@ namespace LANNOTRA
 			else p.cmdName = Var.CHStr(chIndex) + "COUNTER_OVERFLOW";
            
             string module = io.module.ID;
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -376,8 +376,8 @@ namespace LANNOTRA
             p.cmdName = String.Format("CH{0}_PRESET_COUNTER", chIndex);
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -410,9 +410,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
 
@@ -469,8 +469,8 @@ namespace LANNOTRA
             p.cmdName = String.Format("En_Float_Freq");
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -507,8 +507,8 @@ namespace LANNOTRA
             p.cmdName = String.Format("En_Float_Freq");
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -547,7 +547,7 @@ namespace LANNOTRA
             p = new CmdDebug("");
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = String.Format("CH{0}_PRESET_COUNTER", chIndex);
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -647,8 +647,8 @@ namespace LANNOTRA
             p.cmdName = String.Format("CH{0}_MAX_COUNTER", chIndex);
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -681,9 +681,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
 
@@ -738,7 +738,7 @@ namespace LANNOTRA
             p = new CmdDebug("");
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = String.Format("CH{0}_MAX_COUNTER", chIndex);
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -837,8 +837,8 @@ namespace LANNOTRA
             p.cmdName = "CF_ALARM_MODE";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -871,9 +871,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     short start = 5;
                     if (mode == 0) p.cmd = string.Format("{0:X2} {1:X2} 00 8B 00 00", io.netAddress, start);
                     else p.cmd = string.Format("{0:X2} {1:X2} 00 8B FF 00", io.netAddress, start);
@@ -909,7 +909,7 @@ namespace LANNOTRA
             short responseTime = 0;
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = "CF_ALARM_MODE";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -996,8 +996,8 @@ namespace LANNOTRA
             p.cmdName = "COUNTER_ALARM_LATCH";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -1027,9 +1027,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     short start = 5;
                     p.cmd = string.Format("{0:X2} {1:X2} 00 8C FF 00", io.netAddress, start);
                     byte[] aCmd = Protocol.ModbusStrToByte(p.cmd);
@@ -1068,8 +1068,8 @@ namespace LANNOTRA
             p.cmdName = String.Format("CH{0}_COUNTER", chIndex);
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -1102,9 +1102,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     short start = 5;
                     if ((io.module.ID.IndexOf("7088") >= 0)) p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} FF 00", io.netAddress, start, 64 + (byte)chIndex);
                     else if (io.module.ID == "7084") p.cmd = String.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, start, (byte)chIndex);
@@ -1145,8 +1145,8 @@ namespace LANNOTRA
             p.cmdName = String.Format("CH{0}_CF_ALARM_VALUE", chIndex);
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -1193,9 +1193,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     short start = 16;
                     ushort tmp = 0;
                     byte h = 0, l = 0, hh = 0, hl = 0;
@@ -1240,7 +1240,7 @@ namespace LANNOTRA
             p= new CmdDebug("");
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = String.Format("CH{0}_CF_ALARM_VALUE", chIndex);
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -1343,8 +1343,8 @@ namespace LANNOTRA
             p.cmdName = "CF_DO_OUTPUT";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -1377,9 +1377,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0x0F;
                     ushort len=0;
                     
@@ -1430,8 +1430,8 @@ namespace LANNOTRA
             short responseTime = 0;
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -1601,9 +1601,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     p.cmdType = (byte)CmdType.SET;
@@ -1676,7 +1676,7 @@ namespace LANNOTRA
             short responseTime = 0;
             p.cmdType = (short)CmdType.READ;
             p.cmdName = "CF_ALARM_DO_STATUS";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -1921,8 +1921,8 @@ namespace LANNOTRA
             else p.cmdName = Var.CHStr(chIndex) + "COUNTER_ENABLE_STATUS";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -1965,9 +1965,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 5;
                     ushort len = 0;
 
@@ -2034,7 +2034,7 @@ namespace LANNOTRA
             p.cmdType = (byte)CmdType.GET;
             if (chIndex == -1) p.cmdName = "COUNTER_ENABLE_STATUS";
             else p.cmdName = Var.CHStr(chIndex) + "COUNTER_ENABLE_STATUS";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -2187,8 +2187,8 @@ namespace LANNOTRA
             p.cmdName = Var.CHStr(chIndex) + "INPUT_SIGNAL";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -2221,9 +2221,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0x0F;
                     ushort len=0;
                     if (!ModbusTool.GetModbusCmd(io,ref p, chIndex, 1, ref start, ref len))
@@ -2290,7 +2290,7 @@ namespace LANNOTRA
             short responseTime = 0;
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = Var.CHStr(chIndex) + "INPUT_SIGNAL";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -2420,8 +2420,8 @@ namespace LANNOTRA
             }
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -2470,9 +2470,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0x06;
                     ushort len=0;
                     
@@ -2520,7 +2520,7 @@ namespace LANNOTRA
             short responseTime = 0;
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = Var.HiLoStr[hilo] + "TRIGGER_LEVEL_VOLTAGE";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -2654,8 +2654,8 @@ namespace LANNOTRA
             p.cmdName = Var.HiLoStr[hilo] + "SIGNAL_WIDTH";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -2704,9 +2704,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0x00;
                     ushort len=0;
                     
@@ -2753,7 +2753,7 @@ namespace LANNOTRA
             short responseTime = 0;
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = Var.HiLoStr[hilo] + "SIGNAL_WIDTH";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -2887,8 +2887,8 @@ namespace LANNOTRA
             p.cmdName = "GATE_MODE";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -2922,9 +2922,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0x0F;
                     ushort len=0;
                     if (!ModbusTool.GetModbusCmd(io, ref p, (short)-1, 1, ref start, ref len))
@@ -2972,7 +2972,7 @@ namespace LANNOTRA
             short responseTime = 0;
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = "GATE_MODE";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -3081,8 +3081,8 @@ namespace LANNOTRA
             p.cmdName = "LOW_PASS_FILTER_ENABLE_STATUS";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -3124,9 +3124,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p,-1, 1, ref start, ref len))
@@ -3196,7 +3196,7 @@ namespace LANNOTRA
             short responseTime = 0;
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = "LOW_PASS_FILTER_ENABLE_STATUS";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -3324,15 +3324,15 @@ namespace LANNOTRA
             p.cmdName = "FREQ_GATE_TIME";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         retCode = (short)ErrorCode.CmdError;
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref start, ref len))
@@ -3380,7 +3380,7 @@ namespace LANNOTRA
             short responseTime = 0;
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = "FREQ_GATE_TIME";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 retCode = (short)ErrorCode.CmdError;
             }
@@ -3436,8 +3436,8 @@ namespace LANNOTRA
             p.cmdName = "LED_MODE";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -3460,9 +3460,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p,-1, 1, ref start, ref len))
@@ -3510,7 +3510,7 @@ namespace LANNOTRA
             short responseTime = 0;
             p.cmdType = (byte)CmdType.GET;
             p.cmdName = "LED_MODE";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -3588,8 +3588,8 @@ namespace LANNOTRA
             p.cmdName = "LED_DATA";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -3612,9 +3612,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     retCode = (short)ErrorCode.CmdError;
                     break;
             }
@@ -3632,8 +3632,8 @@ namespace LANNOTRA
             p.cmdName = "LED_DATA";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -3660,9 +3660,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     retCode = (short)ErrorCode.CmdError;
                     break;
             }
@@ -3680,8 +3680,8 @@ namespace LANNOTRA
             p.cmdName = "FREQ_MODE";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -3716,9 +3716,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref start, ref len))
@@ -3770,8 +3770,8 @@ namespace LANNOTRA
             p.cmdName = "FREQ_MODE";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -3827,9 +3827,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     {
                         ushort start = 0;
                         ushort len = 0;
@@ -3888,8 +3888,8 @@ namespace LANNOTRA
             p.cmdName = "FREQ_TIMEOUT";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -3924,9 +3924,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io,ref p, (short)-1, 1, ref start, ref len))
@@ -3974,8 +3974,8 @@ namespace LANNOTRA
             p.cmdName = "FREQ_TIMEOUT";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4031,9 +4031,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     {
                         ushort start = 0;
                         ushort len = 0;
@@ -4090,8 +4090,8 @@ namespace LANNOTRA
             p.cmdName = "CF_XOR";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4126,9 +4126,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p,-1, 1, ref start, ref len))
@@ -4180,8 +4180,8 @@ namespace LANNOTRA
             p.cmdName = "CF_XOR";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4237,9 +4237,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     {
                         ushort start = 0;
                         ushort len = 0;
@@ -4298,8 +4298,8 @@ namespace LANNOTRA
             p.cmdName = "STOP_ON_OVERFLOW";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4334,9 +4334,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
 
@@ -4389,8 +4389,8 @@ namespace LANNOTRA
             p.cmdName = "STOP_ON_OVERFLOW";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4446,9 +4446,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     {
                         ushort start = 0;
                         ushort len = 0;
@@ -4508,8 +4508,8 @@ namespace LANNOTRA
             p.cmdName = "CH" + chIndex.ToString()+"_LOW_PASS_FILTER";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4544,9 +4544,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p,chIndex, 1, ref start, ref len))
@@ -4611,8 +4611,8 @@ namespace LANNOTRA
             p.cmdName = Var.CHStr(chIndex) + "LOW_PASS_FILTER";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4668,9 +4668,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0;
                     ushort len = 0;
                     if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref start, ref len))
@@ -4740,8 +4740,8 @@ namespace LANNOTRA
             short responseTime = 0;
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4764,9 +4764,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     retCode = (short)ErrorCode.CmdError;
                     break;
             }
@@ -4784,8 +4784,8 @@ namespace LANNOTRA
             p.cmdName = Var.CHStr(chIndex) + "ENCODER_MODE";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4821,9 +4821,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     retCode = (short)ErrorCode.CmdError;
                     break;
             }
@@ -4840,8 +4840,8 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.READ;
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4859,9 +4859,9 @@ namespace LANNOTRA
                         retCode = IOAPI.doDCONCmd(io, p, ref DataLen, stCmd, ref stRet, ref ResponseTime);
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     retCode = (short)ErrorCode.CmdError;
                     break;
             }
@@ -4878,8 +4878,8 @@ namespace LANNOTRA
             p.cmdType = (byte)CmdType.GET;
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4906,9 +4906,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     retCode = (short)ErrorCode.CmdError;
                     break;
             }
@@ -4925,8 +4925,8 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.READ;
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -4953,9 +4953,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     retCode = (short)ErrorCode.CmdError;
                     break;
             }
@@ -4974,8 +4974,8 @@ namespace LANNOTRA
             p.cmdName = "ENCODER_MODE";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -5034,9 +5034,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     retCode = (short)ErrorCode.CmdError;
                     break;
             }
@@ -5053,7 +5053,7 @@ namespace LANNOTRA
 
             p.cmdType = (short)CmdType.READ;
             p.cmdName = "DI_XOR_LOW_PASS_FILTER";
-            if (io.useProtocol < (int)Protocol.Modbus)//dcon
+            if (io.useProtocol < Protocol.Modbus)//dcon
             {
                 string stCmd = String.Empty;
                 string stRet = String.Empty;
@@ -5191,8 +5191,8 @@ namespace LANNOTRA
             p.cmdName = "BATTERY_BACKUP_ENABLE_STATUS";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -5223,9 +5223,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0x0F;
                     ushort len = 0x0300;
                     if (!ModbusTool.GetModbusCmd(io, ref p, (short)-1, 1, ref start, ref len))
@@ -5263,8 +5263,8 @@ namespace LANNOTRA
             p.cmdName = "BATTERY_BACKUP_ENABLE_STATUS";
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -5316,9 +5316,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     ushort start = 0x01;
                     ushort len = 0x300;
                     if (!ModbusTool.GetModbusCmd(io, ref p, (short)-1, 1, ref start, ref len))
@@ -5355,8 +5355,8 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.READ;
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -5388,9 +5388,9 @@ namespace LANNOTRA
                         }
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     retCode = (short)ErrorCode.CmdError;
                     break;
             }
@@ -5408,8 +5408,8 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.READ;
             switch (io.useProtocol)
             {
-                case (int)Protocol.Invalid:
-                case (int)Protocol.DCON:
+                case Protocol.Invalid:
+                case Protocol.DCON:
                     {
                         string stCmd = String.Empty;
                         string stRet = String.Empty;
@@ -5434,9 +5434,9 @@ namespace LANNOTRA
                         retCode = 0;
                         break;
                     }
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
+                case Protocol.ModbusTCP:
                     retCode = (short)ErrorCode.CmdError;
                     break;
             }

@@ -15,7 +15,7 @@ namespace LANNOTRA
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)Protocol.DCON:
+                case Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;                        
                         if (io.module.moduleType == -1)
@@ -38,9 +38,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort resNo = 2;
                     ushort address = 0x00E0;
                     byte[] resBit = new byte[1];
@@ -79,7 +79,7 @@ namespace LANNOTRA
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)Protocol.DCON:
+                case Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;
                         if (io.module.moduleType == -1)
@@ -109,9 +109,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort address = 0x0119, count = 0;
                     byte[] value = new byte[1];					
                     String name = String.Empty;
@@ -142,7 +142,7 @@ namespace LANNOTRA
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)Protocol.DCON:
+                case Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;
                         String tlog = String.Empty;
@@ -193,9 +193,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort address = 0x0105, count = 0; //alarm enable
                     byte[] coils = new byte[1];					
                     ///-------------------------------------------
@@ -255,7 +255,7 @@ namespace LANNOTRA
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)Protocol.DCON:
+                case Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;
                         String tlog = String.Empty;
@@ -292,9 +292,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort address = 0x01EC;
                     byte[] g = new byte[1];					
                     short pwmValue = (short)((short)g1 << 8 | (short)g0);					
@@ -326,7 +326,7 @@ namespace LANNOTRA
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)Protocol.DCON:
+                case Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;
                         
@@ -387,9 +387,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort resNum=4;
                     ushort address=0x01EC;
                     ushort resWord;
@@ -429,7 +429,7 @@ namespace LANNOTRA
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)Protocol.DCON:
+                case Protocol.DCON:
                     {
                         String cmd = String.Empty, rec = String.Empty;
                         if (io.module.moduleType == -1)
@@ -469,9 +469,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ushort address = 498;
                     ushort[] result = new ushort[14];					
                     ushort count = 0;
@@ -502,7 +502,7 @@ namespace LANNOTRA
             switch (io.useProtocol)
             {
                 case -1:
-                case (int)Protocol.DCON:
+                case Protocol.DCON:
                     String cmd = String.Empty, rec = String.Empty;
                     if (io.module.moduleType == -1)
                     {
@@ -557,9 +557,9 @@ namespace LANNOTRA
                         }
                     }
                     break;
-                case (int)Protocol.ModbusASCII:
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusTCP:
+                case Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusTCP:
                     ///--------------------------
                     /// Refer to DCON default value
                     /// -------------------------

@@ -61,7 +61,7 @@ namespace LANNOTRA
 			short err = (short)ErrorCode.NoError;
 
 			p.cmdType = (short)CmdType.GET_QUIET;
-			if (io.useProtocol < (int)Protocol.Modbus)
+			if (io.useProtocol < Protocol.Modbus)
 			{
 				string cmd = string.Empty, rec = string.Empty;
 
@@ -106,8 +106,8 @@ namespace LANNOTRA
 
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
 
                     if (io.module.moduleType == (int)ModuleType.normalIO)
                     {
@@ -131,8 +131,8 @@ namespace LANNOTRA
                         return err;
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
                     err = (short)ErrorCode.CmdError;
                     break;
             }
@@ -152,7 +152,7 @@ namespace LANNOTRA
             short err = (short)ErrorCode.NoError;
 
             p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (int)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
@@ -196,8 +196,8 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
 
                     if (io.module.moduleType == (int)ModuleType.normalIO)
                     {
@@ -221,8 +221,8 @@ namespace LANNOTRA
                         return err;
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
                     err = (short)ErrorCode.CmdError;
                     break;
             }
@@ -246,7 +246,7 @@ namespace LANNOTRA
             uint msb, lsb;
 
             p.cmdType = (short)CmdType.GET_QUIET;
-            if (io.useProtocol < (int)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
@@ -307,7 +307,7 @@ namespace LANNOTRA
 			int rlen = 0;
 
 			p.cmdType = (short)CmdType.GET;
-			if (io.useProtocol < (int)Protocol.Modbus)
+			if (io.useProtocol < Protocol.Modbus)
 			{
 				byte[] inbuf;
 
@@ -390,8 +390,8 @@ namespace LANNOTRA
 			p.cmdType = (short)CmdType.SET;
 			switch (io.useProtocol)
 			{
-				case (int)Protocol.DCON:
-				case (int)Protocol.Invalid:
+				case Protocol.DCON:
+				case Protocol.Invalid:
 					
 					if (io.module.moduleType == (int)ModuleType.normalIO)
 					{
@@ -429,8 +429,8 @@ namespace LANNOTRA
 						return err;
 					}
 					break;
-				case (int)Protocol.Modbus:
-				case (int)Protocol.ModbusASCII:
+				case Protocol.Modbus:
+				case Protocol.ModbusASCII:
 					err = (short)ErrorCode.CmdError;
 					break;
 			}
@@ -448,7 +448,7 @@ namespace LANNOTRA
 			short err = (short)ErrorCode.NoError;
 
 			p.cmdType = (short)CmdType.GET_QUIET;
-			if (io.useProtocol < (int)Protocol.Modbus)
+			if (io.useProtocol < Protocol.Modbus)
 			{
 				string cmd = string.Empty, rec = string.Empty;
 
@@ -492,7 +492,7 @@ namespace LANNOTRA
 			short err = (short)ErrorCode.NoError;
 
 			p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (int)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
 			{
 				string cmd = string.Empty, rec = string.Empty;
 
@@ -539,7 +539,7 @@ namespace LANNOTRA
 			uint msb, lsb;
 
 			p.cmdType = (short)CmdType.GET_QUIET;
-			if (io.useProtocol < (int)Protocol.Modbus)
+			if (io.useProtocol < Protocol.Modbus)
 			{
 				string cmd = string.Empty, rec = string.Empty;
 
@@ -595,8 +595,8 @@ namespace LANNOTRA
 			p.cmdType = (short)CmdType.SET;    //checkSum
 			switch (io.useProtocol)
 			{
-				case (int)Protocol.DCON:					
-				case (int)Protocol.Invalid:
+				case Protocol.DCON:					
+				case Protocol.Invalid:
 
 					if (io.module.moduleType == (int)ModuleType.normalIO)
 					{
@@ -619,8 +619,8 @@ namespace LANNOTRA
 						return err;
 					}
 					break;
-				case (int)Protocol.Modbus:
-				case (int)Protocol.ModbusASCII:
+				case Protocol.Modbus:
+				case Protocol.ModbusASCII:
 					err = (short)ErrorCode.CmdError;
 					break;
 			}
@@ -642,8 +642,8 @@ namespace LANNOTRA
 			p.cmdType = (short)CmdType.SET;    //checkSum
 			switch (io.useProtocol)
 			{
-				case (int)Protocol.DCON:
-				case (int)Protocol.Invalid:
+				case Protocol.DCON:
+				case Protocol.Invalid:
 
 					if (io.module.moduleType == (int)ModuleType.normalIO)
 					{
@@ -666,8 +666,8 @@ namespace LANNOTRA
 						return err;
 					}
 					break;
-				case (int)Protocol.Modbus:
-				case (int)Protocol.ModbusASCII:
+				case Protocol.Modbus:
+				case Protocol.ModbusASCII:
 					err = (short)ErrorCode.CmdError;
 					break;
 			}
@@ -690,8 +690,8 @@ namespace LANNOTRA
 			p.cmdType = (short)CmdType.SET;    //checkSum
 			switch (io.useProtocol)
 			{
-				case (int)Protocol.DCON:	
-				case (int)Protocol.Invalid:
+				case Protocol.DCON:	
+				case Protocol.Invalid:
 
 					if (io.module.moduleType == (int)ModuleType.normalIO)
 					{
@@ -733,8 +733,8 @@ namespace LANNOTRA
 						return err;
 					}
 					break;
-				case (int)Protocol.Modbus:
-				case (int)Protocol.ModbusASCII:
+				case Protocol.Modbus:
+				case Protocol.ModbusASCII:
 					err = (short)ErrorCode.CmdError;
 					break;
 			}
@@ -755,7 +755,7 @@ namespace LANNOTRA
 			short err = (short)ErrorCode.NoError;
 
 			p.cmdType = (short)CmdType.GET;
-			if (io.useProtocol < (int)Protocol.Modbus)
+			if (io.useProtocol < Protocol.Modbus)
 			{
 				string cmd = string.Empty, rec = string.Empty;
 
@@ -800,8 +800,8 @@ namespace LANNOTRA
             p.cmdType = (short)CmdType.SET;
             switch (io.useProtocol)
             {
-                case (int)Protocol.DCON:
-                case (int)Protocol.Invalid:
+                case Protocol.DCON:
+                case Protocol.Invalid:
                     if (io.module.moduleType == (int)ModuleType.normalIO)
                     {
                         string cmd = string.Empty, rec = string.Empty;
@@ -821,8 +821,8 @@ namespace LANNOTRA
                         return err;
                     }
                     break;
-                case (int)Protocol.Modbus:
-                case (int)Protocol.ModbusASCII:
+                case Protocol.Modbus:
+                case Protocol.ModbusASCII:
                     err = (short)ErrorCode.CmdError;
                     break;
             }
@@ -839,7 +839,7 @@ namespace LANNOTRA
             short err = (short)ErrorCode.NoError;
 
             p.cmdType = (short)CmdType.GET_QUIET;
-            if (io.useProtocol < (int)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 

@@ -346,7 +346,7 @@ namespace LANNOTRA
             short err = (short)ErrorCode.NoError;
 
             p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (int)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
@@ -404,7 +404,7 @@ namespace LANNOTRA
             short err = (short)ErrorCode.NoError;
 
             p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (int)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
@@ -462,7 +462,7 @@ namespace LANNOTRA
             short err = (short)ErrorCode.NoError;
 
             p.cmdType = (short)CmdType.GET;
-            if (io.useProtocol < (int)Protocol.Modbus)
+            if (io.useProtocol < Protocol.Modbus)
             {
                 string cmd = string.Empty, rec = string.Empty;
 
