@@ -2645,12 +2645,12 @@ namespace LANNOTRA
                     client = InterfaceContainer[i];
                     if (client.interfaceType == io.useInterface)
                         if (client.portIndex == io.usePort)
-                            break;
+                            return client;
                         else
                             continue;
                 }
             }
-            return client;
+            return null;
         }
         public static ClientInterface GetClient(short interfaceType, short portIndex)
         {
@@ -2663,13 +2663,13 @@ namespace LANNOTRA
                     client = InterfaceContainer[i];
                     if (client.interfaceType == interfaceType)
                         if (client.portIndex == portIndex)
-                            break;
+                            return client;
                         else
                             continue;
                 }
             }
 
-            return client;
+            return null;
         }
         #endregion
     }// End of class
