@@ -494,7 +494,7 @@ namespace LANNOTRA
                 for (int i = 0; i < InterfaceContainer.Count; i++)
                 {
                     ClientInterface client = InterfaceContainer[i];
-                    if (client.interfaceType == 0 && client._IOPort.IsOpen)
+                    if (client.interfaceType == 0 && client.portIndex == port && client._IOPort.IsOpen)
                     {
                         Document.TLog("", "Close COM " + port.ToString());
                         client.connectedState = false;          // reset wdt flag of exporting thread and connectionMonitor thread if any

@@ -144,5 +144,18 @@ namespace LANNOTRA.Tests
             }
             Assert.Equal(3, probes);
         }
+
+        [Fact]
+        public void AModuleOnAPortThatIsNotOpenIsNotReachedThroughTheOpenOneNorDoesClosingThatPortCloseIt()
+        {
+            CIO io = line.Find(At(new AnalogInputModule("7017", 1, 8), 9600, "N81"), false);
+            short other = (short)(line.Port + 1);
+            io.usePort = other;
+            string name = string.Empty;
+
+            Assert.NotEqual((short)ErrorCode.NoError, Protocol.GetModuleName(io, ref name));
+            Assert.False(IOAPI.uart_Close(other));
+            Assert.True(IOAPI.GetClient(0, line.Port)._IOPort.IsOpen);
+        }
     }
 }
