@@ -1906,6 +1906,7 @@ namespace DCON_Utility_PC
         /// </summary>
         private void StartSearch()
         {
+            short address;
             if (LANNOTRA.Utility.objList.Count > 0)
                 MessageBox.Show("Please close all activated form");
         	else
@@ -1953,11 +1954,10 @@ namespace DCON_Utility_PC
         				{
                             if(LANNOTRA.Platform.SlotCount == 0)
                             {
-                                // Convert.ToInt16 throws FormatException for text such as "abc"
-                                // and OverflowException for values such as "40000". Nothing here
-                                // catches those exceptions, so no search starts in that case.
-                                LANNOTRA.Utility.sOption.startAddress = Convert.ToInt16(txtStart.Text);
-                                LANNOTRA.Utility.sOption.endAddress = Convert.ToInt16(txtEnd.Text);
+                                // Text that is not a number, such as "abc" or "40000", keeps the
+                                // address the options already hold.
+                                LANNOTRA.Utility.sOption.startAddress = short.TryParse(txtStart.Text, out address) ? address : LANNOTRA.Utility.sOption.startAddress;
+                                LANNOTRA.Utility.sOption.endAddress = short.TryParse(txtEnd.Text, out address) ? address : LANNOTRA.Utility.sOption.endAddress;
                                 LANNOTRA.Document.SaveSearchOption();
                                 LANNOTRA.Utility.SearchRun = true;
                                 // The check box picks the RU address-mode search over the normal
@@ -1985,8 +1985,8 @@ namespace DCON_Utility_PC
         			}
         			else
         			{
-                        LANNOTRA.Utility.sOption.startAddress = Convert.ToInt16(txtStart.Text);
-                        LANNOTRA.Utility.sOption.endAddress = Convert.ToInt16(txtEnd.Text);
+                        LANNOTRA.Utility.sOption.startAddress = short.TryParse(txtStart.Text, out address) ? address : LANNOTRA.Utility.sOption.startAddress;
+                        LANNOTRA.Utility.sOption.endAddress = short.TryParse(txtEnd.Text, out address) ? address : LANNOTRA.Utility.sOption.endAddress;
                         LANNOTRA.Document.SaveSearchOption();
                         
                         IOList.Clear();
@@ -2000,8 +2000,8 @@ namespace DCON_Utility_PC
         		}
         		else
         		{
-                    LANNOTRA.Utility.sOption.startAddress = Convert.ToInt16(txtStart.Text);
-                    LANNOTRA.Utility.sOption.endAddress = Convert.ToInt16(txtEnd.Text);
+                    LANNOTRA.Utility.sOption.startAddress = short.TryParse(txtStart.Text, out address) ? address : LANNOTRA.Utility.sOption.startAddress;
+                    LANNOTRA.Utility.sOption.endAddress = short.TryParse(txtEnd.Text, out address) ? address : LANNOTRA.Utility.sOption.endAddress;
                     LANNOTRA.Document.SaveSearchOption();
                     IOList.Clear();
                     ClearLstV();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using LANNOTRA;
 using ModuleSim;
 using Xunit;
@@ -156,6 +157,31 @@ namespace LANNOTRA.Tests
             Assert.NotEqual((short)ErrorCode.NoError, Protocol.GetModuleName(io, ref name));
             Assert.False(IOAPI.uart_Close(other));
             Assert.True(IOAPI.GetClient(0, line.Port)._IOPort.IsOpen);
+        }
+
+        [Fact]
+        public void AnAddressThatIsNotANumberKeepsTheSavedOneWhenTheMainWindowStartsASearch()
+        {
+            DCON_Utility_PC.frmMain main = new DCON_Utility_PC.frmMain();
+            main.Show();
+            try
+            {
+                line.Hold(At(new AnalogInputModule("7017", 1, 8), 9600, "N81"));
+                line.Option(1, 1, B9600);
+                FormDriver.Field<TextBox>(main, "txtStart").Text = "1";
+                FormDriver.Field<TextBox>(main, "txtEnd").Text = "abc";
+
+                main.GetType().GetMethod("StartSearch", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(main, null);
+                Application.DoEvents();
+
+                Assert.Equal(1, Utility.sOption.endAddress);
+                Assert.Equal("7017", FormDriver.Field<ListView>(main, "lstV").Items.Cast<ListViewItem>().Single().Text);
+            }
+            finally
+            {
+                FormDriver.Close(main);
+                IOAPI.uart_Open(line.Port);
+            }
         }
     }
 }
