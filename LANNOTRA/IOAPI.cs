@@ -1550,7 +1550,7 @@ namespace LANNOTRA
                 } while (io.retry > 0);
 
 
-                return 0;
+                return err;
             }
         }
         #endregion

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using LANNOTRA;
 using ModuleSim;
@@ -130,6 +132,44 @@ namespace LANNOTRA.Tests
             Assert.True(search.Join(1000));
             Assert.InRange(watch.ElapsedMilliseconds, 0, 500);
             Assert.Equal(99, LastProgress);
+        }
+
+        [Fact]
+        public void AReadFromAFoundNetworkModuleThatAnswersEveryTryWithTheWrongReplyFails()
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, 15000 + Process.GetCurrentProcess().Id % 1000);
+            server.Start();
+            Thread answer = new Thread(() =>
+            {
+                using (TcpClient c = server.AcceptTcpClient())
+                {
+                    NetworkStream s = c.GetStream();
+                    byte[] req = new byte[260];
+                    while (s.Read(req, 0, req.Length) > 0)      // a write-single-register echo, not the read's reply
+                        s.Write(new byte[] { req[0], req[1], 0, 0, 0, 6, req[6], 6, 0, 0, 0, 1 }, 0, 12);
+                }
+            });
+            answer.Start();
+            CIO io = new CIO();
+            io.useInterface = 1;
+            io.useProtocol = Protocol.ModbusTCP;
+            io.netAddress = 1;
+            io.IP = "127.0.0.1";
+            io.tcpPort = (short)((IPEndPoint)server.LocalEndpoint).Port;
+            io.useTimeout = 300;
+            CmdDebug p = new CmdDebug("AI");
+            ushort value = 0;
+            try
+            {
+                Assert.True(io.OpenTCP());
+                Assert.NotEqual((short)ErrorCode.NoError, ModFun.modReadInt(io, ref p, 4, 0, ref value));
+            }
+            finally
+            {
+                io.CloseTCP();
+                server.Stop();
+                answer.Join();
+            }
         }
     }
 }
