@@ -1,6 +1,6 @@
 /*
- * A borderless, full-size picture form that blocks its thread for two seconds during Load and then
- * closes; losing activation also closes it.
+ * A borderless, full-size picture form that shows for two seconds after Load and then closes;
+ * losing activation also closes it.
  */
 using System;
 using System.Drawing;
@@ -22,8 +22,9 @@ namespace DCON_Utility_PC
 
     private void frmBMP_Load(object sender, EventArgs e)
     {
-      Thread.Sleep(2000);
-      this.Close();
+      System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 2000 };
+      timer.Tick += delegate { timer.Dispose(); this.Close(); };
+      timer.Start();
     }
 
     private void Startup_Deactivate(object sender, EventArgs e)

@@ -77,5 +77,20 @@ namespace LANNOTRA.Tests
             Assert.Equal(9, Utility.sOption.portNumber);
             IOAPI.pacPortList.Clear();
         }
+
+        [Fact]
+        public void ThePictureFormIsShownAndClosesAfterTwoSeconds()
+        {
+            DCON_Utility_PC.frmBMP picture = new DCON_Utility_PC.frmBMP();
+            picture.Show();
+            Application.DoEvents();
+
+            Assert.True(picture.Visible);
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!picture.IsDisposed && watch.ElapsedMilliseconds < 5000)
+                Application.DoEvents();
+            Assert.True(picture.IsDisposed);
+            Assert.InRange(watch.ElapsedMilliseconds, 1500, 2500);
+        }
     }
 }
