@@ -129,13 +129,14 @@ namespace LANNOTRA
                 autoConfigPath = (string)sk.GetValue("Path"); //kv.key equals Path
                 if (autoConfigPath == null) //if the key doesnot exist, create it and set its value 
                 {
+                    autoConfigPath = app_par;
                     sk = rk.CreateSubKey(subKey);
                     sk.SetValue("Path", app_par);
-                    sk.Close();
                 }
                 remoteConfigPath = (string)sk.GetValue("Remote");
                 if (remoteConfigPath == null) //if the key doesnot exist, create it and set its value 
                 {
+                    remoteConfigPath = str;
                     sk = rk.CreateSubKey(subKey);
                     sk.SetValue("Remote", str);
                     sk.Close();

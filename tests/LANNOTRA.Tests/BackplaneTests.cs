@@ -208,6 +208,28 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void AStartWithTheRegistryKeyButNoPathValueKeepsTheBackupsInTheAppFolder()
+        {
+            string kept = Document.autoConfigPath;
+            Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\Apps\Dcon_Utility", false);
+            using (RegistryKey k = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Apps\Dcon_Utility"))
+                k.SetValue("Remote", Document.remoteConfigPath);
+            try
+            {
+                Document.Init();
+
+                string app = Platform.GetAppPath() + "\\auto_config\\";
+                Assert.Equal(app, Document.autoConfigPath);
+                using (RegistryKey k = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Apps\Dcon_Utility"))
+                    Assert.Equal(app, k.GetValue("Path"));
+            }
+            finally
+            {
+                Document.autoConfigPath = kept;
+            }
+        }
+
+        [Fact]
         public void ASlotWithTenCommandsIsReadBackWhole()
         {
             string file = "ten.ini";
