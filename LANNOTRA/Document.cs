@@ -618,6 +618,7 @@ namespace LANNOTRA
                         string ip;
                         ini.ReadINI("Interface" + "_" + string.Format("{0:00}", i), "IP", "192.168.0.1", ref str);
                         ip = str;
+                        IOAPI.InterfaceContainer.Add(new ClientInterface(iType, port, null));
                     }
                     ClientInterface ifc = IOAPI.InterfaceContainer[i];
                     ini.ReadINI("Interface" + "_" + string.Format("{0:00}", i), "DeviceCount", "0", ref str);

@@ -48,5 +48,27 @@ namespace LANNOTRA.Tests
                 IOAPI.InterfaceContainer.AddRange(open);
             }
         }
+
+        [Fact]
+        public void AnIPInterfaceInTheSavedListKeepsItsPlaceAndTheSerialOneAfterItLoads()
+        {
+            string ioIni = Path.Combine(Platform.GetAppPath(), "system", "io.ini");
+            File.WriteAllText(ioIni, "[Driver]\nInterfaceCount=2\n[Interface_00]\nInterfaceType=1\nIP=127.0.0.1\nDeviceCount=0\n"
+                + "[Interface_01]\nInterfaceType=0\nPort=" + line.Port + "\nBaudrate=9600\nDeviceCount=1\n"
+                + "[Interface_01_Device_000]\nDeviceName=I-7017\nNetID=1\nSlot=-1\nIOType=-1\n");
+            List<ClientInterface> open = new List<ClientInterface>(IOAPI.InterfaceContainer);
+            IOAPI.InterfaceContainer.Clear();
+            try
+            {
+                Assert.True(Document.LoadSearchIOInfo());
+                Assert.Equal(new short[] { 1, 0 }, IOAPI.InterfaceContainer.Select(ifc => ifc.interfaceType));
+                Assert.Equal("I-7017", Assert.Single(IOAPI.GetClient(0, line.Port).Cast<CIO>()).module.ID);
+            }
+            finally
+            {
+                IOAPI.InterfaceContainer.Clear();
+                IOAPI.InterfaceContainer.AddRange(open);
+            }
+        }
     }
 }
