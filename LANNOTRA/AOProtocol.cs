@@ -870,6 +870,7 @@ namespace LANNOTRA
                     string strName = string.Empty;
                     string strTemp = string.Empty;
                     string str1 = string.Empty, str2 = string.Empty;
+                    CmdDebug cmdDebug = new CmdDebug("");
                     if(io.module.aoCh == 1)
                     {
                         strName = string.Format("CH0_AO_FOR_POWER");
@@ -878,9 +879,9 @@ namespace LANNOTRA
                         {
                             if (io.FF == 2 && strTemp.IndexOf(".")>=0)
                             {
-                                Write_AO(io, ref p, chIndex, 2, 0, 0);
-                                SetPowerOn_AO(io, ref p, 2, chIndex, 0, 0);
-                                SetSafeValue_AO(io, ref p, 2, chIndex, 0, 0);
+                                Write_AO(io, ref cmdDebug, chIndex, 2, 0, 0);
+                                SetPowerOn_AO(io, ref cmdDebug, 2, chIndex, 0, 0);
+                                SetSafeValue_AO(io, ref cmdDebug, 2, chIndex, 0, 0);
                             }
                         }
 
@@ -901,9 +902,9 @@ namespace LANNOTRA
                         {
                             if (io.FF == 2 && strTemp.IndexOf(".") >= 0)
                             {
-                                Write_AO(io, ref p, chIndex, 2, 0, 0);
-                                SetPowerOn_AO(io, ref p, 2, chIndex, 0, 0);
-                                SetSafeValue_AO(io, ref p, 2, chIndex, 0, 0);
+                                Write_AO(io, ref cmdDebug, chIndex, 2, 0, 0);
+                                SetPowerOn_AO(io, ref cmdDebug, 2, chIndex, 0, 0);
+                                SetSafeValue_AO(io, ref cmdDebug, 2, chIndex, 0, 0);
                             }
                         }
                         if (strTemp == string.Empty || ret < 0) rCode = (short)ErrorCode.TimeOut;

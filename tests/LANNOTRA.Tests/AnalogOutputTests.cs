@@ -99,5 +99,44 @@ namespace LANNOTRA.Tests
                 OffLineIO.slotID[slot] = id;
             }
         }
+
+        [Fact]
+        public void GetPowerOnOfARemoteSlotModuleWithADecimalStoredValueKeepsTheCallersPowerOnQuery()
+        {
+            const short slot = 1;
+            List<string> titles = OffLineIO.AutoConfigTitle[slot], cmds = OffLineIO.AutoConfigCmd[slot];
+            string id = OffLineIO.slotID[slot];
+            try
+            {
+                CIO io = new CIO();
+                io.isOffline = true;
+                io.slotLocate = slot;
+                io.netAddress = 2;
+                io.module.moduleType = (short)ModuleType.normalIO;
+                io.module.ID = "7024";
+                io.module.Firmware = "A0.00";
+                Assert.True(Document.LoadModuleINI(io.module.ID, ref io));
+                Assert.True(OffLineIO.GetOffLineIO(io));
+                io.isRemote = true;
+                io.FF = 2;
+                int index = -1;
+                OffLineIO.SetCmd(io, io.netAddress, slot, ref index, "23", "CH3_AO_FOR_POWER", "3-04.500");
+                CmdDebug caller = new CmdDebug("AO"), p = caller;
+                float value = 0;
+                int raw = 0;
+
+                Assert.Equal((short)ErrorCode.NoError, AOProtocol.GetPowerOn_AO(io, ref p, 0, 3, ref value, ref raw));
+
+                Assert.Same(caller, p);
+                Assert.Equal("$0273", p.cmd);
+                Assert.Equal(-4.5f, value);
+            }
+            finally
+            {
+                OffLineIO.AutoConfigTitle[slot] = titles;
+                OffLineIO.AutoConfigCmd[slot] = cmds;
+                OffLineIO.slotID[slot] = id;
+            }
+        }
     }
 }
