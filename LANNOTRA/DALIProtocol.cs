@@ -57,8 +57,8 @@ namespace LANNOTRA
 
         public static short DALI_SetLampLevel(LANNOTRA.CIO io, ref CmdDebug p, short address, short level)
         {
-            short cmd = 0x21;
-            short addr = address;
+            short cmd = level;
+            short addr = (short)(address & 0xFE);
             short ret = -1;
             short resp = 0;
             long waitTime = 0;

@@ -15,7 +15,8 @@ namespace ModuleSim
     /// to be executed, becomes 2, executing); the next poll runs it on the bus: status 3 (done,
     /// no answer expected), 4 (a query that got no answer) or 5 (answer got data). Gear answers
     /// short-address commands (address byte 0AAAAAA1): the power controls 0-8 and the query of
-    /// its actual level (0xA0).
+    /// its actual level (0xA0); a direct arc power frame (address byte 0AAAAAA0) sets its level
+    /// to the data byte.
     /// </summary>
     public class DaliMaster : DconModule
     {
@@ -84,6 +85,8 @@ namespace ModuleSim
             int aa = frame[n] >> 8, cc = frame[n] & 0xFF;
             bool shortAddress = (aa & 0x81) == 0x01;
             Gear g;
+            if ((aa & 0x81) == 0x00 && Bus.TryGetValue(aa >> 1, out g))
+                g.Level = cc;                                                                   // direct arc power
             int reply = shortAddress && Bus.TryGetValue(aa >> 1, out g) ? g.Execute(cc) : -1;
             answer[n] = Math.Max(reply, 0);
             status[n] = reply >= 0 ? 5 : shortAddress && cc >= 0x90 ? 4 : 3;

@@ -53,6 +53,18 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void ALampLevelSetIsReadBack()
+        {
+            CmdDebug p = new CmdDebug("DALI");
+            short level = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, DALIProtocol.DALI_SetLampLevel(io, ref p, Gear3, 200));
+            Assert.Equal((short)ErrorCode.NoError, DALIProtocol.DALI_GetLampLevel(io, ref p, Gear3, ref level));
+
+            Assert.Equal(200, level);
+        }
+
+        [Fact]
         public void SceneIndex16IsSentAsGoToScene0AndNotAsReset()
         {
             CmdDebug p = new CmdDebug("DALI");
