@@ -335,50 +335,47 @@ namespace LANNOTRA
             {
                 case Protocol.Invalid:
                 case Protocol.DCON:
+                    string uCmd = string.Empty;
+                    string rec = string.Empty;
                     if (io.module.moduleType == (short)ModuleType.normalIO)
                     {
-                        string uCmd = string.Empty;
-                        string rec = string.Empty;
-                        if (io.module.moduleType == (short)ModuleType.normalIO)
-                        {
-                            uCmd = string.Format("@{0:X2}S{1:X1}", io.netAddress, ifSingleEnded);
-                        }
-                        else
-                        {
-                            uCmd = string.Format("@{0:X2}S{1}S{2:X1}", io.netAddress, io.slotLocate, ifSingleEnded);
-                        }
-
-                        p.cmd = uCmd;
-                        if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
-                        {
-                            int rH = -1;
-                            string val = uCmd.Substring(3);
-                            string bb = string.Format("SINGLEENDED_DIFFERENTIAL");
-                            rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref rH, string.Format("{0:X2}", Convert.ToByte(uCmd[0])), bb, val);
-                            if (rH < 0)
-                                m_cc = (short)ErrorCode.TimeOut;
-                            else
-                                m_cc = (short)ErrorCode.NoError;
-                        }
-
-                        if (!io.isOffline)
-                        {
-
-                            m_cc = IOAPI.doDCONCmd(io, p, ref m_bb, uCmd, ref rec, ref m_aa);
-                        }
-                        if (m_cc == (short)ErrorCode.NoError)
-                        {
-                            p.responseTime = m_aa;
-                            p.rec = rec;
-                            if (rec.Length == 0 || rec[0] != '!')
-                            {
-                                m_cc = (short)ErrorCode.ResultStrCheckError;
-                            }
-
-                        }
-                        else
-                            System.Threading.Thread.Sleep(300);
+                        uCmd = string.Format("@{0:X2}S{1:X1}", io.netAddress, ifSingleEnded);
                     }
+                    else
+                    {
+                        uCmd = string.Format("@{0:X2}S{1}S{2:X1}", io.netAddress, io.slotLocate, ifSingleEnded);
+                    }
+
+                    p.cmd = uCmd;
+                    if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
+                    {
+                        int rH = -1;
+                        string val = uCmd.Substring(3);
+                        string bb = string.Format("SINGLEENDED_DIFFERENTIAL");
+                        rec = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref rH, string.Format("{0:X2}", Convert.ToByte(uCmd[0])), bb, val);
+                        if (rH < 0)
+                            m_cc = (short)ErrorCode.TimeOut;
+                        else
+                            m_cc = (short)ErrorCode.NoError;
+                    }
+
+                    if (!io.isOffline)
+                    {
+
+                        m_cc = IOAPI.doDCONCmd(io, p, ref m_bb, uCmd, ref rec, ref m_aa);
+                    }
+                    if (m_cc == (short)ErrorCode.NoError)
+                    {
+                        p.responseTime = m_aa;
+                        p.rec = rec;
+                        if (rec.Length == 0 || rec[0] != '!')
+                        {
+                            m_cc = (short)ErrorCode.ResultStrCheckError;
+                        }
+
+                    }
+                    else
+                        System.Threading.Thread.Sleep(300);
                     break;
 
                 case Protocol.Modbus:

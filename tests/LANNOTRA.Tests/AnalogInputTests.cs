@@ -161,6 +161,21 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void SetSingleEndedOfASlotModuleInARemoteUnitSendsTheSlotCommand()
+        {
+            line.Hold(Dcon7018());
+            CIO io = SimulatedModuleIO.At(line, 1, Protocol.DCON);
+            io.module.moduleType = (short)ModuleType.slotIO;
+            io.module.remote8K = true;
+            io.slotLocate = 2;
+            CmdDebug p = new CmdDebug("");
+
+            // the simulator has no remote unit: the module at the unit's address answers "?01"
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, AIProtocol.Set17ZSingleEnded(io, ref p, 1));
+            Assert.Equal("@01S2S1", p.cmd);
+        }
+
+        [Fact]
         public void AnOfflineDataLoggerGivesAReplyErrorWithoutSending()
         {
             CIO io = new CIO();
