@@ -1016,12 +1016,12 @@ namespace LANNOTRA
                     if (HiLo == 0)
                     {
                         p.cmd = string.Format("{0:X2} {1:X2} 00 E0 {2:X2} {3:X2}",
-                                                io.netAddress, cno, ((ushort)limit) / 256, ((ushort)limit) % 256);
+                                                io.netAddress, cno, ((ushort)(short)(limit * 10)) / 256, ((ushort)(short)(limit * 10)) % 256);
                     }
                     else
                     {
                         p.cmd = string.Format("{0:X2} {1:X2} 00 E1 {2:X2} {3:X2}",
-                                                io.netAddress, cno, ((ushort)limit) / 256, ((ushort)limit) % 256);
+                                                io.netAddress, cno, ((ushort)(short)(limit * 10)) / 256, ((ushort)(short)(limit * 10)) % 256);
                     }
 
                     byte[] s_msg = Protocol.ModbusStrToByte(p.cmd);

@@ -211,6 +211,17 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void ANegativeTemperatureAlarmLimitIsWrittenInTenthsOverModbusRtuWithoutAModbusTable()
+        {
+            ModbusAnalogInputModule module = new ModbusAnalogInputModule("M-7018", 1, 0xE2) { TypeCode = KThermocouple };
+            CIO io = line.Find(module, true);
+            CmdDebug p = new CmdDebug("");
+
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.Set_SC_TemperatureAlarmLimit(io, ref p, 1, -12.5f));
+            Assert.Equal(unchecked((ushort)-125), module.HoldingRegisters[0xE1]);
+        }
+
+        [Fact]
         public void ANegativeSensorReadingOverModbusRtuStaysNegative()
         {
             ModbusAnalogInputModule module = Modbus7018();
