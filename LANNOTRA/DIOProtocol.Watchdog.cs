@@ -344,7 +344,7 @@ namespace LANNOTRA
                     if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
-                        p.cmd = string.Format("{0:X2}", io.netAddress) + " 06 01 E8 00 " + string.Format("{0:X2}", wdtTime);
+                        p.cmd = string.Format("{0:X2}", io.netAddress) + " 06 01 E8 " + string.Format("{0:X2} {1:X2}", (wdtTime >> 8) & 0xFF, wdtTime & 0xFF);
                         byte[] data = Protocol.ModbusStrToByte(p.cmd);
                         byte[] retdata = new byte[1024];
                         Errstate = IOAPI.doModbusCmd(io, p, (short)data.Length, data, ref ToGet, retdata, ref TimeCost);

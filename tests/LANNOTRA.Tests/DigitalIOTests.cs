@@ -126,6 +126,19 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void OverModbusRTUWithoutATableTheWatchdogSetWritesTheWholeTimeoutAndEnablesIt()
+        {
+            ModbusDigitalIOModule module = new ModbusDigitalIOModule("7055", 1, 8);
+            CIO io = line.Find(module, true);
+            CmdDebug p = new CmdDebug("WDT");
+
+            Assert.False(Document.LoadModReg(io));      // no Modbus table: SetWDTTimer sends its own frames
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.SetWDTTimer(io, ref p, 300, 1));
+            Assert.Equal(300, module.HoldingRegisters[0x1E8]);
+            Assert.True(module.Coils[0x103]);
+        }
+
+        [Fact]
         public void APWMStartNoModuleAnswersIsATimeoutAndThrowsNothing()
         {
             line.Hold();
