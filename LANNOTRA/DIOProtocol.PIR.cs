@@ -109,8 +109,6 @@ namespace LANNOTRA
                                 rec = string.Format("{0}{1:X2}{2}", dataName, io.netAddress, sFromLoc);
                                 stat = (short)ErrorCode.NoError;
                             }
-
-                            stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -264,8 +262,6 @@ namespace LANNOTRA
                                 rec = string.Format("{0}{1:X2}{2}", dataName, io.netAddress, sFromLoc);
                                 stat = (short)ErrorCode.NoError;
                             }
-
-                            stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -417,8 +413,6 @@ namespace LANNOTRA
                                 rec = string.Format("{0}{1:X2}{2}", dataName, io.netAddress, sFromLoc);
                                 stat = (short)ErrorCode.NoError;
                             }
-
-                            stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -740,8 +734,6 @@ namespace LANNOTRA
                                 rec = string.Format("{0}{1:X2}{2}", dataName, io.netAddress, sFromLoc);
                                 stat = (short)ErrorCode.NoError;
                             }
-
-                            stat = (short)ErrorCode.NoError;
                         }
                     }
 
@@ -910,8 +902,6 @@ namespace LANNOTRA
                                 else if (rxDataFormat.IndexOf("L") >= 0) rec = "!0120000";
                                 stat = (short)ErrorCode.NoError;
                             }
-
-                            stat = (short)ErrorCode.NoError;
                         }
                     }
 

@@ -701,7 +701,6 @@ namespace LANNOTRA
                                 result = string.Format("{0}{1:X2}{2}", temp, io.netAddress, response);
                                 errCode = (short)ErrorCode.NoError;
                             }
-                            errCode = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
@@ -945,7 +944,6 @@ namespace LANNOTRA
                                 result = string.Format("{0}{1:X2}{2}", temp, io.netAddress, response);
                                 errCode = (short)ErrorCode.NoError;
                             }
-                            errCode = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)
@@ -1129,7 +1127,6 @@ namespace LANNOTRA
                                 result = string.Format("{0}{1:X2}{2}", temp, io.netAddress, response);
                                 errCode = (short)ErrorCode.NoError;
                             }
-                            errCode = (short)ErrorCode.NoError;
                         }
 
                         if (!io.isOffline)

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using LANNOTRA;
 using ModuleSim;
 using Xunit;
@@ -139,6 +141,18 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void AnOfflinePIRReadWhoseCommandIsNotInTheOfflineTableIsATimeoutAndThrowsNothing()
+        {
+            OnAnOffline7051(io =>
+            {
+                CmdDebug p = new CmdDebug("PIR");
+                short delay = 0;
+
+                Assert.Equal((short)ErrorCode.TimeOut, DIOProtocol.GetPIR_ONDelayTime(io, ref p, ref delay));
+            });
+        }
+
+        [Fact]
         public void APWMStartNoModuleAnswersIsATimeoutAndThrowsNothing()
         {
             line.Hold();
@@ -146,6 +160,35 @@ namespace LANNOTRA.Tests
             CmdDebug p = new CmdDebug("PWM");
 
             Assert.Equal((short)ErrorCode.TimeOut, DIOProtocol.SetPWMStart(io, ref p, 1));
+        }
+
+        /// <summary>
+        /// Runs test on an offline 7051 (firmware B2.00) in slot 1 with the offline command table
+        /// GetOffLineIO gives it, then puts back what slot 1 held.
+        /// </summary>
+        static void OnAnOffline7051(Action<CIO> test)
+        {
+            const short slot = 1;
+            List<string> titles = OffLineIO.AutoConfigTitle[slot], cmds = OffLineIO.AutoConfigCmd[slot];
+            string id = OffLineIO.slotID[slot];
+            try
+            {
+                CIO io = new CIO();
+                io.isOffline = true;
+                io.slotLocate = slot;
+                io.netAddress = 2;
+                io.module.moduleType = (short)ModuleType.normalIO;
+                io.module.ID = "7051";
+                io.module.Firmware = "B2.00";
+                Assert.True(OffLineIO.GetOffLineIO(io));
+                test(io);
+            }
+            finally
+            {
+                OffLineIO.AutoConfigTitle[slot] = titles;
+                OffLineIO.AutoConfigCmd[slot] = cmds;
+                OffLineIO.slotID[slot] = id;
+            }
         }
     }
 }
