@@ -524,7 +524,7 @@ namespace LANNOTRA
                         else
                         {
                             String prefix = Convert.ToChar(Convert.ToByte(conf.Substring(conf.Length - 3, 2), 16)).ToString();
-                            String value = conf.Substring(5, 2);
+                            String value = conf.Substring(4, 2);
                             rec = String.Format("{0}{1:X2}{2}", prefix, io.netAddress, value);
                             err = (short)ErrorCode.NoError;
                         }

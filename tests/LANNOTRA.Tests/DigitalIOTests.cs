@@ -153,6 +153,20 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void AnOfflineDIFilterTimeSetIsReadBack()
+        {
+            OnAnOffline7051(io =>
+            {
+                CmdDebug p = new CmdDebug("DI");
+                short filter = 0;
+
+                Assert.Equal((short)ErrorCode.NoError, DIOProtocol.SetDIFIlterTime(io, ref p, 0x0A));
+                Assert.Equal((short)ErrorCode.NoError, DIOProtocol.GetDIFIlterTime(io, ref p, ref filter));
+                Assert.Equal(0x0A, filter);
+            });
+        }
+
+        [Fact]
         public void APWMStartNoModuleAnswersIsATimeoutAndThrowsNothing()
         {
             line.Hold();
