@@ -677,7 +677,7 @@ namespace LANNOTRA
                                     if (tmp.Length == 2)
                                         currentfw = (Convert.ToUInt32(tmp[0], 16) << 8) + Convert.ToUInt32(tmp[1], 16);
                                     else if (tmp.Length == 1)
-                                        currentfw = Convert.ToUInt32(fw);
+                                        currentfw = Convert.ToUInt32(fw, 16);
                                 }
                                 if (currentfw >= 0xA200)
                                 {

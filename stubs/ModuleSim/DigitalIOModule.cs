@@ -8,8 +8,9 @@ namespace ModuleSim
     /// "#AA00(hh)" set the outputs. Tests and the config set Inputs; the program sets Outputs.
     /// Inputs changed through SetInputs also count and latch: "#AAN" reads the count of input N
     /// ("!AA" and 5 digits), "$AACN" clears it, "$AAL1" / "$AAL0" read the inputs that went on /
-    /// off ("!00(hh)00"), "$AAC" clears those latches. With HostWatchdogTimeout set the module
-    /// ignores output commands and answers "!AA".
+    /// off ("!00(hh)00"), "$AAC" clears those latches. "~AA4P" reads PowerOnValue (four hex digits
+    /// with more than 8 outputs, else two). With HostWatchdogTimeout set the module ignores output
+    /// commands and answers "!AA".
     /// </summary>
     public class DigitalIOModule : DconModule
     {
@@ -19,6 +20,7 @@ namespace ModuleSim
         public int HighLatch, LowLatch;
         public int[] Counts = new int[8];
         public bool HostWatchdogTimeout;
+        public int PowerOnValue;
 
         public DigitalIOModule(string name, int address, int outputs) : base(name, address)
         {
@@ -54,6 +56,8 @@ namespace ModuleSim
                 HighLatch = LowLatch = 0;
                 return "!" + AA;
             }
+            if (lead == '~' && body == "4P")
+                return "!" + AA + PowerOnValue.ToString(OutputMask > 0xFF ? "X4" : "X2");
             if (lead == '$' && body == "6")
                 return string.Format("!{0:X2}{1:X2}00", Outputs, Inputs);
             if (lead == '@' && body == "")

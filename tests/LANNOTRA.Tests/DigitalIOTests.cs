@@ -167,6 +167,19 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
+        public void The16ChannelPowerOnValueOfAn87057WithAFirmwareVersionWithoutADotIsRead()
+        {
+            DigitalIOModule module = new DigitalIOModule("87057", 1, 16) { Firmware = "A205", PowerOnValue = 0x1234 };
+            CIO io = line.Find(module, false);
+            io.module.doCh = 16;
+            CmdDebug p = new CmdDebug("DO");
+            uint powerOn = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.GetDOPowerON(io, ref p, ref powerOn, new byte[16]));
+            Assert.Equal(0x1234u, powerOn);
+        }
+
+        [Fact]
         public void APWMStartNoModuleAnswersIsATimeoutAndThrowsNothing()
         {
             line.Hold();
