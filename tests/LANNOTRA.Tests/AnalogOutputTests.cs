@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using LANNOTRA;
 using ModuleSim;
@@ -62,65 +61,41 @@ namespace LANNOTRA.Tests
         [Fact]
         public void OfflineReadAOTakesThePowerOnValueFromTheOfflineTableWithoutSending()
         {
-            const short slot = 1;
-            List<string> titles = OffLineIO.AutoConfigTitle[slot], cmds = OffLineIO.AutoConfigCmd[slot];
-            string id = OffLineIO.slotID[slot];
             line.Hold();
             StringWriter sent = new StringWriter();
             line.Sim.Log = sent;
             try
             {
-                CIO io = new CIO();
-                io.isOffline = true;
-                io.slotLocate = slot;
-                io.netAddress = 2;
-                io.module.moduleType = (short)ModuleType.normalIO;
-                io.module.ID = "7024";
-                io.module.Firmware = "A0.00";
-                Assert.True(Document.LoadModuleINI(io.module.ID, ref io));
-                Assert.True(OffLineIO.GetOffLineIO(io));
-                int index = -1;
-                OffLineIO.SetCmd(io, io.netAddress, slot, ref index, "7E", "CH3_AO_POWER_ON_VALUE_EEP", "6P3-04.500");
-                CmdDebug p = new CmdDebug("AO");
-                float value = 0;
-                int raw = 0;
+                SimulatedModuleIO.OfflineInSlot1("7024", "A0.00", true, io =>
+                {
+                    int index = -1;
+                    OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index, "7E", "CH3_AO_POWER_ON_VALUE_EEP", "6P3-04.500");
+                    CmdDebug p = new CmdDebug("AO");
+                    float value = 0;
+                    int raw = 0;
 
-                Assert.Equal((short)ErrorCode.NoError, AOProtocol.Read_AO(io, ref p, 3, 0, ref value, ref raw));
+                    Assert.Equal((short)ErrorCode.NoError, AOProtocol.Read_AO(io, ref p, 3, 0, ref value, ref raw));
 
-                Assert.Equal(-4.5f, value);
-                Assert.Equal("!02-04.500", p.rec);
-                Assert.Equal("", sent.ToString());
+                    Assert.Equal(-4.5f, value);
+                    Assert.Equal("!02-04.500", p.rec);
+                    Assert.Equal("", sent.ToString());
+                });
             }
             finally
             {
                 line.Sim.Log = null;
-                OffLineIO.AutoConfigTitle[slot] = titles;
-                OffLineIO.AutoConfigCmd[slot] = cmds;
-                OffLineIO.slotID[slot] = id;
             }
         }
 
         [Fact]
         public void GetPowerOnOfARemoteSlotModuleWithADecimalStoredValueKeepsTheCallersPowerOnQuery()
         {
-            const short slot = 1;
-            List<string> titles = OffLineIO.AutoConfigTitle[slot], cmds = OffLineIO.AutoConfigCmd[slot];
-            string id = OffLineIO.slotID[slot];
-            try
+            SimulatedModuleIO.OfflineInSlot1("7024", "A0.00", true, io =>
             {
-                CIO io = new CIO();
-                io.isOffline = true;
-                io.slotLocate = slot;
-                io.netAddress = 2;
-                io.module.moduleType = (short)ModuleType.normalIO;
-                io.module.ID = "7024";
-                io.module.Firmware = "A0.00";
-                Assert.True(Document.LoadModuleINI(io.module.ID, ref io));
-                Assert.True(OffLineIO.GetOffLineIO(io));
                 io.isRemote = true;
                 io.FF = 2;
                 int index = -1;
-                OffLineIO.SetCmd(io, io.netAddress, slot, ref index, "23", "CH3_AO_FOR_POWER", "3-04.500");
+                OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref index, "23", "CH3_AO_FOR_POWER", "3-04.500");
                 CmdDebug caller = new CmdDebug("AO"), p = caller;
                 float value = 0;
                 int raw = 0;
@@ -130,13 +105,7 @@ namespace LANNOTRA.Tests
                 Assert.Same(caller, p);
                 Assert.Equal("$0273", p.cmd);
                 Assert.Equal(-4.5f, value);
-            }
-            finally
-            {
-                OffLineIO.AutoConfigTitle[slot] = titles;
-                OffLineIO.AutoConfigCmd[slot] = cmds;
-                OffLineIO.slotID[slot] = id;
-            }
+            });
         }
     }
 }

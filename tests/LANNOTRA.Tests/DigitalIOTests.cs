@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using LANNOTRA;
 using ModuleSim;
 using Xunit;
@@ -143,7 +141,7 @@ namespace LANNOTRA.Tests
         [Fact]
         public void AnOfflinePIRReadWhoseCommandIsNotInTheOfflineTableIsATimeoutAndThrowsNothing()
         {
-            OnAnOffline7051(io =>
+            SimulatedModuleIO.OfflineInSlot1("7051", "B2.00", false, io =>
             {
                 CmdDebug p = new CmdDebug("PIR");
                 short delay = 0;
@@ -155,7 +153,7 @@ namespace LANNOTRA.Tests
         [Fact]
         public void AnOfflineDIFilterTimeSetIsReadBack()
         {
-            OnAnOffline7051(io =>
+            SimulatedModuleIO.OfflineInSlot1("7051", "B2.00", false, io =>
             {
                 CmdDebug p = new CmdDebug("DI");
                 short filter = 0;
@@ -189,33 +187,5 @@ namespace LANNOTRA.Tests
             Assert.Equal((short)ErrorCode.TimeOut, DIOProtocol.SetPWMStart(io, ref p, 1));
         }
 
-        /// <summary>
-        /// Runs test on an offline 7051 (firmware B2.00) in slot 1 with the offline command table
-        /// GetOffLineIO gives it, then puts back what slot 1 held.
-        /// </summary>
-        static void OnAnOffline7051(Action<CIO> test)
-        {
-            const short slot = 1;
-            List<string> titles = OffLineIO.AutoConfigTitle[slot], cmds = OffLineIO.AutoConfigCmd[slot];
-            string id = OffLineIO.slotID[slot];
-            try
-            {
-                CIO io = new CIO();
-                io.isOffline = true;
-                io.slotLocate = slot;
-                io.netAddress = 2;
-                io.module.moduleType = (short)ModuleType.normalIO;
-                io.module.ID = "7051";
-                io.module.Firmware = "B2.00";
-                Assert.True(OffLineIO.GetOffLineIO(io));
-                test(io);
-            }
-            finally
-            {
-                OffLineIO.AutoConfigTitle[slot] = titles;
-                OffLineIO.AutoConfigCmd[slot] = cmds;
-                OffLineIO.slotID[slot] = id;
-            }
-        }
     }
 }

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using LANNOTRA;
+using Xunit;
 
 namespace LANNOTRA.Tests
 {
@@ -21,6 +24,38 @@ namespace LANNOTRA.Tests
             io.slotLocate = (short)Var.Slot.PROTOCOL_SLOT;
             io.module.moduleType = (short)ModuleType.normalIO;
             return io;
+        }
+
+        /// <summary>
+        /// Runs test on an offline module (address 2) in slot 1 with the offline command table
+        /// GetOffLineIO gives it, its module INI loaded first if withIni, then puts back what slot
+        /// 1 held.
+        /// </summary>
+        public static void OfflineInSlot1(string id, string firmware, bool withIni, Action<CIO> test)
+        {
+            const short slot = 1;
+            List<string> titles = OffLineIO.AutoConfigTitle[slot], cmds = OffLineIO.AutoConfigCmd[slot];
+            string savedId = OffLineIO.slotID[slot];
+            try
+            {
+                CIO io = new CIO();
+                io.isOffline = true;
+                io.slotLocate = slot;
+                io.netAddress = 2;
+                io.module.moduleType = (short)ModuleType.normalIO;
+                io.module.ID = id;
+                io.module.Firmware = firmware;
+                if (withIni)
+                    Assert.True(Document.LoadModuleINI(io.module.ID, ref io));
+                Assert.True(OffLineIO.GetOffLineIO(io));
+                test(io);
+            }
+            finally
+            {
+                OffLineIO.AutoConfigTitle[slot] = titles;
+                OffLineIO.AutoConfigCmd[slot] = cmds;
+                OffLineIO.slotID[slot] = savedId;
+            }
         }
     }
 }
