@@ -5,7 +5,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Threading;
 
 namespace DCON_Utility_PC
 {
@@ -22,7 +21,7 @@ namespace DCON_Utility_PC
 
     private void frmBMP_Load(object sender, EventArgs e)
     {
-      System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 2000 };
+      Timer timer = new Timer { Interval = 2000 };
       timer.Tick += delegate { timer.Dispose(); this.Close(); };
       timer.Start();
     }
