@@ -203,6 +203,8 @@ namespace LANNOTRA
                     p.isBackplaneCOM = false;
                 }
 
+                if (p.portName == null)
+                    continue;
                 p.portNum = Convert.ToInt16(p.portName.Substring(3));
                 pacPortList.Add(p);
             }
@@ -364,6 +366,7 @@ namespace LANNOTRA
                     catch (IOException e)
                     {
                         EventCenter.Raise("Exception to open Comport " + port.ToString() + "  " + e.Message, "Open Comport Failed ");
+                        return -3;
                     }
                 }
             }
@@ -1266,15 +1269,16 @@ namespace LANNOTRA
                     }
 
                     p.cmd = string.Empty;
-                    if (io.retry <= 0)
+                    int retryCnt = io.retry;
+                    if (retryCnt <= 0)
                     {
-                        io.retry = 1;
+                        retryCnt = 1;
                     }
 
                     do
                     {
                         p.cmd = string.Empty;
-                        --io.retry;
+                        --retryCnt;
                         if (io.useProtocol == 1)
                         {
                             crcInput = new byte[sendCnt];
@@ -1409,7 +1413,7 @@ namespace LANNOTRA
                         }
                         #endregion
 
-                    } while (io.retry > 0);
+                    } while (retryCnt > 0);
 
                     if (p.cmdType == 1)
                     {
@@ -1437,16 +1441,17 @@ namespace LANNOTRA
             }
             else
             {
-                if (io.retry <= 0)
+                int retryCnt = io.retry;
+                if (retryCnt <= 0)
                 {
-                    io.retry = 3;
+                    retryCnt = 3;
                 }
 
                 do
                 {
                     if (io.useProtocol == 2)
                     {
-                        --io.retry;
+                        --retryCnt;
 
                         sendFrame = new byte[sendCnt + 6];
                         //MBAP head
@@ -1547,7 +1552,7 @@ namespace LANNOTRA
                             }
                         }
                     }
-                } while (io.retry > 0);
+                } while (retryCnt > 0);
 
 
                 return err;
@@ -1697,6 +1702,8 @@ namespace LANNOTRA
 
                                                 break;
                                             }
+                                            err = 0;
+                                            break;
                                         }
 
                                         else

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using LANNOTRA;
@@ -181,6 +182,84 @@ namespace LANNOTRA.Tests
             {
                 FormDriver.Close(main);
                 IOAPI.uart_Open(line.Port);
+            }
+        }
+
+        [Fact]
+        public void EachModbusCommandGetsTheRetriesTheModuleIsSetTo()
+        {
+            line.Hold();
+            CIO io = SimulatedModuleIO.At(line, 9, Protocol.Modbus);
+            io.retry = 2;
+            io.useTimeout = 60;
+            StringWriter heard = new StringWriter();
+            line.Sim.Log = heard;
+            try
+            {
+                CmdDebug p = new CmdDebug("AI");
+                ushort value = 0;
+
+                Assert.NotEqual((short)ErrorCode.NoError, ModFun.modReadInt(io, ref p, 3, 0, ref value));
+                Assert.NotEqual((short)ErrorCode.NoError, ModFun.modReadInt(io, ref p, 3, 0, ref value));
+            }
+            finally
+            {
+                line.Sim.Log = null;
+            }
+            Assert.Equal(4, heard.ToString().Split('\n').Count(l => l.Contains("(silent)")));
+        }
+
+        [Fact]
+        public void InUSBModeAModbusRTUReplyIsTakenAsItComes()
+        {
+            ModbusModule module = new ModbusModule("M-7018", 1, 8);
+            module.HoldingRegisters[2] = 0x1234;
+            CIO io = line.Find(module, true);
+            CmdDebug p = new CmdDebug("AI");
+            ushort value = 0;
+            Utility.USB = true;
+            try
+            {
+                Assert.Equal((short)ErrorCode.NoError, ModFun.modReadInt(io, ref p, 3, 2, ref value));
+            }
+            finally
+            {
+                Utility.USB = false;
+            }
+            Assert.Equal(0x1234, value);
+        }
+
+        [Fact]
+        public void ASerialDeviceWhoseNameEndsWithoutANumberIsLeftOutOfThePortList()
+        {
+            const string odd = "/dev/ttyUSBconsole";
+            File.WriteAllText(odd, "");
+            try
+            {
+                IOAPI.LoadPacPortList();
+            }
+            finally
+            {
+                File.Delete(odd);
+            }
+            Assert.Equal("/dev/ttyUSB" + line.Port, IOAPI.GetPacPortPath("COM" + line.Port));
+        }
+
+        [Fact]
+        public void AListedPortThatCannotBeOpenedIsReportedByUartOpen()
+        {
+            short port = (short)(line.Port + 2);
+            string device = "/dev/ttyUSB" + port;          // listed, but no serial line
+            File.WriteAllText(device, "");
+            try
+            {
+                IOAPI.LoadPacPortList();
+                Assert.NotEqual(0, IOAPI.uart_Open(port));
+            }
+            finally
+            {
+                File.Delete(device);
+                IOAPI.LoadPacPortList();
             }
         }
     }
