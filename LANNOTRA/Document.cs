@@ -633,7 +633,7 @@ namespace LANNOTRA
                         io.useParity = parity;
                         io.useStopBit = stopbit;
                         ini.ReadINI(section, "DeviceName", "0", ref str);
-                        io.module.ID = str;
+                        io.module.ID = str.Substring(2);
                         ini.ReadINI(section, "Description", "0", ref str);
                         io.module.ioDescr = str;
                         ini.ReadINI(section, "IOType", "0", ref str);

@@ -40,7 +40,7 @@ namespace LANNOTRA.Tests
             {
                 Assert.True(Document.LoadSearchIOInfo());
                 ClientInterface loaded = IOAPI.InterfaceContainer.Single(ifc => ifc.portIndex == line.Port);
-                Assert.Equal(found.Select(io => Row(io, "I-" + io.module.ID)), loaded.Cast<CIO>().Select(io => Row(io, io.module.ID)));
+                Assert.Equal(found.Select(io => Row(io, io.module.ID)), loaded.Cast<CIO>().Select(io => Row(io, io.module.ID)));
             }
             finally
             {
@@ -62,7 +62,7 @@ namespace LANNOTRA.Tests
             {
                 Assert.True(Document.LoadSearchIOInfo());
                 Assert.Equal(new short[] { 1, 0 }, IOAPI.InterfaceContainer.Select(ifc => ifc.interfaceType));
-                Assert.Equal("I-7017", Assert.Single(IOAPI.GetClient(0, line.Port).Cast<CIO>()).module.ID);
+                Assert.Equal("7017", Assert.Single(IOAPI.GetClient(0, line.Port).Cast<CIO>()).module.ID);
             }
             finally
             {
