@@ -30,12 +30,11 @@ namespace LANNOTRA
                         {
                             p.responseTime = timeRead;
                             p.rec = rec;
-                            val = Convert.ToUInt32(rec.Substring(3, 1));
+                            val = Convert.ToUInt32(rec.Substring(3, 1), 16);
                             Utility.toBinary(val, io.module.diCh, bitArr);
-
-                            if (rec[0] != '!')
-                                err = (short)ErrorCode.ResultStrCheckError;
                         }
+                        else if (err == (short)ErrorCode.NoError)
+                            err = (short)ErrorCode.ResultStrCheckError;
                     }
                     break;
                 case Protocol.ModbusASCII:
@@ -237,6 +236,7 @@ namespace LANNOTRA
                             ret = ModFun.modWriteSingleCoil(io, ref p, address, false);
                         else//latch 'L'					
                             ret = ModFun.modWriteSingleCoil(io, ref p, address, true);
+                        err = ret;
                     }
                     break;
                 default:
@@ -458,7 +458,7 @@ namespace LANNOTRA
                             err = IOAPI.doDCONCmd(io, p, ref timeWrite, cmd, ref rec, ref timeRead);
                         }
 
-                        if (err == (short)ErrorCode.NoError && rec[0] == '!')
+                        if (err == (short)ErrorCode.NoError)
                         {
                             p.responseTime = timeRead;
                             p.rec = rec;
@@ -550,11 +550,10 @@ namespace LANNOTRA
                             conf = "7ESF" + value + "21F";							
                             String ret = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref line, name, conf);
                         }
-
-                        if (rec[0] != '!')
-                        {
-                            err = (short)ErrorCode.ResultStrCheckError;
-                        }
+                    }
+                    else if (err == (short)ErrorCode.NoError)
+                    {
+                        err = (short)ErrorCode.ResultStrCheckError;
                     }
                     break;
                 case Protocol.ModbusASCII:

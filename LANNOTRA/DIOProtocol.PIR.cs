@@ -43,7 +43,7 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref loop, cmd, ref rec, ref dataLength);
                     }
 
-                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         p.responseTime = dataLength;
                         p.rec = rec;
@@ -134,9 +134,8 @@ namespace LANNOTRA
 
                             same = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref codeIndex, subCmd, rxDataFormat);
                         }
-
-                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
+                    else if (stat == (short)ErrorCode.NoError) { stat = (short)ErrorCode.ResultStrCheckError; }
                     break;
                 case Protocol.Modbus:
                 case Protocol.ModbusTCP:
@@ -201,7 +200,7 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref loop, cmd, ref rec, ref dataLength);
                     }
 
-                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         p.responseTime = dataLength;
                         p.rec = rec;
@@ -287,9 +286,8 @@ namespace LANNOTRA
 
                             same = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref codeIndex, subCmd, rxDataFormat);
                         }
-
-                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
+                    else if (stat == (short)ErrorCode.NoError) { stat = (short)ErrorCode.ResultStrCheckError; }
                     break;
                 case Protocol.Modbus:
                 case Protocol.ModbusTCP:
@@ -347,7 +345,7 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref loop, cmd, ref rec, ref dataLength);
                     }
 
-                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         p.responseTime = dataLength;
                         p.rec = rec;
@@ -438,9 +436,8 @@ namespace LANNOTRA
 
                             same = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref codeIndex, subCmd, rxDataFormat);
                         }
-
-                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
+                    else if (stat == (short)ErrorCode.NoError) { stat = (short)ErrorCode.ResultStrCheckError; }
                     break;
                 case Protocol.Modbus:
                 case Protocol.ModbusTCP:
@@ -597,8 +594,8 @@ namespace LANNOTRA
                         p.rec = rec;
                         val = Convert.ToUInt32(rec.Substring(3, 2), 16);
                         Utility.toBinary(val, io.module.diCh, bitArr);
-                        if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
                     }
+                    else if (stat == (short)ErrorCode.NoError) { stat = (short)ErrorCode.ResultStrCheckError; }
                     break;
                 case Protocol.Modbus:
                 case Protocol.ModbusTCP:
@@ -663,7 +660,7 @@ namespace LANNOTRA
                         stat = IOAPI.doDCONCmd(io, p, ref b, cmd, ref rec, ref s);
                     }
 
-                    if (stat == (short)ErrorCode.NoError && rec[0] == '!')
+                    if (stat == (short)ErrorCode.NoError)
                     {
                         p.responseTime = s;
                         p.rec = rec;
@@ -762,7 +759,7 @@ namespace LANNOTRA
 
                         stat = 0;
                     }
-                    else if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
+                    else if (stat == (short)ErrorCode.NoError) { stat = (short)ErrorCode.ResultStrCheckError; }
                     break;
                 case Protocol.Modbus:
                 case Protocol.ModbusTCP:
@@ -835,7 +832,7 @@ namespace LANNOTRA
                         p.responseTime = s;
                         p.rec = rec;
                     }
-                    else if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
+                    else if (stat == (short)ErrorCode.NoError) { stat = (short)ErrorCode.ResultStrCheckError; }
                     break;
                 case Protocol.Modbus:
                 case Protocol.ModbusTCP:
@@ -942,7 +939,7 @@ namespace LANNOTRA
 
                         stat = 0;
                     }
-                    else if (rec[0] != '!') { stat = (short)ErrorCode.ResultStrCheckError; }
+                    else if (stat == (short)ErrorCode.NoError) { stat = (short)ErrorCode.ResultStrCheckError; }
                     break;
                 case Protocol.Modbus:
                 case Protocol.ModbusTCP:

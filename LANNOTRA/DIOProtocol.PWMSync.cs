@@ -556,7 +556,7 @@ namespace LANNOTRA
                     p.rec = strResult;
                     if (strResult[0] == (byte)RspChar.RSP_COMMAND)
                     {
-                        ChStatus = Convert.ToUInt32(strResult.Substring(3, 2));
+                        ChStatus = Convert.ToUInt32(strResult.Substring(3, 2), 16);
                         Utility.toBinary(ChStatus, io.module.diCh, ChBitArr);
                         errCode = (short)ErrorCode.NoError;
                     }
@@ -616,7 +616,7 @@ namespace LANNOTRA
                         {
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, cmdStr, ref result, ref responseTime);
                         }
-                        if (errCode == (short)ErrorCode.NoError && result[0] == (byte)RspChar.RSP_COMMAND)
+                        if (errCode == (short)ErrorCode.NoError)
                         {
                             p.responseTime = responseTime;
                             p.rec = result;
@@ -725,10 +725,10 @@ namespace LANNOTRA
 
                                 string response = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref  index, cmdName, readBack);
                             }
-                            if (result[0] != (byte)RspChar.RSP_COMMAND)
-                            {
-                                errCode = (short)ErrorCode.ResultStrCheckError;
-                            }
+                        }
+                        else if (errCode == (short)ErrorCode.NoError)
+                        {
+                            errCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         return errCode;
                     }
@@ -829,8 +829,8 @@ namespace LANNOTRA
                             if (io.module.ID == "PIR130")
                             {
                                 if (io.module.ID == "PIR130" && Utility.ToFirmware(io.module.Firmware) <= 305)
-                                { 
-                                
+                                {
+                                    return (short)ErrorCode.CmdError;
                                 }
                                 else
                                      cmdStr = string.Format("${0:X2}LC2C{1:X4}", io.netAddress, delayTime);
@@ -860,7 +860,7 @@ namespace LANNOTRA
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, p.cmd, ref result, ref responseTime);
                         }
 
-                        if (errCode == (short)ErrorCode.NoError && result[0] == (byte)RspChar.RSP_COMMAND)
+                        if (errCode == (short)ErrorCode.NoError)
                         {
                             p.responseTime = responseTime;
                             p.rec = result;
@@ -969,10 +969,10 @@ namespace LANNOTRA
 
                                 string response = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref  index, cmdName, readBack);
                             }
-                            if (result[0] != (byte)RspChar.RSP_COMMAND)
-                            {
-                                errCode = (short)ErrorCode.ResultStrCheckError;
-                            }
+                        }
+                        else if (errCode == (short)ErrorCode.NoError)
+                        {
+                            errCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         return errCode;
                     }
@@ -1050,7 +1050,7 @@ namespace LANNOTRA
                             errCode = IOAPI.doDCONCmd(io, p, ref cmdLen, p.cmd, ref result, ref responseTime);
                         }
 
-                        if (errCode == (short)ErrorCode.NoError && result[0] == (byte)RspChar.RSP_COMMAND)
+                        if (errCode == (short)ErrorCode.NoError)
                         {
                             p.responseTime = responseTime;
                             p.rec = result;
@@ -1152,10 +1152,10 @@ namespace LANNOTRA
 
                                 string response = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref  index, cmdName, readBack);
                             }
-                            if (result[0] != (byte)RspChar.RSP_COMMAND)
-                            {
-                                errCode = (short)ErrorCode.ResultStrCheckError;
-                            }
+                        }
+                        else if (errCode == (short)ErrorCode.NoError)
+                        {
+                            errCode = (short)ErrorCode.ResultStrCheckError;
                         }
                         return errCode;
                     }

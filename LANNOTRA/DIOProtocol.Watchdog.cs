@@ -454,6 +454,10 @@ namespace LANNOTRA
                             {
                                 wdtTime = Convert.ToInt16(Response.Substring(4, 4), 16);
                             }
+                            else if (io.module.ID.Substring(0, 2) == "88" || io.module.ID.Substring(0, 2) == "84" || io.module.ID.Substring(0, 2) == "iP" || io.module.ID.Substring(0, 2) == "8K")
+                            {
+                                wdtTime = Convert.ToInt16(Response.Substring(4, 3), 16);
+                            }
                             else
                             {
                                 wdtTime = Convert.ToInt16(Response.Substring(4, 2), 16);
@@ -618,6 +622,7 @@ namespace LANNOTRA
                 if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
+                    return (short)ErrorCode.CmdError;
                 }
                 Errstate = ModFun.modWriteCoils(io, ref p, RegAddr, 1, 1, dataToWrite);
             }//end of else
@@ -648,6 +653,7 @@ namespace LANNOTRA
                 if (!ModbusTool.GetModbusCmd(io, ref p, (short)ModbusTool.ADDRESS_TYPE.ZERO_BASE, 1, ref slot, ref RegAddr))
                 {
                     Document.TLog(io.module.ID, p.cmdName + " not supported");
+                    return (short)ErrorCode.CmdError;
                 }
                 Errstate = ModFun.modReadCoils(io, ref p, slot, RegAddr, byteLen, 1, dataToRead);
                 if (Errstate == 0)

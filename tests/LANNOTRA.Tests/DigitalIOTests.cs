@@ -144,9 +144,13 @@ namespace LANNOTRA.Tests
             SimulatedModuleIO.OfflineInSlot1("7051", "B2.00", false, io =>
             {
                 CmdDebug p = new CmdDebug("PIR");
-                short delay = 0;
+                short delay = 0, status = 0;
+                uint value = 0;
+                byte[] bits = new byte[8];
 
                 Assert.Equal((short)ErrorCode.TimeOut, DIOProtocol.GetPIR_ONDelayTime(io, ref p, ref delay));
+                Assert.Equal((short)ErrorCode.TimeOut, DIOProtocol.GetDIChAlarmConig(io, ref p, ref value, bits));
+                Assert.Equal((short)ErrorCode.TimeOut, DIOProtocol.ReadDIAlarmStatus(io, ref p, ref status, ref value, ref value, bits, bits));
             });
         }
 
@@ -187,5 +191,88 @@ namespace LANNOTRA.Tests
             Assert.Equal((short)ErrorCode.TimeOut, DIOProtocol.SetPWMStart(io, ref p, 1));
         }
 
+        [Fact]
+        public void APIRSetOrGetThatTheModuleAnswersWithAnythingButExclamationIsAResultStringError()
+        {
+            AnsweringModule module = new AnsweringModule("PIR130");
+            foreach (string command in new[] { "$LC7C005", "$LC9C001", "$LC8C0", "~SF0A", "$LC01", "$LC1" })
+                module.Replies[command] = ">";
+            CIO io = line.Find(module, false);
+            CmdDebug p = new CmdDebug("PIR");
+            short delay = 0;
+
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.SetPIR_ONDelayTime(io, ref p, 5));
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.SetPIR_BuzzerMode(io, ref p, 1));
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.GetPIR_ONDelayTime(io, ref p, ref delay));
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.SetDIFIlterTime(io, ref p, 0x0A));
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.SetDIConnection(io, ref p, 1));
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.GetDIConnection(io, ref p, ref delay));
+        }
+
+        [Fact]
+        public void TheShortCircuitStatusAndTheDIEnableMaskAreReadAsHexDigits()
+        {
+            AnsweringModule module = new AnsweringModule("PIR130");
+            module.Replies["$B"] = "!01C";          // channels 2 and 3 shorted
+            module.Replies["$D"] = "!011F";
+            CIO io = line.Find(module, false);
+            io.module.diCh = 5;
+            CmdDebug p = new CmdDebug("DI");
+            uint shorted = 0, enabled = 0;
+            byte[] bits = new byte[8];
+
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.ReadDIShortCircuit(io, ref p, ref shorted, bits));
+            Assert.Equal(0xCu, shorted);
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.GetEnableDICh(io, ref p, ref enabled, bits));
+            Assert.Equal(0x1Fu, enabled);
+        }
+
+        [Fact]
+        public void SettingTheOnDelayOfAPIR130WithFirmware131OrOlderIsACommandError()
+        {
+            SimulatedModuleIO.OfflineInSlot1("PIR130", "1.20", false, io =>
+            {
+                CmdDebug p = new CmdDebug("PIR");
+
+                Assert.Equal((short)ErrorCode.CmdError, DIOProtocol.SetONDelayTime(io, ref p, 100));
+            });
+        }
+
+        [Fact]
+        public void TheWatchdogTimerOfAModuleSetWithThreeHexDigitsIsReadWithThree()
+        {
+            AnsweringModule module = new AnsweringModule("8411");
+            module.Replies["~2"] = "!011123";       // enabled, 0x123 tenths of a second
+            CIO io = line.Find(module, false);
+            CmdDebug p = new CmdDebug("WDT");
+            short time = 0, enable = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, DIOProtocol.GetWDTTimer(io, ref p, ref time, ref enable));
+            Assert.Equal(new short[] { 1, 0x123 }, new[] { enable, time });
+        }
+
+        [Fact]
+        public void OverModbusRTUWithoutATableTheWatchdogOverwriteFlagIsNotSupportedAndNoCoilIsTouched()
+        {
+            ModbusDigitalIOModule module = new ModbusDigitalIOModule("7055", 1, 8);
+            CIO io = line.Find(module, true);
+            CmdDebug p = new CmdDebug("WDT");
+            short overwrite = 0;
+
+            Assert.Equal((short)ErrorCode.CmdError, DIOProtocol.SetWDTOverWrite(io, ref p, 1));
+            Assert.False(module.Coils[0]);
+            Assert.Equal((short)ErrorCode.CmdError, DIOProtocol.GetWDTOverwrite(io, ref p, ref overwrite));
+        }
+
+        [Fact]
+        public void OverModbusRTUAFailedDIAlarmModeWriteIsReported()
+        {
+            ModbusModule module = new ModbusModule("7051", 1, 0x106);      // no coil 0x106, the alarm mode
+            CIO io = line.Find(module, true);
+            CmdDebug p = new CmdDebug("DI");
+
+            Assert.NotEqual((short)ErrorCode.NoError, DIOProtocol.SetDIAlarmMode(io, ref p, (byte)'L'));
+            Assert.True(module.Coils[0x105]);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using LANNOTRA;
+using ModuleSim;
 using Xunit;
 
 namespace LANNOTRA.Tests
@@ -56,6 +57,26 @@ namespace LANNOTRA.Tests
                 OffLineIO.AutoConfigCmd[slot] = cmds;
                 OffLineIO.slotID[slot] = savedId;
             }
+        }
+    }
+
+    /// <summary>
+    /// A DCON module that answers the commands in Replies (lead and body, "$B" for "$01B") with the
+    /// reply given, as a device whose commands the simulator does not model would; the rest as a
+    /// digital I/O module.
+    /// </summary>
+    class AnsweringModule : DigitalIOModule
+    {
+        public readonly Dictionary<string, string> Replies = new Dictionary<string, string>();
+
+        public AnsweringModule(string name) : base(name, 1, 8)
+        {
+        }
+
+        protected override string Command(char lead, string body)
+        {
+            string reply;
+            return Replies.TryGetValue(lead + body, out reply) ? reply : base.Command(lead, body);
         }
     }
 }
