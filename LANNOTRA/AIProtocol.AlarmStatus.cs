@@ -862,8 +862,6 @@ namespace LANNOTRA
 
                             Status = ModFun.modReadCoils(io, ref p, m_Adr, m_Len, 1, 1, m_Str);
                             AlarmMode = (Int16)(m_Str[0] + 1); //1->2:high   0->1:low
-
-                            Status = 0;
                         }
                     }
                     break;
@@ -1028,7 +1026,9 @@ namespace LANNOTRA
                             if (Status == 0)
                             {
                                 HiCh = (Int16)(l_UIval >> 8);
+                                Utility.toBinary((uint)HiCh, io.module.aiCh, HiBitArr);
                                 LoCh = (Int16)(l_UIval & 0x00ff);
+                                Utility.toBinary((uint)LoCh, io.module.aiCh, LoBitArr);
                                 Status = 0;
                             }
                         }

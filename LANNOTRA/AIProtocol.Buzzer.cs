@@ -20,6 +20,12 @@ namespace LANNOTRA
             short i = 0;
             short elapse = 0;
             short err = 0;
+            if (hilo == -1 && chIndex != -1)
+            {
+                // both alarms of one channel: the low one, then the high one
+                err = DisableAI_Alarm(io, ref p, 0, chIndex);
+                return err == (short)ErrorCode.NoError ? DisableAI_Alarm(io, ref p, 1, chIndex) : err;
+            }
             p.cmdType = (short)CmdType.SET;
             if (hilo == -1)
             {

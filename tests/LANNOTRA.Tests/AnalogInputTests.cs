@@ -233,5 +233,48 @@ namespace LANNOTRA.Tests
             Assert.Equal((short)ErrorCode.NoError, AIProtocol.GetCH_SensorAI(io, ref p, 0, 3, ref ai));
             Assert.Equal(-121.36f, ai, 2);
         }
+
+        [Fact]
+        public void OverModbusRtuAFailedReadOfTheChannelAlarmModeIsReported()
+        {
+            ModbusModule module = new ModbusModule("M-7018", 1, 0x150);     // alarm enable coils, no mode coils
+            module.Coils[0x140] = true;
+            CIO io = line.Find(module, true);
+            CmdDebug p = new CmdDebug("");
+            short mode = 0;
+
+            Assert.NotEqual((short)ErrorCode.NoError, AIProtocol.GetAI_ChAlarmMode(io, ref p, 0, ref mode));
+        }
+
+        [Fact]
+        public void DisablingBothAlarmsOfOneChannelOverModbusRtuClearsTheHighAndTheLowOne()
+        {
+            ModbusModule module = new ModbusModule("7005", 1, 0x150);
+            module.Coils[0x141] = module.Coils[0x149] = true;            // channel 1: high and low alarm on
+            CIO io = line.Find(module, true);
+            CmdDebug p = new CmdDebug("");
+
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.DisableAI_Alarm(io, ref p, -1, 1));
+            Assert.False(module.Coils[0x141]);
+            Assert.False(module.Coils[0x149]);
+        }
+
+        [Fact]
+        public void TheAlarmDOChannelsReadThroughAModbusTableAreGivenPerChannelToo()
+        {
+            ModbusModule module = new ModbusModule("M-7018", 1, 0x20);
+            module.HoldingRegisters[0x10] = 0x0201;                      // high alarm: DO1, low alarm: DO0
+            CIO io = line.Find(module, true);
+            io.modPool.hasLoaded = io.modPool.hasFile = true;
+            io.modPool.Add(new ModbusReg { cmdName = "READ_" + Var.CHStr(0) + "ALARM_DO_CHANNELS", funCode = 3, refAddr = 0x10, hasRecorded = true });
+            CmdDebug p = new CmdDebug("");
+            short hi = 0, lo = 0;
+            byte[] hiBits = new byte[8], loBits = new byte[8];
+
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.GetAIAlarmDOCh_HiLo(io, ref p, 0, ref hi, ref lo, hiBits, loBits));
+            Assert.Equal(new short[] { 2, 1 }, new[] { hi, lo });
+            Assert.Equal(new byte[] { 0, 1, 0, 0, 0, 0, 0, 0 }, hiBits);
+            Assert.Equal(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0 }, loBits);
+        }
     }
 }
