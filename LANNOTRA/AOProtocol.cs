@@ -393,7 +393,7 @@ namespace LANNOTRA
                     }
                     else
                     {
-                        fValue = sValue;
+                        fValue = (short)sValue;
                     }
                 }
             }
@@ -492,7 +492,7 @@ namespace LANNOTRA
                     }
                     else
                     {
-                        fValue = sValue;
+                        fValue = (short)sValue;
                     }
                 }
             }
@@ -685,7 +685,7 @@ namespace LANNOTRA
                                         if (io.module.ID == "87028C"||io.module.ID=="87024C")
                                         {
                                             if (io.module.ID == "87028C") strTemp = string.Format("{0:X1}{1:X3}", chIndex, hValue & 0xFFF);
-                                            else strTemp = string.Format("{0:X1}{1:X4}", chIndex, hValue & 0xFFF);
+                                            else strTemp = string.Format("{0:X1}{1:X4}", chIndex, hValue & 0xFFFF);
                                         }
                                         else
                                         {

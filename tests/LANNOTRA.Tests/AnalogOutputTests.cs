@@ -107,5 +107,35 @@ namespace LANNOTRA.Tests
                 Assert.Equal(-4.5f, value);
             });
         }
+
+        [Fact]
+        public void AFourDigitHexPowerOnValueOfAnOffline87024CKeepsItsTopDigit()
+        {
+            SimulatedModuleIO.OfflineInSlot1("87024C", "A0.00", false, io =>
+            {
+                io.module.aoCh = 4;
+                CmdDebug p = new CmdDebug("AO");
+                int index = -1;
+
+                Assert.Equal((short)ErrorCode.NoError, AOProtocol.SetPowerOn_AO(io, ref p, 2, 0, 0x1ABC, 0));
+                Assert.Equal("2301ABC3EF", OffLineIO.GetCmd(io.slotLocate, "CH0_AO_FOR_POWER", ref index));
+            });
+        }
+
+        [Fact]
+        public void OverModbusRTUANegativeOutputIsReadBackNegative()
+        {
+            ModbusAnalogOutputModule module = new ModbusAnalogOutputModule("7024", 1, 4);
+            CIO io = line.Find(module, true);
+            CmdDebug p = new CmdDebug("AO");
+            float value = 0, last = 0;
+            int raw = 0;
+
+            Assert.Equal((short)ErrorCode.NoError, AOProtocol.Write_AO(io, ref p, 1, 0, -5, 0));
+            Assert.Equal((short)ErrorCode.NoError, AOProtocol.Read_AO(io, ref p, 1, 0, ref value, ref raw));
+            Assert.Equal((short)ErrorCode.NoError, AOProtocol.Read_LastAO(io, ref p, 1, 0, ref last, ref raw));
+
+            Assert.Equal(new[] { -5f, -5f }, new[] { value, last });
+        }
     }
 }
