@@ -227,8 +227,8 @@ namespace LANNOTRA {
 					string r = string.Empty;
 					if (!ModbusTool.GetModbusCmd(io, ref p, -1, 1, ref f, ref l)) {
 						Document.TLog(io.module.ID, p.cmdName + " not supported");
-						if (HiLo == 0) p.cmd = string.Format("{0:X2} {1:X2} 00 E0 {2:X2} {3:X2}", io.netAddress, f, ((ushort) limit) >> 8, ((ushort) limit) & 0x00FF);
-						else p.cmd = string.Format("{0:X2} {1:X2} 00 E1 {2:X2} {3:X2}", io.netAddress, f, ((ushort)limit) >> 8, ((ushort)limit) & 0x00FF);
+						if (HiLo == 0) p.cmd = string.Format("{0:X2} {1:X2} 00 E0 {2:X2} {3:X2}", io.netAddress, f, ((ushort)(short)limit) >> 8, ((ushort)(short)limit) & 0x00FF);
+						else p.cmd = string.Format("{0:X2} {1:X2} 00 E1 {2:X2} {3:X2}", io.netAddress, f, ((ushort)(short)limit) >> 8, ((ushort)(short)limit) & 0x00FF);
 						
 						byte[] iodata = Protocol.ModbusStrToByte(p.cmd);
 						byte[] rdata = new byte[1024];

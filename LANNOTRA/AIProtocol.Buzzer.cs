@@ -133,6 +133,13 @@ namespace LANNOTRA
                     if (!ModbusTool.GetModbusCmd(io, ref p, chIndex, 1, ref FunCode, ref Offset))
                     {
                         Document.TLog(io.module.ID, p.cmdName + " not supported");
+                        if (chIndex == -1 && (io.module.ID == "7005" || io.module.ID == "Z2026" || io.module.ID == "ZT-2026"))
+                        {
+                            // all channels: their coils are per channel, so one channel at a time
+                            for (short ch = 0; ch < io.module.aiCh && err == (short)ErrorCode.NoError; ch++)
+                                err = DisableAI_Alarm(io, ref p, hilo, ch);
+                            break;
+                        }
                         if (io.module.ID == "7005")
                         {
                             if (hilo == 0)
@@ -505,13 +512,13 @@ namespace LANNOTRA
                             {
                                 Offset = 0x0260 ; //LOW
                                 p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, FunCode, 
-                                    Offset / 256, (Offset % 256) + (byte)AIChIndex ,(ushort)limit / 256 , (ushort)limit % 256);
+                                    Offset / 256, (Offset % 256) + (byte)AIChIndex ,(ushort)(short)limit / 256 , (ushort)(short)limit % 256);
                             }
                             else // HIGH
                             {
                                 Offset = 0x0240;
                                 p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, FunCode,
-                                    Offset / 256, (Offset % 256) + (byte)AIChIndex, (ushort)limit / 256 , (ushort)limit % 256);                            
+                                    Offset / 256, (Offset % 256) + (byte)AIChIndex, (ushort)(short)limit / 256 , (ushort)(short)limit % 256);                            
                             }
                         }
                         else
@@ -520,13 +527,13 @@ namespace LANNOTRA
                             {
                                 Offset = 0x00E8; //LOW
                                 p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, FunCode,
-                                    Offset / 256, (Offset % 256) + (byte)AIChIndex, (ushort)limit / 256 , (ushort)limit % 256);
+                                    Offset / 256, (Offset % 256) + (byte)AIChIndex, (ushort)(short)limit / 256 , (ushort)(short)limit % 256);
                             }
                             else // HIGH
                             {
                                 Offset = 0x00E0;
                                 p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, FunCode,
-                                    Offset / 256, (Offset % 256) + (byte)AIChIndex, (ushort)limit / 256 , (ushort)limit % 256);
+                                    Offset / 256, (Offset % 256) + (byte)AIChIndex, (ushort)(short)limit / 256 , (ushort)(short)limit % 256);
                             }
                         }
                         byte[] cmd = Protocol.ModbusStrToByte(p.cmd);

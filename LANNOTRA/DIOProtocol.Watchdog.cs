@@ -291,6 +291,8 @@ namespace LANNOTRA
                     else
                         cmd = string.Format("~{0:X2}3{1}{2:X2}", io.netAddress, wdtEnable, wdtTime);
                 }
+                else
+                    return (short)ErrorCode.CmdError;   // no command is formed for a slot module
                 p.cmd = cmd;//這個Function 要。
 
 

@@ -247,7 +247,7 @@ namespace LANNOTRA.Tests
         }
 
         [Fact]
-        public void DisablingBothAlarmsOfOneChannelOverModbusRtuClearsTheHighAndTheLowOne()
+        public void DisablingBothAlarmsOfOneChannelOrOneAlarmOfAllOverModbusRtuClearsJustThose()
         {
             ModbusModule module = new ModbusModule("7005", 1, 0x150);
             module.Coils[0x141] = module.Coils[0x149] = true;            // channel 1: high and low alarm on
@@ -257,6 +257,13 @@ namespace LANNOTRA.Tests
             Assert.Equal((short)ErrorCode.NoError, AIProtocol.DisableAI_Alarm(io, ref p, -1, 1));
             Assert.False(module.Coils[0x141]);
             Assert.False(module.Coils[0x149]);
+
+            io.module.aiCh = 8;                                            // no 7005.ini ships: its eight channels
+            for (int coil = 0x140; coil < 0x150; coil++)
+                module.Coils[coil] = true;                                 // every high and low alarm on
+            Assert.Equal((short)ErrorCode.NoError, AIProtocol.DisableAI_Alarm(io, ref p, 0, -1));
+            for (int coil = 0x140; coil < 0x150; coil++)
+                Assert.Equal(coil < 0x148, module.Coils[coil]);            // all low alarms off, the high ones kept
         }
 
         [Fact]

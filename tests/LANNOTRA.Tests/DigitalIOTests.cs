@@ -195,7 +195,7 @@ namespace LANNOTRA.Tests
         public void APIRSetOrGetThatTheModuleAnswersWithAnythingButExclamationIsAResultStringError()
         {
             AnsweringModule module = new AnsweringModule("PIR130");
-            foreach (string command in new[] { "$LC7C005", "$LC9C001", "$LC8C0", "~SF0A", "$LC01", "$LC1" })
+            foreach (string command in new[] { "$LC7C005", "$LC9C001", "$LC8C0", "~SF0A", "$LC01", "$LC1", "$LCBC003", "@AS03" })
                 module.Replies[command] = ">";
             CIO io = line.Find(module, false);
             CmdDebug p = new CmdDebug("PIR");
@@ -207,6 +207,8 @@ namespace LANNOTRA.Tests
             Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.SetDIFIlterTime(io, ref p, 0x0A));
             Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.SetDIConnection(io, ref p, 1));
             Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.GetDIConnection(io, ref p, ref delay));
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.Set_PIR_Sensitivity(io, ref p, 3));
+            Assert.Equal((short)ErrorCode.ResultStrCheckError, DIOProtocol.SetDIChShortCircuitAlarmConig(io, ref p, 3));
         }
 
         [Fact]
@@ -249,6 +251,18 @@ namespace LANNOTRA.Tests
 
             Assert.Equal((short)ErrorCode.NoError, DIOProtocol.GetWDTTimer(io, ref p, ref time, ref enable));
             Assert.Equal(new short[] { 1, 0x123 }, new[] { enable, time });
+        }
+
+        [Fact]
+        public void SettingTheWatchdogOfAModuleInASlotIsACommandErrorAndThrowsNothing()
+        {
+            SimulatedModuleIO.OfflineInSlot1("87016", "B1.00", false, io =>
+            {
+                io.module.moduleType = (short)ModuleType.slotIO;
+                CmdDebug p = new CmdDebug("WDT");
+
+                Assert.Equal((short)ErrorCode.CmdError, DIOProtocol.SetWDTTimer(io, ref p, 0xFF, 1));
+            });
         }
 
         [Fact]
